@@ -1,0 +1,74 @@
+namespace PrivoTro.DragonFire.PowerSystem
+{
+	using System.Collections.Generic;
+
+	public static class PowerTools
+	{
+		/// <summary>
+		/// Copies each constant the expression uses from the named values into the global
+		/// constants. Constants with no named value keep whatever global value they had from an
+		/// earlier call.
+		/// </summary>
+		public static void UpdateConstants(Expression expression, Dictionary<string, object> namedValues)
+		{
+			string[] usedConstants = expression.usedConstants;
+			if (usedConstants == null)
+			{
+				return;
+			}
+			for (int i = 0; i < usedConstants.Length; i++)
+			{
+				string text = usedConstants[i];
+				object value;
+				// The raw value is kept only so the error message can show what failed to convert.
+				if (namedValues.TryGetValue(text, out value))
+				{
+					float value2 = NamedValues.GetNamedValueValue<float>(namedValues, text, 0f);
+					try
+					{
+						Expression.SetGlobalConstant(text, value2);
+					}
+					catch (System.FormatException)
+					{
+						throw new System.FormatException("Can not parse named value " + text + "=" + value + " into float.");
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same as UpdateConstants, but every used constant is always written. Constants missing
+		/// from the named values are reset to 0 so that stale globals from another power don't leak
+		/// in.
+		/// </summary>
+		public static void OverrideConstants(Expression expression, Dictionary<string, object> namedValues)
+		{
+			string[] usedConstants = expression.usedConstants;
+			if (usedConstants == null)
+			{
+				return;
+			}
+			for (int i = 0; i < usedConstants.Length; i++)
+			{
+				string text = usedConstants[i];
+				object value;
+				if (namedValues.TryGetValue(text, out value))
+				{
+					float value2 = NamedValues.GetNamedValueValue<float>(namedValues, text, 0f);
+					try
+					{
+						Expression.SetGlobalConstant(text, value2);
+					}
+					catch (System.FormatException)
+					{
+						throw new System.FormatException("Can not parse named value " + text + "=" + value + " into float.");
+					}
+					continue;
+				}
+
+				// Missing constant: force 0 rather than keep the previous global.
+				Expression.SetGlobalConstant(text, 0f);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+namespace PrivoTro.DragonFire.Simulation
+{
+    public class SimulationView : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Spine
+{
+	public enum TextureWrap
+	{
+		MirroredRepeat,
+		ClampToEdge,
+		Repeat
+	}
+}

@@ -1,0 +1,8 @@
+using PrivoTro.DragonFire;
+
+namespace PrivoTro.DragonFire
+{
+	public class TADailyShopControl : TABehaviour<TutorialDailyShopControlDef> {
+
+	}
+}

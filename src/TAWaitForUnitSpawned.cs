@@ -1,0 +1,14 @@
+using System;
+
+namespace PrivoTro.DragonFire
+{
+	[System.Serializable]
+	public class TutorialWaitForUnitSpawnedDef : TutorialDef
+	{	
+		
+	}
+	
+	public class TAWaitForUnitSpawned : TABehaviour<TutorialWaitForUnitSpawnedDef>
+	{
+	}
+}

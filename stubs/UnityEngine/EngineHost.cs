@@ -1,0 +1,57 @@
+// The host's handle on the engine stand-in: registers scenes and prefabs, chooses the folders, runs frames and resets between runs.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		public static readonly Dictionary<string, string> hostTable = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		public static bool quitRequested { get { return Application.quitRequested; } }
+
+		public static void SetFolders(string dataFolder, string resourcesFolder)
+		{
+			Application.dataFolder = dataFolder;
+			Resources.resourcesFolder = resourcesFolder;
+		}
+
+		public static void RegisterScene(string name, Action build)
+		{
+			if (!SceneManager.buildScenes.Contains(name))
+			{
+				SceneManager.buildScenes.Add(name);
+			}
+			SceneManager.builders[name] = build;
+		}
+
+		public static void RegisterAsset(string path, Func<Object> build)
+		{
+			Resources.builders[path] = build;
+		}
+
+		public static void RunFrame()
+		{
+			PlayerLoop.RunFrame();
+		}
+
+		public static void Reset()
+		{
+			foreach (GameObject go in GameObject.liveObjects.ToArray())
+			{
+				if (go.transform.parent == null)
+				{
+					go.DestroyNow();
+				}
+			}
+			GameObject.liveObjects.Clear();
+			ScriptableObject.liveInstances.Clear();
+			PlayerLoop.Reset();
+			SceneManager.Reset();
+			Resources.Reset();
+			Application.Reset();
+			Time.Reset();
+		}
+	}
+}

@@ -126,7 +126,8 @@ namespace UnityEngine
 		{
 			foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type required in ((RequireComponent)attr).requiredTypes)
+				RequireComponent rc = (RequireComponent)attr;
+				foreach (Type required in new[] { rc.m_Type0, rc.m_Type1 })
 				{
 					if (required != null && GetComponent(required) == null)
 					{

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Mathf: float math helpers with the engine's rounding, clamping and damping rules.
 using System;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -80,18 +79,9 @@ namespace UnityEngine
 			return length - Math.Abs(t - length);
 		}
 
-		static Func<float> deltaTime;
-
-		/// Time.deltaTime of the frame loop, looked up by name so that the math types build on their own.
 		internal static float FrameDeltaTime()
 		{
-			if (deltaTime == null)
-			{
-				Type time = typeof(Mathf).Assembly.GetType("UnityEngine.Time", true);
-				MethodInfo getter = time.GetProperty("deltaTime", BindingFlags.Public | BindingFlags.Static).GetGetMethod();
-				deltaTime = (Func<float>)Delegate.CreateDelegate(typeof(Func<float>), getter);
-			}
-			return deltaTime();
+			return Time.deltaTime;
 		}
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)

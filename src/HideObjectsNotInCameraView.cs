@@ -1,5 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

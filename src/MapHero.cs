@@ -3,6 +3,7 @@ using System.Collections;
 using DG.Tweening;
 using System.Collections.Generic;
 using PrivoTro.DragonFire.SinglePlayerEpisodes;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

@@ -4,6 +4,7 @@ using System;
 using DragonHunters.Map;
 using PrivoTro.DragonFire.SinglePlayerEpisodes;
 using Rewards;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

@@ -3,6 +3,7 @@ namespace PrivoTro.DragonFire
     using System;
     using UnityEngine;
     using UnityEngine.EventSystems;
+    using PrivoTro.TelnoRio;
 
     /// <summary>
     /// Handles touches on map objects while also forwarding them to the camera's event register, so

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using PrivoTro.DragonFire;
 
 /// <summary>
 /// Applies a group of colour settings per state; the inspector can change state, and Update applies

@@ -1,5 +1,6 @@
 using System;
 using DG.Tweening;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

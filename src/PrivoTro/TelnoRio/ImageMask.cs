@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
+using PrivoTro.DragonFire;
 
 namespace PrivoTro.TelnoRio {
 	public class ImageMask : Image, IMaterialModifier {

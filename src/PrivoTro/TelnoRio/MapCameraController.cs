@@ -5,6 +5,7 @@ using CameraAnimationCurve = PrivoTro.TelnoRio.CameraViewPoint.CameraAnimationCu
 using PrivoTro.TelnoRio;
 using System;
 using PrivoTro;
+using PrivoTro.DragonFire;
 
 namespace PrivoTro.TelnoRio
 {

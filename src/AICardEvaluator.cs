@@ -69,7 +69,7 @@ namespace PrivoTro.DragonFire
             get
             {
                 // Any team other than Team1 is treated as facing Team1.
-                return player.Team == Team.Team1 ? Team.Team2 : Team.Team1;
+                return player.Team == Team.PlayerA ? Team.PlayerB : Team.PlayerA;
             }
         }
         private Team friendlyTeam

@@ -432,7 +432,7 @@ namespace PrivoTro.DragonFire
                     }
 
                     // Invalid means no color; it is also returned for an unknown gender.
-                    return ItemId.Invalid;
+                    return ItemId.None;
                 default:
                     return ClientMetaGame.MetaPlayer.GetAvatarPieceColorCustomization(forType);
             }
@@ -751,7 +751,7 @@ namespace PrivoTro.DragonFire
         private void RandomizeOneAvatar(List<AvatarPieceConfig> parts, Dictionary<GearType, ItemId> colors, bool updateGrid)
         {
             List<ItemId> colorItems = new List<ItemId>();
-            colorItems.Add(ItemId.Invalid); //Gör det möjligt att välja ingen färg
+            colorItems.Add(ItemId.None); //Gör det möjligt att välja ingen färg
             avatarModified = true;
 
             foreach (var c in ColorConfigs.colors.Values.Filter(x => !x.locked))
@@ -861,7 +861,7 @@ namespace PrivoTro.DragonFire
             // highlight current piece selection
             foreach (var part in parts)
             {
-                var activeItemId = activeType == null ? ItemId.Invalid : activeType.itemId;
+                var activeItemId = activeType == null ? ItemId.None : activeType.itemId;
                 // The cell with no config is the "none" option and is selected when the slot is
                 // empty.
                 bool isSelected = (part.config != null && part.config.itemId == activeItemId) ||

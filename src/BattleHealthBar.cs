@@ -186,7 +186,7 @@ namespace PrivoTro.DragonFire
                     GameObject healthFx = BattleField.Instance.prefabPool.Spawn("HealthBarBreakFXUI");
                     unit.PlaySound("PlayHeroPrefabAttackWave");                    
 
-                    if (unit.team == Team.Blue)
+                    if (unit.team == Team.PlayerA)
                     {
                         DragonFireSound.PlaySoundEvent(this, "Play_HealthBar_Left");
                     }

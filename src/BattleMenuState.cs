@@ -145,7 +145,7 @@ namespace PrivoTro.DragonFire
                     var startingState = SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.ActiveState as PvPGameStateStarting;
                     // In PvP the fade-in waits until the starting state reaches AllSetDelay; every
                     // later game state fades in at once.
-                    return startingState.innerState >= PvPGameStateStarting.InnerState.AllSetDelay;
+                    return startingState.innerState >= PvPGameStateStarting.InnerState.HidePreBattle;
                 }
                 return true;
             }

@@ -249,7 +249,7 @@ namespace PrivoTro.DragonFire
         {
             CheckState();
             UpdateState();
-            if(error == RDVService.Error.NONE)
+            if(error == RDVService.Error.NoError)
             {
                 StoreProduct unlockProduct = Store.Instance.products.GetProductByName("UnlockPvPCardPack");
                 Store.Instance.UseCurrency(unlockProduct);

@@ -28,7 +28,7 @@ namespace PrivoTro.DragonFire
             }
             
             // Only character cards get a power token sprite, named by nameAndTheme plus "Bubble".
-            if (powerToken && card.Type == CardConfig.CardType.CHARACTER)
+            if (powerToken && card.Type == CardType.Character)
             {
                 var nameAndTheme = card.CharacterConfig.nameAndTheme;
                 CardAsset.PowerToken = OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.AssetCache.GetAsset<Sprite>(nameAndTheme + "Bubble", false);

@@ -188,8 +188,8 @@ namespace PrivoTro.DragonFire
 					bool hasPrefix = !String.IsNullOrEmpty(formatPrefix)
 						&& formatPrefix != "+" && formatPrefix != "-";
 					CardStatConfig.FormatType format = hasPrefix
-						? CardStatConfig.FormatType.Signed
-						: CardStatConfig.FormatType.Unsigned;
+						? CardStatConfig.FormatType.Percentage
+						: CardStatConfig.FormatType.Absolute;
 					string operation = match.Groups[3].ToString();
 					if (operation.EndsWith("min", StringComparison.OrdinalIgnoreCase))
 					{

@@ -35,7 +35,7 @@ namespace PrivoTro.DragonFire
 			int maxNum = currentNum + numNonStickeredStickersInCurrentLvl;
 			bool filledTreeNoSlots = numNonStickeredStickersInCurrentLvl == 0;
 			
-			if (current == CardStatConfig.ValueType.Base)
+			if (current == CardStatConfig.ValueType.CurrentValue)
 			{
 				return currentNum + "/" + maxNum;
 			}

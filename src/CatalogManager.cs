@@ -82,7 +82,7 @@ namespace PrivoTro.DragonFire
 
         private void OnCategoryDelegate( RDVService.Error error, StoreConstants.Category category )
         {
-            if (error == RDVService.Error.ErrorNone)
+            if (error == RDVService.Error.NoError)
             {
                 SetCategoryLoaded(category);
                 // Sub-categories are assigned only after the products are stored. For PVP slots 0,

@@ -81,7 +81,7 @@ namespace PrivoTro.DragonFire
             if (parameters.TryGetValue("paying_only", out paying_only) && !string.IsNullOrEmpty(paying_only))
             {
                 bool isPayingOnly = bool.Parse(paying_only);
-                int usdSpentOnUser = Singleton<PhoneUIData>.Instance.statistics.currencyUsed[(int)ItemType.USDCurrency];
+                int usdSpentOnUser = Singleton<PhoneUIData>.Instance.statistics.currencyUsed[(int)PhoneUIStatistics.CurrencyType.USD];
                 if (isPayingOnly && usdSpentOnUser > 0)
                 {
                     return true;

@@ -138,7 +138,7 @@ namespace PrivoTro.DragonFire
 
 		Team GetTeamForSide(Side side)
 		{
-			return (side == Side.South) ? Team.hostTeam : Team.guestTeam;
+			return (side == Side.Friendly) ? Team.PlayerA : Team.PlayerB;
 		}
 
 		public void OnClick()

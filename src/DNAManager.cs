@@ -240,7 +240,7 @@ namespace PrivoTro.DragonFire
     {
       int eventStatus = (int)OnlineRequestManager.GetErrorFromResponse(request);
 
-      if (eventStatus == (int)OnlineRequestManager.NoError)
+      if (eventStatus == (int)OnlineError.ErrorNone)
       {
         EventsReachedServerSuccessFully();
       }
@@ -312,7 +312,7 @@ namespace PrivoTro.DragonFire
 
     void OnUbiservicesEventConfigurationResponse(UnityWebRequest request, object requestData)
     {
-      if ((int)OnlineRequestManager.GetErrorFromResponse(request) == (int)OnlineRequestManager.NoError)
+      if ((int)OnlineRequestManager.GetErrorFromResponse(request) == (int)OnlineError.ErrorNone)
       {
         Debug.Log("request.downloadHandler.text = " + request.downloadHandler.text);
         FullSerializer.fsData responseData = FullSerializer.fsJsonParser.Parse(request.downloadHandler.text);

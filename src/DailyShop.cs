@@ -123,7 +123,7 @@ namespace PrivoTro.DragonFire
                 return;
 
             // NONE means the refresh succeeded, so no popup is shown.
-            if (error != RDVService.Error.NONE)
+            if (error != RDVService.Error.NoError)
             {
                 UIUtils.ShowErrorPopup(ErrorScenePopup.GetConnectionErrorConfig("DF_BASE_ERROR_UNABLE_TO_CONNECT", configureTapToDismiss: true));
             }

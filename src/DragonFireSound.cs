@@ -92,7 +92,7 @@ namespace PrivoTro.DragonFire
         /// Returns the engine's playing id, or 0 when the name is empty or a filter rejects it.
         /// onEvent is called only at end of event, and onDuration only for the duration callback.
         /// </summary>
-        public static uint PostEvent(string eventName, GameObject gameObject, Action<GameObject, AkCallbackType, AkCallbackManager.AkEventCallbackInfo> onEvent = null, Action<AkCallbackManager.AkDurationCallbackInfo> onDuration = null)
+        public static uint PostEvent(this string eventName, GameObject gameObject, Action<GameObject, AkCallbackType, AkCallbackManager.AkEventCallbackInfo> onEvent = null, Action<AkCallbackManager.AkDurationCallbackInfo> onDuration = null)
         {
             if (CheckIfShouldPlaySound(eventName, gameObject))
             {

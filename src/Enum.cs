@@ -107,6 +107,11 @@ namespace PrivoTro.DragonFire
     /// </summary>
     public enum ItemId
     {
+        /// <summary>
+        /// No item, for example no colour chosen; default(ItemId).
+        /// </summary>
+        None = 0,
+
         SoftCurrency = 213,
         HardCurrency,
 
@@ -131,6 +136,7 @@ namespace PrivoTro.DragonFire
         StickersZeroStarsColor7 = StickersZeroStarsColor6 + 4,
         StickersZeroStarsColor8 = StickersZeroStarsColor7 + 4,
         StickersZeroStarsColor9 = StickersZeroStarsColor8 + 4,
+        StickersThreeStarsColor9 = StickersZeroStarsColor9 + 3,
 
         /// <summary>
         /// 247 + 4 = 251, followed by USDCentCurrency 252, PVPCurrency 253 and RandomCardPack 254.

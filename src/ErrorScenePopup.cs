@@ -239,7 +239,7 @@ namespace PrivoTro.DragonFire
 		private static string GetDebugError()
 		{
 			RDVService.Error error = OnlineErrorMessage.GetLastError();
-			if (error != RDVService.Error.NotSet)
+			if (error != RDVService.Error.NoError)
 			{
 				// Example: last message "timeout" with error value 5 gives a line break followed
 				// by "[message: timeout - code 5]".

@@ -223,7 +223,7 @@ namespace PrivoTro.DragonFire
 			if (victory)
 			{
 				string level = LevelLoader.gameSettings.Level;
-				if (LevelLoader.gameSettings.Mode == GameMode.PVE)
+				if (LevelLoader.gameSettings.Mode == GameMode.SinglePlayer)
 				{
 					int num = default(int);
 					num = LevelLoader.gameSettings.activeEpisodeNumber;

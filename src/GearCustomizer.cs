@@ -339,8 +339,8 @@ namespace PrivoTro.DragonFire
 		{
 			if (mat != null && mask != null)
 			{
-				mat.SetFloat(MaskSelectProperty, maskType == MaskType.PrimaryColor ? 0 : 1);				
-				mat.SetColor(MaskColorProperty, maskType == MaskType.PrimaryColor ? customizationData.colorA : customizationData.colorB);
+				mat.SetFloat(MaskSelectProperty, maskType == MaskType.MaskA ? 0 : 1);				
+				mat.SetColor(MaskColorProperty, maskType == MaskType.MaskA ? customizationData.colorA : customizationData.colorB);
 				mat.SetTexture(MaskProperty, mask.texture);							
 			}						
 			

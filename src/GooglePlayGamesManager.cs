@@ -157,7 +157,7 @@ namespace PrivoTro.DragonFire
         {
             OnlineError error = OnlineRequestManager.GetErrorFromResponse(request);
 
-            if (error == OnlineError.None)
+            if (error == OnlineError.ErrorNone)
             {
                 fsData data = fsJsonParser.Parse(request.downloadHandler.text);
                 Dictionary<string, fsData> responseDictionary = data.AsDictionary;

@@ -113,7 +113,7 @@ namespace PrivoTro.DragonFire
 
 			foreach( var type in AvatarPieceConfig.Types)
 			{
-				if( !equipment.ContainsKey( type ) && HeroEquippableItemConfig.defaultGear[type] != ItemId.NoItem )
+				if( !equipment.ContainsKey( type ) && HeroEquippableItemConfig.defaultGear[type] != ItemId.None )
 				{
 					equipment[type] = HeroEquippableItemConfigs.GetEquippableItemConfig( HeroEquippableItemConfig.defaultGear[type] );
 				}

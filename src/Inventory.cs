@@ -12,12 +12,12 @@ namespace PrivoTro.DragonFire
         {
             // Sticker ids are one contiguous range of ItemId, so inserting enum members inside it
             // shifts every theme and level.
-            return (int)itemId >= (int)ItemId.Nospin && (int)itemId <= (int)ItemId.BreakthroughTripleAttackStarLvl0;
+            return (int)itemId >= (int)ItemId.StickersZeroStarsColor0 && (int)itemId <= (int)ItemId.StickersThreeStarsColor9;
         }
 
         public static bool IsColor(this ItemId itemId)
         {
-            return ((int)itemId >= (int)ItemId.Color0 && (int)itemId <= (int)ItemId.Color34);
+            return ((int)itemId >= (int)ItemId.OutFitColor0 && (int)itemId <= (int)ItemId.OutFitColor36);
         }
 
         public static bool IsCurrency(this ItemId itemId)
@@ -31,12 +31,12 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public static int StickerLevel(this ItemId itemId)
         {
-            return (itemId - ItemId.Nospin) % 4;
+            return (itemId - ItemId.StickersZeroStarsColor0) % 4;
         }
 
         public static int StickerTheme(this ItemId itemId)
         {
-            return (itemId - ItemId.Nospin) / 4;
+            return (itemId - ItemId.StickersZeroStarsColor0) / 4;
         }
 
 
@@ -48,16 +48,16 @@ namespace PrivoTro.DragonFire
             switch (stickerType)
             {
                 case StickerType.ZeroStars:
-                    return (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+                    return (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
                 case StickerType.OneStar:
-                    return (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 1);
+                    return (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 1);
                 case StickerType.TwoStars:
-                    return (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 2);
+                    return (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 2);
                 case StickerType.ThreeStars:
-                    return (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 3);
+                    return (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 3);
             }
 
-            return (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+            return (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
         }
     }
 
@@ -238,13 +238,13 @@ namespace PrivoTro.DragonFire
             switch (level)
             {
                 case StickerType.ZeroStars:
-                    return GetItemAmount((ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count));
+                    return GetItemAmount((ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count));
                 case StickerType.OneStar:
-                    return GetItemAmount((ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 1));
+                    return GetItemAmount((ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 1));
                 case StickerType.TwoStars:
-                    return GetItemAmount((ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 2));
+                    return GetItemAmount((ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 2));
                 case StickerType.ThreeStars:
-                    return GetItemAmount((ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 3));
+                    return GetItemAmount((ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 3));
             }
 
             return 0;
@@ -255,22 +255,22 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public void ChangeInventoryStickerAmount(StickerType level, int themeIndex, int amount)
         {
-            ItemId itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+            ItemId itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
 
 
             switch (level)
             {
                 case StickerType.ZeroStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
                     break;
                 case StickerType.OneStar:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 1);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 1);
                     break;
                 case StickerType.TwoStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 2);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 2);
                     break;
                 case StickerType.ThreeStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 3);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 3);
                     break;
                 default:
                     return; 
@@ -284,21 +284,21 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public ItemId GetStickerItemId(StickerType level, int themeIndex, int amount)
         {
-            ItemId itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+            ItemId itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
 
             switch (level)
             {
                 case StickerType.ZeroStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count);
                     break;
                 case StickerType.OneStar:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 1);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 1);
                     break;
                 case StickerType.TwoStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 2);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 2);
                     break;
                 case StickerType.ThreeStars:
-                    itemId = (ItemId)(ItemId.Nospin + themeIndex * (int)StickerType.Count + 3);
+                    itemId = (ItemId)(ItemId.StickersZeroStarsColor0 + themeIndex * (int)StickerType.Count + 3);
                     break;
 
             }
@@ -338,7 +338,7 @@ namespace PrivoTro.DragonFire
                 return ItemType.Gear;
             else if (HeroEquippableItemConfigs.IsAvatarPiece(item))
                 return ItemType.AvatarPiece;
-            else if (item >= ItemId.Nospin && item <= ItemId.BreakthroughTripleAttackStarLvl0)
+            else if (item >= ItemId.StickersZeroStarsColor0 && item <= ItemId.StickersThreeStarsColor9)
                 return ItemType.Sticker;
             else if (item == ItemId.PlayerXP)
                 return ItemType.HeroExperience;

@@ -12,7 +12,7 @@ namespace PrivoTro.DragonFire
     public class InventoryAmountDisplay : MonoBehaviour
     {
 
-        public ItemId inventoryItemToDisplay = ItemId.Unspecified;
+        public ItemId inventoryItemToDisplay = ItemId.None;
 
         public DragonFireText targetDisplayText;
 

@@ -48,7 +48,7 @@ namespace PrivoTro.DragonFire
 
         public void OnAuthenticationReceived(VallaraLogin.LoginResult result, string userId, string userName, string authenticationTicket)
         {
-            if (result == VallaraLogin.LoginResult.Success) {
+            if (result == VallaraLogin.LoginResult.Successful) {
                 OnDemandSingletonMonoBehaviour<Online>.Instance.onlineSession.vallaraLogin.SetUPlayLogin(emailText.text, passwordText.text);
                 ClosePopup();
             }

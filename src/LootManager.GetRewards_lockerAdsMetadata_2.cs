@@ -181,7 +181,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 
 	private void OnLootAdRewardReceivedDelegate(RDVService.Error error, int levelId, int lockerCount)
 	{
-		if ( error == RDVService.Error.None )
+		if ( error == RDVService.Error.NoError )
 		{
 			//Ads rewarded
 			numFreeLockersToOpen += lockerCount;
@@ -216,7 +216,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 
 	private void OnLockerUnlocked( RDVService.Error error, int levelId, int lockerCount )
 	{
-		if ( error == RDVService.Error.None )
+		if ( error == RDVService.Error.NoError )
 		{
 			// The price is read before purchasedLockers grows, so the amount charged is the same
 			// tier that was checked before the request was sent.
@@ -394,7 +394,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 	{
 		EventTrackingManager.InventorySource source = EventTrackingManager.InventorySource.Loot;
 		// Every mode other than PvE is reported as PvP, so the Loot default never survives.
-		if( LevelLoader.gameSettings.Mode == GameMode.PvE )
+		if( LevelLoader.gameSettings.Mode == GameMode.SinglePlayer )
 		{
 			source = EventTrackingManager.InventorySource.LootPvE;
 		}
@@ -618,7 +618,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 
 		if(levelConfig != null)
 		{
-            if(LevelLoader.gameSettings.Mode == GameMode.PvE)
+            if(LevelLoader.gameSettings.Mode == GameMode.SinglePlayer)
 			{
 				int episodeIndex = levelConfig.episodeIndex;
 

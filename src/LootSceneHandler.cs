@@ -507,7 +507,7 @@ namespace PrivoTro.DragonFire
             EventTrackingManager.InventorySource source = EventTrackingManager.InventorySource.Loot;
 
 			// Every mode other than Player is logged as a PvP card pack.
-			if (LevelLoader.gameSettings.Mode == GameMode.Player)
+			if (LevelLoader.gameSettings.Mode == GameMode.SinglePlayer)
 			{
 				source = EventTrackingManager.InventorySource.LootPvECardPack;
 			}

@@ -128,7 +128,7 @@ namespace PrivoTro.DragonFire
             LevelLoader.gameSettings.Mode = GameMode.AsyncPVP;
             // A player with no sign-in goes straight to the async PVP scene; otherwise the connect
             // scene loads first.
-            if (Singleton<AsyncPVPManager>.Instance.status == Status.NoSignin)
+            if (Singleton<AsyncPVPManager>.Instance.status == AsyncPVPManager.Status.UNINITIALIZED)
             {
                 LevelLoader.LoadAsyncPVPScene();
             }

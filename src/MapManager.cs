@@ -288,7 +288,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								Messenger<int>.Broadcast("MapThemeReveal", nextEpisodeNum);
 								currentEpisodeIndex = nextEpisodeNum;
 							}
-							else if (nextNode.isCurrentLevel || nextNode.levelState == LevelSlot.State.Hidden) 
+							else if (nextNode.isCurrentLevel || nextNode.levelState == LevelSlot.LevelState.Locked) 
 							{
 								// Means the next episode should be opened with the animation. 
 								Messenger<int>.Broadcast("MapEpisodeReveal", nextEpisodeNum);
@@ -528,7 +528,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 
 	public void OnLevelSlotClicked (LevelSlot obj)
 	{
-		if (obj.levelState != LevelSlot.State.Hidden)
+		if (obj.levelState != LevelSlot.LevelState.Locked)
 		{
 			DragonFireSound.PlaySoundEvent(obj, "Play_VILLAGE_SELECT_LEVEL");
 			

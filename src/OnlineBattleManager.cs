@@ -72,7 +72,7 @@ namespace PrivoTro.DragonFire
 
 		private void OnBattleStarted(RDVService.Error error)
 		{
-			if (error == RDVService.Error.None)
+			if (error == RDVService.Error.NoError)
 			{
 				battleState = BattleState.Started;
 				PhoneUIData.Instance.statistics.AddStartedBattle(LevelLoader.gameSettings.Mode);
@@ -130,7 +130,7 @@ namespace PrivoTro.DragonFire
 
 		private void OnBattleFinished(RDVService.Error error)
 		{
-			if (error == RDVService.Error.None)
+			if (error == RDVService.Error.NoError)
 				battleState = BattleState.Finished;
 			else if (error == RDVService.Error.NoConnection)
 				battleState = BattleState.ConnectionError;

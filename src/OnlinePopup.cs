@@ -131,7 +131,7 @@ namespace PrivoTro.DragonFire
         }
 
         public void OnLoginCompleted(VallaraLogin.LoginResult result) {
-            if (result == VallaraLogin.LoginResult.Success) {
+            if (result == VallaraLogin.LoginResult.Successful) {
 
                 string url = Ubiservices.GetServiceURL("session") + "/cheat/reset";
 

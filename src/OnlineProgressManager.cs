@@ -106,7 +106,7 @@ namespace PrivoTro.DragonFire
 
     void OnValueWriteDelegate(RDVService.Error error, Dictionary<GameValueId, int> writeValues)
     {
-      if (error == RDVService.Error.None)
+      if (error == RDVService.Error.NoError)
       {
         // clear items that have been succesfully saved
         // if value differs from write value, it needs to be saved again

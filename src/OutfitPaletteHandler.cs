@@ -73,7 +73,7 @@ public class OutfitPaletteHandler : MonoBehaviour, IPaletteListener {
 			var activeGearIngameConfig = OnDemandSingletonMonoBehaviour<GameManagers>.Instance.AssetConfigs.FindAssetConfig(activeGear.ingameId);
 			var gearBalanceAsset = activeGearIngameConfig == null ? null : OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.AssetCache.GetAsset<GearDataAsset>(activeGearIngameConfig.Bundle, activeGearIngameConfig.Name, null);
 			if (gearBalanceAsset != null) {
-				defaultmeshColor = activePicker.mask == MaskType.A ? gearBalanceAsset.colorA : gearBalanceAsset.colorB;
+				defaultmeshColor = activePicker.mask == MaskType.MaskA ? gearBalanceAsset.colorA : gearBalanceAsset.colorB;
 			}
 			else {
 				Debug.LogWarning("Gear asset " + activeGear.ingameId + " not found!");
@@ -163,7 +163,7 @@ public class OutfitPaletteHandler : MonoBehaviour, IPaletteListener {
 		var dprofile = ClientMetaGame.MetaPlayer.GetGearCustomizationData(gear.itemId);
 
 		if (dprofile != null) {
-			Color c = activePicker.mask == MaskType.A ? dprofile.colorA : dprofile.colorB;
+			Color c = activePicker.mask == MaskType.MaskA ? dprofile.colorA : dprofile.colorB;
 			
 			foreach (var sd in colors) {
 				// Matches by exact Color equality. If no swatch matches, none is selected.
@@ -187,7 +187,7 @@ public class OutfitPaletteHandler : MonoBehaviour, IPaletteListener {
 
 		if (dprofile != null) {
 			// Read before the change, so FlashHero gets the previous colour.
-			var c = (activePicker.mask == MaskType.A) ? dprofile.colorA : dprofile.colorB;
+			var c = (activePicker.mask == MaskType.MaskA) ? dprofile.colorA : dprofile.colorB;
 		
 			// itemId 0 is the default swatch and resets this mask to the gear's own colour.
 			if (color.color.itemId == 0) {

@@ -99,7 +99,7 @@ namespace PrivoTro.DragonFire {
 			var masks = GearCustomizer.GetUIMaskSprites(dGear.AssetId);
 			// Index 0 holds mask A and index 1 mask B. The tab is hidden when this gear has no UI
 			// mask for its part.
-			if (masks[this.mask == MaskType.A ? 0 : 1] != null) {
+			if (masks[this.mask == MaskType.MaskA ? 0 : 1] != null) {
 				gameObject.SetActive(true);
 
 				image.sprite = asset;

@@ -168,8 +168,8 @@ namespace PrivoTro.DragonFire
                 runningTweens [key].Clear ();
             }
 
-            int colorProperty = (mask == MaskType.A) ? GearCustomizer.ColorAProperty : GearCustomizer.ColorBProperty;
-            var targetColor = (mask == MaskType.A) ? colorData.colorA : colorData.colorB;
+            int colorProperty = (mask == MaskType.MaskA) ? GearCustomizer.ColorAProperty : GearCustomizer.ColorBProperty;
+            var targetColor = (mask == MaskType.MaskA) ? colorData.colorA : colorData.colorB;
 
             // One tween per cached material, each fading from fromColor to the saved mask colour
             // over 1 second.

@@ -70,7 +70,7 @@ namespace PrivoTro.DragonFire
             // include this attempt.
             OnDemandSingletonMonoBehaviour<GameManagers>.Instance.sessionData.FinishSingleLevel(SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.gameTime);
             OnDemandSingletonMonoBehaviour<EventTrackingManager>.Instance.LogLevelAbandon();
-            if (ClientMetaGame.MetaPlayer.activeBattleData.gameMode == GameMode.STORY)
+            if (ClientMetaGame.MetaPlayer.activeBattleData.gameMode == GameMode.SinglePlayer)
             {
                 LevelConfig levelConfig = SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.Level.Config;
                 var maxStageLevel = 15;

@@ -247,7 +247,7 @@ namespace PrivoTro.DragonFire
 
 		public void AddBattleResult ( GameMode mode, OnlineBattleData.BattleResult result )
 		{
-			if (result == OnlineBattleData.BattleResult.Lose)
+			if (result == OnlineBattleData.BattleResult.Loss)
 			{
 				if ( mode == GameMode.MultiPlayer)
 				{

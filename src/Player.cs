@@ -267,7 +267,7 @@ public class Player : MonoBehaviour
 		if(shuffleDeck)
 			Deck.Shuffle();
 
-		if(LevelLoader.gameSettings.Mode == GameMode.PvE) {
+		if(LevelLoader.gameSettings.Mode == GameMode.SinglePlayer) {
 			Deck.excludedCards = GetExcludedCards();
 		}
 	}
@@ -526,7 +526,7 @@ public class Player : MonoBehaviour
 							(Logic.GetPlayerForTeam(team).Hero != null) && 
 							(Logic.GetPlayerForTeam(team).Hero.heroHandler != null);
 
-		bool cardIsUnit = (cfg.Type == CardType.Unit) && (!unit.isHero);
+		bool cardIsUnit = (cfg.Type == CardType.Character) && (!unit.isHero);
 		// True only when setupBitMask is 0; any set bit counts as a setup command.
 		bool notSetupCommand = (setupBitMask & -1) == 0;
 	
@@ -678,7 +678,7 @@ public class Player : MonoBehaviour
 		if(card.config.Type == CardType.Spell) {
 			padding = 0f;
 			divider = 1f;
-		} else if(card.config.Type == CardType.Unit) {
+		} else if(card.config.Type == CardType.Character) {
 			padding = 0.5f + card.config.GetCardPlacementRadius();
 			divider = 0.33f;
 		}

@@ -22,7 +22,7 @@ namespace PrivoTro.DragonFire
             bool victory = ClientMetaGame.MetaPlayer.activeBattleData.results.victory;
             // Retry options are toggled only in story mode; in other modes they keep whatever
             // active state the prefab had.
-            if (LevelLoader.gameSettings.Mode == GameMode.STORY)
+            if (LevelLoader.gameSettings.Mode == GameMode.SinglePlayer)
             {
                 retryOptions.gameObject.SetActive(!victory);
             }

@@ -135,7 +135,7 @@ namespace PrivoTro.DragonFire
           // powers triggered below.
           if (!projectile.config.createdBySuperPower)
           {
-            if (projectile.AOEType == AOEAttackType.Default)
+            if (projectile.AOEType == AOEAttackType.No)
             {
               DoDamage(projectile.target, projectile.targetPosition, projectile.damage, projectile.knockbackImpulse);
             }
@@ -148,7 +148,7 @@ namespace PrivoTro.DragonFire
           if (projectile.owner != null && projectile.owner.alive && projectile.target.alive)
           {
             // For area attacks the reported damage is the area amount, not the direct-hit damage.
-            int actualDamage = (int)projectile.AOEType != (int)AOEAttackType.Default ? projectile.AOEDamage : projectile.damage;
+            int actualDamage = (int)projectile.AOEType != (int)AOEAttackType.No ? projectile.AOEDamage : projectile.damage;
 
             Unit.OnUnitAttackedCallbacks(projectile.owner, projectile.target, actualDamage);
           }

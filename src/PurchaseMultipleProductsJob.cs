@@ -66,7 +66,7 @@ namespace PrivoTro.DragonFire
 
             // A synchronous refusal counts as both done and failed, so no connecting popup is
             // shown and the wait loop is skipped.
-            if (purchaseError != RDVService.Error.Success)
+            if (purchaseError != RDVService.Error.NoError)
             {
                 purchaseDone = true;
                 purchaseFailed = true;

@@ -47,7 +47,7 @@ namespace PrivoTro.DragonFire
             menuState.DisableInput(2.5f);
             purchaseError = Store.Instance.Purchase(product, amount);
 
-            if (purchaseError != RDVService.Error.Success)
+            if (purchaseError != RDVService.Error.NoError)
             {
                 purchaseDone = true;
                 purchaseFailed = true;

@@ -33,7 +33,7 @@ namespace PrivoTro.DragonFire
             ItemList list = new ItemList();
             // InvalidError is the value this code treats as success: the body is parsed and items
             // are granted only in this branch.
-            if (serviceErrorFromResponse == RDVService.Error.InvalidError)
+            if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
                 Dictionary<string, fsData> dict = base.ParseAsDictionary(request.downloadHandler.text);
                 OnDemandSingletonMonoBehaviour<Online>.Instance.rdvStoreClient.ParseItemListData(dict, list);
@@ -53,7 +53,7 @@ namespace PrivoTro.DragonFire
         private void OnAchievementStatus(UnityWebRequest request, object requestData)
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
-            if (serviceErrorFromResponse == RDVService.Error.InvalidError)
+            if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
                 Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
                 // Without a non-null "claimed" list the local achievement state is left as it was;

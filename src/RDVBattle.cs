@@ -127,7 +127,7 @@ namespace PrivoTro.DragonFire
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
             RDVBattle.RDVFinishBattleRequest rDVFinishBattleRequest = (RDVBattle.RDVFinishBattleRequest)requestData;
-            if (serviceErrorFromResponse == RDVService.Error.InvalidError)
+            if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
                 Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
                 // Loot is parsed before the pvp and pve sections, on every success.

@@ -26,7 +26,7 @@ namespace PrivoTro.DragonFire
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
             ItemList list = new ItemList();
-            if (serviceErrorFromResponse == RDVService.Error.InvalidError)
+            if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
                 Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
                 if (JSONUtils.ContainsNotNull("contents", dictionary))
@@ -54,7 +54,7 @@ namespace PrivoTro.DragonFire
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
             ItemList list = new ItemList();
-            if (serviceErrorFromResponse == RDVService.Error.InvalidError)
+            if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
                 Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
                 if (JSONUtils.ContainsNotNull("contents", dictionary))

@@ -112,7 +112,7 @@ namespace PrivoTro.DragonFire
 			Error occurredErr = GetServiceErrorFromResponse(request);
 			TeamInfo newTeam = null;
 
-			if(occurredErr == Error.None)
+			if(occurredErr == Error.NoError)
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				newTeam = OnDemandSingletonMonoBehaviour<Online>.Instance.rdvClanClient.ParseClanData(responseData);
@@ -133,7 +133,7 @@ namespace PrivoTro.DragonFire
 			Error occurredErr = GetServiceErrorFromResponse(request);
 			TeamInfo updatedTeam = null;
 
-			if(occurredErr == Error.None)
+			if(occurredErr == Error.NoError)
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				updatedTeam = OnDemandSingletonMonoBehaviour<Online>.Instance.rdvClanClient.ParseClanData(responseData);
@@ -157,7 +157,7 @@ namespace PrivoTro.DragonFire
 			// -1 is what the callback receives when the request fails.
 			int clanId = -1;
 
-			if(occurredErr == Error.None)
+			if(occurredErr == Error.NoError)
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				// Goes through ParseClanData, so besides giving the id this also refreshes the
@@ -208,7 +208,7 @@ namespace PrivoTro.DragonFire
 			// into the Teams cache by ParseClanSearchResult.
 			List<int> teams = new List<int>();
 
-			if(occurredErr == Error.None)
+			if(occurredErr == Error.NoError)
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				ParseClanSearchResult(responseData);

@@ -87,7 +87,7 @@ namespace PrivoTro.DragonFire
 			Error occurredError = GetServiceErrorFromResponse(request);
 			ItemList rewards = null;
 
-			if (occurredError == Error.None)
+			if (occurredError == Error.NoError)
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				rewards = ParseEventFinishData(responseData);

@@ -108,7 +108,7 @@ namespace PrivoTro.DragonFire
 
 			LeaderboardRequestObject cbk = (LeaderboardRequestObject)requestData;
 
-			if (err == RDVService.Error.Success) 
+			if (err == RDVService.Error.NoError) 
 			{
 				cbk.data.entries.Clear ();
 

@@ -27,7 +27,7 @@ namespace PrivoTro.DragonFire
 		{
 			RDVService.Error err = RDVService.GetServiceErrorFromResponse (request);
 
-			if (err == RDVService.Error.Success) 
+			if (err == RDVService.Error.NoError) 
 			{
 				ParseResponse (request, requestData, ParseStateInternal, (RDVService.CallBackDelegate)requestData);
 			} 
@@ -577,7 +577,7 @@ namespace PrivoTro.DragonFire
 		{
 			ClientMetaGame.MetaPlayer.gameValues.SetValue ((GameValueId)valueId, value);	
 
-			if(valueId == (int)GameValueId.BuildingsUnlocked)
+			if(valueId == (int)GameValueId.BuildingStatusUnlock)
 			{
 				List <BuildingData> buildings = ClientMetaGame.MetaPlayer.buildings;
 				for(int i=0;i<buildings.Count;++i)
@@ -591,11 +591,11 @@ namespace PrivoTro.DragonFire
 
 			// Each of the five event words covers 32 events: word k, bit i is event k*32+i, e.g.
 			// word 2, bit 3 gives event 67.
-			if (valueId >= (int)GameValueId.TutorialEventsBits1 && 
-				valueId <= (int)GameValueId.TutorialEventsBits5) {
+			if (valueId >= (int)GameValueId.TutorialValues0 && 
+				valueId <= (int)GameValueId.TutorialValuesLast) {
 
 				for (int i = 0; i < 32; ++i) {
-					int eventVal = ((valueId - (int)GameValueId.TutorialEventsBits1) * 32) + i;
+					int eventVal = ((valueId - (int)GameValueId.TutorialValues0) * 32) + i;
 
 					// Bits without a defined event are ignored; checkpoint and cutscene bits are
 					// applied without such a check.
@@ -611,11 +611,11 @@ namespace PrivoTro.DragonFire
 				}
 			}
 
-			if (valueId >= (int)GameValueId.TutorialCheckpointBits1 &&
-			    valueId <= (int)GameValueId.TutorialCheckpointBits5) {
+			if (valueId >= (int)GameValueId.StoryValues0 &&
+			    valueId <= (int)GameValueId.StoryValuesLast) {
 
 				for (int i = 0; i < 32; ++i) {
-					int tutorialCheckpoint = ((valueId - (int)GameValueId.TutorialCheckpointBits1) * 32) + i;
+					int tutorialCheckpoint = ((valueId - (int)GameValueId.StoryValues0) * 32) + i;
 					
 					int bit = (value >> i) & 0x1;
 					
@@ -625,11 +625,11 @@ namespace PrivoTro.DragonFire
 				}
 			}
 
-			if (valueId >= (int)GameValueId.TutorialCutsceneBits1 &&
-				valueId <= (int)GameValueId.TutorialCutsceneBits4) 
+			if (valueId >= (int)GameValueId.CutscenesValues0 &&
+				valueId <= (int)GameValueId.CutscenesValuesLast) 
 			{
 				for (int i = 0; i < 32; ++i) {
-					int cutsceneBit = ((valueId - (int)GameValueId.TutorialCutsceneBits1) * 32) + i;
+					int cutsceneBit = ((valueId - (int)GameValueId.CutscenesValues0) * 32) + i;
 					
 					int bit = (value >> i) & 0x1;
 					

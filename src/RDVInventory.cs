@@ -42,7 +42,7 @@ namespace PrivoTro.DragonFire
 		{
 			Error error = GetServiceErrorFromResponse(request);
 			int item = 0, count = 0;
-			if (error == Error.None)
+			if (error == Error.NoError)
 			{
 				// The body is a two-element JSON array, item id then count. A shorter array throws
 				// here, outside any catch.
@@ -93,7 +93,7 @@ namespace PrivoTro.DragonFire
 		public void OnCheatWriteGearReceived(UnityWebRequest request, object requestData)
 		{
 		    Error error = GetServiceErrorFromResponse(request);
-		    if (error == Error.None)
+		    if (error == Error.NoError)
 		    {
 		        // Passing null to RequestInventory refetches the inventory with no callback. Its
 		        // reply resets the local inventory.
@@ -112,7 +112,7 @@ namespace PrivoTro.DragonFire
 		public void OnCheatAllCardsReceived(UnityWebRequest request, object requestData)
 		{
 			Error error = GetServiceErrorFromResponse(request);
-			if (error == Error.None)
+			if (error == Error.NoError)
 			{
 				Debug.Log("Unlocked all cards");
 				RequestInventory(null);
@@ -182,7 +182,7 @@ namespace PrivoTro.DragonFire
 		public void OnInventoryCheated(UnityWebRequest request, object requestData)
 		{
 			Error error = GetServiceErrorFromResponse(request);
-			if (error == Error.None)
+			if (error == Error.NoError)
 			{
 				Debug.Log ("Inventory cheated");
 				RequestInventory(null);

@@ -33,7 +33,7 @@ namespace PrivoTro.DragonFire
 		{
 			Error error = GetServiceErrorFromResponse(request);
 			RDVLevelStatusRequest myRequest = (RDVLevelStatusRequest)requestData;
-			if (error == Error.None)
+			if (error == Error.NoError)
 			{
 				var dict = ParseAsDictionary(request.downloadHandler.text);
 				if (dict != null)

@@ -50,7 +50,7 @@ namespace PrivoTro.DragonFire
 				RDVLootClaimRequest myRequest = (RDVLootClaimRequest)requestData;
 
 				int rewardId = 0;
-				if (error == Error.None)
+				if (error == Error.NoError)
 				{
 					var dict = ParseAsDictionary(request.downloadHandler.text);
 					rewardId = ParseExtraRewards(dict, myRequest.levelId);

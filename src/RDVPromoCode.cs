@@ -28,7 +28,7 @@ namespace PrivoTro.DragonFire
       // a malformed body.
       string sendData = "{\"key\":\"" + code + "\"}";
 
-      if (OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(OnlineRequestManager.CreateVallaraPOSTRequest(url, true, sendData), OnRequestPromoCodeReceived, callback, false) != OnlineError.NoError)
+      if (OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(OnlineRequestManager.CreateVallaraPOSTRequest(url, true, sendData), OnRequestPromoCodeReceived, callback, false) != OnlineError.ErrorNone)
       {
         return RDVService.Error.NoConnection;
       }

@@ -88,7 +88,7 @@ namespace PrivoTro.DragonFire
 			OnlineError error = OnlineRequestManager.GetErrorFromResponse( request );
 			RDVPvPPlayerStatusRequest rdvRequest = (RDVPvPPlayerStatusRequest)requestData;
 
-			if ( error == OnlineError.NoError )
+			if ( error == OnlineError.ErrorNone )
 			{
 				// The body is parsed only on success. A non-object body is ignored, but the
 				// callback still reports NoError.
@@ -124,7 +124,7 @@ namespace PrivoTro.DragonFire
 			OnlineError error = OnlineRequestManager.GetErrorFromResponse( request );
 			RDVPvPLeagueStatusRequest rdvRequest = (RDVPvPLeagueStatusRequest)requestData;
 
-			if ( error == OnlineError.NoError )
+			if ( error == OnlineError.ErrorNone )
 			{
 				FullSerializer.fsData data = FullSerializer.fsJsonParser.Parse( request.downloadHandler.text );
 				if ( data.IsDictionary )

@@ -181,7 +181,7 @@ namespace PrivoTro.DragonFire
         public static Error GetServiceErrorFromResponse(UnityWebRequest request)
         {
             var errorCode = OnlineRequestManager.GetErrorFromResponse(request);
-            if (errorCode != OnlineError.NoError)
+            if (errorCode != OnlineError.ErrorNone)
             {
                 if (OnlineRequestManager.IsServerError(errorCode))
                 {

@@ -80,7 +80,7 @@ namespace PrivoTro.DragonFire
 		{
 			RDVService.Error error = RDVService.GetServiceErrorFromResponse ( request );
 			RDVStoreProductValidationRequest originalRequestData = (RDVStoreProductValidationRequest) requestData;
-			if ( error == RDVService.Error.OK )
+			if ( error == RDVService.Error.NoError )
 			{
 				Dictionary<string, fsData> root = ParseAsDictionary ( request.downloadHandler.text );
 				if (root.ContainsKey("offer"))
@@ -137,7 +137,7 @@ namespace PrivoTro.DragonFire
 			RDVService.Error error = RDVService.GetServiceErrorFromResponse ( request );
 			RDVStorePurchaseRequest originalRequestData = (RDVStorePurchaseRequest) requestData;
 			List<ItemList> receivedItems = new List<ItemList> ( );
-			if ( error == RDVService.Error.OK )
+			if ( error == RDVService.Error.NoError )
 			{
 				List<fsData> offers = ParseAsList ( request.downloadHandler.text );
 				if ( offers != null )
@@ -180,7 +180,7 @@ namespace PrivoTro.DragonFire
 			RDVService.Error error = RDVService.GetServiceErrorFromResponse ( request );
 			RDVStorePurchaseIAPRequest originalRequestData = (RDVStorePurchaseIAPRequest) requestData;
 			uint receiptId = 0;
-			if ( error == RDVService.Error.OK )
+			if ( error == RDVService.Error.NoError )
 			{
 				Dictionary<string, fsData> data = ParseAsDictionary ( request.downloadHandler.text );
 				if ( data != null )
@@ -210,7 +210,7 @@ namespace PrivoTro.DragonFire
 			// validating and gives null items.
 			StoreConstants.IAPPurchaseStatus status = StoreConstants.IAPPurchaseStatus.Validating;
 			ItemList receivedItems = null;
-			if ( error == RDVService.Error.OK )
+			if ( error == RDVService.Error.NoError )
 			{
 				Dictionary<string, fsData> data = ParseAsDictionary ( request.downloadHandler.text );
 				if ( data != null )

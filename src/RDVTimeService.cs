@@ -22,7 +22,7 @@ namespace PrivoTro.DragonFire {
 		public void OnTimeReceived(UnityWebRequest request, object requestData) {			
 			OnlineError error = OnlineRequestManager.GetErrorFromResponse(request);
 			uint time = 0;
-			if ( error == OnlineError.NoError ) {
+			if ( error == OnlineError.ErrorNone ) {
 				fsData data = fsJsonParser.Parse(request.downloadHandler.text);
 				if (data != null && data.IsDictionary) {
 					Dictionary<string, fsData> dict = data.AsDictionary;

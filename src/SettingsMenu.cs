@@ -401,7 +401,7 @@ namespace PrivoTro.DragonFire
 
         private void OnPromoCodeClaimed(RDVService.Error error, ItemList list)
         {
-            if (error == RDVService.Error.NONE)
+            if (error == RDVService.Error.NoError)
             {
                 CardPackPopup.InitData data = new CardPackPopup.InitData();
                 Vector2 popupPos = (transform as RectTransform).InScreenSpacePosition();

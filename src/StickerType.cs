@@ -12,6 +12,7 @@ namespace PrivoTro.DragonFire
 		ZeroStars,
 		OneStar,
 		TwoStars,
-		ThreeStars
+		ThreeStars,
+		Count
 	}
 }

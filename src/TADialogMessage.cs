@@ -47,7 +47,7 @@ namespace PrivoTro.DragonFire
 
 		private Team GetTeamForSide(Side side)
 		{
-			return (side == Side.Friend) ? Team.Left : Team.Right;
+			return (side == Side.Friendly) ? Team.PlayerA : Team.PlayerB;
 		}
 
 		private bool HasFinishedDisplayingText()

@@ -36,7 +36,7 @@ namespace PrivoTro.DragonFire
 		        int teamVal;
 		        switch (side)
 		        {
-		            case Side.Left: teamVal = 0; break;
+		            case Side.Friendly: teamVal = 0; break;
 		            default: teamVal = 1; break;
 		        }
 

@@ -38,7 +38,7 @@ namespace PrivoTro.DragonFire
 
 			if (card != null)
 			{
-				if (card.config.Type == CardConfig.CardType.Unit)
+				if (card.config.Type == CardType.Character)
 				{
 					// With a beam, the handler creates the unit. Without it, the player spawns the
 					// card directly.
@@ -70,7 +70,7 @@ namespace PrivoTro.DragonFire
 
 		private Team GetTeamForSide(Side side)
 		{
-			return (side == Side.Friend) ? Team.Left : Team.Right;
+			return (side == Side.Friendly) ? Team.PlayerA : Team.PlayerB;
 		}
 	}
 }

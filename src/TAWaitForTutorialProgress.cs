@@ -16,7 +16,7 @@ namespace PrivoTro.DragonFire
 		private bool CheckProgress()
 		{
 			// LevelCompleted and Always never consult saved progress; they pass at once.
-			if ( waitForStepComplete == TutorialStatus.Event.LevelCompleted || waitForStepComplete == TutorialStatus.Event.Always )
+			if ( waitForStepComplete == TutorialStatus.Event.None || waitForStepComplete == TutorialStatus.Event.Always )
 			{
 				return true;
 			}

@@ -125,7 +125,7 @@ namespace PrivoTro.DragonFire {
     private void OnTeamDetailsReceived(RDVService.Error error, int clanId) {
       if (error == RDVService.Error.NoError) {
         ResolveMemberNames((OnlineError err) => {
-          if (err == OnlineError.NoError) {
+          if (err == OnlineError.ErrorNone) {
             Messenger<TeamInfo>.Broadcast("OnTeamDetailsLoaded", GetTeam(clanId));
           } else {
             // Any name-resolution failure is reported as NotFound, whatever the underlying error

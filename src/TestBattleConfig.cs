@@ -257,7 +257,7 @@ public class TestBattleConfig : TestBattleConfigBase
 			{
 				Unit unit = kvp.Value;
 				// Returns the first hero that is not on the left team, or null.
-				if (unit.team != Team.Left && unit.isHero)
+				if (unit.team != Team.PlayerA && unit.isHero)
 				{
 					return unit;
 				}
@@ -268,7 +268,7 @@ public class TestBattleConfig : TestBattleConfigBase
 	
 	public void SpawnUnit(Card card, bool spawnEnemy, Vector3 position)
 	{
-		var team = spawnEnemy ? Team.Right : Team.Left;
+		var team = spawnEnemy ? Team.PlayerB : Team.PlayerA;
 		Player player = SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.GetPlayerForTeam(team);
 		if (spawnEnemy)
 		{
@@ -312,7 +312,7 @@ public class TestBattleConfig : TestBattleConfigBase
 		{
 			Unit unit = kvp.Value;
 			// Removes every unit except the left team's hero.
-			if (unit != null && (!unit.isHero || unit.team != Team.Left))
+			if (unit != null && (!unit.isHero || unit.team != Team.PlayerA))
 			{
 				SingletonMonoBehaviour<BattleField>.Instance.handler.DestroyUnit(kvp.Value);
 			}

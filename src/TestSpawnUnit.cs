@@ -78,7 +78,7 @@ namespace PrivoTro.DragonFire
                 // The base margin of 1 keeps the preview off the edges; units add their own
                 // placement radius on top.
                 float placementRadius = 1f;
-                if (spawnUnit.card.config.Type == CardConfig.CardType.Unit)
+                if (spawnUnit.card.config.Type == CardType.Character)
                 {
                     placementRadius += spawnUnit.card.config.GetCardPlacementRadius();
                 }
@@ -109,7 +109,7 @@ namespace PrivoTro.DragonFire
 
                 // Only unit cards can be spawned for the enemy; any other card type always spawns
                 // for the player.
-                spawnUnit.Spawn(spawnUnit.card.config.Type == CardConfig.CardType.Unit && enemy, position);
+                spawnUnit.Spawn(spawnUnit.card.config.Type == CardType.Character && enemy, position);
             }
         }
     }

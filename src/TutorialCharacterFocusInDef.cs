@@ -85,7 +85,7 @@ namespace PrivoTro.DragonFire
 		private Team GetTeamForSide(Side side)
 		{
 			// Friend maps to Team.Left, and every other side maps to Team.Right.
-			return (side == Side.Friend) ? Team.Left : Team.Right;
+			return (side == Side.Friendly) ? Team.PlayerA : Team.PlayerB;
 		}
 	}
 }

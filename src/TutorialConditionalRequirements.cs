@@ -223,7 +223,7 @@ namespace PrivoTro.DragonFire {
       if (battleLogic == null)
         return false;
 
-      var player = battleLogic.GetPlayerForTeam(opponent ? Team.Enemy : Team.Friendly);
+      var player = battleLogic.GetPlayerForTeam(opponent ? Team.PlayerB : Team.PlayerA);
       if (player == null)
         return false;
 

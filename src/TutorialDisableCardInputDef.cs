@@ -1,3 +1,4 @@
+using System.Linq;
 using PrivoTro.DragonFire;
 using PrivoTro.DragonFire.UI;
 using UnityEngine;

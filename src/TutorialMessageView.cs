@@ -50,12 +50,12 @@ namespace PrivoTro.DragonFire
 		public override void OnPreDisplay()
 		{
 			base.OnPreDisplay();
-			DragonFireSound.PostEvent(DragonFire.DragonFireSound.EVENTS.Play_TUT_BANNER_APPEAR);
+			DragonFireSound.PostEvent("Play_TUT_BANNER_APPEAR");
 		}
 		public override void OnPreHide()
 		{
 			base.OnPreHide();
-			DragonFireSound.PostEvent(DragonFire.DragonFireSound.EVENTS.Play_TUT_BANNER_DISAPPEAR);
+			DragonFireSound.PostEvent("Play_TUT_BANNER_DISAPPEAR");
 		}
 
 		/// <summary>

@@ -56,7 +56,7 @@ namespace PrivoTro.DragonFire
             // with its idle animations reset.
             if (activate && unit.spawnPower.Valid(unit))
             {
-              unit.animationHandler.ResetOverriddenAnimations(Unit.State.Idling);
+              unit.animationHandler.ResetOverriddenAnimations(Unit.State.Standing);
               unit.SetState(Unit.State.EnteringLevel);
             }
             

@@ -74,7 +74,7 @@ namespace PrivoTro.DragonFire
 
         // Units appear either through the beam spawn or through the player's SpawnCard. Every
         // other card type is played as a power from the side's hero.
-        if (card.config.Type == CardType.Unit)
+        if (card.config.Type == CardType.Character)
         {
           if (spawnWithBeam)
           {
@@ -104,7 +104,7 @@ namespace PrivoTro.DragonFire
     Team GetTeamForSide(Side side)
     {
       // Side value 0 is friendly. Every other value maps to the opponent.
-      return ((byte) side) == 0 ? Team.Friendly : Team.Opponent;
+      return ((byte) side) == 0 ? Team.PlayerA : Team.PlayerB;
     }
 
     /// <summary>

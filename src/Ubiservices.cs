@@ -269,7 +269,7 @@ namespace PrivoTro.DragonFire
 			int profileCount = 0;
 			foreach (var profile in requestData.profiles)
 			{
-				if (profile.status == OnlineProfile.Status.ToResolve)
+				if (profile.status == OnlineProfile.Status.NotResolved)
 				{
 					if (profileCount > 0)
 					{
@@ -312,7 +312,7 @@ namespace PrivoTro.DragonFire
 				int unresolved = 0;
 				foreach (var profile in profileData.profiles)
 				{
-					if (profile.status == OnlineProfile.Status.ToResolve)
+					if (profile.status == OnlineProfile.Status.NotResolved)
 					{
 						unresolved++;
 					}

@@ -124,6 +124,7 @@ namespace PrivoTro.DragonFire
             Spawning,
             Victory,
             StandingStill,
+            Flying,
         }
 
         [Flags]
@@ -1901,7 +1902,7 @@ namespace PrivoTro.DragonFire
 	        var heroPos = heroUnit.transform.position;
 	        var heroRadius = heroUnit.unitBody.sameTeamRadii.x;
 
-	        if (team == Team.HomeBase)
+	        if (team == Team.PlayerA)
 	        {
                 return heroPos.x - heroRadius > this.transform.position.x;
             }
@@ -3530,7 +3531,7 @@ namespace PrivoTro.DragonFire
             speedMultiplier = new Speed();
             nonAnimationSpeedMultiplier = new Speed();
 
-            shadow.GetComponent<SpriteRenderer>().color = team == Team.HomeBase ? Color.green : Color.red;
+            shadow.GetComponent<SpriteRenderer>().color = team == Team.PlayerA ? Color.green : Color.red;
 
             // -------------------------------------
             // Setup unit physics

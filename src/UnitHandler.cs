@@ -113,7 +113,7 @@ namespace PrivoTro.DragonFire
 				{
 					DoBasicAttackProjectile(unit);
 				}
-				else if (this.unit.CharacterConfig.AOEAttackType == AOEAttackType.None)
+				else if (this.unit.CharacterConfig.AOEAttackType == AOEAttackType.No)
 				{
 					DoBasicAttack(unit, this.unit.GetCurrentDamage());
 				}

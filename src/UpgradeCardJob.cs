@@ -45,7 +45,7 @@ namespace PrivoTro.DragonFire
             while (!error.HasValue)
                 yield return null;
 
-            if (error != RDVService.Error.Success)
+            if (error != RDVService.Error.NoError)
             {
                 // Any result other than Success refunds the sticker costs at (x, y) and clears
                 // that sticker, undoing the local upgrade.

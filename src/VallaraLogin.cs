@@ -172,7 +172,7 @@ namespace PrivoTro.DragonFire
 
 			OnlineError result = Online.Instance.vallaraServiceClient.RequestAuthentication(OnAuthenticationReceivedDelegate, email, password);
 
-			if (result != OnlineError.NoError)
+			if (result != OnlineError.ErrorNone)
 			{
 				// Notify that we are not connected
 				Messenger<LoginResult>.Broadcast("OnlineLoginFailed", LoginResult.NoConnection);

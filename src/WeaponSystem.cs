@@ -51,12 +51,12 @@ namespace PrivoTro.DragonFire {
 
 			Dictionary<Unit.State, string> overridesDescription = new Dictionary<Unit.State, string>()
 			{
-				{ Unit.State.Attack, "Attack" },
-				{ Unit.State.Idle, "Idle" },
-				{ Unit.State.Walk, "Walk" },
-				{ Unit.State.GetHit, "GotHit" },
+				{ Unit.State.Attacking, "Attack" },
+				{ Unit.State.Standing, "Idle" },
+				{ Unit.State.Walking, "Walk" },
+				{ Unit.State.Hurt, "GotHit" },
 				{ Unit.State.Flying, "GotHit" },
-				{ Unit.State.AttackGetHit, "AttackGotHit" }
+				{ Unit.State.AttackingWhileHurt, "AttackGotHit" }
 			};
 
 			// get instance of character animation handler

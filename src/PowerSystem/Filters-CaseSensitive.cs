@@ -142,7 +142,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 			if (unit != null)
 			{
 				// The side is relative to the caster's team, not an absolute side.
-				Side unitSide = unit.team == castTeam ? Side.Own : Side.Opponent;
+				Side unitSide = unit.team == castTeam ? Side.Friendly : Side.Enemy;
 				return unitSide != side;
 			}
 			return true;

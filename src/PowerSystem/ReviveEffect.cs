@@ -91,7 +91,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 			// Each spawn creates exactly one unit; the number of revivals is the number of entries
 			// that pass the filter.
 			spawnParams.Add("Amount", new fsData(1.ToString()));
-			spawnParams.Add("SetupBitmask", new fsData((System.Int64)Unit.UnitSetupBitmask.Revive));
+			spawnParams.Add("SetupBitmask", new fsData((System.Int64)Unit.UnitSetupBitmask.Revived));
 
 			amountVariable = CardStatConfigFormula.parse("Amount", prms, this);
 			levelVariable = CardStatConfigFormula.parse("Level", prms, this);
@@ -174,7 +174,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 
 		private bool ShouldFilterOutSide(Team castTeam, Team team)
 		{
-			Side targetSide = team == castTeam ? Side.Allies : Side.Enemies;
+			Side targetSide = team == castTeam ? Side.Friendly : Side.Enemy;
 			return (targetSide != side);
 		}
 

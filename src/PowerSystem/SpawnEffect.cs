@@ -226,7 +226,7 @@ namespace PrivoTro.DragonFire.PowerSystem
             // Units spawned by a mind-controlled caster are set up as mind-controlled too.
             if (parent.HasTag(StringHash.MindControlled))
             {
-                this.unitSetupBitmask |= (int)Unit.UnitSetupBitmask.MindControl;
+                this.unitSetupBitmask |= (int)Unit.UnitSetupBitmask.Mindcontrolled;
             }
         }
 

@@ -15,7 +15,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 			{"attacking", Unit.State.Attacking},
 			{"attackingwhilehurt", Unit.State.AttackingWhileHurt},
 			{"dying", Unit.State.Dying},
-			{"superpower", Unit.State.SuperPower},
+			{"superpower", Unit.State.Superpower},
 			{"enteringlevel", Unit.State.EnteringLevel}
 		};
 

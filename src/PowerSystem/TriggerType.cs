@@ -20,6 +20,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 		ProjectileHit,
 		AnimationStarted,
 		Counter,
-		AnimationTrigger
+		AnimationTrigger,
+		None
 	}
 }

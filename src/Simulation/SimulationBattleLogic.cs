@@ -44,14 +44,14 @@ namespace PrivoTro.DragonFire.Simulation
 		protected override Dictionary<int, GameState> PopulateStates () 
 		{
 			var states = new Dictionary<int, GameState>();
-			states.Add((int)GameState.State.Initializing, new SimulationGameStateBattleStart(this));
+			states.Add((int)GameState.State.Starting, new SimulationGameStateBattleStart(this));
 			states.Add((int)GameState.State.Battle, new SimulationGameStateBattle(this));
 			// States that are not used in simulation all map to a dummy that does nothing and
 			// reports AdvanceLevel, which acts as an idle state between rounds.
 			states.Add((int)GameState.State.AdvanceLevel, new SimulationGameStateDummy(this));
-			states.Add((int)GameState.State.StartEncounter, new SimulationGameStateDummy(this));
+			states.Add((int)GameState.State.MovingBattle, new SimulationGameStateDummy(this));
 			states.Add((int)GameState.State.Paused, new GameStatePaused(this));
-			states.Add((int)GameState.State.BackToLobby, new SimulationGameStateDummy(this));
+			states.Add((int)GameState.State.Finished, new SimulationGameStateDummy(this));
 			return states;
 		}
 		

@@ -74,8 +74,8 @@ namespace PrivoTro.DragonFire.Simulation
 		        {
 			        // The position maps row-major onto the grid: with PositionCols = 3, position 7
 			        // gives x = 2, y = 1.
-			        x = pos/TechTreeConfig.PositionCols;
-			        y = pos%TechTreeConfig.PositionCols;
+			        x = pos/TechTreeConfig.TechTreeHeight;
+			        y = pos%TechTreeConfig.TechTreeHeight;
 			        var tier = TechTreeConfig.StickerTier(model.card.config, x);
 			        var level = TechTreeConfig.StickerLevel(model.card.config, x);
 			        var hasSlotAt = techTree.HasSlotAt(x, y);

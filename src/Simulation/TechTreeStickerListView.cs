@@ -62,7 +62,7 @@ namespace PrivoTro.DragonFire.Simulation
 			// Cell count is width times PositionCols, matching the row-major mapping in the item
 			// view.
 			var cols = TechTreeConfig.TechTreeWidth(card.config);
-			var rows = TechTreeConfig.PositionCols;
+			var rows = TechTreeConfig.TechTreeHeight;
 			for (int i = 0; i < cols*rows; i++)
 				list.Add(cardModel);
 			base.Init(list);

@@ -133,8 +133,8 @@ namespace PrivoTro.TelnoRio
 					updater = StartCoroutine (TweenBetweenEpisodes (path, onAnimationEnd));
 						
 				} else {
-					float transitionDuration = fromView == MapMode.MainMenu ? mainHubTransitionTime : this.CameraTransitionDuration (nodePosition);
-					List<CameraAnimationCurve> curves = fromView == MapMode.MainMenu ? mainHubAnimationCurves : nodePosition.overridenAnimationCurves;
+					float transitionDuration = fromView == MapMode.MainMenuView ? mainHubTransitionTime : this.CameraTransitionDuration (nodePosition);
+					List<CameraAnimationCurve> curves = fromView == MapMode.MainMenuView ? mainHubAnimationCurves : nodePosition.overridenAnimationCurves;
 
 					if (reverseCurves) {
 						// levelIndex is 1-based here too; the default of 0 would give index -1, so

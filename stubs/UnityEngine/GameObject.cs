@@ -332,12 +332,16 @@ namespace UnityEngine
 			}
 			foreach (Component c in components.ToArray())
 			{
-				PlayerLoop.DestroyComponent(c);
+				if (!(c is Transform))
+				{
+					PlayerLoop.DestroyComponent(c);
+				}
 			}
 			if (transform.parent != null)
 			{
 				transform.parent.children.Remove(transform);
 			}
+			transform.isDestroyed = true;
 			isDestroyed = true;
 			liveObjects.Remove(this);
 		}

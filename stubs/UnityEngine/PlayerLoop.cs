@@ -298,7 +298,7 @@ namespace UnityEngine
 			}
 			if (w is WaitForSeconds)
 			{
-				return Time.time >= co.resumeTime;
+				return Time.time + 0.0001f >= co.resumeTime;
 			}
 			if (w is Coroutine)
 			{

@@ -132,7 +132,7 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            scroller.CenterToItem(foundRow.itemsRoot.gameObject, animated: true);
+            scroller.CenterToItem(foundRow.itemsRoot.gameObject, smooth: true);
         }
 
         private void CheckLoadStatus()

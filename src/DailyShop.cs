@@ -125,7 +125,7 @@ namespace PrivoTro.DragonFire
             // NONE means the refresh succeeded, so no popup is shown.
             if (error != RDVService.Error.NoError)
             {
-                UIUtils.ShowErrorPopup(ErrorScenePopup.GetConnectionErrorConfig("DF_BASE_ERROR_UNABLE_TO_CONNECT", configureTapToDismiss: true));
+                UIUtils.ShowErrorPopup(ErrorScenePopup.GetConnectionErrorConfig("DF_BASE_ERROR_UNABLE_TO_CONNECT", closeButton: true));
             }
         }
 

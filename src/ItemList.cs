@@ -237,7 +237,7 @@ namespace PrivoTro.DragonFire
         {
             if (IsPackItem())
             {
-                return LocalizationManager.Instance.GetText("DF_CARDPACK", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_CARDPACK", forceMasterLanguage: false);
             }
 
             ItemType itemType = singleItemType();
@@ -250,31 +250,31 @@ namespace PrivoTro.DragonFire
             }
             else if (itemType == ItemType.Gear && items.Count > 0)
             {
-                return LocalizationManager.Instance.GetText("DF_NAME_" + HeroEquippableItemConfigs.GetEquippableItemConfig(items[0].id).nameKey, probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_NAME_" + HeroEquippableItemConfigs.GetEquippableItemConfig(items[0].id).nameKey, forceMasterLanguage: false);
             }
             else if (itemType == ItemType.AvatarPiece && items.Count > 0)
             {
-                return LocalizationManager.Instance.GetText("DF_NAME_" + HeroEquippableItemConfigs.GetEquippableItemConfig(items[0].id).nameKey, probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_NAME_" + HeroEquippableItemConfigs.GetEquippableItemConfig(items[0].id).nameKey, forceMasterLanguage: false);
             }
             else if (itemType == ItemType.Sticker)
             {
-                return LocalizationManager.Instance.GetText("DF_STICKER", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_STICKER", forceMasterLanguage: false);
             }
             else if (itemType == ItemType.SoftCurrency)
             {
-                return LocalizationManager.Instance.GetText("DF_COIN", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_COIN", forceMasterLanguage: false);
             }
             else if (itemType == ItemType.Color)
             {
-                return LocalizationManager.Instance.GetText("DF_COLOR", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_COLOR", forceMasterLanguage: false);
             }
             else if (itemType == ItemType.HardCurrency)
             {
-                return LocalizationManager.Instance.GetText("DF_CASH", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_CASH", forceMasterLanguage: false);
             }
             else if (itemType == ItemType.PVPCurrency)
             {
-                return LocalizationManager.Instance.GetText("DF_PVPCOIN", probablyPlayerName: false);
+                return LocalizationManager.Instance.GetText("DF_PVPCOIN", forceMasterLanguage: false);
             }
             else
             {

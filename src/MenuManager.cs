@@ -484,7 +484,7 @@ namespace PrivoTro.DragonFire
 			this.SetupCameras();
 		}
 
-		public void Pop(MenuState state, object param)
+		public void Pop(MenuState state, object param = null)
 		{
 			if (state == null)
 			{
@@ -607,7 +607,7 @@ namespace PrivoTro.DragonFire
 		/// Pushes are only queued here and applied from Update. They are silently dropped for a
 		/// disabled menu, or while a popup override is held by another context.
 		/// </summary>
-		public void Push(MenuState state, MenuState parent, object param, bool isSwitch, IOverridePopupLoading context = null)
+		public void Push(MenuState state, MenuState parent, object param = null, bool isSwitch = false, IOverridePopupLoading context = null)
 		{
 			if (!MenuManager.IsValidMenu(state.sceneName))
 			{
@@ -624,7 +624,7 @@ namespace PrivoTro.DragonFire
 			this.pushData.Add(this.CreatePushData(state, parent, param, isSwitch, context));
 		}
 
-		public void Push(string popupSceneName, MenuState parent, object param, bool isSwitch, IOverridePopupLoading context = null, Action<MenuState> onLoad = null)
+		public void Push(string popupSceneName, MenuState parent, object param = null, bool isSwitch = false, IOverridePopupLoading context = null, Action<MenuState> onLoad = null)
 		{
 			if (!MenuManager.IsValidMenu(popupSceneName))
 			{

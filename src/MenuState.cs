@@ -79,14 +79,14 @@ namespace PrivoTro.DragonFire
             var menuMan = MenuManager.instance;
             // The flag is set by the load callback; the returned instruction waits until the
             // pushed state has loaded, which for a queued child also covers the wait in the queue.
-            var data = menuMan.CreatePushData(stateAssetName, this, param, false, state => loaded = true);
+            var data = menuMan.CreatePushData(stateAssetName, this, param, false, onLoad: state => loaded = true);
             if (queueChild)
             {
                 popupQueue.Enqueue(new Pair<string, MenuManager.PushData>(stateAssetName, data));
             }
             else
             {
-                menuMan.Push(stateAssetName, this, param, false, state => loaded = true);
+                menuMan.Push(stateAssetName, this, param, false, onLoad: state => loaded = true);
             }
             return new WaitUntil(() => loaded);
         }

@@ -99,10 +99,10 @@ public class OutfitPaletteHandler : MonoBehaviour, IPaletteListener {
 	private ColorConfig CreateDefaultColorConfig(Color color)
 	{
 		return new ColorConfig(
-			color: color,
-			nameKey : "default_color",
-			sortOrder : -1,
-			itemId: 0
+			_color: color,
+			_name : "default_color",
+			_sortOrder : -1,
+			_itemId: 0
 		);
 	}
 

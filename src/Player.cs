@@ -348,7 +348,7 @@ public class Player : MonoBehaviour
 	///</summary>
 	virtual public void PrepareForLevel() {
 		Vector3 unitPosition = Logic.Level.GetInitialHeroPositionWithScroll(Team);
-		Logic.AddUnit(GetBossCard(), unitPosition, Team, isHero: true);
+		Logic.AddUnit(GetBossCard(), unitPosition, Team, hero: true);
 		ClearBattleData();
 	}
 

@@ -57,7 +57,7 @@ namespace PrivoTro.DragonFire
                     lootItemBase.UpdateRewardVisualization(info, topRewardImage, topRewardTex);
                 }
 
-                GameObject titleObj = rewardsList.AddListTitle(worldItems: false);
+                GameObject titleObj = rewardsList.AddListTitle(titleData: false);
                 // Walks from the last reward to the first. The second title is inserted before the
                 // first reward whose rank is below the player's rank. scrollToObj ends as the last
                 // entry added before that title, or as the final entry if no title is inserted.
@@ -65,7 +65,7 @@ namespace PrivoTro.DragonFire
                 {
                     if (!scrolled && rewards[i].rank < pvpRank)
                     {
-                        rewardsList.AddListTitle(worldItems: true);
+                        rewardsList.AddListTitle(titleData: true);
                         scrolled = true;
                     }
                     GameObject gObj = rewardsList.AddListEntry(rewards[i]);

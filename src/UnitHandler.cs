@@ -469,12 +469,12 @@ namespace PrivoTro.DragonFire
 							}
 							else if (unit.TryToAttack(unit.target))
 							{
-								unit.SetDirection(unit.GetDirectionToTarget(unit.target.unit), lockDirection: true);
+								unit.SetDirection(unit.GetDirectionToTarget(unit.target.unit), force: true);
 							}
 						}
 						else if (unit.TryToAttack(unit.target))
 						{
-							unit.SetDirection(unit.GetDirectionToTarget(unit.target.unit), lockDirection: true);
+							unit.SetDirection(unit.GetDirectionToTarget(unit.target.unit), force: true);
 						}
 					}
 					else
@@ -497,7 +497,7 @@ namespace PrivoTro.DragonFire
 					Selectable? powerSelected = unit.chargedPower.GetPowerSelected<VisualProjectileEffect>(unit);
 					if (powerSelected.HasValue)
 					{
-						unit.SetDirection(unit.GetDirectionToPosition(powerSelected.Value.position), lockDirection: true);
+						unit.SetDirection(unit.GetDirectionToPosition(powerSelected.Value.position), force: true);
 					}
 				}
 				break;
@@ -507,7 +507,7 @@ namespace PrivoTro.DragonFire
 					Selectable? spawnPowerSelected = unit.spawnPower.GetPowerSelected<VisualProjectileEffect>(unit);
 					if (spawnPowerSelected.HasValue)
 					{
-						unit.SetDirection(unit.GetDirectionToPosition(spawnPowerSelected.Value.position), lockDirection: true);
+						unit.SetDirection(unit.GetDirectionToPosition(spawnPowerSelected.Value.position), force: true);
 					}
 				}
 				break;

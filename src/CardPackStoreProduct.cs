@@ -5,10 +5,12 @@ using System.Collections;
 
 namespace PrivoTro.DragonFire
 {
+#if false // IPurchaseableItem.cs holds the fuller IPurchaseableItem
     public interface IPurchaseableItem
     {
         StoreProduct product { get; }
     }
+#endif
 
     /// <summary>
     /// This is the base for one store tile. Subclasses react to purchase results through OnBuy and

@@ -474,7 +474,7 @@ namespace PrivoTro.DragonFire
                 // Distance along the screen-centre ray to the y = 0 ground plane. Targets are
                 // projected onto a camera-facing plane at that depth, so their viewport position
                 // does not depend on their height.
-                var cameraPlane = new Plane(Vector3.up, Vector3.zero);
+                var cameraPlane = new UnityEngine.Plane(Vector3.up, Vector3.zero);
                 float distance;
                 var ray = cam.ViewportPointToRay(new Vector3(0.5f, 0.5f));
                 cameraPlane.Raycast(ray, out distance);
@@ -514,7 +514,7 @@ namespace PrivoTro.DragonFire
 
         public static Vector3 ProjectOntoCameraPlane(Camera cam, Vector3 position, float planeDistanceFromCamera)
         {
-            var plane = new Plane(cam.transform.forward,
+            var plane = new UnityEngine.Plane(cam.transform.forward,
                                   cam.transform.position + cam.transform.forward*planeDistanceFromCamera);
 
             var ray = new Ray(position, cam.transform.forward);

@@ -1,0 +1,91 @@
+// Stand-in for the engine's immediate-mode GUI and Gizmos: styles and state are kept, nothing is laid out or drawn, no button is ever clicked.
+namespace UnityEngine
+{
+	public class GUIStyleState
+	{
+		public Color textColor { get; set; } = Color.black;
+		public Texture2D background { get; set; }
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyle()
+		{
+		}
+
+		public GUIStyle(GUIStyle other)
+		{
+			name = other.name;
+			fontSize = other.fontSize;
+			normal = other.normal;
+			onNormal = other.onNormal;
+			onFocused = other.onFocused;
+		}
+
+		public string name { get; set; } = "";
+		public int fontSize { get; set; }
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public GUIStyleState onNormal { get; set; } = new GUIStyleState();
+		public GUIStyleState onFocused { get; set; } = new GUIStyleState();
+
+		public static implicit operator GUIStyle(string str)
+		{
+			return new GUIStyle { name = str };
+		}
+	}
+
+	public sealed class GUISkin : ScriptableObject
+	{
+		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
+	}
+
+	public sealed class GUILayoutOption
+	{
+		internal readonly float width;
+		internal readonly float height;
+
+		internal GUILayoutOption(float width, float height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+
+	public class GUI
+	{
+		private static GUISkin skinValue;
+
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static GUISkin skin { get { return skinValue ?? (skinValue = ScriptableObject.CreateInstance<GUISkin>()); } }
+	}
+
+	/// Controls return what the player left them at: buttons unpressed, toggles and toolbars unchanged.
+	public class GUILayout
+	{
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+		public static void EndScrollView() { }
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return value; }
+		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
+		public static void FlexibleSpace() { }
+		public static void Space(float pixels) { }
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(width, -1f); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(-1f, height); }
+	}
+
+	public class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireMesh(Mesh mesh, int submeshIndex, Vector3 position, Quaternion rotation) { }
+	}
+}

@@ -1,0 +1,78 @@
+// Stand-in for the engine's Input and on-screen keyboard: no key is held unless the host presses one; the keyboard opens and keeps its text.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Escape = 27,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+	}
+
+	public static class Input
+	{
+		private static readonly Dictionary<KeyCode, int> pressedAt = new Dictionary<KeyCode, int>();
+		private static readonly Dictionary<KeyCode, int> releasedAt = new Dictionary<KeyCode, int>();
+
+		/// Where the last touch was, in pixels from the bottom left; the host's touches move it.
+		public static Vector3 mousePosition { get; internal set; }
+
+		/// The device lies still with no accelerometer reading, as in the editor.
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+
+		public static bool multiTouchEnabled { get; set; } = true;
+
+		/// The host's hook: holds a key down from this frame, or lets it go.
+		internal static void SetKey(KeyCode key, bool down)
+		{
+			if (down && !pressedAt.ContainsKey(key))
+			{
+				pressedAt[key] = Time.frameCount;
+			}
+			else if (!down && pressedAt.Remove(key))
+			{
+				releasedAt[key] = Time.frameCount;
+			}
+		}
+
+		public static bool GetKey(KeyCode key)
+		{
+			return pressedAt.ContainsKey(key);
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			int frame;
+			return pressedAt.TryGetValue(key, out frame) && frame == Time.frameCount;
+		}
+
+		public static bool GetKeyUp(KeyCode key)
+		{
+			int frame;
+			return releasedAt.TryGetValue(key, out frame) && frame == Time.frameCount;
+		}
+	}
+
+	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+
+	public class TouchScreenKeyboard
+	{
+		private TouchScreenKeyboard(string text)
+		{
+			this.text = text;
+		}
+
+		public static bool isSupported { get { return true; } }
+
+		public string text { get; set; }
+
+		/// Set when the player confirms the text.
+		public bool done { get; internal set; }
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
+		{
+			return new TouchScreenKeyboard(text ?? "");
+		}
+	}
+}

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using BuildVersion;
 using PrivoTro.DragonFire;
 
 namespace PrivoTro.DragonFire

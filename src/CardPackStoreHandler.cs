@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PrivoTro.DragonFire.Assets.Scripts.Game.Metagame;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire

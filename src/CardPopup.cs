@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PrivoTro.DragonFire.BackendIntegration;
-using PrivoTro.DragonFire.ClientSerialization;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

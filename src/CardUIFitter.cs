@@ -1,4 +1,3 @@
-using App.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 

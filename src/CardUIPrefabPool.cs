@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DragonFire.Core;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire

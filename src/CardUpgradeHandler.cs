@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using PrivoTro.Asset;
-using PrivoTro.Asset.Config;
-using PrivoTro.Logger;
 using UnityEngine;
 
 

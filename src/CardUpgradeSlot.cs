@@ -1,6 +1,4 @@
 using DG.Tweening;
-using PrivoTro.Asset;
-using PrivoTro.Asset.Config;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using PrivoTro.DragonFire.Animation;
 using UnityEngine;
-using DragonFire;
 
 namespace PrivoTro.DragonFire
 {

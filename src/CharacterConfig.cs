@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using FullSerializer;
 using PrivoTro.DragonFire;
-using PrivoTro.DragonFire.Characters;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,4 @@
 using System;
-using PrivoTro.ChivLib;
-using PrivoTro.DekuLib;
-using PrivoTro.DekuLib.Characters;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire

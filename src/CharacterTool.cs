@@ -1,4 +1,3 @@
-using DragonFireAnimTool;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PrivoTro.CardMasters.CardStore;
 
 namespace PrivoTro.DragonFire
 {

@@ -1,9 +1,4 @@
 using UnityEngine;
-using PrivoTro.UI.Battle.Window;
-using Subtegral.DialogueSystem.Runtime;
-using Cutscene.Sequencer;
-using PrivoTro.UI;
-using PrivoTro.UI.Battle.Chorus;
 using PrivoTro.DragonFire;
 
 // класс описывает методы и поля для работы хекльпера настройки кат сцен боссов

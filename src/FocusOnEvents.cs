@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using PrivoTro.DragonFire.PowerSystem;
-using PrivoTro.DragonFire.Rules;
-using PrivoTro.DragonFire.Progress;
 
 namespace PrivoTro.DragonFire {
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using PrivoTro.DragonFire.Data;
 using PrivoTro.DragonFire.PowerSystem;
 using System.Collections.Generic;
 using TMPro;

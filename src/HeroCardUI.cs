@@ -1,4 +1,3 @@
-using PrivoTro.DragonFire.CardData;
 
 using UnityEngine;
 using UnityEngine.UI;

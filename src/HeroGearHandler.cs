@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Spine;
 using UnityEngine;
-using DragonFire;
 
 namespace PrivoTro.DragonFire
 {

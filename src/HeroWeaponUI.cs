@@ -1,5 +1,3 @@
-using PrivoTro.DragonCore;
-using PrivoTro.DragonFire.Data;
 
 using TMPro;
 using UnityEngine;

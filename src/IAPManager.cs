@@ -1,4 +1,3 @@
-using PrivoTro.DragonFire.RDV;
 using System.Collections.Generic;
 using OnePF;
 using UnityEngine;

@@ -8,8 +8,6 @@ using TMPro;
 
 namespace PrivoTro.DragonFire
 {
-	using Messaging;
-	using Scripts;
 	using UnityEngine;
 
 	public class LocalizationManager

@@ -1,5 +1,4 @@
 using System.Collections;
-using PrivoTro.Asset;
 using PrivoTro.DragonFire;
 using UnityEngine;
 using UnityEngine.UI;

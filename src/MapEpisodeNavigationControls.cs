@@ -1,4 +1,3 @@
-using DFAppsUtil.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

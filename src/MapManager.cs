@@ -1,9 +1,7 @@
 using UnityEngine;
 using PrivoTro.DragonFire;
 using System;
-using DragonHunters.Map;
 using PrivoTro.DragonFire.SinglePlayerEpisodes;
-using Rewards;
 
 namespace PrivoTro.DragonFire
 {

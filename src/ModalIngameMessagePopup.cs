@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using PrivoTro.DragonFire.Dialog;
 
 namespace PrivoTro.DragonFire
 {

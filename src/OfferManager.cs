@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using PrivoTro.DragonFire;
-using DragonFire;
 using Object = UnityEngine.Object;
 
 namespace PrivoTro.DragonFire

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using PrivoTro.DragonFire;
-using DragonFireShared;
 using UnityEngine;
-using PlayerCustomization;
 
 namespace PrivoTro.DragonFire
 {

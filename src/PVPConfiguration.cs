@@ -2,7 +2,6 @@ using UnityEngine;
 using FullSerializer;
 using System.Collections.Generic;
 using PrivoTro.DragonFire.PowerSystem;
-using PrivoTro.DragonFire.Options;
 
 namespace PrivoTro.DragonFire
 {

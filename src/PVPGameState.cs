@@ -1,6 +1,3 @@
-using DragonFire;
-using DragonFire.UI;
-using PrivoTro.Localization;
 using System.Collections.Generic;
 
 namespace PrivoTro.DragonFire

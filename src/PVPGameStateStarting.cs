@@ -1,5 +1,3 @@
-using DragonFire;
-using PrivoTro.Localization;
 
 namespace PrivoTro.DragonFire
 {

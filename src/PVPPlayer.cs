@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FullSerializer;
 using PrivoTro.DragonFire;
-using PrivoTro.DragonFire.CardPacks;
 
 namespace PrivoTro.DragonFire
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using PrivoTro.DragonFire.Service.ServiceResponses;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using PrivoTro.DragonFire.ServerConnectivity;
 using PrivoTro.DragonFire;
 using System.Linq;
 

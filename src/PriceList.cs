@@ -1,4 +1,3 @@
-using PrivoTro.FileUtils;
 using System.Collections.Generic;
 
 namespace PrivoTro.DragonFire

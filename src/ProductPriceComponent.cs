@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ClientServerCommon;
 using UnityEngine.Events;
 
 namespace PrivoTro.DragonFire

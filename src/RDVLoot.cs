@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FullSerializer;
 using UnityEngine;
 using UnityEngine.Networking;
-using Utils;
 
 namespace PrivoTro.DragonFire
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using FullSerializer;
-using DragonFire.Items;
 using UnityEngine.Networking;
 
 namespace PrivoTro.DragonFire

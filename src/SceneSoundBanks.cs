@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Serialization;
 using System.Linq;

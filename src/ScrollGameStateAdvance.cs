@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Com.Britefen.Util;
 
 namespace PrivoTro.DragonFire
 {

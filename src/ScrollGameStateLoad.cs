@@ -1,4 +1,3 @@
-using Com.Britefen.Util;
 using System.Linq;
 
 namespace PrivoTro.DragonFire

@@ -4,7 +4,6 @@ namespace PrivoTro.DragonFire
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Linq;
-	using DataModel;
 
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using PrivoTro.DragonFire;
-using PrivoTro.DragonFire.UI;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire {

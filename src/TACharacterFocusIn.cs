@@ -1,4 +1,3 @@
-using Klatschmohn.Battle;
 using PrivoTro.DragonFire;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Dependencies;
 
 namespace PrivoTro.DragonFire
 {

@@ -1,7 +1,6 @@
 namespace PrivoTro.DragonFire {
   using UnityEngine;
   using System.Collections.Generic;
-  using Util;
 
   /// <summary>
   /// Client-side team state: a cache of teams by id plus the team the local player belongs to, if

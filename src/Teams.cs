@@ -1,5 +1,4 @@
 namespace PrivoTro.DragonFire {
-  using Util;
   /// <summary>
   /// Singleton that owns all team sub-managers and tracks whether team data has been initialised
   /// from the server.

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 
 using PrivoTro.DragonFire;
 
-using PrivoTro.Gameplay;
 
-using PrivoTro.Fortune2015;
 
 namespace PrivoTro.DragonFire {
 

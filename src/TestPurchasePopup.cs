@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PrivoTro.DragonFire.Data;
-using PrivoTro.DragonFire.Configs;
 
 namespace PrivoTro.DragonFire
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using PrivoTro.DragonFire.UI;
 using UnityEngine.EventSystems;
 
 namespace PrivoTro.DragonFire

@@ -1,4 +1,3 @@
-using DragonFire;
 using System.Collections.Generic;
 using UnityEngine;
 

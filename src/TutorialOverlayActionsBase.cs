@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using DragonFire;
-using PrivoTro.DragonFire.UI;
 
 namespace PrivoTro.DragonFire {
   /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using System;
 using DG.Tweening;
 using PrivoTro.DragonFire;
-using PrivoTro.DragonFire.ParameterSystem;
 
 namespace PrivoTro.DragonFire
 {

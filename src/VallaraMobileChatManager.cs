@@ -2,7 +2,6 @@ namespace PrivoTro.DragonFire {
   using FullSerializer;
   using System.Collections.Generic;
   using UnityEngine;
-  using Util;
 
   /// <summary>
   /// Team chat stored in a remote bucket; messages are keyed by numeric id and fetched

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using PrivoTro.DragonFire.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MicroMatch.Common.Simulator;
 
 namespace PrivoTro.DragonFire.PowerSystem
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FullSerializer;
 using System;
-using SocialPointSDK;
 
 namespace PrivoTro.DragonFire.PowerSystem
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FullSerializer;
 using System.Linq;
 using UnityEngine;
-using LuaInterface;
 
 namespace PrivoTro.DragonFire.PowerSystem {
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PrivoTro.DragonFire.Online.ItemInventoryAPI;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire.Simulation

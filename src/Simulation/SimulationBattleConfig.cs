@@ -1,7 +1,6 @@
 using Photon;
 using UnityEngine;
 using System.Collections;
-using PrivoTro.DragonFire.Meta;
 using System.Collections.Generic;
 using System.Linq;
 using PrivoTro.DragonFire;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PrivoTro.DragonFire.Meta;
 
 namespace PrivoTro.DragonFire.Simulation
 {

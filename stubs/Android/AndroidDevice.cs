@@ -1,0 +1,111 @@
+// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed".
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	internal static class AndroidDevice
+	{
+		private const string NativeAndroid = "com.valdemex.dragonfireandroidplugin.utils.NativeAndroid";
+		private const string NetworkUtil = "com.valdemex.dragonfireandroidplugin.location.NetworkUtil";
+		private const string Notifications = "com.valdemex.dragonfireandroidplugin.notifications.LocalNotificationManager";
+		private const string UnityPlayer = "com.unity3d.player.UnityPlayer";
+		private const string Activity = "android.app.Activity";
+		private const string WifiManager = "android.net.wifi.WifiManager";
+		private const string WifiInfo = "android.net.wifi.WifiInfo";
+		private const string Manufacturer = "unknown";
+		private const string Model = "Android SDK built for x86";
+		private const string Release = "9";
+		private const int ApiLevel = 28;
+
+		private static readonly HashSet<string> classes = new HashSet<string> { NativeAndroid, NetworkUtil, Notifications, UnityPlayer, Activity, WifiManager, WifiInfo };
+
+		/// <summary>
+		/// Notifications waiting to be shown, by id: the title and the delay in milliseconds.
+		/// </summary>
+		internal static readonly Dictionary<int, KeyValuePair<string, long>> scheduledNotifications = new Dictionary<int, KeyValuePair<string, long>>();
+
+		internal static void CheckClass(string className)
+		{
+			if (!classes.Contains(className))
+			{
+				throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
+			}
+		}
+
+		internal static object GetStatic(string className, string fieldName)
+		{
+			if (className == UnityPlayer && fieldName == "currentActivity")
+			{
+				return new AndroidJavaObject(Activity);
+			}
+			throw new AndroidJavaException("java.lang.NoSuchFieldError: no static field with name='" + fieldName + "' in class " + className);
+		}
+
+		internal static object Call(string className, string method, object[] args)
+		{
+			switch (className + "." + method)
+			{
+				// The licence check: this device never reports the game as licensed.
+				case NativeAndroid + "._isGameLicensed":
+					return false;
+				case NativeAndroid + "._isGPSEnabled":
+				case NativeAndroid + "._WasGameCrashed":
+				case NativeAndroid + "._IsVideoPlayerActive":
+					return false;
+				case NativeAndroid + "._isNotificationEnabled":
+				case NativeAndroid + "._HaveStoragePermission":
+					return true;
+				case NativeAndroid + "._GetVersionCode":
+					return "1";
+				case NativeAndroid + "._GetAvailableDiskSpace":
+					return (float)(new DriveInfo(Path.GetFullPath(Application.persistentDataPath)).AvailableFreeSpace / 1048576.0);
+				case NativeAndroid + "._GetDeviceManufacturer":
+					return Manufacturer;
+				case NativeAndroid + "._GetDeviceInfoForCSTS":
+					return Manufacturer + " " + Model + ", Android " + Release + " (API " + ApiLevel + ")";
+				case NativeAndroid + "._GetAdvertisingId":
+					return "00000000-0000-0000-0000-000000000000";
+				case NativeAndroid + "._GetSystemLanguage":
+					return "en_US";
+				case NativeAndroid + "._alertBoxNormal":
+				case NativeAndroid + "._ShowToastMessage":
+				case NativeAndroid + "._OpenUrlinWebView":
+				case NativeAndroid + "._OpenCSTS":
+				case NativeAndroid + "._PlayMedia":
+				case NativeAndroid + "._ShareImageWithIntent":
+				case NativeAndroid + "._simulateNativeCrash":
+					Debug.Log("[device] " + method + "(" + string.Join(", ", args) + ")");
+					return null;
+				case NativeAndroid + "._askForGPS":
+				case NativeAndroid + "._askForSettings":
+				case NativeAndroid + "._askForPermission":
+				case NativeAndroid + "._addCertificate":
+				case NativeAndroid + "._PauseMedia":
+				case NativeAndroid + "._ResumeMedia":
+				case NativeAndroid + "._StopMedia":
+					return null;
+				case NetworkUtil + "._getGeoLocation":
+					return string.Empty;
+				case Notifications + ".SetNotification":
+				case Notifications + ".SetRepeatingNotification":
+					scheduledNotifications[Convert.ToInt32(args[0])] = new KeyValuePair<string, long>((string)args[2], Convert.ToInt64(args[1]));
+					return null;
+				case Notifications + ".CancelNotification":
+					scheduledNotifications.Remove(Convert.ToInt32(args[0]));
+					return null;
+				case Notifications + ".CancelAll":
+					scheduledNotifications.Clear();
+					return null;
+				case Activity + ".getSystemService":
+					return (string)args[0] == "wifi" ? new AndroidJavaObject(WifiManager) : null;
+				case WifiManager + ".getConnectionInfo":
+					return new AndroidJavaObject(WifiInfo);
+				case WifiInfo + ".getMacAddress":
+					return "02:00:00:00:00:00";
+			}
+			throw new AndroidJavaException("java.lang.NoSuchMethodError: no method with name='" + method + "' in class " + className);
+		}
+	}
+}

@@ -1,0 +1,39 @@
+// Stand-in for the engine's UIBehaviour: the base of the UI components, with the lifecycle as protected virtual methods.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake()
+		{
+		}
+
+		protected virtual void OnEnable()
+		{
+		}
+
+		protected virtual void Start()
+		{
+		}
+
+		protected virtual void OnDisable()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+
+		public virtual bool IsActive()
+		{
+			return isActiveAndEnabled;
+		}
+
+		protected virtual void OnRectTransformDimensionsChange()
+		{
+		}
+
+		protected virtual void OnDidApplyAnimationProperties()
+		{
+		}
+	}
+}

@@ -47,7 +47,7 @@ namespace UnityEngine.UI
 
 		public RectTransform template { get { return m_Template; } set { m_Template = value; } }
 
-		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; } }
 
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
 

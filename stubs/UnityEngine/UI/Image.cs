@@ -7,8 +7,6 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		private Sprite m_Sprite;
-		[System.NonSerialized]
-		private Sprite m_OverrideSprite;
 		[SerializeField]
 		private Type m_Type;
 		[SerializeField]
@@ -31,7 +29,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
+		public Sprite overrideSprite { get { return m_Sprite; } }
 
 		public Type type { get { return m_Type; } set { m_Type = value; } }
 

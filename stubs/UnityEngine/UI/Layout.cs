@@ -112,7 +112,14 @@ namespace UnityEngine.UI
 			{
 				if (rect != null && rect.gameObject.activeInHierarchy)
 				{
-					ForceRebuildLayoutImmediate(rect);
+					try
+					{
+						ForceRebuildLayoutImmediate(rect);
+					}
+					catch (System.Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 			}
 		}

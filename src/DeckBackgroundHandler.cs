@@ -32,8 +32,8 @@ namespace PrivoTro.DragonFire
         void UpdateBackgroundColorAccordingToTheme()
         {
 
-            Theme currentTheme = DeckBuilder.GetMajorThemeInDeck();
-            Theme minorTheme = DeckBuilder.GetMinorThemeInDeck();
+            string currentTheme = DeckBuilder.GetMajorThemeInDeck();
+            string minorTheme = DeckBuilder.GetMinorThemeInDeck();
             Color backgroundColor = ThemeUtil.GetBackgroundThemeColor(currentTheme);
             Color minorThemeColor = ThemeUtil.GetRibbonThemeColor(minorTheme);
 

@@ -8,11 +8,11 @@ namespace PrivoTro.DragonFire {
         /// </summary>
         protected override Dictionary<int, GameState> PopulateStates() {
             var states = new Dictionary<int, GameState>();
-            states.Add((int)GameStateId.Starting, new PvPGameStateStarting(this));
-            states.Add((int)GameStateId.Battle, new PVPGameStateBattle(this));
-            states.Add((int)GameStateId.AdvanceLevel, new GameStateAdvanceLevel(this));
-            states.Add((int)GameStateId.Paused, new GameStatePaused(this));
-            states.Add((int)GameStateId.Finished, new PVPGameStateFinished(this));
+            states.Add((int)GameState.State.Starting, new PvPGameStateStarting(this));
+            states.Add((int)GameState.State.Battle, new PVPGameStateBattle(this));
+            states.Add((int)GameState.State.AdvanceLevel, new GameStateAdvanceLevel(this));
+            states.Add((int)GameState.State.Paused, new GameStatePaused(this));
+            states.Add((int)GameState.State.Finished, new PVPGameStateFinished(this));
             return states;
         }
     }

@@ -140,6 +140,7 @@ namespace UnityEngine
 				return ((Transform)components[0]).BecomeRectTransform();
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			ObjectCloner.InitSerializedFields(c);
 			c.gameObjectValue = this;
 			components.Add(c);
 			if (lifecycle && isLive && activeInHierarchy && !PlayerLoop.deferLifecycle)

@@ -99,7 +99,7 @@ namespace UnityEngine
 			return copy;
 		}
 
-		private static bool IsSerialized(FieldInfo f)
+		internal static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
 			{
@@ -127,6 +127,33 @@ namespace UnityEngine
 				return IsSerializableType(t.GetGenericArguments()[0]);
 			}
 			return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
+		}
+
+		internal static void InitSerializedFields(object target)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(f.FieldType))
+					{
+						continue;
+					}
+					Type ft = f.FieldType;
+					if (ft == typeof(string))
+					{
+						f.SetValue(target, "");
+					}
+					else if (ft.IsArray)
+					{
+						f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					}
+					else if (ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						f.SetValue(target, Activator.CreateInstance(ft, true));
+					}
+				}
+			}
 		}
 
 		private static void CopyFields(object source, object target, Dictionary<Object, Object> map)

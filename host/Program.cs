@@ -1,10 +1,15 @@
+using System;
+using System.IO;
+
 namespace DragonFireHost
 {
 	public static class Program
 	{
 		public static int Main(string[] args)
 		{
-			return 0;
+			string runFolder = Environment.GetEnvironmentVariable("DRAGONFIRE_HOME") ?? Path.Combine(AppContext.BaseDirectory, "run");
+			Game.Setup(runFolder);
+			return Game.Run(Console.In, Console.Out);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {

@@ -153,9 +153,9 @@ namespace PrivoTro.DragonFire
 			}
 			else
 			{
-				// This relies on the TeamType enum order: only types up to ApplicationRequired get
+				// This relies on the TeamType enum order: only types up to Moderated get
 				// a join button, and any type declared after it hides the button.
-				buttonJoin.SetActive(teamInfo.type <= TeamInfo.TeamType.ApplicationRequired);
+				buttonJoin.SetActive(teamInfo.type <= TeamInfo.TeamType.Moderated);
 				buttonEdit.SetActive(false);
 				buttonLeave.SetActive(false);
 			}
@@ -164,8 +164,8 @@ namespace PrivoTro.DragonFire
 		private bool CanEditTeam()
 		{
 			// Editing requires both membership of this exact team and a rank of Officer or above
-			// in the MemberRank order.
-			return IsInThisTeam() && localMember != null && localMember.rank >= TeamMember.MemberRank.Officer;
+			// in the Rank order.
+			return IsInThisTeam() && localMember != null && localMember.rank >= TeamMember.Rank.Officer;
 		}
 
 		private bool IsInThisTeam()

@@ -1,0 +1,57 @@
+using UnityEngine;
+
+namespace PrivoTro.DragonFire
+{
+	/// <summary>
+	/// Runs the main tutorial: once the player's data is there, the root FSM is built from its
+	/// steps and checked every frame until the tutorial is fully completed or switched off.
+	/// </summary>
+	public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
+	{
+		public TutorialFSM rootFSM;
+
+		/// <summary>
+		/// False once the player has completed the whole tutorial or it was switched off.
+		/// </summary>
+		public bool tutorialEnabled = true;
+
+		private bool _paused;
+		private bool inited;
+
+		/// <summary>
+		/// A paused tutorial takes no further steps and lets all input through.
+		/// </summary>
+		public bool paused
+		{
+			get { return _paused; }
+			set
+			{
+				_paused = value;
+				rootFSM.paused = value;
+			}
+		}
+
+		protected override bool DestroyOnLoad
+		{
+			get { return false; }
+		}
+
+		private void Update()
+		{
+			if (ClientMetaGame.MetaPlayer == null)
+				return;
+
+			if (!inited)
+			{
+				inited = true;
+				tutorialEnabled = tutorialEnabled && !ClientMetaGame.MetaPlayer.tutorialStatus.HasCompletedTutorial(TutorialStatus.Event.FullyCompleted);
+				rootFSM.Init();
+			}
+
+			if (tutorialEnabled)
+			{
+				rootFSM.Check();
+			}
+		}
+	}
+}

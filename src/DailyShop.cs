@@ -174,7 +174,7 @@ namespace PrivoTro.DragonFire
             // built.
             foreach (StoreProduct product in Items)
             {
-                AssetManager assetCache = AssetManagement.Instance.AssetCache;
+                AssetCache assetCache = AssetManagement.Instance.AssetCache;
                 IEnumerator assetRoutine = assetCache.PrepareBundlesForAssets(product.GetRequiredAssets(), gameObject.scene.name);
                 yield return this.StartCoroutine(assetRoutine);
             }   

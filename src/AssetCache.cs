@@ -49,11 +49,7 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public bool isLoading
         {
-            get
-            {
-                preparations.RemoveAll(preparation => !preparation.keepWaiting);
-                return loads.Count > 0 || preparations.Count > 0;
-            }
+            get { return loads.Count > 0 || preparations.Any(preparation => preparation.keepWaiting); }
         }
 
         public static bool CanUnload(string assetBundleName)
@@ -241,6 +237,8 @@ namespace PrivoTro.DragonFire
 
         private void Update()
         {
+            preparations.RemoveAll(preparation => !preparation.keepWaiting);
+
             var finished = loads.Where(load => load.Value.IsDone()).ToList();
             loads.RemoveAll(load => finished.Contains(load));
 

@@ -25,6 +25,7 @@ namespace UnityEngine.SocialPlatforms
 		string unachievedDescription { get; }
 		bool hidden { get; }
 		int points { get; }
+		Texture2D image { get; }
 	}
 
 	public interface IAchievement
@@ -89,5 +90,17 @@ namespace UnityEngine
 		}
 
 		public static ILocalUser localUser { get; } = new LocalUser();
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+			{
+				Pump.Later(() => callback(false));
+			}
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
 	}
 }

@@ -3,8 +3,9 @@ using UnityEngine;
 namespace PrivoTro.DragonFire
 {
 	/// <summary>
-	/// Runs the main tutorial: once the player's data is there, the root FSM is built from its
-	/// steps and checked every frame until the tutorial is fully completed or switched off.
+	/// Runs the main tutorial: once the game is ready to load its first scene, the root FSM is built
+	/// from its steps and checked every frame until the tutorial is fully completed or switched
+	/// off.
 	/// </summary>
 	public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
 	{
@@ -16,7 +17,7 @@ namespace PrivoTro.DragonFire
 		public bool tutorialEnabled = true;
 
 		private bool _paused;
-		private bool inited;
+		private bool initialized;
 
 		/// <summary>
 		/// A paused tutorial takes no further steps and lets all input through.
@@ -36,19 +37,32 @@ namespace PrivoTro.DragonFire
 			get { return false; }
 		}
 
-		private void Update()
+		private void Start()
 		{
-			if (ClientMetaGame.MetaPlayer == null)
+			// Sent once the player's data is loaded; the flag keeps a repeated message from
+			// building the steps twice.
+			Messenger.AddListener("ReadyToLoadFirstScene", Init);
+		}
+
+		protected override void OnDestroy()
+		{
+			Messenger.RemoveListener("ReadyToLoadFirstScene", Init);
+			base.OnDestroy();
+		}
+
+		private void Init()
+		{
+			if (initialized)
 				return;
 
-			if (!inited)
-			{
-				inited = true;
-				tutorialEnabled = tutorialEnabled && !ClientMetaGame.MetaPlayer.tutorialStatus.HasCompletedTutorial(TutorialStatus.Event.FullyCompleted);
-				rootFSM.Init();
-			}
+			initialized = true;
+			tutorialEnabled = tutorialEnabled && !ClientMetaGame.MetaPlayer.tutorialStatus.HasCompletedTutorial(TutorialStatus.Event.FullyCompleted);
+			rootFSM.Init();
+		}
 
-			if (tutorialEnabled)
+		private void Update()
+		{
+			if (initialized && tutorialEnabled)
 			{
 				rootFSM.Check();
 			}

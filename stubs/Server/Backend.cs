@@ -1,0 +1,494 @@
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+
+namespace DragonFireServer
+{
+	/// <summary>
+	/// accounts.json lists the accounts that can log in; each account's player data starts as a
+	/// copy of profile.json and changes with what the game writes. settings.json holds the space,
+	/// the country, the configuration values and the analytics tags the services answer with.
+	/// </summary>
+	public sealed class Backend
+	{
+		private sealed class Account
+		{
+			public string email;
+			public string password;
+			public string name;
+			public string userId;
+			public string profileId;
+			public long playerId;
+		}
+
+		private readonly JObject settings;
+		private readonly string startingProfile;
+		private readonly List<Account> accounts = new List<Account>();
+		private readonly Dictionary<string, JObject> playerData = new Dictionary<string, JObject>();
+		private readonly Dictionary<string, string> tickets = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> mobileTokens = new Dictionary<string, string>();
+		private readonly Dictionary<string, JArray> buckets = new Dictionary<string, JArray>();
+		private readonly Dictionary<string, long> devices = new Dictionary<string, long>();
+		private readonly List<JObject> events = new List<JObject>();
+		private int issued;
+
+		internal Backend(string dataFolder)
+		{
+			settings = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "settings.json")));
+			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
+			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
+			{
+				accounts.Add(account.ToObject<Account>());
+			}
+		}
+
+		/// <summary>
+		/// The analytics events the game has sent, oldest first.
+		/// </summary>
+		public IList<JObject> Events
+		{
+			get { lock (this) { return events.ToList(); } }
+		}
+
+		/// <summary>
+		/// A copy of the player data the server keeps for the account with this e-mail address.
+		/// </summary>
+		public JObject GetPlayerData(string email)
+		{
+			lock (this)
+			{
+				Account account = accounts.FirstOrDefault(a => a.email == email);
+				return account == null ? null : (JObject)PlayerData(account.profileId).DeepClone();
+			}
+		}
+
+		private static long Now()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		}
+
+		private string Issue(string prefix)
+		{
+			return prefix + "-" + (++issued).ToString("x8");
+		}
+
+		private JObject PlayerData(string profileId)
+		{
+			JObject data;
+			if (!playerData.TryGetValue(profileId, out data))
+			{
+				data = JObject.Parse(startingProfile);
+				playerData[profileId] = data;
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// The profile of a "Vallara_v1 t=ticket" authorization, or null.
+		/// </summary>
+		private string Authorized(Request request)
+		{
+			string authorization = request.headers["Authorization"] ?? string.Empty;
+			const string scheme = "Vallara_v1 t=";
+			string profileId;
+			return authorization.StartsWith(scheme) && tickets.TryGetValue(authorization.Substring(scheme.Length), out profileId) ? profileId : null;
+		}
+
+		private static Reply Refused(string message)
+		{
+			return Reply.Json(new JObject { ["errorCode"] = 1, ["httpCode"] = 401, ["message"] = message }, 401);
+		}
+
+		/// <summary>
+		/// A refusal the game's services read as an error code (the low 16 bits of "error").
+		/// </summary>
+		private static Reply ServiceError(int error, string message)
+		{
+			return Reply.Json(new JObject { ["error"] = error, ["message"] = message }, 400);
+		}
+
+		internal Reply HandleServices(Request request)
+		{
+			string[] s = request.segments;
+			int sandbox = Array.IndexOf(s, "sandboxes");
+			if (sandbox >= 0 && s.Length > sandbox + 2)
+			{
+				return HandleSandbox(request, s[sandbox + 2], s.Skip(sandbox + 3).ToArray());
+			}
+			if (s.Length >= 2 && s[0] == "public")
+			{
+				return HandleSandbox(request, s[1], s.Skip(s.Length > 2 && s[2] == "v1" ? 3 : 2).ToArray());
+			}
+			string path = request.path;
+			if (request.method == "GET" && s.Length == 4 && s[1] == "applications" && s[3] == "configuration")
+			{
+				return Reply.Json(new JObject { ["configuration"] = new JObject { ["platformConfig"] = new JObject { ["spaceId"] = settings["spaceId"] } } });
+			}
+			if (path.EndsWith("/profiles/sessions"))
+			{
+				return request.method == "PUT" ? RenewSession(request) : CreateSession(request);
+			}
+			if (path == "/v1/profiles/me/friends")
+			{
+				return Authorized(request) == null ? Refused("Invalid ticket") : Reply.Json(new JObject { ["friends"] = new JArray() });
+			}
+			if (path == "/v1/profiles")
+			{
+				if (Authorized(request) == null)
+				{
+					return Refused("Invalid ticket");
+				}
+				string[] wanted = (request.query["profileId"] ?? string.Empty).Split(',');
+				JArray profiles = new JArray(accounts.Where(a => wanted.Contains(a.profileId)).Select(a => new JObject { ["profileId"] = a.profileId, ["nameOnPlatform"] = a.name }));
+				return Reply.Json(new JObject { ["profiles"] = profiles });
+			}
+			if (s.Length == 5 && s[1] == "spaces" && s[3] == "configs" && s[4] == "events")
+			{
+				return Reply.Json(new JObject { ["config"] = new JObject { ["sendPeriodSeconds"] = settings["eventSendPeriod"], ["tags"] = settings["eventTags"] } });
+			}
+			if (s.Length == 4 && s[1] == "profiles" && s[3] == "events" && request.method == "POST")
+			{
+				if (Authorized(request) != s[2])
+				{
+					return Refused("Invalid ticket");
+				}
+				events.AddRange(((JArray)request.Json()["events"] ?? new JArray()).OfType<JObject>());
+				return Reply.Json(new JObject());
+			}
+			return Reply.NotFound();
+		}
+
+		/// <summary>
+		/// A login by e-mail and password ("Basic" authorization); other platforms' credentials
+		/// name no account here.
+		/// </summary>
+		private Reply CreateSession(Request request)
+		{
+			string authorization = request.headers["Authorization"] ?? string.Empty;
+			if (!authorization.StartsWith("Basic "))
+			{
+				return Refused("No account for these platform credentials");
+			}
+			string credentials;
+			try
+			{
+				credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring("Basic ".Length)));
+			}
+			catch (FormatException)
+			{
+				return Refused("Malformed credentials");
+			}
+			int colon = credentials.IndexOf(':');
+			Account account = colon < 0 ? null : accounts.FirstOrDefault(a => a.email.Equals(credentials.Substring(0, colon), StringComparison.OrdinalIgnoreCase));
+			if (account == null || account.password != credentials.Substring(colon + 1))
+			{
+				return Refused("Invalid e-mail or password");
+			}
+			string ticket = Issue("ticket");
+			tickets[ticket] = account.profileId;
+			return Reply.Json(new JObject
+			{
+				["ticket"] = ticket,
+				["sessionId"] = Issue("session"),
+				["profileId"] = account.profileId,
+				["userId"] = account.userId,
+				["username"] = account.name,
+				["nameOnPlatform"] = account.name
+			});
+		}
+
+		private Reply RenewSession(Request request)
+		{
+			string profileId = Authorized(request);
+			if (profileId == null)
+			{
+				return Refused("Invalid ticket");
+			}
+			string ticket = Issue("ticket");
+			tickets[ticket] = profileId;
+			return Reply.Json(new JObject { ["ticket"] = ticket });
+		}
+
+		private Reply HandleSandbox(Request request, string service, string[] route)
+		{
+			string path = string.Join("/", route);
+			if ((service == "timeservice" || service == "session") && path == "time")
+			{
+				return Reply.Json(new JObject { ["time"] = Now() });
+			}
+			string profileId = Authorized(request);
+			if (profileId == null)
+			{
+				return Refused("Invalid ticket");
+			}
+			JObject data = PlayerData(profileId);
+			JToken body = request.Json();
+			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))
+			{
+				case "session/start":
+					return StartSession(profileId, data, body);
+				case "session/resume":
+					return Reply.Json(new JObject { ["time"] = Now() });
+				case "session/progress":
+					if (route.Length == 3 && route[1] == "link")
+					{
+						JObject target;
+						bool linked = playerData.TryGetValue(route[2], out target) && target != data;
+						if (linked)
+						{
+							playerData[profileId] = (JObject)target.DeepClone();
+						}
+						return Reply.Json(new JObject { ["result"] = linked });
+					}
+					return Reply.Json(new JObject { ["result"] = true });
+				case "session/profiles":
+					data["mobile_identifier"] = body["identifier"];
+					return Reply.Json(new JObject());
+				case "session/cheat":
+					playerData.Remove(profileId);
+					return Reply.Json(new JObject());
+				case "gamestate/entries":
+					if (request.method == "POST")
+					{
+						data["state"] = MergePairs((JArray)data["state"], (JArray)body["state"]);
+					}
+					return Reply.Json(new JObject { ["state"] = data["state"] });
+				case "gamestate/decks":
+					Inventory(data)["decks"][route[1]] = new JArray(((JArray)body["cards"]).Select(c => c["id"]));
+					return Reply.Json(new JObject());
+				case "gamestate/episodes":
+					WriteEpisode(data, int.Parse(route[1]), body);
+					return Reply.Json(new JObject());
+				case "gamestate/gear":
+					data["active_gear"] = body["gear"];
+					return Reply.Json(new JObject());
+				case "gamestate/avatar":
+					data["avatar"] = body["avatar"];
+					return Reply.Json(new JObject());
+				case "gamestate/messages":
+					WriteMessages(data, body);
+					return Reply.Json(new JObject());
+				case "inventory/inventory":
+					return Reply.Json(new JObject { ["inventory"] = Inventory(data) });
+				case "inventory/items":
+					return Reply.Json(new JArray(int.Parse(route[1]), ItemAmount(data, int.Parse(route[1]))));
+				case "inventory/cheat":
+					if (route.Length == 3 && route[1] == "items")
+					{
+						Inventory(data)["items"] = MergePairs((JArray)Inventory(data)["items"], new JArray(int.Parse(route[2]), body["value"]));
+						return Reply.Json(new JObject());
+					}
+					break;
+				case "wallet/balance":
+					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
+				case "wallet/cheat":
+					SetBalance(data, (string)body["code"], (int)body["value"]);
+					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
+				case "level/status":
+					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
+			}
+			return ServiceError(8, "No " + service + " service for " + path);
+		}
+
+		/// <summary>
+		/// The session reply: the player's data, the server time, the configuration values and this
+		/// player's and device's ids.
+		/// </summary>
+		private Reply StartSession(string profileId, JObject data, JToken body)
+		{
+			Account account = accounts.First(a => a.profileId == profileId);
+			string deviceKey = (string)body["device_id"] ?? string.Empty;
+			long device;
+			if (!devices.TryGetValue(deviceKey, out device))
+			{
+				device = devices.Count + 1;
+				devices[deviceKey] = device;
+			}
+			return Reply.Json(new JObject
+			{
+				["time"] = Now(),
+				["control"] = settings["control"],
+				["device"] = device,
+				["country"] = settings["country"],
+				["player_id"] = account.playerId,
+				["random"] = (Math.Abs(profileId.GetHashCode() % 1000)) / 1000.0,
+				["configuration"] = new JObject { ["values"] = settings["configuration"] },
+				["player_data"] = data.DeepClone()
+			});
+		}
+
+		private static JObject Inventory(JObject data)
+		{
+			JObject inventory = (JObject)data["inventory"];
+			if (inventory == null)
+			{
+				inventory = new JObject();
+				data["inventory"] = inventory;
+			}
+			foreach (string list in new[] { "items", "balance" })
+			{
+				if (inventory[list] == null)
+				{
+					inventory[list] = new JArray();
+				}
+			}
+			if (inventory["decks"] == null)
+			{
+				inventory["decks"] = new JObject();
+			}
+			return inventory;
+		}
+
+		private static int ItemAmount(JObject data, int item)
+		{
+			JArray items = (JArray)Inventory(data)["items"];
+			for (int i = 0; i + 1 < items.Count; i += 2)
+			{
+				if ((int)items[i] == item)
+				{
+					return (int)items[i + 1];
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Both lists are flat id, value pairs; the written values replace the kept ones.
+		/// </summary>
+		private static JArray MergePairs(JArray kept, JArray written)
+		{
+			List<KeyValuePair<int, JToken>> pairs = new List<KeyValuePair<int, JToken>>();
+			foreach (JArray list in new[] { kept ?? new JArray(), written ?? new JArray() })
+			{
+				for (int i = 0; i + 1 < list.Count; i += 2)
+				{
+					int id = (int)list[i];
+					pairs.RemoveAll(p => p.Key == id);
+					pairs.Add(new KeyValuePair<int, JToken>(id, list[i + 1]));
+				}
+			}
+			return new JArray(pairs.SelectMany(p => new[] { (JToken)p.Key, p.Value }));
+		}
+
+		private static void SetBalance(JObject data, string code, int value)
+		{
+			JArray balance = (JArray)Inventory(data)["balance"];
+			JToken entry = balance.FirstOrDefault(b => (string)b["code"] == code);
+			if (entry == null)
+			{
+				balance.Add(new JObject { ["code"] = code, ["value"] = value });
+			}
+			else
+			{
+				entry["value"] = value;
+			}
+		}
+
+		/// <summary>
+		/// An episode keeps only its furthest node and that node's state bits.
+		/// </summary>
+		private static void WriteEpisode(JObject data, int episodeId, JToken body)
+		{
+			JArray episodes = (JArray)data["episodes"] ?? new JArray();
+			data["episodes"] = episodes;
+			JToken episode = episodes.FirstOrDefault(e => (int)e["id"] == episodeId);
+			if (episode == null)
+			{
+				episodes.Add(new JObject { ["id"] = episodeId, ["node"] = body["node"], ["state"] = body["state"] });
+			}
+			else if ((int)body["node"] >= (int)(episode["node"] ?? -1))
+			{
+				episode["node"] = body["node"];
+				episode["state"] = body["state"];
+			}
+		}
+
+		private static void WriteMessages(JObject data, JToken body)
+		{
+			JObject messages = (JObject)data["messages"] ?? new JObject();
+			data["messages"] = messages;
+			string thread = (string)body["thread_id"];
+			JArray kept = (JArray)messages[thread] ?? new JArray();
+			foreach (JToken message in (JArray)body["messages"] ?? new JArray())
+			{
+				if (!kept.Any(k => (long)k == (long)message))
+				{
+					kept.Add(message);
+				}
+			}
+			messages[thread] = kept;
+		}
+
+		/// <summary>
+		/// The mobile services take their action and token in the query; the receipt service takes
+		/// a form and answers with a transaction id.
+		/// </summary>
+		internal Reply HandleMobile(Request request)
+		{
+			if (request.host == "accounts.google.com")
+			{
+				string code = request.Form()["code"];
+				return string.IsNullOrEmpty(code) ? Reply.Json(new JObject { ["error"] = "invalid_grant" }, 400)
+					: Reply.Json(new JObject { ["access_token"] = "access-" + code, ["token_type"] = "Bearer" });
+			}
+			if (request.path.StartsWith("/partners/google"))
+			{
+				if (request.Form()["action"] != "transaction")
+				{
+					return Reply.Json(new JObject { ["error"] = "unknown action" }, 400);
+				}
+				Reply receipt = Reply.Json(new JObject { ["status"] = "ok" });
+				receipt.headers["Valdemex-Transaction-ID"] = Issue("transaction");
+				return receipt;
+			}
+			string action = request.query["action"];
+			if (request.path.StartsWith("/profile"))
+			{
+				string deviceUid = request.query["deviceuid"] ?? string.Empty;
+				if (action != "register" || !accounts.Any(a => a.profileId == deviceUid))
+				{
+					return Reply.Json(new JObject { ["error"] = "unknown device" }, 400);
+				}
+				string token = Issue("mobile");
+				mobileTokens[token] = deviceUid;
+				return Reply.Json(new JObject { ["device"] = new JObject { ["ubimobi_access_token"] = token, ["federated_id"] = "federated-" + deviceUid } });
+			}
+			if (!mobileTokens.ContainsKey(request.query["ubimobi_access_token"] ?? string.Empty))
+			{
+				return Refused("Invalid access token");
+			}
+			string bucket = request.query["bucket"] ?? string.Empty;
+			switch (action)
+			{
+				case "start":
+					return Reply.Json(new JObject { ["game_session_id"] = Issue("game-session"), ["cluster"] = request.host });
+				case "bucket_create":
+					if (!buckets.ContainsKey(bucket))
+					{
+						buckets[bucket] = new JArray();
+					}
+					return Reply.Json(new JObject { ["bucket"] = bucket });
+				case "set":
+					if (!buckets.ContainsKey(bucket))
+					{
+						return Reply.Json(new JObject { ["error"] = "unknown bucket" }, 400);
+					}
+					buckets[bucket].Add(request.query["data"]);
+					return Reply.Json(new JObject());
+				case "get":
+					if (!buckets.ContainsKey(bucket))
+					{
+						return Reply.Json(new JObject { ["error"] = "unknown bucket" }, 400);
+					}
+					int start = int.Parse(request.query["start"] ?? "0");
+					int end = int.Parse(request.query["end"] ?? buckets[bucket].Count.ToString());
+					return Reply.Json(new JArray(buckets[bucket].Skip(start).Take(Math.Max(0, end - start))));
+			}
+			return Reply.Json(new JObject { ["error"] = "unknown action" }, 400);
+		}
+	}
+}

@@ -7,7 +7,7 @@ namespace PrivoTro.DragonFire
 	/// The game's analytics events. Each is handed to the DNA manager, which sends them to the
 	/// profile's event service; the user attributes are kept here and added to events on request.
 	/// </summary>
-	public class EventTrackingManager : OnDemandSingletonMonoBehaviour<EventTrackingManager>
+	public partial class EventTrackingManager : OnDemandSingletonMonoBehaviour<EventTrackingManager>
 	{
 		public enum CoinsSpentTarget
 		{
@@ -286,11 +286,6 @@ namespace PrivoTro.DragonFire
 		public void LogCustomerSupportEvent()
 		{
 			Log("game.customerSupport");
-		}
-
-		public void LogIAPPurchaseEvent(StoreProduct product, OnePF.Purchase purchase)
-		{
-			Log("player.iap.purchase", "productId", product.trackingId.ToString(), "sku", purchase.Sku);
 		}
 
 		public void LogInAppPurchaseAbandon()

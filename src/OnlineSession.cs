@@ -4,9 +4,9 @@ namespace PrivoTro.DragonFire
 {
 	/// <summary>
 	/// The player's online session. Once the asset bundles are ready it logs in (broadcasting
-	/// "OnlineLoginCompleted" or "OnlineLoginFailed"), then, once the configs are loaded, starts the
-	/// game session that brings the player's data. A lost connection is retried until the server
-	/// answers again.
+	/// "OnlineLoginFailed" or "OnlineLoginCompleted"), then, once the configs are loaded, starts the
+	/// game session that brings the player's data. A refused login is tried again once another
+	/// login is stored; a lost connection is retried until the server answers again.
 	/// </summary>
 	public class OnlineSession
 	{
@@ -26,6 +26,11 @@ namespace PrivoTro.DragonFire
 		public VallaraLogin vallaraLogin = new VallaraLogin();
 
 		State state = State.Idle;
+		bool startedOnce;
+		/// <summary>
+		/// The stored login that was refused, kept until another one is stored.
+		/// </summary>
+		string refusedLogin;
 		bool analyticsStarted;
 		bool reconnectRequestPending;
 		float nextReconnectTime;
@@ -61,6 +66,8 @@ namespace PrivoTro.DragonFire
 			{
 				return;
 			}
+			startedOnce = true;
+			refusedLogin = null;
 			if (!VallaraLogin.HasLogin())
 			{
 				state = State.WaitingForLogin;
@@ -104,9 +111,15 @@ namespace PrivoTro.DragonFire
 			OnlineConfiguration.localFacebookProfile.profileType = OnlineProfile.Type.Facebook;
 		}
 
+		/// <summary>
+		/// Starts when a login has been stored, when a refused one has been replaced, and for the
+		/// first time when the bundles were ready before this session existed.
+		/// </summary>
 		public void Update()
 		{
-			if (state == State.WaitingForLogin && VallaraLogin.HasLogin())
+			if ((state == State.WaitingForLogin && VallaraLogin.HasLogin())
+				|| (state == State.Idle && refusedLogin != null && refusedLogin != StoredLogin())
+				|| (state == State.Idle && !startedOnce && OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.AssetBundleManager.IsRequiredBundlesLoaded()))
 			{
 				StartSession();
 			}
@@ -171,6 +184,7 @@ namespace PrivoTro.DragonFire
 			if (result != VallaraLogin.LoginResult.Successful)
 			{
 				state = State.Idle;
+				refusedLogin = StoredLogin();
 				Messenger<VallaraLogin.LoginResult>.Broadcast("OnlineLoginFailed", result);
 				return;
 			}
@@ -185,6 +199,11 @@ namespace PrivoTro.DragonFire
 			{
 				StartGameSession();
 			}
+		}
+
+		static string StoredLogin()
+		{
+			return (int)VallaraLogin.GetLoginType() + "\n" + PlayerPrefs.GetString(VallaraLogin.SettingsVallaraEmailKey) + "\n" + PlayerPrefs.GetString(VallaraLogin.SettingsVallaraPasswordKey);
 		}
 
 		/// <summary>

@@ -75,8 +75,9 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// Each part is read by the parser of its config; parts the document lacks keep what they
-		/// held. "Cards", "Colors", "Gear", "AvatarParts" and "Levels" map ids to entries.
+		/// Each part is read by the parser of its config, in the order the player and level parts
+		/// need; parts the document lacks keep what they held. "Cards", "Colors", "Gear",
+		/// "AvatarParts" and "Levels" map ids to entries.
 		/// </summary>
 		private static void ParseConfigs(Dictionary<string, fsData> configs)
 		{
@@ -84,14 +85,6 @@ namespace PrivoTro.DragonFire
 			if (configs.TryGetValue("Assets", out part))
 			{
 				OnDemandSingletonMonoBehaviour<GameManagers>.Instance.AssetConfigs.FromJSON(part);
-			}
-			if (configs.TryGetValue("Player", out part))
-			{
-				PlayerConfig.FromJSON(part);
-			}
-			if (configs.TryGetValue("Metagame", out part))
-			{
-				ClientMetaGame.FromJSON(part);
 			}
 			if (configs.TryGetValue("Cards", out part))
 			{
@@ -113,6 +106,14 @@ namespace PrivoTro.DragonFire
 			if (configs.TryGetValue("AvatarParts", out part))
 			{
 				AvatarPieceConfig.FromJSON(part);
+			}
+			if (configs.TryGetValue("Player", out part))
+			{
+				PlayerConfig.FromJSON(part);
+			}
+			if (configs.TryGetValue("Metagame", out part))
+			{
+				ClientMetaGame.FromJSON(part);
 			}
 			if (configs.TryGetValue("Levels", out part))
 			{

@@ -47,7 +47,7 @@ namespace PrivoTro.DragonFire
 			if (scrollTarget != null) {
 				var targetTr = scrollTarget.GetObject() != null ? scrollTarget.GetObject().GetComponent<UnityEngine.RectTransform>() : null;
 				if (targetTr != null) {
-					targetPos = ScrollRectTool.GetScrollPositionForItem(scrollRect, targetTr, scrollRect.GetComponent<UnityEngine.RectTransform>().RootCanvas());
+					targetPos = scrollRect.GetScrollPositionForItem(targetTr, scrollRect.GetComponent<UnityEngine.RectTransform>().RootCanvas());
 				}
 			}
 

@@ -44,7 +44,7 @@ namespace PrivoTro.DragonFire
 					// card directly.
 					if (spawnWithBeam)
 					{
-						SingletonMonoBehaviour<BattleField>.Instance.handler.CreateUnit(card, GetTeamForSide(playerSide), position, false, -1, -1, 0);
+						SingletonMonoBehaviour<BattleField>.Instance.handler.CreateUnit(card, GetTeamForSide(playerSide), position);
 					}
 					else
 					{

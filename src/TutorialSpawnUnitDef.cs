@@ -78,7 +78,7 @@ namespace PrivoTro.DragonFire
         {
           if (spawnWithBeam)
           {
-            BattleField.Instance.handler.CreateUnit(card, GetTeamForSide(playerSide), position, false, -1, -1, 0);
+            BattleField.Instance.handler.CreateUnit(card, GetTeamForSide(playerSide), position);
           }
           else
           {

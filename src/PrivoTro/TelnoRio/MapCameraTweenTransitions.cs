@@ -185,7 +185,7 @@ namespace PrivoTro.TelnoRio
 				Vector3 wayP = item.second;
 				// The destination itself is never offset, so the camera ends exactly on the
 				// target.
-				if (index != points.Count-1)
+				if (item != points[points.Count-1])
 					wayP -= zoomOutV;
 				
 				path[index] = wayP;

@@ -249,6 +249,12 @@ namespace UnityEngine
 			return transform.GetComponentsInParent<T>(includeInactive);
 		}
 
+		public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			results.AddRange(GetComponentsInParent<T>(includeInactive));
+		}
+
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

@@ -33,7 +33,7 @@ namespace PrivoTro.DragonFire {
         AvatarPiece activePiece;
 
         public void Init(GearType type) {
-            pieces = new List<AvatarPiece>();
+            this.pieces = new List<AvatarPiece>();
 
             this.type = type;
             this.headerText.text = HeroEquippableItemConfigs.GetNameForType(type);

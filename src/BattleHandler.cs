@@ -138,7 +138,7 @@ namespace PrivoTro.DragonFire
         public abstract void SetReady();
         public abstract bool ReadyToSetup();
         public abstract void Setup();
-        public abstract void CreateUnit(Card card, Team team, Vector3 position, bool hero, int level, int parentId, int unitSetupBitmask);
+        public abstract void CreateUnit(Card card, Team team, Vector3 position, bool hero = false, int level = -1, int parentId = -1, int unitSetupBitmask = 0);
         public abstract void DestroyUnit(Unit unit);
         public abstract void CreateProjectile(Unit shooter, Unit target, Vector3 startPosition, Vector3 targetPosition, ProjectileConfig config, int shooterDamage, AOEAttackType AOEType, int AOEDamage, float AOERadius);
         public abstract void DestroyProjectile(Projectile projectile);

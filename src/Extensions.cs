@@ -22,6 +22,11 @@ namespace PrivoTro.DragonFire
 			return Array.Find(array, match);
 		}
 
+		public static int FindLastIndex<T>(this T[] array, Predicate<T> match)
+		{
+			return Array.FindLastIndex(array, match);
+		}
+
 		/// <summary> Copies every entry of source into target; keys already in target are overwritten.</summary>
 		public static void Merge<TKey, TValue, TSource>(this IDictionary<TKey, TValue> target, IEnumerable<KeyValuePair<TKey, TSource>> source) where TSource : TValue
 		{

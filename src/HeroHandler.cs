@@ -247,7 +247,7 @@ namespace PrivoTro.DragonFire
 						Vector3 direction = this.unit.target.unit.transform.position - this.transform.position;
 						direction.Normalize();
 
-						this.unit.target.unit.handler.HandleDamageKickback( this.unit.id, damage, direction );
+						this.unit.target.unit.handler.HandleDamageKickback( this.unit.id, damage, direction, this.unit.GetProperty<RevertablePropertyRandomFloat>( Unit.Property.KnockbackImpulse ).value.value, false );
 
 						Unit.OnUnitAttackedCallbacks( this.unit, this.unit.target.unit, damage );
 

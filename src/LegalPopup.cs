@@ -5,7 +5,7 @@ namespace PrivoTro.DragonFire
     /// <summary>
     /// Handles the legal popup where users accept EULA and TOS.
     /// </summary>
-    public class LegalPopup : global::Popup
+    public class LegalPopup : Popup
     {
         private const string PrivacyPolicyUrl = "https://legal.example/privacypolicy/";
         private const string TermsOfServiceUrl = "https://legal.example/termsofuse/";

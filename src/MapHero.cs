@@ -182,7 +182,7 @@ namespace PrivoTro.DragonFire
 
             if (walkUpdater != null)
                 StopCoroutine(walkUpdater);
-            walkUpdater = StartCoroutine(Walk(target.transform.position));
+            walkUpdater = StartCoroutine(Walk(target.transform.position, null));
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace PrivoTro.DragonFire
         {
         }
 
-        public virtual void ShowToastMessage(string message, bool longer)
+        public virtual void ShowToastMessage(string message, bool longer = false)
         { 
         }
 

@@ -14,5 +14,16 @@ namespace PrivoTro
 			this.first = first;
 			this.second = second;
 		}
+
+		public static bool operator ==(Pair<A, B> a, Pair<A, B> b)
+		{
+			return System.Collections.Generic.EqualityComparer<A>.Default.Equals(a.first, b.first)
+				&& System.Collections.Generic.EqualityComparer<B>.Default.Equals(a.second, b.second);
+		}
+
+		public static bool operator !=(Pair<A, B> a, Pair<A, B> b)
+		{
+			return !(a == b);
+		}
 	}
 }

@@ -562,7 +562,7 @@ public class Player : MonoBehaviour
 	private void SpawnUnit( Card card, Vector3 position, bool grounded) {
 		if(grounded) {
 			// The caller's y is replaced by a height that avoids overlapping existing units.
-			position.y = PowerSystem.SpawnEffect.GetNonOverlappingSpawnHeight(position);
+			position.y = PowerSystem.SpawnEffect.GetNonOverlappingSpawnHeight(position, card.isFlying);
 		}
 
 		BattleField.Instance.handler.Logic.AddUnit( card, position, Team, false, -1, -2);

@@ -69,7 +69,7 @@ namespace PrivoTro.DragonFire
 
 					// A missing caster id falls back to -1. Without a found caster, validity comes
 					// from the simulated selection, if there is one.
-					var casterId = kv.Value.namedValues.GetNamedValueValue<int>(NamedValues.CasterId, -1);
+					var casterId = NamedValues.GetNamedValueValue<int>(kv.Value.namedValues, NamedValues.CasterId, -1);
 					var caster = BattleField.Instance.handler.Logic.GetCharacter(casterId);
 					if (caster != null) {
 						txt += " , Is valid: " + kv.Value.power.Valid(caster, null);

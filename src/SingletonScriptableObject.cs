@@ -25,5 +25,13 @@ namespace PrivoTro.DragonFire
 				return instance;
 			}
 		}
+
+		/// <summary>
+		/// Does nothing itself: reaching it through Instance loads the asset, so callers use it to load
+		/// the singleton at a chosen time instead of on first use.
+		/// </summary>
+		public void Init()
+		{
+		}
 	}
 }

@@ -48,7 +48,7 @@ namespace PrivoTro.DragonFire
             return ThemeUtil.GetSpriteAsset(GetStickerCardImageName(starLevel, themeIndex, lowRes));
         }
 
-        public static string GetStickerCardImageName(int starLevel, int themeIndex, bool lowRes)
+        public static string GetStickerCardImageName(int starLevel, int themeIndex, bool lowRes = false)
         {
             // Low-res sprites use the same name with a "LowRes" suffix.
             string res = lowRes ? "LowRes" : string.Empty;

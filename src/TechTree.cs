@@ -224,7 +224,7 @@ namespace PrivoTro.DragonFire
 			UpdateAvailableSlotMap();
 		}
 		
-		public void SetBits(int starLevel, long techTreeBits)
+		public void SetBits(int starLevel, long techTreeBits = 0L)
 		{
 			// FillStarLevel stickers every earlier level and re-applies the card, and only then is
 			// the new level set. Stats for stickers set below are not applied until Apply is

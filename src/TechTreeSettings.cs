@@ -39,7 +39,7 @@ namespace PrivoTro.DragonFire
             return null;
         }
 
-        public int StickerExperience(int rarity, int starLevel, int tier)
+        public int StickerExperience(int rarity, int starLevel, int tier = 0)
         {
             try
             {

@@ -20,7 +20,7 @@ namespace PrivoTro.DragonFire
 			this.unit = unit;
 		}
 
-		public void Update(Unit.State state, bool fromUpdate) {
+		public void Update(Unit.State state, bool fromUpdate = true) {
 			stateHistory[nextStateIndex] = state;
 			stateHistoryIsUpdate[nextStateIndex] = fromUpdate;
 			nextStateIndex = (nextStateIndex + 1) % stateHistorySize;

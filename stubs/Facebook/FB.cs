@@ -25,6 +25,7 @@ namespace Facebook.Unity
 
 	public interface IGraphResult : IResult
 	{
+		UnityEngine.Texture2D Texture { get; }
 	}
 
 	public interface IShareResult : IResult
@@ -78,6 +79,7 @@ namespace Facebook.Unity
 			public string Error { get { return "No network connection"; } }
 			public bool Cancelled { get { return false; } }
 			public string RawResult { get { return "{\"error\":\"" + Error + "\"}"; } }
+			public UnityEngine.Texture2D Texture { get { return null; } }
 
 			public override string ToString()
 			{
@@ -131,6 +133,11 @@ namespace Facebook.Unity
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		{
+			callback?.Invoke(new FailedResult());
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, UnityEngine.WWWForm formData)
 		{
 			callback?.Invoke(new FailedResult());
 		}

@@ -78,6 +78,18 @@ namespace UnityEngine
 			return Contains((Vector2)point);
 		}
 
+		/// With allowInverse, a negative width or height still holds the points between its two edges.
+		public bool Contains(Vector3 point, bool allowInverse)
+		{
+			if (!allowInverse)
+			{
+				return Contains(point);
+			}
+			bool inX = m_Width < 0f ? point.x <= xMin && point.x > xMax : point.x >= xMin && point.x < xMax;
+			bool inY = m_Height < 0f ? point.y <= yMin && point.y > yMax : point.y >= yMin && point.y < yMax;
+			return inX && inY;
+		}
+
 		public bool Overlaps(Rect other)
 		{
 			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;

@@ -86,6 +86,7 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireMesh(Mesh mesh, int submeshIndex, Vector3 position, Quaternion rotation) { }
 	}
 }

@@ -26,6 +26,7 @@ namespace UnityEngine.SocialPlatforms
 		Texture2D image { get; }
 		bool hidden { get; }
 		int points { get; }
+		Texture2D image { get; }
 	}
 
 	public interface IAchievement
@@ -90,5 +91,17 @@ namespace UnityEngine
 		}
 
 		public static ILocalUser localUser { get; } = new LocalUser();
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+			{
+				Pump.Later(() => callback(false));
+			}
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
 	}
 }

@@ -142,7 +142,7 @@ namespace PrivoTro.DragonFire
 
         public static int StickerWidth(CardConfig cardConfig, int level)
         {
-            if(cardConfig.Type == GenericCardType.Hero)
+            if(cardConfig.Type == CardType.Character)
                 return StickerWidth(level);
             return 0;
         }

@@ -82,6 +82,12 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(-1f, height); }
 	}
 
+	public class GUILayoutUtility
+	{
+		/// Nothing is laid out, so the last control's rect is empty.
+		public static Rect GetLastRect() { return new Rect(0f, 0f, 0f, 0f); }
+	}
+
 	public class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;

@@ -355,7 +355,7 @@ namespace PrivoTro.DragonFire
 				yield return StartCoroutine(cardUI.LevelUp(cardStats.stats));
 			}
 
-			cardPopupAnimationInstance.AnimateBack(TimeInterpolation(.8f));
+			cardPopupAnimationInstance.AnimateBack(UIAnimation.TimeInterpolation(.8f));
 
 			yield return StartCoroutine(cardStats.UpdateStats());
 
@@ -384,7 +384,7 @@ namespace PrivoTro.DragonFire
 			if (levelUpCoroutine != null)
 				StopCoroutine(levelUpCoroutine);
 
-			cardPopupAnimationInstance.AnimateBack(TimeInterpolation(.1f));
+			cardPopupAnimationInstance.AnimateBack(UIAnimation.TimeInterpolation(.1f));
 			cardPopupAnimationInstance.cardPopupParticles.Hide(0);
 
 			// only called, cannot be in levelup
@@ -427,7 +427,7 @@ namespace PrivoTro.DragonFire
 			// The container rect is rotated so the card fills it sideways.
 			Rect worldTargetPos = (verticalCardContainer.transform as RectTransform).InScreenSpaceRect().Rotate();
 
-			cardPopupAnimationInstance.AnimateTo(worldTargetPos, rotation, TimeInterpolation(0.2f), false);
+			cardPopupAnimationInstance.AnimateTo(worldTargetPos, rotation, UIAnimation.TimeInterpolation(0.2f), false);
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using FullSerializer;
+using PrivoTro.DragonFire.EventSystem;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;

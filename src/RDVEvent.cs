@@ -2,6 +2,7 @@ namespace PrivoTro.DragonFire
 {
 	using System.Collections.Generic;
 	using FullSerializer;
+	using PrivoTro.DragonFire.EventSystem;
 	using UnityEngine.Networking;
 
 	public class RDVEvent : RDVService

@@ -1,0 +1,11 @@
+namespace PrivoTro.DragonFire.EventSystem
+{
+	/// <summary>
+	/// The timed events the server runs (Singleton&lt;Event&gt;.Instance): their definitions and the
+	/// player's progress in them, as the event service reports them.
+	/// </summary>
+	public class Event
+	{
+		public EventList events = new EventList();
+	}
+}

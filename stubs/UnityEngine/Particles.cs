@@ -15,6 +15,8 @@ namespace UnityEngine
 		[SerializeField] private float m_StartDelay;
 		[SerializeField] private float m_StartLifetime = 5f;
 		[SerializeField] private float m_StartRotation;
+		[SerializeField] private float m_StartSize = 1f;
+		[SerializeField] private float m_StartSpeed = 5f;
 		[SerializeField] private bool m_EmissionEnabled = true;
 		[SerializeField] private float m_ShapeRadius = 1f;
 
@@ -46,6 +48,8 @@ namespace UnityEngine
 		public float startDelay { get { return m_StartDelay; } set { m_StartDelay = value; } }
 		public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
 		public float startRotation { get { return m_StartRotation; } set { m_StartRotation = value; } }
+		public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
+		public float startSpeed { get { return m_StartSpeed; } set { m_StartSpeed = value; } }
 
 		public bool isPlaying { get { Sync(); return playing && !paused; } }
 

@@ -1,5 +1,4 @@
 using FullSerializer;
-using PrivoTro.DragonFire.EventSystem;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -2,7 +2,6 @@ namespace PrivoTro.DragonFire
 {
 	using System.Collections.Generic;
 	using FullSerializer;
-	using PrivoTro.DragonFire.EventSystem;
 	using UnityEngine.Networking;
 
 	public class RDVEvent : RDVService

@@ -1,4 +1,4 @@
-namespace PrivoTro.DragonFire.EventSystem
+namespace PrivoTro.DragonFire
 {
 	/// <summary>
 	/// One event: when it runs, its tickets, the player's progress and the instant reward the last

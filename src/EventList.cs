@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace PrivoTro.DragonFire.EventSystem
+namespace PrivoTro.DragonFire
 {
 	/// <summary>
 	/// The known events, by event id.

@@ -1,4 +1,4 @@
-namespace PrivoTro.DragonFire.EventSystem
+namespace PrivoTro.DragonFire
 {
 	/// <summary>
 	/// The timed events the server runs (Singleton&lt;Event&gt;.Instance): their definitions and the

@@ -45,7 +45,7 @@ namespace PrivoTro.DragonFire
             if (GetRemainingOfferTime(type) <= 0 && 
                 Store.Instance.catalog.GetCategory(category).IsReady()) 
             {
-				if (Ubiservices.CheckUbiservicesConnection(true) == UbiservicesError.ErrorNone)
+				if (Ubiservices.CheckUbiservicesConnection(true) == OnlineError.ErrorNone)
 				{
 	                Store.Instance.catalog.LoadCategory(category);
 				}

@@ -65,7 +65,7 @@ namespace PrivoTro.DragonFire
 			iap.OnStoredInitedIAB(true);
 		}
 
-		private void OnQueryInventorySucceeded(Inventory inventory)
+		private void OnQueryInventorySucceeded(OnePF.Inventory inventory)
 		{
 			foreach (SkuDetails details in inventory.GetAllAvailableSkus())
 			{

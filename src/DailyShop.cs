@@ -112,7 +112,7 @@ namespace PrivoTro.DragonFire
             if (dailyShopLoadObject == null)
             {
                 dailyShopLoadObject = new DailyShopLoadJob(this, true);
-                JobManager.Instance.QueueJob((Job)dailyShopLoadObject);
+                JobManager.Instance.QueueJob(dailyShopLoadObject);
             }
         }
 

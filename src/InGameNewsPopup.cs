@@ -6,7 +6,7 @@ namespace PrivoTro.DragonFire
     /// <summary>
     /// Handles the IngameNews popup.
     /// </summary>
-    public class InGameNewsPopup : global::Popup
+    public class InGameNewsPopup : Popup
     {
         //! Reference to the IngameNews prefab that is shown.
         public InGameNews inGameNews;

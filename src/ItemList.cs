@@ -355,7 +355,7 @@ namespace PrivoTro.DragonFire
 
                     if (item.id.IsSticker())
                     {
-                        var stickerImage = StickerUtils.GetStickerCardImageName(item.id.StickerLevel(), item.id.StickerTheme());
+                        var stickerImage = StickerUtils.GetStickerCardImageName(item.id.StickerLevel(), item.id.StickerTheme(), true);
                         names.Add(stickerImage);
                     }
                     else if (item.id.IsColor())

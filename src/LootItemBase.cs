@@ -207,7 +207,7 @@ namespace PrivoTro.DragonFire
             int a = 0;
             // Only ItemPile rewards carry an amount. The coin and hard-currency names use it
             // together with the tier.
-            if (item is ItemPile) a = (item as ItemPile).amount;
+            if (item is ItemPile) a = ((ItemPile)item).amount;
             switch (rewardData.loot.type)
             {
                 case ItemType.Color:

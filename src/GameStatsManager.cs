@@ -194,7 +194,7 @@ namespace PrivoTro.DragonFire
 			this.GameStats.ReportProgress("com.valdemex.privotro.southpark.all_star6", 1.0);
 		}
 
-		private void OnItemPurchasedFromStore(StoreConstants.Category storeCategory, ItemPile pile = null)
+		private void OnItemPurchasedFromStore(StoreConstants.Category storeCategory, ItemPile pile = default(ItemPile))
 		{
 			// The purchase amount is made positive before reporting, so a pile stored with a
 			// negative amount still counts as progress. The pile must be non-null despite the

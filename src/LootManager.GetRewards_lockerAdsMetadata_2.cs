@@ -47,6 +47,8 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 		// We can move this data to level meta data if we change it so it can be different for each level.
 		numFreeLockersToOpen = activeLevelMetadata.rewardIndices.Count;
 		lockerAdsMetadata = ClientMetaGame.MetaPlayer.rewardedAdsData.lockerAdsData;
+		// Extra lockers are priced by the store's locker offer, one price step per locker bought.
+		priceNextLocker = Store.Instance.products.GetProductByName("LockerUnlock");
 		openedLockers = 0;
 		purchasedLockers = 0;
 	}

@@ -30,7 +30,7 @@ namespace PrivoTro.DragonFire
 			{
 				return false;
 			}
-			MenuState state = MenuManager.instance.GetTopmostState();
+			MenuState state = MenuManager.instance != null ? MenuManager.instance.GetTopmostState() : null;
 			if (state == null)
 			{
 				return false;

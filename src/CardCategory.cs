@@ -1,13 +1,13 @@
 namespace PrivoTro.DragonFire
 {
 	/// <summary>
-	/// Card rarity, in the order of CardConfig.rarityLevel.
+	/// Card rarity by CardConfig.rarityLevel: 0 common, 1 rare, 2 epic, 3 legendary.
 	/// </summary>
 	public enum CardCategory
 	{
-		COMMON = 0,
-		RARE = 1,
-		EPIC = 2,
-		LEGENDARY = 3,
+		COMMON,
+		RARE,
+		EPIC,
+		LEGENDARY
 	}
 }

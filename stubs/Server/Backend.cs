@@ -1,4 +1,4 @@
-// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level; store, daily shop, card pack and loot through StoreServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,12 +34,14 @@ namespace DragonFireServer
 		private readonly Dictionary<string, JArray> buckets = new Dictionary<string, JArray>();
 		private readonly Dictionary<string, long> devices = new Dictionary<string, long>();
 		private readonly List<JObject> events = new List<JObject>();
+		private readonly StoreServices store;
 		private int issued;
 
 		internal Backend(string dataFolder)
 		{
 			settings = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "settings.json")));
 			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
+			store = new StoreServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -227,6 +229,12 @@ namespace DragonFireServer
 			}
 			JObject data = PlayerData(profileId);
 			JToken body = request.Json();
+			if (StoreServices.Handles(service))
+			{
+				int error;
+				JToken answer = store.Handle(data, service, route, request.method, body, out error);
+				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
+			}
 			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))
 			{
 				case "session/start":
@@ -317,6 +325,7 @@ namespace DragonFireServer
 				["player_id"] = account.playerId,
 				["random"] = (Math.Abs(profileId.GetHashCode() % 1000)) / 1000.0,
 				["configuration"] = new JObject { ["values"] = settings["configuration"] },
+				["store"] = store.SessionStore(data),
 				["player_data"] = data.DeepClone()
 			});
 		}

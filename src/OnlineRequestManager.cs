@@ -41,12 +41,12 @@ namespace PrivoTro.DragonFire
       resendQueue.Clear();
     }
 
-    public void RunWebRequest(UnityWebRequest request, Online.OnWebRequestResponse callback, object data)
+    public void RunWebRequest(UnityWebRequest request, Online.OnWebRequestResponse callback, object data = null)
     {
       OnDemandSingletonMonoBehaviour<Online>.Instance.StartCoroutine(OnDemandSingletonMonoBehaviour<Online>.Instance.RunWebRequestInternal(request, callback, data));
     }
 
-    public OnlineError RunWebRequestRDV(UnityWebRequest request, Online.OnWebRequestResponse callback, object data, bool retry = false)
+    public OnlineError RunWebRequestRDV(UnityWebRequest request, Online.OnWebRequestResponse callback, object data = null, bool retry = false)
     {
       if (retry)
       {
@@ -62,7 +62,7 @@ namespace PrivoTro.DragonFire
       return RunWebRequestRDVInternal(request, callback, data);
     }
 
-    public void RunServiceRequestRDV(UnityWebRequest request, Online.OnWebRequestResponse callback, object data, bool retry = false)
+    public void RunServiceRequestRDV(UnityWebRequest request, Online.OnWebRequestResponse callback, object data = null, bool retry = false)
     {
 
       if ((RunWebRequestRDV(request, callback, data, retry)) != OnlineError.ErrorNone)
@@ -74,7 +74,7 @@ namespace PrivoTro.DragonFire
       }
     }
 
-      OnlineError RunWebRequestRDVInternal(UnityWebRequest request, Online.OnWebRequestResponse callback, object data)
+      OnlineError RunWebRequestRDVInternal(UnityWebRequest request, Online.OnWebRequestResponse callback, object data = null)
     {
       OnlineError error = Ubiservices.CheckUbiservicesConnection(true);
       if (error == OnlineError.ErrorNone)

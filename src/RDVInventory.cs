@@ -16,7 +16,7 @@ namespace PrivoTro.DragonFire
 			string endpoint = GetServiceURL() + "/inventory";
 			// The true argument is passed to CreateVallaraGETRequest on every call in these services.
 			UnityWebRequest request = OnlineRequestManager.CreateVallaraGETRequest(endpoint, true);
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(request, OnInventoryReceived, callback,silent:false);
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(request, OnInventoryReceived, callback,retry:false);
 		}
 		/// <summary>
 		/// requestData is the caller's OnInventoryReceivedDelegate or null, so the callback is
@@ -36,7 +36,7 @@ namespace PrivoTro.DragonFire
 		{
 			string endpoint = GetServiceURL() + "/items/" + itemId;
 			UnityWebRequest request = OnlineRequestManager.CreateVallaraGETRequest(endpoint, true);
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(request, OnItemReceived, callback, silent:false);
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV(request, OnItemReceived, callback, retry:false);
 		}
 		public void OnItemReceived(UnityWebRequest request, object requestData)
 		{

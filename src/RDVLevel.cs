@@ -23,7 +23,7 @@ namespace PrivoTro.DragonFire
 			RDVLevelStatusRequest myRequest = new RDVLevelStatusRequest();
 			myRequest.callback = callback;
 			myRequest.levelId = levelId;
-			OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, OnLevelStatusReceived, myRequest, silent:false);
+			OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, OnLevelStatusReceived, myRequest, retry:false);
 		}
 
 		/// <summary>

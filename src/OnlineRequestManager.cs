@@ -74,7 +74,7 @@ namespace PrivoTro.DragonFire
       }
     }
 
-      OnlineError RunWebRequestRDVInternal(UnityWebRequest request, Online.OnWebRequestResponse callback, object data = null)
+      OnlineError RunWebRequestRDVInternal(UnityWebRequest request, Online.OnWebRequestResponse callback, object data)
     {
       OnlineError error = Ubiservices.CheckUbiservicesConnection(true);
       if (error == OnlineError.ErrorNone)

@@ -43,13 +43,13 @@ namespace PrivoTro.DragonFire
       OnDemandSingletonMonoBehaviour<Online>.Instance.vallaraMobileProfileClient.RequestAuthentication((RDVService.Error err) => {
 
         // success
-        if (err == RDVService.Error.None)
+        if (err == RDVService.Error.NoError)
         {
           // The session starts only after authentication succeeds; a failure at either step sets
           // the state back to Uninited, so the next Init tries again.
           OnDemandSingletonMonoBehaviour<Online>.Instance.vallaraMobileSessionClient.RequestStartSession((RDVService.Error error) => {
 
-            if (error == RDVService.Error.None)
+            if (error == RDVService.Error.NoError)
             {
               state = State.Inited;
               accessTokenTimeStamp = TimeUtil.GetEpochTimeStamp();

@@ -95,7 +95,7 @@ namespace PrivoTro.DragonFire
 			return rewardList.Count;
 		}
 
-		public int ParseLootReward(Dictionary<string, fsData> dict, int levelId, bool reset)
+		public int ParseLootReward(Dictionary<string, fsData> dict, int levelId, bool reset = false)
 		{
 			LevelMetaData levelData = ClientMetaGame.MetaPlayer.GetLevelData(levelId);
 			if (reset)

@@ -49,7 +49,7 @@ namespace PrivoTro.DragonFire
 
 		private void OnPlayerStatus( UnityWebRequest request, object requestData )
 		{
-			ParseResponse( request, requestData, ParsePlayerData, (CallBackDelegate)requestData );
+			ParseResponse( request, requestData, dict => ParsePlayerData( dict ), (CallBackDelegate)requestData );
 		}
 		#endregion
 

@@ -98,7 +98,7 @@ namespace PrivoTro.DragonFire
 				battleResultState.Pop();
 			}
 
-			if (Level.IncrementLevelDefeatedCount(battleData))
+			if (ScrollGameState.IncrementLevelDefeatedCount(battleData))
 			{
 				OnDemandSingletonMonoBehaviour<Online>.Instance.progressManager.SetSyncEpisode();
 			}

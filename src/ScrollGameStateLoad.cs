@@ -22,7 +22,7 @@ namespace PrivoTro.DragonFire
 		public override void StateEnd()
 		{
 			base.StateEnd();
-			if (Level.IncrementLevelStartedCount())
+			if (ScrollGameState.IncrementLevelStartedCount())
 			{
 				OnDemandSingletonMonoBehaviour<Online>.Instance.progressManager.SetSyncEpisode();
 			}

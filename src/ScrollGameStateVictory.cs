@@ -109,7 +109,7 @@ namespace PrivoTro.DragonFire
 					var epData = ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[id];
 					epData.nodeData[epId].completed = true;
 					
-					Level.IncrementWinCount(battleData);
+					ScrollGameState.IncrementWinCount(battleData);
 					
 					OnDemandSingletonMonoBehaviour<Online>.Instance.progressManager.SetSyncEpisode();
 				}

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PrivoTro.DragonFire.Assets.Scripts.Game.Metagame;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire
@@ -132,7 +131,7 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            scroller.CenterToItem(foundRow.itemsRoot.gameObject, animated: true);
+            scroller.CenterToItem(foundRow.itemsRoot.gameObject, smooth: true);
         }
 
         private void CheckLoadStatus()

@@ -1,9 +1,8 @@
 using UnityEngine;
 using PrivoTro.DragonFire;
 using System;
-using DragonHunters.Map;
 using PrivoTro.DragonFire.SinglePlayerEpisodes;
-using Rewards;
+using PrivoTro.TelnoRio;
 
 namespace PrivoTro.DragonFire
 {
@@ -287,7 +286,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								Messenger<int>.Broadcast("MapThemeReveal", nextEpisodeNum);
 								currentEpisodeIndex = nextEpisodeNum;
 							}
-							else if (nextNode.isCurrentLevel || nextNode.levelState == LevelSlot.State.Hidden) 
+							else if (nextNode.isCurrentLevel || nextNode.levelState == LevelSlot.LevelState.Locked) 
 							{
 								// Means the next episode should be opened with the animation. 
 								Messenger<int>.Broadcast("MapEpisodeReveal", nextEpisodeNum);
@@ -527,7 +526,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 
 	public void OnLevelSlotClicked (LevelSlot obj)
 	{
-		if (obj.levelState != LevelSlot.State.Hidden)
+		if (obj.levelState != LevelSlot.LevelState.Locked)
 		{
 			DragonFireSound.PlaySoundEvent(obj, "Play_VILLAGE_SELECT_LEVEL");
 			

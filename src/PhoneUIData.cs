@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Constants;
 using UnityEngine;
 
 namespace PrivoTro.DragonFire
@@ -247,7 +246,7 @@ namespace PrivoTro.DragonFire
 
 		public void AddBattleResult ( GameMode mode, OnlineBattleData.BattleResult result )
 		{
-			if (result == OnlineBattleData.BattleResult.Lose)
+			if (result == OnlineBattleData.BattleResult.Loss)
 			{
 				if ( mode == GameMode.MultiPlayer)
 				{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FullSerializer;
 using UnityEngine;
 using UnityEngine.Networking;
-using Utils;
 
 namespace PrivoTro.DragonFire
 {
@@ -50,7 +49,7 @@ namespace PrivoTro.DragonFire
 				RDVLootClaimRequest myRequest = (RDVLootClaimRequest)requestData;
 
 				int rewardId = 0;
-				if (error == Error.None)
+				if (error == Error.NoError)
 				{
 					var dict = ParseAsDictionary(request.downloadHandler.text);
 					rewardId = ParseExtraRewards(dict, myRequest.levelId);

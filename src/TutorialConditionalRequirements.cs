@@ -1,4 +1,3 @@
-using DragonFire;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -223,7 +222,7 @@ namespace PrivoTro.DragonFire {
       if (battleLogic == null)
         return false;
 
-      var player = battleLogic.GetPlayerForTeam(opponent ? Team.Enemy : Team.Friendly);
+      var player = battleLogic.GetPlayerForTeam(opponent ? Team.PlayerB : Team.PlayerA);
       if (player == null)
         return false;
 

@@ -1,5 +1,5 @@
+using System.Linq;
 using PrivoTro.DragonFire;
-using PrivoTro.DragonFire.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

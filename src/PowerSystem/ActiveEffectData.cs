@@ -1,4 +1,3 @@
-using Event = PrivoTro.DragonFire.EventSystem.Event;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -138,9 +138,24 @@ namespace PrivoTro.DragonFire
         }
 
         /// <summary>
-        /// A battle that cannot be set up returns the player to the map.
+        /// A battle that cannot be set up tells the player so; closing the message leaves the
+        /// battle.
         /// </summary>
         protected virtual void HandleBattleStartError()
+        {
+            var config = new ErrorScenePopup.ErrorConfig
+            {
+                type = ErrorScenePopup.ErrorPopupType.ConnectionError,
+                closeButton = false,
+                title = LocalizationManager.Instance.GetText("DF_BASE_ERROR_ATTENTION_TITLE"),
+                description = LocalizationManager.Instance.GetText("DF_BASE_ERROR_UNABLE_TO_CONNECT"),
+                OKButtonName = LocalizationManager.Instance.GetText("DF_BASE_ERROR_OK"),
+                OKButtonClickAction = CloseErrorMessage
+            };
+            UIUtils.ShowErrorPopup(config);
+        }
+
+        protected virtual void CloseErrorMessage(ErrorScenePopup popup)
         {
             LevelLoader.LoadScene("MapScene");
         }

@@ -91,6 +91,11 @@ namespace PrivoTro.DragonFire.PowerSystem
             }
         }
 
+        protected void UpdateConstants(Expression expression, Dictionary<string, object> namedValues)
+        {
+            PowerTools.UpdateConstants(expression, namedValues);
+        }
+
         public EndTrigger[] GetEndTriggersOfType(EndTriggerType type)
         {
             return endTriggers.FindAll(trigger => trigger.type == type).ToArray();

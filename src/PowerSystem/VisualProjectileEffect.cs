@@ -37,7 +37,7 @@ namespace PrivoTro.DragonFire.PowerSystem
                 // A null target with AOEAttackType.No makes this a position-only shot from the
                 // caster's projectile start point.
                 logic.AddProjectile(sourceUnit, (Unit)null, sourceUnit.GetProjectileStartWorldPosition(),
-                    position, projectileConfig, 0, AOEAttackType.No);
+                    position, projectileConfig, 0, AOEAttackType.No, 0, 0f);
             }
         }
 
@@ -56,7 +56,7 @@ namespace PrivoTro.DragonFire.PowerSystem
             if (sourceUnit != null)
             {
                 logic.AddProjectile(sourceUnit, targetUnit, sourceUnit.GetProjectileStartWorldPosition(),
-                    targetUnit.position, projectileConfig, 0, AOEAttackType.No);
+                    targetUnit.position, projectileConfig, 0, AOEAttackType.No, 0, 0f);
             }
         }
 

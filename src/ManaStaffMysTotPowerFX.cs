@@ -2,25 +2,18 @@ using UnityEngine;
 
 namespace PrivoTro.DragonFire
 {
-	/// <summary>
-	/// The mana staff's effect: a lightning beam from where the power starts to the mana battery
-	/// of the battle view, or to the effect itself when there is no battery.
-	/// </summary>
-	public class ManaStaffMysTotPowerFX : MonoBehaviour
-	{
-		public void MoveLightningBeamToBattery(Vector3 startPosition)
-		{
-			LightningVFX lightning = GetComponentInChildren<LightningVFX>();
-			if (lightning == null)
-			{
-				return;
-			}
+    /// <summary>
+    /// The mana staff's lightning. Its battery sits on a bone behind the hero's portrait, so the
+    /// lightning beam is moved there by hand once the effect is spawned.
+    /// </summary>
+    public class ManaStaffMysTotPowerFX : MonoBehaviour
+    {
+        public Transform lightningBeam;
 
-			ManaBarHandler manaBar = FindObjectOfType<ManaBarHandler>();
-			Vector3 battery = manaBar != null && manaBar.manaBattery != null ? manaBar.manaBattery.transform.position : transform.position;
-
-			lightning.transform.position = startPosition;
-			lightning.DoDrawAttackVisual(battery);
-		}
-	}
+        public void MoveLightningBeamToBattery(Vector3 batteryPosition)
+        {
+            Transform beam = lightningBeam != null ? lightningBeam : transform;
+            beam.position = batteryPosition;
+        }
+    }
 }

@@ -2,24 +2,34 @@ using UnityEngine;
 
 namespace PrivoTro.DragonFire
 {
-	/// <summary>
-	/// The hero's summon beam: its particles are sent from the hero toward where the summoned unit
-	/// lands, so the object is turned toward that point and its emitters restarted.
-	/// </summary>
-	public class ParticleBeamVFX : MonoBehaviour
-	{
-		public void DoSummonBeamVisual(Vector3 targetPosition)
-		{
-			Vector3 toTarget = targetPosition - transform.position;
-			if (toTarget.sqrMagnitude > 0f)
-			{
-				transform.rotation = Quaternion.LookRotation(toTarget);
-			}
+    /// <summary>
+    /// The hero's summon beam: particles streaming from the hero's hand to where the summoned unit
+    /// appears. The emitters point along +X, so the effect is turned to the target and the
+    /// particles live just long enough to cross the distance.
+    /// </summary>
+    public class ParticleBeamVFX : MonoBehaviour
+    {
+        public Vector3 targetPos { get; private set; }
 
-			foreach (ParticleSystem particles in GetComponentsInChildren<ParticleSystem>())
-			{
-				particles.Play();
-			}
-		}
-	}
+        public void DoSummonBeamVisual(Vector3 targetPos)
+        {
+            this.targetPos = targetPos;
+
+            Vector3 delta = targetPos - transform.position;
+            if (delta.sqrMagnitude > 0f)
+            {
+                transform.rotation = Quaternion.FromToRotation(Vector3.right, delta);
+            }
+
+            float distance = delta.magnitude;
+            foreach (ParticleSystem particle in GetComponentsInChildren<ParticleSystem>())
+            {
+                if (particle.startSpeed > 0f)
+                {
+                    particle.startLifetime = distance / particle.startSpeed;
+                }
+                particle.Play(false);
+            }
+        }
+    }
 }

@@ -3,56 +3,72 @@ using UnityEngine;
 
 namespace PrivoTro.DragonFire
 {
-	/// <summary>
-	/// An effect that flies like a projectile: after a delay it travels to a unit or a point, on an
-	/// arc when it is thrown at an angle. Its trail can be switched off while it is moved by hand.
-	/// </summary>
-	public class ProjectilePowerFx : MonoBehaviour
-	{
-		public GameObject trailEffect;
+    /// <summary>
+    /// A power's visual projectile: after a delay it flies in a straight line at a set speed to a
+    /// point or to a unit, and stops there.
+    /// </summary>
+    public class ProjectilePowerFx : MonoBehaviour
+    {
+        /// <summary>
+        /// The streak behind the projectile; switched off while it is placed, so no streak is drawn
+        /// across the jump.
+        /// </summary>
+        public GameObject trailEffect;
 
-		/// <summary>
-		/// Flies to the unit in flightTime seconds, thrown at arcAngle degrees; with followTarget
-		/// the end point moves with the unit.
-		/// </summary>
-		public void CastProjectile(Unit target, float delay, float flightTime, float arcAngle, bool followTarget)
-		{
-			Vector3 end = target.visualRoot != null ? target.visualRoot.transform.position : target.position;
-			StartCoroutine(Fly(followTarget ? target : null, end, delay, flightTime, arcAngle));
-		}
+        private Coroutine flight;
 
-		/// <summary>
-		/// Flies straight to the point at speed units per second.
-		/// </summary>
-		public void CastProjectile(Vector3 target, float delay, float speed)
-		{
-			float distance = Vector3.Distance(transform.position, target);
-			StartCoroutine(Fly(null, target, delay, speed > 0f ? distance / speed : 0f, 0f));
-		}
+        /// <summary>
+        /// Aims heightFactor of the way up the target's body. With followTarget the aim follows the
+        /// unit as it moves; otherwise it is taken once, when the flight starts.
+        /// </summary>
+        public void CastProjectile(Unit target, float delay, float heightFactor, float speed, bool followTarget)
+        {
+            Vector3 aim = AimAt(target, heightFactor);
+            StartFlight(delay, speed, () => followTarget && target != null ? AimAt(target, heightFactor) : aim);
+        }
 
-		private IEnumerator Fly(Unit target, Vector3 end, float delay, float flightTime, float arcAngle)
-		{
-			if (delay > 0f)
-			{
-				yield return new WaitForSeconds(delay);
-			}
+        public void CastProjectile(Vector3 targetPosition, float delay, float speed)
+        {
+            StartFlight(delay, speed, () => targetPosition);
+        }
 
-			Vector3 start = transform.position;
-			float elapsed = 0f;
-			while (elapsed < flightTime)
-			{
-				if (target != null)
-				{
-					end = target.visualRoot != null ? target.visualRoot.transform.position : target.position;
-				}
-				float t = elapsed / flightTime;
-				// The arc peaks halfway: a throw at 45 degrees over 4 units rises 1 unit.
-				float height = Mathf.Tan(arcAngle * Mathf.Deg2Rad) * Vector3.Distance(start, end) * 0.25f;
-				transform.position = Vector3.Lerp(start, end, t) + Vector3.up * (height * 4f * t * (1f - t));
-				elapsed += Time.deltaTime;
-				yield return null;
-			}
-			transform.position = end;
-		}
-	}
+        private static Vector3 AimAt(Unit target, float heightFactor)
+        {
+            return target.transform.position + new Vector3(0f, heightFactor * target.sourceHeight, 0f);
+        }
+
+        private void StartFlight(float delay, float speed, System.Func<Vector3> aim)
+        {
+            if (flight != null)
+            {
+                StopCoroutine(flight);
+            }
+            flight = StartCoroutine(Fly(delay, speed, aim));
+        }
+
+        private IEnumerator Fly(float delay, float speed, System.Func<Vector3> aim)
+        {
+            if (delay > 0f)
+            {
+                yield return new WaitForSeconds(delay);
+            }
+
+            // Moves speed units a second until it reaches the aim; a speed of 0 or less lands at once.
+            while (true)
+            {
+                Vector3 target = aim();
+                Vector3 delta = target - transform.position;
+                float step = speed * Time.deltaTime;
+                if (speed <= 0f || delta.magnitude <= step)
+                {
+                    transform.position = target;
+                    break;
+                }
+                transform.position += delta.normalized * step;
+                yield return null;
+            }
+
+            flight = null;
+        }
+    }
 }

@@ -2,32 +2,33 @@ using UnityEngine;
 
 namespace PrivoTro.DragonFire
 {
-	/// <summary>
-	/// A beam from this object to a point: a line renderer gets both ends, any other beam is
-	/// turned toward the point and stretched along its length to reach it.
-	/// </summary>
-	public class ZapBeam : MonoBehaviour
-	{
-		public void Zap(Vector3 targetPosition)
-		{
-			LineRenderer line = GetComponent<LineRenderer>();
-			if (line != null)
-			{
-				line.useWorldSpace = true;
-				line.SetVertexCount(2);
-				line.SetPosition(0, transform.position);
-				line.SetPosition(1, targetPosition);
-				return;
-			}
+    /// <summary>
+    /// A beam shot from where the effect stands to a point: the effect turns its +X axis to the
+    /// point, and a line renderer of the beam, if it has one, is drawn between the two.
+    /// </summary>
+    public class ZapBeam : MonoBehaviour
+    {
+        public Vector3 target { get; private set; }
 
-			Vector3 toTarget = targetPosition - transform.position;
-			if (toTarget.sqrMagnitude > 0f)
-			{
-				transform.rotation = Quaternion.LookRotation(toTarget);
-				Vector3 scale = transform.localScale;
-				scale.z = toTarget.magnitude;
-				transform.localScale = scale;
-			}
-		}
-	}
+        public void Zap(Vector3 target)
+        {
+            this.target = target;
+
+            Vector3 start = transform.position;
+            Vector3 delta = target - start;
+            if (delta.sqrMagnitude > 0f)
+            {
+                transform.rotation = Quaternion.FromToRotation(Vector3.right, delta);
+            }
+
+            LineRenderer line = GetComponentInChildren<LineRenderer>();
+            if (line != null)
+            {
+                line.useWorldSpace = true;
+                line.SetVertexCount(2);
+                line.SetPosition(0, start);
+                line.SetPosition(1, target);
+            }
+        }
+    }
 }

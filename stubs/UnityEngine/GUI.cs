@@ -82,10 +82,17 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(-1f, height); }
 	}
 
+	public class GUILayoutUtility
+	{
+		/// Nothing is laid out, so the last control's rect is empty.
+		public static Rect GetLastRect() { return new Rect(0f, 0f, 0f, 0f); }
+	}
+
 	public class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireMesh(Mesh mesh, int submeshIndex, Vector3 position, Quaternion rotation) { }
 	}
 }

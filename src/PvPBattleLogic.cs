@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace PrivoTro.DragonFire {
     public class PvPBattleLogic : BattleLogic {
         /// <summary>
-        /// Maps each GameStateId to its state. Starting, Battle and Finished use PvP versions;
+        /// Maps each GameState.State to its state. Starting, Battle and Finished use PvP versions;
         /// AdvanceLevel and Paused use shared ones. Each key may be added only once.
         /// </summary>
         protected override Dictionary<int, GameState> PopulateStates() {

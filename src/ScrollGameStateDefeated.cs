@@ -97,7 +97,7 @@ namespace PrivoTro.DragonFire
 				battleResultState.Pop();
 			}
 
-			if (Level.IncrementLevelDefeatedCount(battleData))
+			if (ScrollGameState.IncrementLevelDefeatedCount(battleData))
 			{
 				OnDemandSingletonMonoBehaviour<Online>.Instance.progressManager.SetSyncEpisode();
 			}

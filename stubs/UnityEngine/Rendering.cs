@@ -111,6 +111,8 @@ namespace UnityEngine
 		public void Clear() { properties.Clear(); }
 		public void SetColor(string name, Color value) { properties[Shader.PropertyToID(name)] = value; }
 		public void SetFloat(string name, float value) { properties[Shader.PropertyToID(name)] = value; }
+		public void SetColor(int nameID, Color value) { properties[nameID] = value; }
+		public void SetFloat(int nameID, float value) { properties[nameID] = value; }
 		public void SetTexture(string name, Texture value) { properties[Shader.PropertyToID(name)] = value; }
 	}
 

@@ -9,6 +9,8 @@ namespace UnityEngine.Networking
 
 		public string text { get { return received == null ? null : Encoding.UTF8.GetString(received); } }
 
+		public byte[] data { get { return received; } }
+
 		internal virtual void Receive(WebReply response)
 		{
 			received = response.body;

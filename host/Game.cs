@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
+using DragonFireServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -17,10 +18,22 @@ namespace DragonFireHost
 
 		public static string DataFolder { get { return Path.Combine(AppContext.BaseDirectory, "data"); } }
 
+		public static LocalServer Server { get; private set; }
+
 		public static void Setup(string runFolder)
 		{
 			EngineHost.Reset();
 			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
+			if (Server != null)
+			{
+				Server.Dispose();
+			}
+			Server = LocalServer.Start(Path.Combine(DataFolder, "Server"));
+			EngineHost.hostTable.Clear();
+			foreach (string host in LocalServer.HostNames)
+			{
+				EngineHost.hostTable[host] = Server.Address;
+			}
 			Scenes.Register();
 		}
 
@@ -53,10 +66,12 @@ namespace DragonFireHost
 				string next;
 				if (lines.TryPeek(out next))
 				{
-					if (Touch.Press(next))
+					GameObject button = Touch.FindButton(next);
+					if (button != null)
 					{
 						output.WriteLine("> pressed " + next);
 						lines.TryDequeue(out next);
+						Touch.Press(button);
 						idleFrames = 0;
 						continue;
 					}

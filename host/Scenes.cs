@@ -1,18 +1,30 @@
+using System.Collections.Generic;
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace DragonFireHost
 {
 	/// <summary>
-	/// The scene builders: each creates the objects its scene holds, with the fields its
-	/// inspector sets, in the plainest form. Art is a blank placeholder.
+	/// The scene and prefab builders: each creates the objects its scene or prefab holds, with
+	/// the fields its inspector sets, in the plainest form. Art is a blank placeholder.
 	/// </summary>
 	public static partial class Scenes
 	{
 		public static void Register()
 		{
 			EngineHost.RegisterScene("SplashScene", BuildSplashScene);
+			EngineHost.RegisterScene("LoadingScene", BuildLoadingScene);
+			EngineHost.RegisterScene("LegalPopup", BuildLegalPopup);
+			EngineHost.RegisterScene("ErrorScenePopup", BuildErrorScenePopup);
+			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
+			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
+			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
+			{
+				EngineHost.RegisterAsset(sdk, () => new GameObject());
+			}
 		}
 
 		private static GameObject Canvas(string name)
@@ -32,11 +44,48 @@ namespace DragonFireHost
 			return go;
 		}
 
+		private static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
 		private static Image Picture(GameObject parent, string name)
 		{
-			Image image = Child(parent, name).AddComponent<Image>();
+			Image image = Child<Image>(parent, name);
 			image.sprite = Resources.Load<Sprite>(name);
 			return image;
+		}
+
+		private static Button Button(GameObject parent, string name, UnityAction onClick)
+		{
+			GameObject go = Child(parent, name);
+			go.AddComponent<Image>();
+			Button button = go.AddComponent<Button>();
+			button.onClick.AddListener(onClick);
+			return button;
+		}
+
+		private static DragonFireButton GameButton(GameObject parent, string name, UnityAction onClick)
+		{
+			DragonFireButton button = Child<DragonFireButton>(parent, name);
+			button.referenceTemplate = Resources.Load<GameObject>("UI/ButtonTemplate").GetComponent<DragonFireButtonTemplate>();
+			button.onClick.AddListener(onClick);
+			return button;
+		}
+
+		private static GameObject BuildButtonTemplate()
+		{
+			GameObject go = new GameObject("ButtonTemplate", typeof(RectTransform));
+			DragonFireButtonTemplate template = go.AddComponent<DragonFireButtonTemplate>();
+			template.image = go.AddComponent<Image>();
+			template.button = go.AddComponent<Button>();
+			template.text = Child<DragonFireText>(go, "Label");
+			return go;
+		}
+
+		private static void EventSystemObject()
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>();
 		}
 
 		private static void BuildSplashScene()

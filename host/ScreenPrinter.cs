@@ -39,10 +39,11 @@ namespace DragonFireHost
 				{
 					Add(now, "image   " + go.name);
 				}
-				Selectable button = go.GetComponent<Selectable>();
-				if (button != null && button.enabled && button.interactable)
+				Selectable button = (Selectable)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
+				Graphic graphic = go.GetComponent<Graphic>();
+				if (button != null && button.enabled && button.interactable && (graphic == null || graphic.enabled))
 				{
-					Add(now, "button  " + go.name);
+					Add(now, "button  " + (go.name.EndsWith("(Clone)") && go.transform.parent != null ? go.transform.parent.name : go.name));
 				}
 			}
 			shown = now;

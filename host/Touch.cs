@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace DragonFireHost
 {
@@ -10,13 +11,22 @@ namespace DragonFireHost
 	/// </summary>
 	public static class Touch
 	{
+		/// <summary>
+		/// The newest active object of that name that takes a click itself, through a parent, or
+		/// through the button a game widget builds under it.
+		/// </summary>
 		public static GameObject FindButton(string name)
 		{
 			foreach (GameObject go in Object.FindObjectsOfType<GameObject>().Reverse())
 			{
-				if (go.name == name && go.activeInHierarchy && go.GetComponentInParent<IPointerClickHandler>() != null)
+				Graphic graphic = go.GetComponent<Graphic>();
+				if (go.name == name && go.activeInHierarchy && (graphic == null || graphic.enabled))
 				{
-					return go;
+					Component handler = (go.GetComponentInParent<IPointerClickHandler>() ?? go.GetComponentInChildren<IPointerClickHandler>()) as Component;
+					if (handler != null)
+					{
+						return handler.gameObject;
+					}
 				}
 			}
 			return null;
@@ -24,7 +34,11 @@ namespace DragonFireHost
 
 		public static bool Press(string name)
 		{
-			GameObject go = FindButton(name);
+			return Press(FindButton(name));
+		}
+
+		public static bool Press(GameObject go)
+		{
 			if (go == null)
 			{
 				return false;

@@ -36,6 +36,7 @@ namespace UnityEngine
 			public string name;
 			public float length;
 			public string next;
+			public readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 		}
 
 		internal sealed class Transition
@@ -58,6 +59,12 @@ namespace UnityEngine
 		internal void AddState(string name, float length, string next = null)
 		{
 			states.Add(new State { name = name, length = length, next = next });
+		}
+
+		/// An animation event: at that time of the state, the function of that name is called on the animated object.
+		internal void AddEvent(string state, float time, string functionName)
+		{
+			states.First(s => s.name == state).events.Add(new KeyValuePair<float, string>(time, functionName));
 		}
 
 		/// from null: from any state. The condition holds when the trigger is set, the bool or int equals value, or the float exceeds it.
@@ -218,6 +225,23 @@ namespace UnityEngine
 			Advance(deltaTime);
 		}
 
+		internal static void AdvanceAll()
+		{
+			foreach (GameObject go in GameObject.liveObjects.ToArray())
+			{
+				if (go.activeInHierarchy)
+				{
+					foreach (Animator animator in go.GetComponents<Animator>())
+					{
+						if (animator.m_Controller != null && animator.enabled)
+						{
+							animator.Advance(0f);
+						}
+					}
+				}
+			}
+		}
+
 		private RuntimeAnimatorController.State CurrentState { get { return m_Controller?.states.FirstOrDefault(s => s.name == stateName); } }
 
 		private float Length
@@ -241,6 +265,7 @@ namespace UnityEngine
 		{
 			Begin();
 			float now = Time.time;
+			float before = stateTime;
 			if (isActiveAndEnabled)
 			{
 				stateTime += now - sampledAt + extra;
@@ -249,6 +274,17 @@ namespace UnityEngine
 			if (m_Controller == null)
 			{
 				return;
+			}
+			RuntimeAnimatorController.State current = CurrentState;
+			if (current != null)
+			{
+				foreach (KeyValuePair<float, string> e in current.events)
+				{
+					if (e.Key > before && e.Key <= stateTime || e.Key == 0f && before == 0f && stateTime > 0f)
+					{
+						gameObject.SendMessage(e.Value, SendMessageOptions.DontRequireReceiver);
+					}
+				}
 			}
 			for (int guard = 0; guard < 16; guard++)
 			{

@@ -405,6 +405,7 @@ namespace UnityEngine
 			RunStarts();
 			ForEachBehaviour("Update", mb => mb.started);
 			RunInvokes();
+			Animator.AdvanceAll();
 			ResumeCoroutines(Ready);
 			ForEachBehaviour("LateUpdate", mb => mb.started);
 			SceneManagement.SceneManager.ProcessPendingLoads();

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace PrivoTro.DragonFire
 {
 	/// <summary>
@@ -52,7 +54,29 @@ namespace PrivoTro.DragonFire
 		/// </summary>
 		public static bool hasReceivedMemoryWarning { get; private set; }
 
-		public AssetConfigs AssetConfigs { get; } = new AssetConfigs();
+		private AssetConfigs assetConfigs;
+
+		/// <summary>
+		/// Starts from the asset list built into the game (Resources "AssetList", the one
+		/// ConfigLoader reads without a server), so that bundles loaded before the configs, such
+		/// as the localization, can be found; loading the configs replaces it.
+		/// </summary>
+		public AssetConfigs AssetConfigs
+		{
+			get
+			{
+				if (assetConfigs == null)
+				{
+					assetConfigs = new AssetConfigs();
+					TextAsset builtIn = Resources.Load<TextAsset>("AssetList");
+					if (builtIn != null)
+					{
+						assetConfigs.FromJSON(builtIn.text);
+					}
+				}
+				return assetConfigs;
+			}
+		}
 
 		public bool ConfigsLoaded
 		{

@@ -63,7 +63,7 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception)
 		{
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, exception.StackTrace);
 		}
 
 		public static void LogException(Exception exception, Object context)

@@ -7,7 +7,7 @@ namespace PrivoTro.DragonFire
 	/// The game's analytics events. Each is handed to the DNA manager, which sends them to the
 	/// profile's event service; the user attributes are kept here and added to events on request.
 	/// </summary>
-	public partial class EventTrackingManager : OnDemandSingletonMonoBehaviour<EventTrackingManager>
+	public class EventTrackingManager : OnDemandSingletonMonoBehaviour<EventTrackingManager>
 	{
 		public enum CoinsSpentTarget
 		{
@@ -304,6 +304,11 @@ namespace PrivoTro.DragonFire
 				standard.Add((string)keysAndValues[i], keysAndValues[i + 1]);
 			}
 			OnDemandSingletonMonoBehaviour<DNAManager>.Instance.LogEvent(eventName, standard, null);
+		}
+
+		public void LogIAPPurchaseEvent(StoreProduct product, OnePF.Purchase purchase)
+		{
+			Log("player.iap.purchase", "productId", product.trackingId.ToString(), "sku", purchase.Sku);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace PrivoTro.DragonFire
 	/// the configs are parsed; it turns true when ConfigLoader sets ConfigsLoaded, which broadcasts
 	/// "GameManagersLoaded", and false again when the configs are cleared.
 	/// </summary>
-	public partial class GameManagers : OnDemandSingletonMonoBehaviour<GameManagers>
+	public class GameManagers : OnDemandSingletonMonoBehaviour<GameManagers>
 	{
 		/// <summary>
 		/// Play time of the current single player level over its retries.
@@ -101,5 +101,12 @@ namespace PrivoTro.DragonFire
 		{
 			hasReceivedMemoryWarning = false;
 		}
+
+		/// <summary>
+		/// The queues of tooltips and of in-game messages, set by whoever builds their canvases.
+		/// </summary>
+		public TooltipManager tooltipManager;
+
+		public TooltipManager InGameMessageManager;
 	}
 }

@@ -12,7 +12,7 @@ namespace PrivoTro.DragonFire
 	/// booleans and strings convert into one another where the text allows ("12", 12 and 12.0 all
 	/// read as the int 12).
 	/// </summary>
-	public static partial class JSONUtils
+	public static class JSONUtils
 	{
 		public static bool ContainsNotNull(string key, Dictionary<string, fsData> dict)
 		{
@@ -244,6 +244,15 @@ namespace PrivoTro.DragonFire
 			else if (type == typeof(double)) value = ToNumber(item, out number) ? number : 0d;
 			else throw new NotSupportedException("JSONUtils cannot read array elements as " + type);
 			return (T)value;
+		}
+
+		/// <summary>
+		/// Builds an Expression from the member's text (a number is taken as its text), or from
+		/// defaultValue when the member is missing.
+		/// </summary>
+		public static Expression ParseExpression(string key, Dictionary<string, fsData> dict, string defaultValue)
+		{
+			return new Expression(ParseString(key, dict, defaultValue));
 		}
 	}
 }

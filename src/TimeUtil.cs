@@ -5,7 +5,7 @@ namespace PrivoTro.DragonFire
 	/// <summary>
 	/// Epoch time stamps (whole seconds since 1970-01-01 UTC) and countdown texts.
 	/// </summary>
-	public static partial class TimeUtil
+	public static class TimeUtil
 	{
 		public enum RoundTimeTo
 		{
@@ -79,6 +79,15 @@ namespace PrivoTro.DragonFire
 				}
 			}
 			return text;
+		}
+
+		/// <summary>
+		/// Seconds from the server's clock now until timeStamp; 0 once it has passed.
+		/// </summary>
+		public static uint RemainingSecondsToOnlineTime(uint timeStamp)
+		{
+			long now = OnDemandSingletonMonoBehaviour<Online>.Instance.GetTime();
+			return timeStamp > now ? (uint)(timeStamp - now) : 0;
 		}
 	}
 }

@@ -21,6 +21,7 @@ namespace DragonFireHost
 			EngineHost.RegisterScene("ErrorScenePopup", BuildErrorScenePopup);
 			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
+			RegisterBattle();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

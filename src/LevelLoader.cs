@@ -64,24 +64,25 @@ namespace PrivoTro.DragonFire
 		/// </summary>
 		public static bool LoadBattleLevel(string levelId, IOverrideLevelLoading fsm = null)
 		{
+			return LoadBattleLevel(new GameSettings(gameSettings.Mode, levelId, ClientMetaGame.MetaPlayer, null), fsm);
+		}
+
+		/// <summary>
+		/// Plays the battle these settings describe; a level id alone is played by the client's
+		/// own player.
+		/// </summary>
+		public static bool LoadBattleLevel(GameSettings settings, IOverrideLevelLoading fsm = null)
+		{
 			if (MenuManager.IsDoingTransition(false) || MenuManager.isLevelLoadingActive ||
 				(MenuManager.currentLevelOverride != null && MenuManager.currentLevelOverride != fsm))
 			{
 				return false;
 			}
-			LevelName = levelId;
-			gameSettings.SetLevel(levelId);
-			LoadScene(GetBattleLevelScene(levelId), true, false, fsm);
-			return true;
-		}
-
-		/// <summary>
-		/// Plays the battle these settings describe.
-		/// </summary>
-		public static bool LoadBattleLevel(GameSettings settings)
-		{
 			gameSettings = settings;
-			return LoadBattleLevel(settings.Level);
+			LevelName = settings.Level;
+			gameSettings.SetLevel(settings.Level);
+			LoadScene(GetBattleLevelScene(settings.Level), true, false, fsm);
+			return true;
 		}
 
 		public static void LoadMultiplayerConnectScene(IOverrideLevelLoading fsm = null)

@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using PrivoTro.DragonFire;
+using Spine.Unity;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DragonFireHost
+{
+	public static partial class Scenes
+	{
+		private static void RegisterBattle()
+		{
+			EngineHost.RegisterScene("BattleScene", BuildBattleScene);
+			EngineHost.RegisterAsset("LocalPlayerPrefab", () => new GameObject("LocalPlayer").AddComponent<Player>().gameObject);
+			EngineHost.RegisterAsset("AIPlayerPrefab", () => new GameObject("AIPlayer").AddComponent<AIPlayer>().gameObject);
+			EngineHost.RegisterAsset("SoundSettings", BuildSoundSettings);
+			foreach (string projectile in new[] { "ArrowProjectile", "BulletProjectile", "SparkProjectile" })
+			{
+				EngineHost.RegisterAsset(projectile, () => new GameObject("Projectile").AddComponent<Projectile>().gameObject);
+			}
+			EngineHost.RegisterAsset("HPBar", BuildHPBar);
+			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
+			foreach (string unit in new[] { "HeroPrefab", "KnightFanCharPF", "ArcherFanCharPF", "CowboyAdvCharPF", "BrawlerGenCharPF", "RobotSciCharPF", "MysticMysCharPF", "BatMysCharPF" })
+			{
+				EngineHost.RegisterAsset(unit, BuildUnit);
+			}
+		}
+
+		private static void BuildBattleScene()
+		{
+			EventSystemObject();
+
+			GameObject area = new GameObject("BattleArea");
+			BattleAreaBounds bounds = area.AddComponent<BattleAreaBounds>();
+			GameObject cameraRoot = new GameObject("CameraRoot");
+			cameraRoot.transform.SetParent(area.transform, false);
+			GameObject cameraObject = new GameObject("BattleCamera");
+			cameraObject.tag = "MainCamera";
+			cameraObject.transform.SetParent(cameraRoot.transform, false);
+			cameraObject.transform.localPosition = new Vector3(0f, 10f, -28f);
+			cameraObject.transform.localRotation = Quaternion.Euler(20f, 0f, 0f);
+			bounds.battleCamera = cameraObject.AddComponent<Camera>();
+			bounds.battleCamera.fieldOfView = 60f;
+			bounds.battleAreaLeftBound = Wall(area, "LeftBound");
+			bounds.battleAreaRightBound = Wall(area, "RightBound");
+			bounds.battleAreaFrontBound = Wall(area, "FrontBound");
+			bounds.battleAreaBackBound = Wall(area, "BackBound");
+			bounds.floor = new GameObject("Floor").transform;
+			bounds.floor.SetParent(area.transform, false);
+			GameObject playerArea = new GameObject("PlayerArea");
+			playerArea.transform.SetParent(area.transform, false);
+			bounds.playerArea = playerArea.AddComponent<PlayerAreaVisual>();
+
+			new GameObject("Physics").AddComponent<PhysicsHandler>();
+
+			GameObject field = new GameObject("BattleField");
+			field.AddComponent<TargetAcquirer>();
+			field.AddComponent<PowerVisualizer>();
+			field.AddComponent<BattleUnitHealthbars>();
+			BattleField battleField = field.AddComponent<BattleField>();
+			battleField.battleCamera = bounds.battleCamera;
+			GameObject pool = new GameObject("PrefabPool");
+			pool.transform.SetParent(field.transform, false);
+			battleField.prefabPool = pool.AddComponent<PrefabPool>();
+			battleField.characterSpriteCache = field.AddComponent<CharacterSpriteCache>();
+			battleField.battleAreaRoot = area.transform;
+			battleField.playersRoot = new GameObject("Players").transform;
+			battleField.playersRoot.SetParent(field.transform, false);
+			battleField.unitsRoot = new GameObject("Units").transform;
+			battleField.unitsRoot.SetParent(field.transform, false);
+
+			BuildBattleMenu(cameraObject.GetComponent<Camera>());
+		}
+
+		/// <summary>
+		/// A character: a body with a skeleton that stands, walks, attacks (its "Attack" event
+		/// lands the blow), is hit, dies and spawns; a shadow; the collider and physics body.
+		/// </summary>
+		private static GameObject BuildUnit()
+		{
+			GameObject go = new GameObject("Unit");
+			GameObject visualRoot = new GameObject("VisualRoot");
+			visualRoot.transform.SetParent(go.transform, false);
+			GameObject body = new GameObject("Body");
+			body.transform.SetParent(visualRoot.transform, false);
+			Mesh mesh = new Mesh();
+			mesh.vertices = new[] { new Vector3(-0.5f, 0f, 0f), new Vector3(-0.5f, 2f, 0f), new Vector3(0.5f, 2f, 0f), new Vector3(0.5f, 0f, 0f) };
+			body.AddComponent<MeshFilter>().mesh = mesh;
+			body.AddComponent<MeshRenderer>();
+			SkeletonAnimation skeleton = body.AddComponent<SkeletonAnimation>();
+			skeleton.skeletonDataAsset = UnitSkeleton();
+			skeleton.Reset();
+			GameObject shadow = new GameObject("Shadow");
+			shadow.transform.SetParent(go.transform, false);
+			shadow.AddComponent<SpriteRenderer>();
+
+			UnitData data = go.AddComponent<UnitData>();
+			data.visualRoot = visualRoot;
+			data.body = body;
+			data.shadow = shadow;
+			data.data = new UnitSerializableData { sourceHeight = 2f, sourceRadius = 0.5f, animations = new AnimationData(skeleton) };
+			go.AddComponent<CharacterAnimationHandler>().skeletonAnimation = skeleton;
+			go.AddComponent<CapsuleCollider>().height = 2f;
+			go.AddComponent<CharacterPhysics>();
+			return go;
+		}
+
+		private static SkeletonDataAsset UnitSkeleton()
+		{
+			SkeletonDataAsset asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			asset.height = 2f;
+			asset.bones = new[]
+			{
+				new BoneForm { name = "root" },
+				new BoneForm { name = "Head", parent = "root", y = 1.6f },
+				new BoneForm { name = "Projectile", parent = "root", x = 0.4f, y = 1.2f },
+			};
+			asset.slots = new[] { new SlotForm { name = "Head", bone = "Head", attachment = "Head" } };
+			asset.animations = new[]
+			{
+				new AnimationForm { name = "Idle_Side", duration = 1f },
+				new AnimationForm { name = "Walk_Side", duration = 0.8f },
+				new AnimationForm { name = "Attack_Side", duration = 0.6f, events = new[] { new EventKeyForm { name = "Attack", time = 0.3f } } },
+				new AnimationForm { name = "GotHit_Side", duration = 0.3f },
+				new AnimationForm { name = "Death", duration = 0.8f },
+				new AnimationForm { name = "Spawn", duration = 0.5f },
+			};
+			return asset;
+		}
+
+		private static GameObject BuildHPBar()
+		{
+			GameObject go = Canvas("HPBar");
+			((RectTransform)go.transform).sizeDelta = new Vector2(300f, 40f);
+			HealthBar bar = go.AddComponent<HealthBar>();
+			bar.bar = (RectTransform)Child(go, "Bar").transform;
+			bar.barImage = Child<Image>(bar.bar.gameObject, "Fill");
+			bar.levelBar = (RectTransform)Child(go, "LevelBar").transform;
+			bar.level = Child<TextMeshProUGUI>(bar.levelBar.gameObject, "Level");
+			bar.colorizedImages = new[] { bar.barImage };
+			bar.damageGlowingImages = new Image[0];
+			return go;
+		}
+
+		private static SoundSettings BuildSoundSettings()
+		{
+			SoundSettings settings = ScriptableObject.CreateInstance<SoundSettings>();
+			settings.unitVolumeOnField = new AnimationCurve(new Keyframe(25f, 1f), new Keyframe(75f, 1f));
+			settings.unitSpeedUpCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			return settings;
+		}
+
+		private static Transform Wall(GameObject area, string name)
+		{
+			GameObject wall = new GameObject(name);
+			wall.transform.SetParent(area.transform, false);
+			wall.transform.localScale = new Vector3(1f, 4f, 1f);
+			return wall.transform;
+		}
+
+		private static void BuildBattleMenu(Camera battleCamera)
+		{
+			GameObject canvas = Canvas("BattleCanvas");
+			canvas.GetComponent<Canvas>().worldCamera = battleCamera;
+			BattleMenuState menu = canvas.AddComponent<BattleMenuState>();
+			menu.id = "BattleScene";
+			menu.battleTimer = Child<Text>(canvas, "BattleTimer");
+			menu.compatibilityWarning = Child<Text>(canvas, "CompatibilityWarning");
+			menu.pauseButton = Button(canvas, "PauseButton", menu.Pause).gameObject;
+			menu.opponentLeftMessage = Child<DragonFireText>(canvas, "OpponentLeftMessage");
+			menu.opponentLeftBackground = Child<Image>(canvas, "OpponentLeftBackground");
+			menu.playerBattleHealthBar = BattleHealthBar(canvas, "PlayerHealthBar", true);
+			menu.opponentBattleHealthBar = BattleHealthBar(canvas, "OpponentHealthBar", false);
+			menu.manaBarHandler = ManaBar(canvas);
+
+			GameObject hand = Child(canvas, "HandDeck");
+			RectTransform handRect = (RectTransform)hand.transform;
+			handRect.anchoredPosition = new Vector2(0f, -760f);
+			handRect.sizeDelta = new Vector2(900f, 400f);
+			HandDeck deck = hand.AddComponent<HandDeck>();
+			hand.AddComponent<SoundPlayer>();
+			deck.popupContainer = Child(canvas, "CardPopupContainer");
+			deck.cardSpacing = 220f;
+			deck.maxCardQueueTime = 1f;
+			deck.circleCenterDist = 4f;
+			deck.cardScale = 1f;
+			deck.activeCardScale = 1.2f;
+			deck.cardAnimInLen = 0.3f;
+			deck.cardAnimOutLen = 0.3f;
+			deck.maxWidth = 900f;
+			canvas.AddComponent<IngameHUDLoader>().deck = deck;
+		}
+
+		private static BattleHealthBarUI BattleHealthBar(GameObject canvas, string name, bool isPlayer)
+		{
+			GameObject go = Child(canvas, name);
+			BattleHealthBarUI ui = go.AddComponent<BattleHealthBarUI>();
+			ui.isPlayer = isPlayer;
+			ui.playerName = Child<DragonFireText>(go, "PlayerName");
+			ui.opponentName = Child<DragonFireText>(go, "OpponentName");
+			GameObject portrait = Child(go, "Portrait");
+			ui.mask = Child<Image>(portrait, "Mask");
+			ui.character = Child<Image>(portrait, "Character");
+			BattleHealthBar bar = Child<BattleHealthBar>(go, "Bar");
+			ui.healthBar = bar;
+			bar.healthBarFill = Child<Image>(bar.gameObject, "Fill");
+			bar.playerHealthText = Child<DragonFireText>(bar.gameObject, "PlayerHealthText");
+			bar.opponentHealthText = Child<DragonFireText>(bar.gameObject, "OpponentHealthText");
+			bar.closeX.Add(Child(bar.gameObject, "SectionBreak"));
+			return ui;
+		}
+
+		private static ManaBarHandler ManaBar(GameObject canvas)
+		{
+			GameObject go = Child(canvas, "ManaBar");
+			ManaBarHandler mana = go.AddComponent<ManaBarHandler>();
+			mana.manaFiller = Child<Image>(go, "ManaFiller");
+			mana.manaChargeFiller = Child<Image>(go, "ManaChargeFiller");
+			mana.barsContainer = Child(go, "Bars").transform;
+			Child(mana.barsContainer.gameObject, "Bar");
+			mana.manaText = Child<DragonFireText>(go, "ManaText");
+			mana.maxManaText = Child<DragonFireText>(go, "MaxManaText");
+			mana.manaBarFillingPaticles = Child<ParticleSystem>(go, "FillingParticles");
+			mana.manaBarAccelerationFillingPaticles = Child<ParticleSystem>(go, "AccelerationFillingParticles");
+			mana.manaBarCompleteExplosion = Child<ParticleSystem>(go, "CompleteExplosion");
+			mana.manaBarEnergyGainExplosion = Child<ParticleSystem>(go, "EnergyGainExplosion");
+			mana.accelerationManaBatteryVFX = Child<ParticleSystem>(go, "ManaBattery");
+			return mana;
+		}
+	}
+}

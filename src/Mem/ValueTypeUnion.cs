@@ -1,3 +1,6 @@
+using System;
+using System.Runtime.CompilerServices;
+
 namespace PrivoTro.DragonFire.Mem
 {
 	public static class ValueTypeUnion
@@ -9,7 +12,7 @@ namespace PrivoTro.DragonFire.Mem
 			where U : struct
 			where T : struct
 		{
-			return new ValueTypeUnion<U, T>() { value = value }.bits;
+			return Overlap<T, U>(value);
 		}
 
 		/// <summary>
@@ -19,7 +22,17 @@ namespace PrivoTro.DragonFire.Mem
 			where U : struct
 			where T : struct
 		{
-			return new ValueTypeUnion<U, T>() { bits = bits }.value;
+			return Overlap<U, T>(bits);
+		}
+
+		/// <summary>
+		/// The union's overlapping bytes, copied: this runtime loads no generic type with explicit layout.
+		/// </summary>
+		private static R Overlap<S, R>(S source)
+		{
+			R result = default(R);
+			Unsafe.CopyBlockUnaligned(ref Unsafe.As<R, byte>(ref result), ref Unsafe.As<S, byte>(ref source), (uint)Math.Min(Unsafe.SizeOf<S>(), Unsafe.SizeOf<R>()));
+			return result;
 		}
 	}
 }

@@ -101,7 +101,7 @@ namespace PrivoTro.DragonFire
 		public void LogoutVallara()
 		{
 			vallaraLogin.Logout();
-			ResetGameSession();
+			RetryLogin();
 		}
 
 		public void SetLocalFacebookProfile(string profileId, string profileName)

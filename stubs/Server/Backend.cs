@@ -34,6 +34,7 @@ namespace DragonFireServer
 		private readonly Dictionary<string, JArray> buckets = new Dictionary<string, JArray>();
 		private readonly Dictionary<string, long> devices = new Dictionary<string, long>();
 		private readonly List<JObject> events = new List<JObject>();
+		private readonly List<string> requests = new List<string>();
 		private readonly StoreServices store;
 		private int issued;
 
@@ -54,6 +55,15 @@ namespace DragonFireServer
 		public IList<JObject> Events
 		{
 			get { lock (this) { return events.ToList(); } }
+		}
+
+		/// <summary>
+		/// The requests the services have answered, oldest first, each as its method, original
+		/// host and path ("POST api-services.example/v3/profiles/sessions").
+		/// </summary>
+		public IList<string> Requests
+		{
+			get { lock (this) { return requests.ToList(); } }
 		}
 
 		/// <summary>
@@ -115,6 +125,7 @@ namespace DragonFireServer
 
 		internal Reply HandleServices(Request request)
 		{
+			requests.Add(request.method + " " + request.host + request.path);
 			string[] s = request.segments;
 			int sandbox = Array.IndexOf(s, "sandboxes");
 			if (sandbox >= 0 && s.Length > sandbox + 2)
@@ -326,8 +337,22 @@ namespace DragonFireServer
 				["random"] = (Math.Abs(profileId.GetHashCode() % 1000)) / 1000.0,
 				["configuration"] = new JObject { ["values"] = settings["configuration"] },
 				["store"] = store.SessionStore(data),
-				["player_data"] = data.DeepClone()
+				["player_data"] = SessionPlayerData(data)
 			});
+		}
+
+		/// <summary>
+		/// The player data as the session gives it: the inventory's lists (items, cards, decks,
+		/// balance, gear) stand beside the game state, episodes, gear and avatar.
+		/// </summary>
+		private static JObject SessionPlayerData(JObject data)
+		{
+			JObject playerData = (JObject)Inventory(data).DeepClone();
+			foreach (JProperty part in data.Properties().Where(p => p.Name != "inventory"))
+			{
+				playerData[part.Name] = part.Value.DeepClone();
+			}
+			return playerData;
 		}
 
 		private static JObject Inventory(JObject data)
@@ -438,6 +463,7 @@ namespace DragonFireServer
 		/// </summary>
 		internal Reply HandleMobile(Request request)
 		{
+			requests.Add(request.method + " " + request.host + request.path);
 			if (request.host == "accounts.google.com")
 			{
 				string code = request.Form()["code"];

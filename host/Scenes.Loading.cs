@@ -76,8 +76,8 @@ namespace DragonFireHost
 			disclaimer.loadingProgress = progress;
 			disclaimer.backgroundImage = Button(canvas, "TapToContinue", disclaimer.Dismiss).GetComponent<Image>();
 			disclaimer.backgroundImage.enabled = false;
-			disclaimer.disclamerText = Child<DragonFireText>(canvas, "DisclaimerText");
-			disclaimer.tapToContinueText = Child<DragonFireText>(canvas, "TapToContinueText");
+			disclaimer.disclamerText = Localized(canvas, "DisclaimerText", "DF_DISCLAIMER");
+			disclaimer.tapToContinueText = Localized(canvas, "TapToContinueText", "DF_TAP_TO_CONTINUE");
 			disclaimer.cursorAnimation = Child<Image>(canvas, "Cursor");
 
 			BuildLoadingSceneUI(canvas);
@@ -100,6 +100,13 @@ namespace DragonFireHost
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();
 			new GameObject("ConfigLoader").AddComponent<ConfigLoader>();
+		}
+
+		private static DragonFireText Localized(GameObject parent, string name, string key)
+		{
+			DragonFireText text = Child<DragonFireText>(parent, name);
+			text.gameObject.AddComponent<LocalizeLanguages>().key.value = key;
+			return text;
 		}
 
 		private static FirstPartyLoginUI BuildFirstPartyLogin(GameObject canvas)
@@ -134,6 +141,7 @@ namespace DragonFireHost
 			OnlinePopup popup = Child<OnlinePopup>(canvas, "OnlinePopup");
 			handler.onlinePopup = popup;
 			popup.serverList = Child<Dropdown>(popup.gameObject, "ServerList");
+			popup.serverList.captionText = Child<Text>(popup.serverList.gameObject, "Label");
 			popup.serverName = Child<Text>(popup.gameObject, "ServerName");
 			popup.onlineGroup = Child(popup.gameObject, "OnlineGroup");
 			popup.loginGroup = Child(popup.gameObject, "LoginGroup");
@@ -142,6 +150,7 @@ namespace DragonFireHost
 			popup.googlePlayGamesButton = Button(popup.loginGroup, "GooglePlayGamesButton", popup.OnGooglePlayGamesLoginPressed).gameObject;
 			popup.manageProfileButton = Button(popup.onlineGroup, "ManageProfileButton", popup.OnLoginButtonPressed).gameObject;
 			Button(popup.loginGroup, "MobileLoginButton", popup.OnMobileLoginPressed);
+			Button(popup.loginGroup, "EmailLoginButton", popup.OnLoginButtonPressed);
 			Button(popup.onlineGroup, "LogoutButton", popup.OnLogoutPressed);
 
 			LoginInfoPopup info = Child<LoginInfoPopup>(canvas, "LoginInfoPopup");

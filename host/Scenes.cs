@@ -19,6 +19,8 @@ namespace DragonFireHost
 			EngineHost.RegisterScene("LoadingScene", BuildLoadingScene);
 			EngineHost.RegisterScene("LegalPopup", BuildLegalPopup);
 			EngineHost.RegisterScene("ErrorScenePopup", BuildErrorScenePopup);
+			EngineHost.RegisterScene("LoadAssetsScene", BuildLoadAssetsScene);
+			EngineHost.RegisterScene("MapScene", BuildMapScene);
 			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })

@@ -20,7 +20,6 @@ namespace DragonFireHost
 			loader.AddComponent<AssetBundleLoader>();
 
 			GameObject canvas = Canvas("LoadAssetsCanvas");
-			canvas.SetActive(false);
 			AssetLoadingProgress progress = canvas.AddComponent<AssetLoadingProgress>();
 			progress.loader = loader.GetComponent<AssetBundleLoader>();
 			progress.transition = Object.Instantiate(Resources.Load<GameObject>("UI/MenuTransition"), canvas.transform, false).GetComponent<MenuTransition>();
@@ -28,7 +27,6 @@ namespace DragonFireHost
 			progress.progressText = Child<DragonFireText>(canvas, "ProgressText");
 			progress.progressSlider = Child<Image>(canvas, "ProgressSlider");
 			progress.diagnosticsText = Child<Text>(canvas, "DiagnosticsText");
-			canvas.SetActive(true);
 		}
 
 		/// <summary>
@@ -38,16 +36,11 @@ namespace DragonFireHost
 		private static void BuildMapScene()
 		{
 			EventSystemObject();
-			GameObject root = new GameObject("Map");
-			root.SetActive(false);
-
 			GameObject cameraObject = new GameObject("MapCamera");
-			cameraObject.transform.SetParent(root.transform, false);
 			MapCameraController cameraController = cameraObject.AddComponent<MapCameraController>();
 			cameraController.cam = cameraObject.AddComponent<Camera>();
 
 			GameObject mapObject = new GameObject("MapManager");
-			mapObject.transform.SetParent(root.transform, false);
 			MapManager map = mapObject.AddComponent<MapManager>();
 			map.cameraController = cameraController;
 			map.inBetweenNodes = new GameObject("InBetweenNodes");
@@ -82,7 +75,6 @@ namespace DragonFireHost
 			BuildHeroAnimation(hero);
 
 			GameObject canvas = Canvas("MapCanvas");
-			canvas.transform.SetParent(root.transform, false);
 			MapState state = canvas.AddComponent<MapState>();
 			state.id = "MapState";
 			MapButtonHandler buttons = canvas.AddComponent<MapButtonHandler>();
@@ -100,8 +92,6 @@ namespace DragonFireHost
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;
 			buttons.visibleTopMenuEpisodeView = TopMenu.State.Back | TopMenu.State.Level | TopMenu.State.SoftCurrency;
 			buttons.visibleTopMenuLevelNodeView = TopMenu.State.Back | TopMenu.State.Level | TopMenu.State.SoftCurrency;
-
-			root.SetActive(true);
 		}
 
 		private static T ViewPoint<T>(GameObject parent, int number) where T : CameraViewPoint

@@ -93,13 +93,13 @@ namespace DragonFire.Tests
 
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
-			RunUntil(() => Shown("Map/MapCanvas/TopMenu/SoftCurrency/Amount") != null);
+			RunUntil(() => Shown("MapCanvas/TopMenu/SoftCurrency/Amount") != null);
 
 			JArray balance = (JArray)Game.Server.Backend.GetPlayerData(Email)["inventory"]["balance"];
 			string coins = (string)balance.First(b => (string)b["code"] == "SC")["value"];
-			Assert.Equal(coins, Shown("Map/MapCanvas/TopMenu/SoftCurrency/Amount"));
+			Assert.Equal(coins, Shown("MapCanvas/TopMenu/SoftCurrency/Amount"));
 			Assert.Equal(int.Parse(coins), ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
-			Assert.Equal("1", Shown("Map/MapCanvas/TopMenu/LevelBar/LevelText"));
+			Assert.Equal("1", Shown("MapCanvas/TopMenu/LevelBar/LevelText"));
 			Assert.Equal(1001u, OnlineConfiguration.playerId);
 		}
 

@@ -20,6 +20,10 @@ namespace DragonFireHost
 				EngineHost.RegisterAsset(projectile, () => new GameObject("Projectile").AddComponent<Projectile>().gameObject);
 			}
 			EngineHost.RegisterAsset("HPBar", BuildHPBar);
+			EngineHost.RegisterAsset("HealthBarBreakFXUI", () => new GameObject("HealthBarBreakFX"));
+			EngineHost.RegisterAsset("PlaceholderCharacter", BuildPlaceholderCharacter);
+			EngineHost.RegisterAsset("CharacterCardUI", BuildCharacterCard);
+			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCharacterCard);
 			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
 			foreach (string unit in new[] { "HeroPrefab", "KnightFanCharPF", "ArcherFanCharPF", "CowboyAdvCharPF", "BrawlerGenCharPF", "RobotSciCharPF", "MysticMysCharPF", "BatMysCharPF" })
 			{
@@ -70,7 +74,7 @@ namespace DragonFireHost
 			battleField.unitsRoot = new GameObject("Units").transform;
 			battleField.unitsRoot.SetParent(field.transform, false);
 
-			BuildBattleMenu(cameraObject.GetComponent<Camera>());
+			BuildBattleMenu();
 		}
 
 		/// <summary>
@@ -129,6 +133,53 @@ namespace DragonFireHost
 			return asset;
 		}
 
+		/// <summary>
+		/// A character card as the hand shows it: its art, mana cost, name, power and health, and
+		/// the hit box a finger grabs it by.
+		/// </summary>
+		private static GameObject BuildCharacterCard()
+		{
+			GameObject go = new GameObject("CharacterCard", typeof(RectTransform));
+			((RectTransform)go.transform).sizeDelta = new Vector2(200f, 280f);
+			go.AddComponent<CanvasGroup>();
+			CharacterCardUI card = go.AddComponent<CharacterCardUI>();
+			card.frontFace = (RectTransform)Child(go, "FrontFace").transform;
+			card.image = Child<Image>(card.frontFace.gameObject, "Image");
+			card.mana = Child<DragonFireText>(card.frontFace.gameObject, "Mana");
+			card.cardName = Child<DragonFireText>(card.frontFace.gameObject, "Name");
+			card.description = Child<DragonFireText>(card.frontFace.gameObject, "Description");
+			card.power = Child<DragonFireText>(card.frontFace.gameObject, "Power");
+			card.health = Child<DragonFireText>(card.frontFace.gameObject, "Health");
+			card.bouncer = Child<Animator>(go, "Bouncer");
+			card.visibleRoots = new[] { card.frontFace };
+			card.hitBox = Child(go, "HitBox");
+			((RectTransform)card.hitBox.transform).sizeDelta = new Vector2(200f, 280f);
+			card.hitBox.AddComponent<CanvasGroup>();
+			card.hitBox.AddComponent<Image>();
+			return go;
+		}
+
+		/// <summary>
+		/// The ghost of a unit that follows a card dragged over the field.
+		/// </summary>
+		private static GameObject BuildPlaceholderCharacter()
+		{
+			GameObject go = new GameObject("PlaceholderCharacter");
+			GameObject unit = new GameObject("Unit");
+			unit.transform.SetParent(go.transform, false);
+			CharacterSprite ghost = go.AddComponent<CharacterSprite>();
+			ghost.sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+			ghost.sprite.transform.SetParent(unit.transform, false);
+			ghost.particles = new GameObject("Particles");
+			ghost.particles.transform.SetParent(go.transform, false);
+			ghost.shadow = new GameObject("Shadow");
+			ghost.shadow.transform.SetParent(go.transform, false);
+			ghost.animator = go.AddComponent<Animator>();
+			ghost.draggingMaterial = new Material(Shader.Find("Sprites/Default"));
+			ghost.spawningMaterial = new Material(Shader.Find("Sprites/Default"));
+			return go;
+		}
+
 		private static GameObject BuildHPBar()
 		{
 			GameObject go = Canvas("HPBar");
@@ -159,10 +210,11 @@ namespace DragonFireHost
 			return wall.transform;
 		}
 
-		private static void BuildBattleMenu(Camera battleCamera)
+		private static void BuildBattleMenu()
 		{
 			GameObject canvas = Canvas("BattleCanvas");
-			canvas.GetComponent<Canvas>().worldCamera = battleCamera;
+			// An overlay canvas sits on the screen: one unit is one pixel from its bottom left.
+			canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 			BattleMenuState menu = canvas.AddComponent<BattleMenuState>();
 			menu.id = "BattleScene";
 			menu.battleTimer = Child<Text>(canvas, "BattleTimer");

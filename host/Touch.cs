@@ -49,5 +49,25 @@ namespace DragonFireHost
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
 			return true;
 		}
+
+		/// <summary>
+		/// A finger put down on the object, moved over some frames to a point of the screen and
+		/// lifted there. The object's place on the screen is its position on an overlay canvas.
+		/// </summary>
+		public static void Drag(GameObject go, Vector2 to, int frames = 10)
+		{
+			Vector2 from = go.transform.position;
+			Input.mousePosition = from;
+			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go, position = from };
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+			for (int frame = 1; frame <= frames; frame++)
+			{
+				EngineHost.RunFrame();
+				Input.mousePosition = from + (to - from) * ((float)frame / frames);
+			}
+			EngineHost.RunFrame();
+			data.position = to;
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+		}
 	}
 }

@@ -307,6 +307,22 @@ namespace DragonFireServer
 				case "wallet/cheat":
 					SetBalance(data, (string)body["code"], (int)body["value"]);
 					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
+				case "battle/start":
+					data["battle"] = new JObject { ["level_id"] = body["level_id"], ["mode"] = body["mode"], ["time"] = Now() };
+					return Reply.Json(new JObject { ["battle"] = new JObject { ["time"] = data["battle"]["time"], ["data"] = new JArray(body["level_id"], body["mode"]) } });
+				case "battle/finish":
+					// A finish needs the battle the player started; its result is kept with the player.
+					if (data["battle"] == null || (int)data["battle"]["level_id"] != (int)body["level_id"])
+					{
+						break;
+					}
+					data.Remove("battle");
+					if (data["battles"] == null)
+					{
+						data["battles"] = new JArray();
+					}
+					((JArray)data["battles"]).Add(body);
+					return Reply.Json(new JObject());
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
 			}

@@ -11,6 +11,7 @@ namespace DragonFireHost
 	{
 		private static void RegisterBattle()
 		{
+			EngineHost.RegisterScene("PreBattlePopup", BuildPreBattlePopup);
 			EngineHost.RegisterScene("BattleScene", BuildBattleScene);
 			EngineHost.RegisterAsset("LocalPlayerPrefab", () => new GameObject("LocalPlayer").AddComponent<Player>().gameObject);
 			EngineHost.RegisterAsset("AIPlayerPrefab", () => new GameObject("AIPlayer").AddComponent<AIPlayer>().gameObject);
@@ -25,10 +26,26 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("CharacterCardUI", BuildCharacterCard);
 			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCharacterCard);
 			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
-			foreach (string unit in new[] { "HeroPrefab", "KnightFanCharPF", "ArcherFanCharPF", "CowboyAdvCharPF", "BrawlerGenCharPF", "RobotSciCharPF", "MysticMysCharPF", "BatMysCharPF" })
+			EngineHost.RegisterAsset("Village", () => new GameObject("Village"));
+			EngineHost.RegisterAsset("HeroPrefab", () => BuildUnit(true));
+			foreach (string unit in new[] { "KnightFanCharPF", "ArcherFanCharPF", "CowboyAdvCharPF", "BrawlerGenCharPF", "RobotSciCharPF", "MysticMysCharPF", "BatMysCharPF" })
 			{
-				EngineHost.RegisterAsset(unit, BuildUnit);
+				EngineHost.RegisterAsset(unit, () => BuildUnit(false));
 			}
+		}
+
+		/// <summary>
+		/// The level about to be played, its stage, and the button that starts the battle.
+		/// </summary>
+		private static void BuildPreBattlePopup()
+		{
+			PreBattlePopup popup = Popup<PreBattlePopup>("PreBattlePopup");
+			popup.titleText = Child<DragonFireText>(popup.gameObject, "Title");
+			popup.stageLevel = Child<PreBattleStageLevel>(popup.gameObject, "StageLevel");
+			popup.stageLevel.prebattlePopup = popup;
+			popup.stageLevel.levelText = Child<DragonFireText>(popup.stageLevel.gameObject, "LevelText");
+			GameButton(popup.gameObject, "PlayButton", popup.PlayButton);
+			GameButton(popup.gameObject, "CloseButton", popup.OnBackKeyPressed);
 		}
 
 		private static void BuildBattleScene()
@@ -79,9 +96,10 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// A character: a body with a skeleton that stands, walks, attacks (its "Attack" event
-		/// lands the blow), is hit, dies and spawns; a shadow; the collider and physics body.
+		/// lands the blow), is hit, dies and spawns; a shadow; the collider and physics body. The
+		/// hero also poses in its outfit.
 		/// </summary>
-		private static GameObject BuildUnit()
+		private static GameObject BuildUnit(bool hero)
 		{
 			GameObject go = new GameObject("Unit");
 			GameObject visualRoot = new GameObject("VisualRoot");
@@ -93,7 +111,7 @@ namespace DragonFireHost
 			body.AddComponent<MeshFilter>().mesh = mesh;
 			body.AddComponent<MeshRenderer>();
 			SkeletonAnimation skeleton = body.AddComponent<SkeletonAnimation>();
-			skeleton.skeletonDataAsset = UnitSkeleton();
+			skeleton.skeletonDataAsset = UnitSkeleton(hero);
 			skeleton.Reset();
 			GameObject shadow = new GameObject("Shadow");
 			shadow.transform.SetParent(go.transform, false);
@@ -110,7 +128,7 @@ namespace DragonFireHost
 			return go;
 		}
 
-		private static SkeletonDataAsset UnitSkeleton()
+		private static SkeletonDataAsset UnitSkeleton(bool hero)
 		{
 			SkeletonDataAsset asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
 			asset.height = 2f;
@@ -121,7 +139,7 @@ namespace DragonFireHost
 				new BoneForm { name = "Projectile", parent = "root", x = 0.4f, y = 1.2f },
 			};
 			asset.slots = new[] { new SlotForm { name = "Head", bone = "Head", attachment = "Head" } };
-			asset.animations = new[]
+			List<AnimationForm> animations = new List<AnimationForm>
 			{
 				new AnimationForm { name = "Idle_Side", duration = 1f },
 				new AnimationForm { name = "Walk_Side", duration = 0.8f },
@@ -130,6 +148,11 @@ namespace DragonFireHost
 				new AnimationForm { name = "Death", duration = 0.8f },
 				new AnimationForm { name = "Spawn", duration = 0.5f },
 			};
+			if (hero)
+			{
+				animations.Add(new AnimationForm { name = "Idle_Outfit", duration = 1f });
+			}
+			asset.animations = animations.ToArray();
 			return asset;
 		}
 

@@ -117,6 +117,7 @@ namespace DragonFireHost
 			slot.levelNumber.transform.SetParent(slotObject.transform, false);
 			slot.animController = slotObject.AddComponent<Animator>();
 			slot.mesh = slotObject.AddComponent<MeshRenderer>();
+			new GameObject("LevelButton").AddComponent<ClickableNode>().transform.SetParent(slotObject.transform, false);
 			return reveal;
 		}
 

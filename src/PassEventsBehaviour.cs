@@ -50,7 +50,7 @@ namespace PrivoTro.DragonFire
             // movement.
             if ((!this.eventPassedToParent && (Time.time <= (base.touchBeganTime + base.maxDurationForClickConsideration))) || flag)
             {
-                base.OnClicked();
+                OnClicked();
                 this.clicked = true;
             }
             base.OnPointerUp();

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using DragonFireHost;
+using Newtonsoft.Json.Linq;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Behind the licence step, logged in by e-mail: a level is started from the map and played.
+	/// </summary>
+	public class BattleTests : IDisposable
+	{
+		private const string Email = "newkid@example.com";
+
+		public BattleTests()
+		{
+			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			AutoBuilderVersion.UseFirstPartyGameLogin = false;
+			SceneManager.sceneLoaded += BehindTheLicence;
+			SceneManager.LoadScene("LoadingScene");
+		}
+
+		public void Dispose()
+		{
+			SceneManager.sceneLoaded -= BehindTheLicence;
+			AutoBuilderVersion.UseFirstPartyGameLogin = true;
+		}
+
+		private static void BehindTheLicence(Scene scene, LoadSceneMode mode)
+		{
+			if (scene.name == "LoadingScene")
+			{
+				UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps[0].state = StartUpHelper.State.Completed;
+			}
+		}
+
+		private static void RunUntil(Func<bool> condition, int frames = 3000)
+		{
+			for (int frame = 0; !condition(); frame++)
+			{
+				Assert.True(frame < frames && !EngineHost.quitRequested, "timed out");
+				EngineHost.RunFrame();
+			}
+		}
+
+		private static void Press(string button)
+		{
+			RunUntil(() => Touch.FindButton(button) != null);
+			Touch.Press(button);
+		}
+
+		private static void ToTheMap()
+		{
+			Press("AcceptButton");
+			Press("EmailLoginButton");
+			RunUntil(() => GameObject.Find("Email") != null);
+			GameObject.Find("Email").GetComponent<InputField>().text = Email;
+			GameObject.Find("Password").GetComponent<InputField>().text = "dragonfire";
+			Press("LoginButton");
+			Press("TapToContinue");
+			Press("ContinueButton");
+		}
+
+		[Fact]
+		public void ALevelStartedFromTheMapIsFoughtWithTheCardsPlayedAndEndsWithAResult()
+		{
+			ToTheMap();
+			RunUntil(() => GameObject.Find("Episode1_Level1") != null);
+			Touch.Press(GameObject.Find("Episode1_Level1").GetComponentInChildren<ClickableNode>().gameObject);
+			RunUntil(() => Touch.FindButton("PlayButton") != null);
+			Assert.Equal("Episode 1: level 1 of 1", GameObject.Find("PreBattlePopup/Title").GetComponent<DragonFireText>().Text);
+			Press("PlayButton");
+
+			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle);
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			Player player = logic.LocalPlayer;
+			Assert.IsType<AIPlayer>(logic.OpponentPlayer);
+			Assert.Equal(PlayerConfig.HandSize, player.Hand.cards.Count);
+
+			// A card whose character the level's side does not bring, dragged from the hand onto
+			// the field once there is mana for it.
+			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => new[] { "Cowboy", "Robot", "Mystic" }.Contains(c.characterName));
+			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
+			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
+			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));
+			Unit unit = logic.units.Values.First(u => u.team == Team.PlayerA && !u.isHero);
+			Assert.Equal(card.config.Id, unit.card.config.Id);
+			Assert.DoesNotContain(card.config.Id, player.Hand.cards);
+
+			// The units walk into each other and fight until one side's hero falls.
+			RunUntil(() => unit == null || unit.HitPoints < unit.GetProperty<RevertablePropertyInt>(Unit.Property.MaxHealth).value);
+			RunUntil(() => logic.CurrentState == GameState.State.Finished, 6000);
+			BattleResults results = ClientMetaGame.MetaPlayer.activeBattleData.results;
+			Assert.False(results.victory);
+			Assert.True(player.Hero == null);
+			RunUntil(() => Online.Instance.battleManager.GetState() == OnlineBattleManager.BattleState.Finished);
+			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
+			Assert.Equal(101, (int)battle["level_id"]);
+			Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
+		}
+	}
+}

@@ -21,7 +21,12 @@ namespace DragonFireHost
 				EngineHost.RegisterAsset(projectile, () => new GameObject("Projectile").AddComponent<Projectile>().gameObject);
 			}
 			EngineHost.RegisterAsset("HPBar", BuildHPBar);
-			EngineHost.RegisterAsset("HealthBarBreakFXUI", () => new GameObject("HealthBarBreakFX"));
+			foreach (string effect in new[] { "HealthBarBreakFXUI", "CharacterApparitionOnceFX", "GenericSpellsOncePowerFX" })
+			{
+				EngineHost.RegisterAsset(effect, () => new GameObject("Effect"));
+			}
+			EngineHost.RegisterAsset("HeroAttackOnceFX", () => new GameObject("HeroAttack").AddComponent<ZapBeam>().gameObject);
+			EngineHost.RegisterAsset("HeroSummonBeamOnceFX", () => new GameObject("HeroSummonBeam").AddComponent<ParticleBeamVFX>().gameObject);
 			EngineHost.RegisterAsset("PlaceholderCharacter", BuildPlaceholderCharacter);
 			EngineHost.RegisterAsset("CharacterCardUI", BuildCharacterCard);
 			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCharacterCard);
@@ -97,7 +102,7 @@ namespace DragonFireHost
 		/// <summary>
 		/// A character: a body with a skeleton that stands, walks, attacks (its "Attack" event
 		/// lands the blow), is hit, dies and spawns; a shadow; the collider and physics body. The
-		/// hero also poses in its outfit.
+		/// hero also poses in its outfit and casts the cards played from its phone.
 		/// </summary>
 		private static GameObject BuildUnit(bool hero)
 		{
@@ -151,6 +156,11 @@ namespace DragonFireHost
 			if (hero)
 			{
 				animations.Add(new AnimationForm { name = "Idle_Outfit", duration = 1f });
+				animations.Add(new AnimationForm { name = "Cast_Spell_Phone", duration = 0.6f, events = new[] { new EventKeyForm { name = "CastSpell", time = 0.3f } } });
+				foreach (string direction in new[] { "Front", "Up", "Side", "Side_Left" })
+				{
+					animations.Add(new AnimationForm { name = "Cast_Card_Phone_" + direction, duration = 0.6f, events = new[] { new EventKeyForm { name = "CastCard", time = 0.3f } } });
+				}
 			}
 			asset.animations = animations.ToArray();
 			return asset;

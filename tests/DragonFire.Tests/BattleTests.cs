@@ -67,8 +67,10 @@ namespace DragonFire.Tests
 			Press("ContinueButton");
 		}
 
-		[Fact]
-		public void ALevelStartedFromTheMapIsFoughtWithTheCardsPlayedAndEndsWithAResult()
+		/// <summary>
+		/// From the map's first level node through the pre-battle popup into the running battle.
+		/// </summary>
+		private static BattleLogic StartLevel()
 		{
 			ToTheMap();
 			RunUntil(() => GameObject.Find("Episode1_Level1") != null);
@@ -76,9 +78,14 @@ namespace DragonFire.Tests
 			RunUntil(() => Touch.FindButton("PlayButton") != null);
 			Assert.Equal("Episode 1: level 1 of 1", GameObject.Find("PreBattlePopup/Title").GetComponent<DragonFireText>().Text);
 			Press("PlayButton");
-
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle);
-			BattleLogic logic = BattleField.Instance.handler.Logic;
+			return BattleField.Instance.handler.Logic;
+		}
+
+		[Fact]
+		public void ALevelStartedFromTheMapIsFoughtWithTheCardsPlayedAndEndsWithAResult()
+		{
+			BattleLogic logic = StartLevel();
 			Player player = logic.LocalPlayer;
 			Assert.IsType<AIPlayer>(logic.OpponentPlayer);
 			Assert.Equal(PlayerConfig.HandSize, player.Hand.cards.Count);
@@ -103,6 +110,32 @@ namespace DragonFire.Tests
 			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
 			Assert.Equal(101, (int)battle["level_id"]);
 			Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
+		}
+
+		[Fact]
+		public void SpellPowersChooseTheUnitsAroundTheirCastAndHurtEnemiesOrHealFriends()
+		{
+			BattleLogic logic = StartLevel();
+			Player player = logic.LocalPlayer;
+			Unit enemyHero = logic.OpponentPlayer.Hero;
+			Func<Unit, bool> awayFromItsHero = u => u.team == Team.PlayerB && !u.isHero && u.isReadyToPlay && (u.position - enemyHero.position).magnitude > 5f;
+			RunUntil(() => logic.units.Values.Any(awayFromItsHero));
+			Unit enemy = logic.units.Values.First(awayFromItsHero);
+			int enemyHitPoints = enemy.HitPoints;
+
+			// The fireball burns the enemies within its radius only.
+			player.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), enemy.position, null);
+			RunUntil(() => enemy == null || enemy.HitPoints <= enemyHitPoints - 120, 100);
+			Assert.Equal(1000, enemyHero.HitPoints);
+
+			// The potion heals the hurt hero, and not the enemies fighting it.
+			RunUntil(() => player.Hero.HitPoints < 800, 6000);
+			Unit hero = player.Hero;
+			int heroHitPoints = hero.HitPoints;
+			var enemiesNear = logic.units.Values.Where(u => u.team == Team.PlayerB && (u.position - hero.position).magnitude < 3f).ToDictionary(u => u, u => u.HitPoints);
+			player.ActivateCardEffect(new Card(CardConfigs.GetCardById(10)), hero.position, null);
+			RunUntil(() => hero.HitPoints > heroHitPoints, 100);
+			Assert.All(enemiesNear, pair => Assert.True(pair.Key == null || pair.Key.HitPoints <= pair.Value));
 		}
 	}
 }

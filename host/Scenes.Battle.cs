@@ -21,15 +21,17 @@ namespace DragonFireHost
 				EngineHost.RegisterAsset(projectile, () => new GameObject("Projectile").AddComponent<Projectile>().gameObject);
 			}
 			EngineHost.RegisterAsset("HPBar", BuildHPBar);
-			foreach (string effect in new[] { "HealthBarBreakFXUI", "CharacterApparitionOnceFX", "GenericSpellsOncePowerFX" })
+			foreach (string effect in new[] { "HealthBarBreakFXUI", "CharacterApparitionOnceFX", "GenericSpellsOncePowerFX", "SpellReticle" })
 			{
 				EngineHost.RegisterAsset(effect, () => new GameObject("Effect"));
 			}
 			EngineHost.RegisterAsset("HeroAttackOnceFX", () => new GameObject("HeroAttack").AddComponent<ZapBeam>().gameObject);
 			EngineHost.RegisterAsset("HeroSummonBeamOnceFX", () => new GameObject("HeroSummonBeam").AddComponent<ParticleBeamVFX>().gameObject);
 			EngineHost.RegisterAsset("PlaceholderCharacter", BuildPlaceholderCharacter);
-			EngineHost.RegisterAsset("CharacterCardUI", BuildCharacterCard);
-			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCharacterCard);
+			EngineHost.RegisterAsset("CharacterCardUI", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("SpellCardUI", BuildCard<SpellCardUI>);
+			EngineHost.RegisterAsset("SpellCardUIWithFiller", BuildCard<SpellCardUI>);
 			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
 			EngineHost.RegisterAsset("Village", () => new GameObject("Village"));
 			EngineHost.RegisterAsset("HeroPrefab", () => BuildUnit(true));
@@ -167,22 +169,26 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// A character card as the hand shows it: its art, mana cost, name, power and health, and
-		/// the hit box a finger grabs it by.
+		/// A card as the hand shows it: its art, mana cost and name, a character's power and
+		/// health, and the hit box a finger grabs it by.
 		/// </summary>
-		private static GameObject BuildCharacterCard()
+		private static GameObject BuildCard<T>() where T : CardUI
 		{
-			GameObject go = new GameObject("CharacterCard", typeof(RectTransform));
+			GameObject go = new GameObject("Card", typeof(RectTransform));
 			((RectTransform)go.transform).sizeDelta = new Vector2(200f, 280f);
 			go.AddComponent<CanvasGroup>();
-			CharacterCardUI card = go.AddComponent<CharacterCardUI>();
+			T card = go.AddComponent<T>();
 			card.frontFace = (RectTransform)Child(go, "FrontFace").transform;
 			card.image = Child<Image>(card.frontFace.gameObject, "Image");
 			card.mana = Child<DragonFireText>(card.frontFace.gameObject, "Mana");
 			card.cardName = Child<DragonFireText>(card.frontFace.gameObject, "Name");
 			card.description = Child<DragonFireText>(card.frontFace.gameObject, "Description");
-			card.power = Child<DragonFireText>(card.frontFace.gameObject, "Power");
-			card.health = Child<DragonFireText>(card.frontFace.gameObject, "Health");
+			CharacterCardUI character = card as CharacterCardUI;
+			if (character != null)
+			{
+				character.power = Child<DragonFireText>(card.frontFace.gameObject, "Power");
+				character.health = Child<DragonFireText>(card.frontFace.gameObject, "Health");
+			}
 			card.bouncer = Child<Animator>(go, "Bouncer");
 			card.visibleRoots = new[] { card.frontFace };
 			card.hitBox = Child(go, "HitBox");

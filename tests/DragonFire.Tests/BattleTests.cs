@@ -14,56 +14,11 @@ namespace DragonFire.Tests
 	/// <summary>
 	/// Behind the licence step, logged in by e-mail: a level is started from the map and played.
 	/// </summary>
-	public class BattleTests : IDisposable
+	public class BattleTests : BehindTheLicenceTest
 	{
-		private const string Email = "newkid@example.com";
-
-		public BattleTests()
-		{
-			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
-			AutoBuilderVersion.UseFirstPartyGameLogin = false;
-			SceneManager.sceneLoaded += BehindTheLicence;
-			SceneManager.LoadScene("LoadingScene");
-		}
-
-		public void Dispose()
-		{
-			SceneManager.sceneLoaded -= BehindTheLicence;
-			AutoBuilderVersion.UseFirstPartyGameLogin = true;
-		}
-
-		private static void BehindTheLicence(Scene scene, LoadSceneMode mode)
-		{
-			if (scene.name == "LoadingScene")
-			{
-				UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps[0].state = StartUpHelper.State.Completed;
-			}
-		}
-
-		private static void RunUntil(Func<bool> condition, int frames = 3000)
-		{
-			for (int frame = 0; !condition(); frame++)
-			{
-				Assert.True(frame < frames && !EngineHost.quitRequested, "timed out");
-				EngineHost.RunFrame();
-			}
-		}
-
-		private static void Press(string button)
-		{
-			RunUntil(() => Touch.FindButton(button) != null);
-			Touch.Press(button);
-		}
-
 		private static void ToTheMap()
 		{
-			Press("AcceptButton");
-			Press("EmailLoginButton");
-			RunUntil(() => GameObject.Find("Email") != null);
-			GameObject.Find("Email").GetComponent<InputField>().text = Email;
-			GameObject.Find("Password").GetComponent<InputField>().text = "dragonfire";
-			Press("LoginButton");
-			Press("TapToContinue");
+			LogInToTheMap();
 			Press("ContinueButton");
 		}
 

@@ -15,49 +15,8 @@ namespace DragonFire.Tests
 	/// Behind the licence step, with the production build's e-mail login: the player accepts the
 	/// legal terms and logs in through the game's login popup.
 	/// </summary>
-	public class OnlineStartupTests : IDisposable
+	public class OnlineStartupTests : BehindTheLicenceTest
 	{
-		private const string Email = "newkid@example.com";
-		private StartUpHelper[] steps;
-
-		public OnlineStartupTests()
-		{
-			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
-			AutoBuilderVersion.UseFirstPartyGameLogin = false;
-			SceneManager.sceneLoaded += BehindTheLicence;
-			SceneManager.LoadScene("LoadingScene");
-		}
-
-		public void Dispose()
-		{
-			SceneManager.sceneLoaded -= BehindTheLicence;
-			AutoBuilderVersion.UseFirstPartyGameLogin = true;
-		}
-
-		private void BehindTheLicence(Scene scene, LoadSceneMode mode)
-		{
-			if (scene.name == "LoadingScene" && steps == null)
-			{
-				steps = UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps;
-				steps[0].state = StartUpHelper.State.Completed;
-			}
-		}
-
-		private static void RunUntil(Func<bool> condition)
-		{
-			for (int frame = 0; !condition(); frame++)
-			{
-				Assert.True(frame < 3000 && !EngineHost.quitRequested, "timed out");
-				EngineHost.RunFrame();
-			}
-		}
-
-		private static void Press(string button)
-		{
-			RunUntil(() => Touch.FindButton(button) != null);
-			Touch.Press(button);
-		}
-
 		/// <summary>
 		/// The text an active label shows on its first text renderer that has any, or null.
 		/// </summary>
@@ -65,16 +24,6 @@ namespace DragonFire.Tests
 		{
 			GameObject label = GameObject.Find(path);
 			return label == null ? null : label.GetComponentsInChildren<Text>().Select(t => t.text).Concat(label.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text)).FirstOrDefault(t => !string.IsNullOrEmpty(t));
-		}
-
-		private static void LogIn(string password)
-		{
-			Press("AcceptButton");
-			Press("EmailLoginButton");
-			RunUntil(() => GameObject.Find("Email") != null);
-			GameObject.Find("Email").GetComponent<InputField>().text = Email;
-			GameObject.Find("Password").GetComponent<InputField>().text = password;
-			Press("LoginButton");
 		}
 
 		[Fact]

@@ -17,75 +17,10 @@ namespace DragonFire.Tests
 	/// on the map, the catalog loaded as the store screens load it, purchases asked of
 	/// Store.Purchase.
 	/// </summary>
-	public class StoreTests : IDisposable
+	public class StoreTests : BehindTheLicenceTest
 	{
-		private const string Email = "newkid@example.com";
 		private const uint CoinPack = 301;
 		private const uint CashPack = 201;
-
-		public StoreTests()
-		{
-			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
-			AutoBuilderVersion.UseFirstPartyGameLogin = false;
-			SceneManager.sceneLoaded += BehindTheLicence;
-			SceneManager.LoadScene("LoadingScene");
-		}
-
-		public void Dispose()
-		{
-			SceneManager.sceneLoaded -= BehindTheLicence;
-			AutoBuilderVersion.UseFirstPartyGameLogin = true;
-		}
-
-		private static void BehindTheLicence(Scene scene, LoadSceneMode mode)
-		{
-			if (scene.name == "LoadingScene")
-			{
-				UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps[0].state = StartUpHelper.State.Completed;
-			}
-		}
-
-		private static void RunUntil(Func<bool> done)
-		{
-			for (int frame = 0; !done(); frame++)
-			{
-				Assert.True(frame < 3000 && !EngineHost.quitRequested, "timed out");
-				EngineHost.RunFrame();
-			}
-		}
-
-		/// <summary>
-		/// Time for any late answer to arrive.
-		/// </summary>
-		private static void RunFrames(int count)
-		{
-			for (int frame = 0; frame < count; frame++)
-			{
-				EngineHost.RunFrame();
-			}
-		}
-
-		private static void Press(string button)
-		{
-			RunUntil(() => Touch.FindButton(button) != null);
-			Touch.Press(button);
-		}
-
-		/// <summary>
-		/// The player accepts the legal terms, logs in through the login popup and taps through the
-		/// disclaimer to the map.
-		/// </summary>
-		private static void LogInToTheMap()
-		{
-			Press("AcceptButton");
-			Press("EmailLoginButton");
-			RunUntil(() => GameObject.Find("Email") != null);
-			GameObject.Find("Email").GetComponent<InputField>().text = Email;
-			GameObject.Find("Password").GetComponent<InputField>().text = "dragonfire";
-			Press("LoginButton");
-			Press("TapToContinue");
-			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
-		}
 
 		private static StoreProduct LoadProduct(StoreConstants.Category category, uint offerId)
 		{

@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using DragonFireHost;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Starts like the host behind the licence step (the step set Completed before the first
+	/// frame), with the production build's e-mail login, and plays as a player would: touches by
+	/// button name and text typed into the login popup.
+	/// </summary>
+	public abstract class BehindTheLicenceTest : IDisposable
+	{
+		protected const string Email = "newkid@example.com";
+		protected StartUpHelper[] steps;
+
+		protected BehindTheLicenceTest()
+		{
+			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			AutoBuilderVersion.UseFirstPartyGameLogin = false;
+			SceneManager.sceneLoaded += BehindTheLicence;
+			SceneManager.LoadScene("LoadingScene");
+		}
+
+		public void Dispose()
+		{
+			SceneManager.sceneLoaded -= BehindTheLicence;
+			AutoBuilderVersion.UseFirstPartyGameLogin = true;
+		}
+
+		private void BehindTheLicence(Scene scene, LoadSceneMode mode)
+		{
+			if (scene.name == "LoadingScene" && steps == null)
+			{
+				steps = UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps;
+				steps[0].state = StartUpHelper.State.Completed;
+			}
+		}
+
+		protected static void RunUntil(Func<bool> condition, int frames = 3000)
+		{
+			for (int frame = 0; !condition(); frame++)
+			{
+				Assert.True(frame < frames && !EngineHost.quitRequested, "timed out");
+				EngineHost.RunFrame();
+			}
+		}
+
+		/// <summary>
+		/// Time for any late answer to arrive.
+		/// </summary>
+		protected static void RunFrames(int count)
+		{
+			for (int frame = 0; frame < count; frame++)
+			{
+				EngineHost.RunFrame();
+			}
+		}
+
+		protected static void Press(string button)
+		{
+			RunUntil(() => Touch.FindButton(button) != null);
+			Touch.Press(button);
+		}
+
+		/// <summary>
+		/// The player accepts the legal terms and logs in through the login popup.
+		/// </summary>
+		protected static void LogIn(string password)
+		{
+			Press("AcceptButton");
+			Press("EmailLoginButton");
+			RunUntil(() => GameObject.Find("Email") != null);
+			GameObject.Find("Email").GetComponent<InputField>().text = Email;
+			GameObject.Find("Password").GetComponent<InputField>().text = password;
+			Press("LoginButton");
+		}
+
+		/// <summary>
+		/// Logged in, the player taps through the disclaimer to the map.
+		/// </summary>
+		protected static void LogInToTheMap()
+		{
+			LogIn("dragonfire");
+			Press("TapToContinue");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+		}
+	}
+}

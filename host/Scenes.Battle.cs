@@ -86,6 +86,7 @@ namespace DragonFireHost
 			field.AddComponent<TargetAcquirer>();
 			field.AddComponent<PowerVisualizer>();
 			field.AddComponent<BattleUnitHealthbars>();
+			if (LevelLoader.gameSettings.Mode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp) field.AddComponent<PvPBattleConfig>();
 			BattleField battleField = field.AddComponent<BattleField>();
 			battleField.battleCamera = bounds.battleCamera;
 			GameObject pool = new GameObject("PrefabPool");

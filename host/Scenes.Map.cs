@@ -86,7 +86,8 @@ namespace DragonFireHost
 			buttons.btnOfferPopup.offerTimeText = Child<DragonFireText>(buttons.btnOfferPopup.gameObject, "OfferTimeText");
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton };
+			GameObject multiPlayerButton = GameButton(canvas, "MultiPlayerButton", buttons.MultiPlayer).gameObject;
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, multiPlayerButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

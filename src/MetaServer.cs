@@ -86,6 +86,7 @@ namespace PrivoTro.DragonFire
 			{
 				OnDemandSingletonMonoBehaviour<GameManagers>.Instance.AssetConfigs.FromJSON(part);
 			}
+			PlayerConfig.BasicFromCatalog();
 			if (configs.TryGetValue("Cards", out part))
 			{
 				CardConfigs.FromJSON(part);

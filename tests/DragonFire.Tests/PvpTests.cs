@@ -1,0 +1,67 @@
+using System.Linq;
+using DragonFireHost;
+using Newtonsoft.Json.Linq;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Behind the licence step, logged in by e-mail: the map's multiplayer button leads to a PvP
+	/// match, online over the multiplayer server or locally against the configured opponent.
+	/// </summary>
+	public class PvpTests : BehindTheLicenceTest
+	{
+		private static BattleLogic StartMatch()
+		{
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("MultiPlayerButton");
+			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle, 6000);
+			return BattleField.Instance.handler.Logic;
+		}
+
+		/// <summary>
+		/// What a developer does in the editor to try the server's flow offline: the mock takes
+		/// the place of the connector in the connect scene.
+		/// </summary>
+		private static void MockInPlaceOfTheConnector(Scene scene, LoadSceneMode mode)
+		{
+			if (scene.name == "MultiplayerConnectScene")
+			{
+				MultiplayerConnector connector = Object.FindObjectOfType<MultiplayerConnector>();
+				connector.gameObject.AddComponent<MockMultiplayerConnector>();
+				Object.DestroyImmediate(connector);
+			}
+		}
+
+		[Fact]
+		public void ALocalMatchOnTheLavaPoolIsFoughtAgainstTheConfiguredOpponentToItsEnd()
+		{
+			SceneManager.sceneLoaded += MockInPlaceOfTheConnector;
+			try
+			{
+				BattleLogic logic = StartMatch();
+				Assert.Equal("MP_LavaPool", LevelLoader.LevelName);
+				Assert.IsType<LocalPvpBattleHandler>(BattleField.Instance.handler);
+				Assert.IsType<AIPlayer>(logic.OpponentPlayer);
+				Assert.Equal(new[] { 2, 3, 5, 6, 7, 8 }, logic.OpponentPlayer.MetaPlayer.Deck.Select(c => c.config.Id));
+
+				RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerB && !u.isHero));
+				RunUntil(() => logic.CurrentState == GameState.State.Finished, 20000);
+				Assert.False(ClientMetaGame.MetaPlayer.activeBattleData.results.victory);
+				RunUntil(() => Online.Instance.battleManager.GetState() == OnlineBattleManager.BattleState.Finished);
+				JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
+				Assert.Equal(901, (int)battle["level_id"]);
+				Assert.Equal((int)GameMode.LocalPvp, (int)battle["mode"]);
+				Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= MockInPlaceOfTheConnector;
+			}
+		}
+	}
+}

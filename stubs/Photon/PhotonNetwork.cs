@@ -88,6 +88,7 @@ public static class PhotonNetwork
 	private static int roomCounter;
 	private static int lastSubId;
 	private static float nextSerializeTime;
+	private static Opponent opponent;
 
 	public static ServerSettings PhotonServerSettings = new ServerSettings();
 	public static bool autoJoinLobby = true;
@@ -340,7 +341,37 @@ public static class PhotonNetwork
 					ExecuteRpc(copy, methodName, args.Select(PhotonPeer.Transfer).ToArray(), info);
 				}
 			}
+			Opponent other = opponent;
+			if (other != null)
+			{
+				object[] sent = args.Select(PhotonPeer.Transfer).ToArray();
+				Later(1, () => other.Receive(view, methodName, sent));
+			}
 		}
+	}
+
+	/// <summary>
+	/// An RPC the opponent's device sent on one of the views: it runs on this device's copies.
+	/// </summary>
+	internal static void RemoteRpc(int viewId, string methodName, object[] args)
+	{
+		PhotonMessageInfo info = new PhotonMessageInfo(time);
+		foreach (PhotonView copy in UnityEngine.Object.FindObjectsOfType<PhotonView>().Where(v => v.viewID == viewId))
+		{
+			ExecuteRpc(copy, methodName, args.Select(PhotonPeer.Transfer).ToArray(), info);
+		}
+	}
+
+	/// <summary>
+	/// An object the opponent's device instantiated over the network: this device makes its copy
+	/// with the view id the other device allocated.
+	/// </summary>
+	internal static PhotonView RemoteInstantiate(string prefabName, int viewId)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
+		PhotonView view = go.GetComponent<PhotonView>();
+		view.viewID = viewId;
+		return view;
 	}
 
 	private static void ExecuteRpc(PhotonView view, string methodName, object[] args, PhotonMessageInfo info)
@@ -439,6 +470,10 @@ public static class PhotonNetwork
 			nextSerializeTime = Time.realtimeSinceStartup + 1f / Mathf.Max(1, sendRateOnSerialize);
 			SerializeViews();
 		}
+		if (opponent != null)
+		{
+			opponent.Tick();
+		}
 	}
 
 	private static void SerializeViews()
@@ -446,12 +481,21 @@ public static class PhotonNetwork
 		PhotonView[] views = UnityEngine.Object.FindObjectsOfType<PhotonView>();
 		foreach (PhotonView view in views)
 		{
+			PhotonMessageInfo info = new PhotonMessageInfo(time);
+			PhotonStream written = new PhotonStream(true, null);
+			if (view.viewID != 0 && opponent != null && view.ownerId == opponent.ID)
+			{
+				opponent.Write(view, written, info);
+				if (written.Count > 0)
+				{
+					view.Serialize(new PhotonStream(false, written.data.Select(PhotonPeer.Transfer)), info);
+				}
+				continue;
+			}
 			if (view.viewID == 0 || !view.isMine)
 			{
 				continue;
 			}
-			PhotonMessageInfo info = new PhotonMessageInfo(time);
-			PhotonStream written = new PhotonStream(true, null);
 			view.Serialize(written, info);
 			if (written.Count == 0)
 			{
@@ -505,6 +549,7 @@ public static class PhotonNetwork
 	private static void LeaveRoomNow()
 	{
 		room = null;
+		opponent = null;
 		player.ID = -1;
 	}
 
@@ -517,6 +562,7 @@ public static class PhotonNetwork
 		PhotonPlayer opponent = new PhotonPlayer(false, room.nextActorId++);
 		PhotonPlayer.Merge(opponent.CustomProperties, player.CustomProperties);
 		room.players.Add(opponent);
+		PhotonNetwork.opponent = new Opponent(opponent);
 		Send("OnPhotonPlayerConnected", opponent);
 	}
 }

@@ -38,6 +38,35 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void AnOnlineMatchIsFoughtWithTheOpponentWhoJoinedTheRoomAndItsResultReported()
+		{
+			BattleLogic logic = StartMatch();
+			Assert.Equal("MP_LavaPool", LevelLoader.LevelName);
+			Assert.IsType<OnlineBattleHandler>(BattleField.Instance.handler);
+			Player player = logic.LocalPlayer;
+			Assert.True(logic.OpponentPlayer.IsRemoteProxy());
+			Assert.Equal(Team.PlayerB, logic.OpponentPlayer.Hero.team);
+
+			// The opponent's device sends its units; a card played here meets them.
+			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerB && !u.isHero), 6000);
+			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => c.config.ManaCost <= 3);
+			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
+			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
+			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));
+			Unit unit = logic.units.Values.First(u => u.team == Team.PlayerA && !u.isHero);
+			RunUntil(() => unit.HitPoints < unit.GetProperty<RevertablePropertyInt>(Unit.Property.MaxHealth).value);
+
+			RunUntil(() => logic.CurrentState == GameState.State.Finished, 20000);
+			BattleResults results = ClientMetaGame.MetaPlayer.activeBattleData.results;
+			Assert.Equal(player.Hero.HitPoints > 0, results.victory);
+			RunUntil(() => Online.Instance.battleManager.GetState() == OnlineBattleManager.BattleState.Finished);
+			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
+			Assert.Equal(901, (int)battle["level_id"]);
+			Assert.Equal((int)GameMode.MultiPlayer, (int)battle["mode"]);
+			Assert.Equal((int)(results.victory ? OnlineBattleData.BattleResult.Win : OnlineBattleData.BattleResult.Loss), (int)battle["result"]);
+		}
+
+		[Fact]
 		public void ALocalMatchOnTheLavaPoolIsFoughtAgainstTheConfiguredOpponentToItsEnd()
 		{
 			SceneManager.sceneLoaded += MockInPlaceOfTheConnector;

@@ -79,6 +79,11 @@ namespace DragonFireHost
 			GameObject playerArea = new GameObject("PlayerArea");
 			playerArea.transform.SetParent(area.transform, false);
 			bounds.playerArea = playerArea.AddComponent<PlayerAreaVisual>();
+			GameObject focus = new GameObject("CameraFocus");
+			focus.SetActive(false);
+			focus.AddComponent<CameraFocus>().focusCamera = bounds.battleCamera;
+			focus.AddComponent<FocusOnMessageEvents>();
+			focus.SetActive(true);
 
 			new GameObject("Physics").AddComponent<PhysicsHandler>();
 

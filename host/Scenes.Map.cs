@@ -55,7 +55,7 @@ namespace DragonFireHost
 			episode.transform.SetParent(route.transform, false);
 			List<CameraViewPoint> levelViews = new List<CameraViewPoint>();
 			RevealLevelNode previous = null;
-			foreach (string levelId in new[] { "Episode1_Level1", "Episode1_Level2", "Episode1_Level3" })
+			foreach (string levelId in new[] { "Level_Episode1_Gen_1", "Level_Episode1_Gen_2", "Level_Episode1_Mys_3" })
 			{
 				if (previous != null)
 				{

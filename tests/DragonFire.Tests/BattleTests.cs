@@ -23,17 +23,18 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// From the map's first level node through the pre-battle popup into the running battle.
+		/// From the map's first level node through the pre-battle popup into its scroll level, once
+		/// the hero walks.
 		/// </summary>
 		private static BattleLogic StartLevel()
 		{
 			ToTheMap();
-			RunUntil(() => GameObject.Find("Episode1_Level1") != null);
-			Touch.Press(GameObject.Find("Episode1_Level1").GetComponentInChildren<ClickableNode>().gameObject);
+			RunUntil(() => GameObject.Find("Level_Episode1_Gen_1") != null);
+			Touch.Press(GameObject.Find("Level_Episode1_Gen_1").GetComponentInChildren<ClickableNode>().gameObject);
 			RunUntil(() => Touch.FindButton("PlayButton") != null);
 			Assert.Equal("Episode 1: level 1 of 1", GameObject.Find("PreBattlePopup/Title").GetComponent<DragonFireText>().Text);
 			Press("PlayButton");
-			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle);
+			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.MovingBattle);
 			return BattleField.Instance.handler.Logic;
 		}
 
@@ -55,16 +56,21 @@ namespace DragonFire.Tests
 			Assert.Equal(card.config.Id, unit.card.config.Id);
 			Assert.DoesNotContain(card.config.Id, player.Hand.cards);
 
-			// The units walk into each other and fight until one side's hero falls.
+			// The units walk into each other and fight until the hero falls; the result popup
+			// then offers a retry or the way back to the map.
 			RunUntil(() => unit == null || unit.HitPoints < unit.GetProperty<RevertablePropertyInt>(Unit.Property.MaxHealth).value);
-			RunUntil(() => logic.CurrentState == GameState.State.Finished, 6000);
+			RunUntil(() => logic.CurrentState == GameState.State.Defeated, 6000);
 			BattleResults results = ClientMetaGame.MetaPlayer.activeBattleData.results;
 			Assert.False(results.victory);
-			Assert.True(player.Hero == null);
-			RunUntil(() => Online.Instance.battleManager.GetState() == OnlineBattleManager.BattleState.Finished);
+			Assert.True(player.Hero == null || !player.Hero.alive);
+			RunUntil(() => Touch.FindButton("ExitButton") != null);
+			Assert.NotNull(Touch.FindButton("RetryButton"));
+			Assert.Null(Touch.FindButton("ContinueButton"));
 			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
 			Assert.Equal(101, (int)battle["level_id"]);
 			Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
+			Press("ExitButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
 		}
 
 		[Fact]
@@ -72,16 +78,17 @@ namespace DragonFire.Tests
 		{
 			BattleLogic logic = StartLevel();
 			Player player = logic.LocalPlayer;
-			Unit enemyHero = logic.OpponentPlayer.Hero;
-			Func<Unit, bool> awayFromItsHero = u => u.team == Team.PlayerB && !u.isHero && u.isReadyToPlay && (u.position - enemyHero.position).magnitude > 5f;
-			RunUntil(() => logic.units.Values.Any(awayFromItsHero));
-			Unit enemy = logic.units.Values.First(awayFromItsHero);
+			Func<Unit, Unit> farFrom = u => logic.units.Values.FirstOrDefault(f => f.team == Team.PlayerB && f.isReadyToPlay && (f.position - u.position).magnitude > 5f);
+			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerB && u.isReadyToPlay && farFrom(u) != null));
+			Unit enemy = logic.units.Values.First(u => u.team == Team.PlayerB && u.isReadyToPlay && farFrom(u) != null);
+			Unit away = farFrom(enemy);
 			int enemyHitPoints = enemy.HitPoints;
+			int awayHitPoints = away.HitPoints;
 
 			// The fireball burns the enemies within its radius only.
 			player.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), enemy.position, null);
 			RunUntil(() => enemy == null || enemy.HitPoints <= enemyHitPoints - 120, 100);
-			Assert.Equal(1000, enemyHero.HitPoints);
+			Assert.Equal(awayHitPoints, away.HitPoints);
 
 			// The potion heals the hurt hero, and not the enemies fighting it.
 			RunUntil(() => player.Hero.HitPoints < 800, 6000);

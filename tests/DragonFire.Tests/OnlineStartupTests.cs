@@ -38,7 +38,7 @@ namespace DragonFire.Tests
 			Assert.Contains("POST api-services.example/v3/profiles/sessions", requests);
 			Assert.Contains(requests, r => r.StartsWith("POST api-services.example/") && r.EndsWith("/session/start"));
 			Assert.True(GameManagers.Instance.ConfigsLoaded);
-			Assert.Equal(101, LevelConfigs.GetLevel("Episode1_Level1").IntId);
+			Assert.Equal(101, LevelConfigs.GetLevel("Level_Episode1_Gen_1").IntId);
 
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");

@@ -64,6 +64,7 @@ namespace DragonFire.Tests
 			Assert.False(results.victory);
 			Assert.True(player.Hero == null || !player.Hero.alive);
 			RunUntil(() => Touch.FindButton("ExitButton") != null);
+			Assert.True(GameObject.Find("BattleResultPopup/DefeatContainer").activeInHierarchy);
 			Assert.NotNull(Touch.FindButton("RetryButton"));
 			Assert.Null(Touch.FindButton("ContinueButton"));
 			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
@@ -71,6 +72,36 @@ namespace DragonFire.Tests
 			Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
 			Press("ExitButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+		}
+
+		[Fact]
+		public void ALevelWonFromTheMapEndsWithTheResultAndGoesBackToTheMapWithItsNodeCompleted()
+		{
+			BattleLogic logic = StartLevel();
+			Player player = logic.LocalPlayer;
+
+			// The last wave brings the boss; fireballs cast on it until it falls finish the level.
+			RunUntil(() => logic.units.Values.Any(u => u.isBoss && u.isReadyToPlay));
+			Unit boss = logic.units.Values.First(u => u.isBoss);
+			for (int cast = 0; boss.alive; cast++)
+			{
+				Assert.True(cast < 20 && player.Hero.alive);
+				player.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), boss.position, null);
+				RunFrames(10);
+			}
+			RunUntil(() => Touch.FindButton("ContinueButton") != null, 600);
+			Assert.True(ClientMetaGame.MetaPlayer.activeBattleData.results.victory);
+			Assert.True(GameObject.Find("BattleResultPopup/VictoryContainer").activeInHierarchy);
+			Assert.Null(Touch.FindButton("RetryButton"));
+			StoryPoint node = MapManager.lastPlayedLevelNode;
+
+			Press("ContinueButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			Assert.True(ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[node.episodeIndex].nodeData[node.nodeIndex].completed);
+			RunUntil(() => Game.Server.Backend.GetPlayerData(Email)["battles"] != null);
+			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
+			Assert.Equal(101, (int)battle["level_id"]);
+			Assert.Equal((int)OnlineBattleData.BattleResult.Win, (int)battle["result"]);
 		}
 
 		[Fact]

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PrivoTro.DragonFire;
-using TMPro;
 using UnityEngine;
 
 namespace DragonFireHost

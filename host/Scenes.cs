@@ -25,6 +25,7 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
 			RegisterBattle();
 			RegisterPvp();
+			RegisterScroll();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

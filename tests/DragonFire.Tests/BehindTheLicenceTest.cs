@@ -22,6 +22,7 @@ namespace DragonFire.Tests
 		protected BehindTheLicenceTest()
 		{
 			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			LevelLoader.gameSettings = new GameSettings();
 			AutoBuilderVersion.UseFirstPartyGameLogin = false;
 			SceneManager.sceneLoaded += BehindTheLicence;
 			SceneManager.LoadScene("LoadingScene");

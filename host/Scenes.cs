@@ -24,6 +24,7 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
 			RegisterBattle();
+			RegisterSimulation();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

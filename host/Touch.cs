@@ -52,7 +52,7 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// A finger put down on the object, moved over some frames to a point of the screen and
-		/// lifted there. The object's place on the screen is its position on an overlay canvas.
+		/// lifted there, dragging what it was put on. The object's place on the screen is its position on an overlay canvas.
 		/// </summary>
 		public static void Drag(GameObject go, Vector2 to, int frames = 10)
 		{
@@ -60,14 +60,17 @@ namespace DragonFireHost
 			Input.mousePosition = from;
 			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go, position = from };
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler);
 			for (int frame = 1; frame <= frames; frame++)
 			{
 				EngineHost.RunFrame();
 				Input.mousePosition = from + (to - from) * ((float)frame / frames);
+				ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.dragHandler);
 			}
 			EngineHost.RunFrame();
 			data.position = to;
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.endDragHandler);
 		}
 	}
 }

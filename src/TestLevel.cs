@@ -57,11 +57,11 @@ namespace PrivoTro.DragonFire
         {
             get
             {
-                // Built once on first read, from the local player's deck at that moment; later
-                // deck changes are not picked up.
+                // Built once on first read, from the local player's cards at that moment; later
+                // changes are not picked up.
                 if (bossMetaPlayer == null)
                 {
-                    var cardIds = ClientMetaGame.MetaPlayer.Deck.ConvertAll(card => card.config.Id);
+                    var cardIds = ClientMetaGame.MetaPlayer.Cards.ConvertAll(card => card.config.Id);
                     bossMetaPlayer = new MetaPlayer(cardIds, cardIds);
                 }
                 return bossMetaPlayer;

@@ -79,6 +79,11 @@ namespace DragonFireHost
 			GameObject playerArea = new GameObject("PlayerArea");
 			playerArea.transform.SetParent(area.transform, false);
 			bounds.playerArea = playerArea.AddComponent<PlayerAreaVisual>();
+			GameObject focus = new GameObject("CameraFocus");
+			focus.SetActive(false);
+			focus.AddComponent<CameraFocus>().focusCamera = bounds.battleCamera;
+			focus.AddComponent<FocusOnMessageEvents>();
+			focus.SetActive(true);
 
 			new GameObject("Physics").AddComponent<PhysicsHandler>();
 
@@ -86,6 +91,7 @@ namespace DragonFireHost
 			field.AddComponent<TargetAcquirer>();
 			field.AddComponent<PowerVisualizer>();
 			field.AddComponent<BattleUnitHealthbars>();
+			if (LevelLoader.gameSettings.Mode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp) field.AddComponent<PvPBattleConfig>();
 			BattleField battleField = field.AddComponent<BattleField>();
 			battleField.battleCamera = bounds.battleCamera;
 			GameObject pool = new GameObject("PrefabPool");

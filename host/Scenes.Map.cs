@@ -55,7 +55,7 @@ namespace DragonFireHost
 			episode.transform.SetParent(route.transform, false);
 			List<CameraViewPoint> levelViews = new List<CameraViewPoint>();
 			RevealLevelNode previous = null;
-			foreach (string levelId in new[] { "Episode1_Level1", "Episode1_Level2", "Episode1_Level3" })
+			foreach (string levelId in new[] { "Level_Episode1_Gen_1", "Level_Episode1_Gen_2", "Level_Episode1_Mys_3" })
 			{
 				if (previous != null)
 				{
@@ -86,7 +86,8 @@ namespace DragonFireHost
 			buttons.btnOfferPopup.offerTimeText = Child<DragonFireText>(buttons.btnOfferPopup.gameObject, "OfferTimeText");
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton };
+			GameObject multiPlayerButton = GameButton(canvas, "MultiPlayerButton", buttons.MultiPlayer).gameObject;
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, multiPlayerButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

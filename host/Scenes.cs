@@ -24,6 +24,8 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
 			RegisterBattle();
+			RegisterPvp();
+			RegisterScroll();
 			RegisterSimulation();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{

@@ -39,6 +39,9 @@ namespace PrivoTro.DragonFire.Simulation
 			
 			simulationBattleLogic.playerAMetaPlayer.Cards.RemoveAll(card => card.config.Id != 1);
 			simulationBattleLogic.playerBMetaPlayer.Cards.RemoveAll(card => card.config.Id != 1);
+			// The JSON copy holds the deck only; the hero card comes from the player's cards.
+			simulationBattleLogic.playerAMetaPlayer.Cards.Add(ClientMetaGame.MetaPlayer.FindCardByNameKey("Hero"));
+			simulationBattleLogic.playerBMetaPlayer.Cards.Add(ClientMetaGame.MetaPlayer.FindCardByNameKey("Hero"));
 			
 			playerA.Setup(Logic, simulationBattleLogic.playerAMetaPlayer, Team.PlayerA);
 			playerB.Setup(Logic, simulationBattleLogic.playerBMetaPlayer, Team.PlayerB);

@@ -255,7 +255,7 @@ namespace PrivoTro.DragonFire.Simulation
             }
         }
 		
-		public class SimulationGameStateBattle : PVPGameStateBattle
+		public class SimulationGameStateBattle : LocalPvpGameStateBattle
 		{
 			public SimulationGameStateBattle(BattleLogic logic) : base(logic) { }
 		}

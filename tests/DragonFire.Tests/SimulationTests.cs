@@ -3,6 +3,7 @@ using DragonFireHost;
 using PrivoTro.DragonFire;
 using PrivoTro.DragonFire.Simulation;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace DragonFire.Tests
@@ -25,6 +26,57 @@ namespace DragonFire.Tests
 		private static void PressIn(Component row, string button)
 		{
 			Touch.Press(row.transform.Find(button).gameObject);
+		}
+
+		private static GameObject InMenu<T>(string path) where T : MenuState
+		{
+			T menu = Object.FindObjectOfType<T>();
+			Transform found = menu == null ? null : menu.transform.Find(path);
+			return found == null || !found.gameObject.activeInHierarchy ? null : found.gameObject;
+		}
+
+		/// <summary>
+		/// The card list opened from a deck of the simulation, filtered by the card's id, and the
+		/// card's row added.
+		/// </summary>
+		private static void AddCard(string deck, int cardId)
+		{
+			Touch.Press(InMenu<SimulationMenu>(deck + "/AddCardButton"));
+			RunUntil(() => InMenu<CardListMenu>("Filter") != null);
+			InMenu<CardListMenu>("Filter").GetComponent<InputField>().text = cardId.ToString();
+			PressIn(Object.FindObjectsOfType<CardItemView>().Single(v => v.GetComponentInParent<CardListMenu>() != null), "AddButton");
+			Touch.Press(InMenu<CardListMenu>("CloseButton"));
+			RunUntil(() => InMenu<CardListMenu>("CloseButton") == null);
+		}
+
+		[Fact]
+		public void ASimulationOfTwoDecksPlaysItsRoundsAndStoresAndShowsTheirResults()
+		{
+			OpenScene("SimulationScene");
+			Press("NewSimulationButton");
+			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
+			foreach (int card in new[] { 1, 2 })
+			{
+				AddCard("DeckA", card);
+			}
+			foreach (int card in new[] { 1, 3 })
+			{
+				AddCard("DeckB", card);
+			}
+			Press("SimulateButton");
+			// The draft is stored when its menu closes, the run once its rounds are played.
+			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 2, 20000);
+			SimulationData run = SimulationDataIO.LoadSimulations().Single(s => s.timeStamp != 0);
+			Assert.Equal(2, run.results.Count);
+			Assert.All(run.results, r => Assert.True(r.overtime > 0f && r.player1hp + r.player2hp > 0f));
+
+			// The stored run opened from the list shows a row for each round.
+			Press("SimulationsButton");
+			RunUntil(() => Object.FindObjectsOfType<SimulationItemView>().Any(v => v.model != null && v.model.simulation.timeStamp == run.timeStamp));
+			PressIn(Object.FindObjectsOfType<SimulationItemView>().First(v => v.model.simulation.timeStamp == run.timeStamp), "OpenButton");
+			RunUntil(() => Object.FindObjectsOfType<SimulationResultItemView>().Length == 2);
+			Assert.Equal(run.results.Select(r => r.result.ToString()), Object.FindObjectsOfType<SimulationResultItemView>().OrderBy(v => v.iterationText.text).Select(v => v.outcomeText.text));
 		}
 
 		[Fact]

@@ -26,6 +26,7 @@ namespace DragonFireHost
 			RegisterBattle();
 			RegisterPvp();
 			RegisterScroll();
+			RegisterPause();
 			RegisterSimulation();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{

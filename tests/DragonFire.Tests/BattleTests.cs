@@ -105,6 +105,31 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void APausedLevelStandsStillUntilResumedAndIsLeftForTheMapFromThePauseMenu()
+		{
+			BattleLogic logic = StartLevel();
+			RunUntil(() => !MenuManager.IsDoingTransition());
+			Press("PauseButton");
+			Assert.True(BattleField.Instance.handler.IsPaused());
+			RunUntil(() => Touch.FindButton("ResumeButton") != null);
+			float gameTime = logic.gameTime;
+			RunFrames(30);
+			Assert.Equal(gameTime, logic.gameTime);
+
+			Touch.Press("ResumeButton");
+			RunUntil(() => logic.gameTime > gameTime && logic.CurrentState == GameState.State.MovingBattle);
+			Assert.Null(Touch.FindButton("ResumeButton"));
+
+			// Leaving asks first; the level is abandoned, not won.
+			Press("PauseButton");
+			Press("ExitButton");
+			Press("PositiveButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Null(Game.Server.Backend.GetPlayerData(Email)["battles"]);
+		}
+
+		[Fact]
 		public void SpellPowersChooseTheUnitsAroundTheirCastAndHurtEnemiesOrHealFriends()
 		{
 			BattleLogic logic = StartLevel();

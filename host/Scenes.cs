@@ -27,6 +27,7 @@ namespace DragonFireHost
 			RegisterPvp();
 			RegisterScroll();
 			RegisterPause();
+			RegisterLoot();
 			RegisterSimulation();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{

@@ -30,6 +30,8 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 	
 	public StoreProduct priceNextLocker;
 
+	protected override bool DestroyOnLoad { get { return false; } }
+
 
 	/// <summary>
 	/// Must be called before any other locker method: it allocates the per-locker results and

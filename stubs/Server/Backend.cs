@@ -322,7 +322,8 @@ namespace DragonFireServer
 						data["battles"] = new JArray();
 					}
 					((JArray)data["battles"]).Add(body);
-					return Reply.Json(new JObject());
+					JObject loot = (int)body["result"] == 1 ? store.LevelLoot(data, (int)body["level_id"]) : null;
+					return Reply.Json(loot == null ? new JObject() : new JObject { ["loot"] = loot });
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
 			}

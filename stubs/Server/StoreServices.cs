@@ -423,6 +423,26 @@ namespace DragonFireServer
 		}
 
 		/// <summary>
+		/// A won level's loot (the loot "levels" of store.json): granted at once, and answered as
+		/// the level's rewards with a locker for each; null for a level without loot.
+		/// </summary>
+		public JObject LevelLoot(JObject data, int levelId)
+		{
+			JArray rewards = (JArray)config["loot"]["levels"]?[levelId.ToString()];
+			if (rewards == null)
+			{
+				return null;
+			}
+			JArray lockers = new JArray();
+			for (int i = 0; i < rewards.Count; i++)
+			{
+				AddToInventory(data, (JObject)rewards[i]);
+				lockers.Add(new JObject { ["id"] = i, ["contents"] = rewards[i].DeepClone() });
+			}
+			return new JObject { ["available"] = new JObject { ["claimed"] = 0, ["rewards"] = rewards.DeepClone() }, ["rewards"] = lockers };
+		}
+
+		/// <summary>
 		/// Locker rewards are granted when the locker is opened in battle results, so they are only
 		/// drawn here.
 		/// </summary>

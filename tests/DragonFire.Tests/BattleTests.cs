@@ -95,7 +95,19 @@ namespace DragonFire.Tests
 			Assert.Null(Touch.FindButton("RetryButton"));
 			StoryPoint node = MapManager.lastPlayedLevelNode;
 
+			// The level's loot: its coins wait in a locker; opened, they are the player's.
 			Press("ContinueButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "LootScene" && UnityEngine.Object.FindObjectOfType<CardItemUI>() != null);
+			RewardItemLoot reward = UnityEngine.Object.FindObjectOfType<RewardItemLoot>();
+			Assert.Equal("Coins", reward.rewardText.Text);
+			Assert.Equal("100", reward.GetComponentInChildren<CardItemUI>().softCurrencyAmount.strechedAmount.Text);
+			Assert.False(reward.collectedCheck.gameObject.activeSelf);
+			int coins = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency);
+			Press("Locker1");
+			RunUntil(() => reward.collectedCheck.gameObject.activeSelf);
+			Assert.Equal(coins + 100, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+			Assert.Equal(coins + 100, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+			Press("NextButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
 			Assert.True(ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[node.episodeIndex].nodeData[node.nodeIndex].completed);
 			RunUntil(() => Game.Server.Backend.GetPlayerData(Email)["battles"] != null);

@@ -75,7 +75,7 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
-		public void ALevelWonFromTheMapEndsWithTheResultAndGoesBackToTheMapWithItsNodeCompleted()
+		public void ALevelWonFromTheMapEndsWithTheResultThenItsLootCollectedFromALockerAndGoesBackToTheMap()
 		{
 			BattleLogic logic = StartLevel();
 			Player player = logic.LocalPlayer;

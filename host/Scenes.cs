@@ -26,6 +26,8 @@ namespace DragonFireHost
 			RegisterBattle();
 			RegisterPvp();
 			RegisterScroll();
+			RegisterPause();
+			RegisterLoot();
 			RegisterSimulation();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{

@@ -75,7 +75,7 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
-		public void ALevelWonFromTheMapEndsWithTheResultAndGoesBackToTheMapWithItsNodeCompleted()
+		public void ALevelWonFromTheMapEndsWithTheResultThenItsLootCollectedFromALockerAndGoesBackToTheMap()
 		{
 			BattleLogic logic = StartLevel();
 			Player player = logic.LocalPlayer;
@@ -95,13 +95,50 @@ namespace DragonFire.Tests
 			Assert.Null(Touch.FindButton("RetryButton"));
 			StoryPoint node = MapManager.lastPlayedLevelNode;
 
+			// The level's loot: its coins wait in a locker; opened, they are the player's.
 			Press("ContinueButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "LootScene" && UnityEngine.Object.FindObjectOfType<CardItemUI>() != null);
+			RewardItemLoot reward = UnityEngine.Object.FindObjectOfType<RewardItemLoot>();
+			Assert.Equal("Coins", reward.rewardText.Text);
+			Assert.Equal("100", reward.GetComponentInChildren<CardItemUI>().softCurrencyAmount.strechedAmount.Text);
+			Assert.False(reward.collectedCheck.gameObject.activeSelf);
+			int coins = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency);
+			Press("Locker1");
+			RunUntil(() => reward.collectedCheck.gameObject.activeSelf);
+			Assert.Equal(coins + 100, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+			Assert.Equal(coins + 100, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+			Press("NextButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
 			Assert.True(ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[node.episodeIndex].nodeData[node.nodeIndex].completed);
 			RunUntil(() => Game.Server.Backend.GetPlayerData(Email)["battles"] != null);
 			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
 			Assert.Equal(101, (int)battle["level_id"]);
 			Assert.Equal((int)OnlineBattleData.BattleResult.Win, (int)battle["result"]);
+		}
+
+		[Fact]
+		public void APausedLevelStandsStillUntilResumedAndIsLeftForTheMapFromThePauseMenu()
+		{
+			BattleLogic logic = StartLevel();
+			RunUntil(() => !MenuManager.IsDoingTransition());
+			Press("PauseButton");
+			Assert.True(BattleField.Instance.handler.IsPaused());
+			RunUntil(() => Touch.FindButton("ResumeButton") != null);
+			float gameTime = logic.gameTime;
+			RunFrames(30);
+			Assert.Equal(gameTime, logic.gameTime);
+
+			Touch.Press("ResumeButton");
+			RunUntil(() => logic.gameTime > gameTime && logic.CurrentState == GameState.State.MovingBattle);
+			Assert.Null(Touch.FindButton("ResumeButton"));
+
+			// Leaving asks first; the level is abandoned, not won.
+			Press("PauseButton");
+			Press("ExitButton");
+			Press("PositiveButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Null(Game.Server.Backend.GetPlayerData(Email)["battles"]);
 		}
 
 		[Fact]

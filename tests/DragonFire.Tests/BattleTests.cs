@@ -93,7 +93,6 @@ namespace DragonFire.Tests
 			Assert.True(ClientMetaGame.MetaPlayer.activeBattleData.results.victory);
 			Assert.True(GameObject.Find("BattleResultPopup/VictoryContainer").activeInHierarchy);
 			Assert.Null(Touch.FindButton("RetryButton"));
-			StoryPoint node = MapManager.lastPlayedLevelNode;
 
 			// The level's loot: its coins wait in a locker; opened, they are the player's.
 			Press("ContinueButton");
@@ -109,7 +108,7 @@ namespace DragonFire.Tests
 			Assert.Equal(coins + 100, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
 			Press("NextButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
-			Assert.True(ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[node.episodeIndex].nodeData[node.nodeIndex].completed);
+			Assert.Equal(1, ClientMetaGame.MetaPlayer.GetLevelData(101).amountLevelCompleted);
 			RunUntil(() => Game.Server.Backend.GetPlayerData(Email)["battles"] != null);
 			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
 			Assert.Equal(101, (int)battle["level_id"]);

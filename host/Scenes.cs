@@ -27,6 +27,7 @@ namespace DragonFireHost
 			RegisterPvp();
 			RegisterScroll();
 			RegisterSimulation();
+			RegisterBoardGame();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

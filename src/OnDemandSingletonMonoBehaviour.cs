@@ -21,6 +21,11 @@ namespace PrivoTro.DragonFire
 			}
 		}
 
+		protected override bool DestroyOnLoad
+		{
+			get { return false; }
+		}
+
 		protected virtual void OnApplicationQuit()
 		{
 		}

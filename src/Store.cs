@@ -44,6 +44,11 @@ namespace PrivoTro.DragonFire
 			if (Time.realtimeSinceStartup >= catalogRetryTime)
 			{
 				catalogRetryTime = Time.realtimeSinceStartup + CatalogRetryInterval;
+				if (OnDemandSingletonMonoBehaviour<Online>.Instance.onlineSession.HasStarted())
+				{
+					LoadCategory(StoreConstants.Category.DailyShop);
+					LoadCategory(StoreConstants.Category.PVPShop);
+				}
 				catalog.Update();
 			}
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level; store, daily shop, card pack and loot through StoreServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,7 @@ namespace DragonFireServer
 		}
 
 		private readonly JObject settings;
+		private readonly JObject pvp;
 		private readonly string startingProfile;
 		private readonly List<Account> accounts = new List<Account>();
 		private readonly Dictionary<string, JObject> playerData = new Dictionary<string, JObject>();
@@ -42,6 +43,7 @@ namespace DragonFireServer
 		{
 			settings = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "settings.json")));
 			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
+			pvp = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "pvp.json")));
 			store = new StoreServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
@@ -322,7 +324,11 @@ namespace DragonFireServer
 						data["battles"] = new JArray();
 					}
 					((JArray)data["battles"]).Add(body);
-					return Reply.Json(new JObject());
+					return Reply.Json((int)body["mode"] == 1 || (int)body["mode"] == 4 ? new JObject { ["pvp"] = PvpResult(data, (int)body["result"]) } : new JObject());
+				case "pvp/init":
+					long length = (long)pvp["season"]["length"];
+					JObject season = new JObject { ["id"] = pvp["season"]["id"], ["name"] = pvp["season"]["name"], ["start_time"] = Now() - Now() % length, ["end_time"] = Now() - Now() % length + length };
+					return Reply.Json(new JObject { ["player"] = PvpPlayer(data), ["season"] = season, ["configuration"] = pvp["configuration"] });
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
 			}
@@ -355,6 +361,29 @@ namespace DragonFireServer
 				["store"] = store.SessionStore(data),
 				["player_data"] = SessionPlayerData(data)
 			});
+		}
+
+		private JObject PvpPlayer(JObject data)
+		{
+			return (JObject)(data["pvp"] ?? (data["pvp"] = pvp["player"].DeepClone()));
+		}
+
+		/// <summary>
+		/// A PvP win adds a star (a full rank's next win goes up a rank, with one star) and a win
+		/// toward the card pack; a loss takes a star while there is one.
+		/// </summary>
+		private JObject PvpResult(JObject data, int result)
+		{
+			JObject player = PvpPlayer(data);
+			int stars = (int)player["stars"] + (result == 1 ? 1 : result == 0 && (int)player["stars"] > 0 ? -1 : 0);
+			if (stars > (int)player["ranking_level"]["stars"])
+			{
+				player["rank"] = (int)player["rank"] + 1;
+				stars = 1;
+			}
+			player["stars"] = stars;
+			player["cardpack"]["wins"] = Math.Min((int)player["cardpack"]["wins"] + (result == 1 ? 1 : 0), (int)player["cardpack"]["required_wins"]);
+			return player;
 		}
 
 		/// <summary>

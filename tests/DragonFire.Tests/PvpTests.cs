@@ -19,8 +19,28 @@ namespace DragonFire.Tests
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("MultiPlayerButton");
+			return MatchOn();
+		}
+
+		private static BattleLogic MatchOn()
+		{
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle, 6000);
 			return BattleField.Instance.handler.Logic;
+		}
+
+		/// <summary>
+		/// After the result popup, the PvP store shows the rank and the stars lit that the server
+		/// now keeps for the player, and the wins toward the PvP card pack.
+		/// </summary>
+		private static void StoreShowsTheRankAfterTheMatch()
+		{
+			RunUntil(() => SceneManager.GetActiveScene().name == "BoardGameStoreScene" && !MenuManager.IsDoingTransition(false), 6000);
+			PVPRanksUI rank = Object.FindObjectOfType<BoardGameStorePVPRanksUI>().ranksUI;
+			RunUntil(() => rank.rankNumber.Text != "");
+			JObject pvp = (JObject)Game.Server.Backend.GetPlayerData(Email)["pvp"];
+			Assert.Equal((string)pvp["rank"], rank.rankNumber.Text);
+			Assert.Equal((int)pvp["stars"], rank.GetComponentsInChildren<Animator>().Count(a => a.GetBool("On")));
+			Assert.Equal("<color=#36a7ae>" + pvp["cardpack"]["wins"] + "</color>/3", GameObject.Find("WinsText").GetComponent<DragonFireText>().Text);
 		}
 
 		/// <summary>
@@ -64,6 +84,15 @@ namespace DragonFire.Tests
 			Assert.Equal(901, (int)battle["level_id"]);
 			Assert.Equal((int)GameMode.MultiPlayer, (int)battle["mode"]);
 			Assert.Equal((int)(results.victory ? OnlineBattleData.BattleResult.Win : OnlineBattleData.BattleResult.Loss), (int)battle["result"]);
+
+			// The store's battle button starts the next match, its versus popup showing the rank.
+			StoreShowsTheRankAfterTheMatch();
+			Press("StartPVPBattleButton");
+			RunUntil(() => Object.FindObjectOfType<BattleVersusPopup>() != null, 6000);
+			BattleVersusPopup versus = Object.FindObjectOfType<BattleVersusPopup>();
+			RunUntil(() => versus.localPlayer.pvpRankUI.rankNumber.Text != "");
+			Assert.Equal("1", versus.localPlayer.pvpRankUI.rankNumber.Text);
+			Assert.NotSame(logic, MatchOn());
 		}
 
 		[Fact]
@@ -86,6 +115,12 @@ namespace DragonFire.Tests
 				Assert.Equal(901, (int)battle["level_id"]);
 				Assert.Equal((int)GameMode.LocalPvp, (int)battle["mode"]);
 				Assert.Equal((int)OnlineBattleData.BattleResult.Loss, (int)battle["result"]);
+
+				// The loss took the player's one star; the store's return button leads to the map.
+				Assert.Equal(0, (int)Game.Server.Backend.GetPlayerData(Email)["pvp"]["stars"]);
+				StoreShowsTheRankAfterTheMatch();
+				Press("ReturnButton");
+				RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false));
 			}
 			finally
 			{

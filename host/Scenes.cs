@@ -29,6 +29,7 @@ namespace DragonFireHost
 			RegisterPause();
 			RegisterLoot();
 			RegisterSimulation();
+			RegisterBoardGame();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

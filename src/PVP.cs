@@ -8,6 +8,8 @@ namespace PrivoTro.DragonFire
     {
         public static StoreProduct cardPackUnlockPrice;
 
+        protected override bool DestroyOnLoad { get { return false; } }
+
         private enum PVPState
         {
             Uninited,

@@ -91,7 +91,10 @@ namespace DragonFireHost
 			field.AddComponent<TargetAcquirer>();
 			field.AddComponent<PowerVisualizer>();
 			field.AddComponent<BattleUnitHealthbars>();
-			if (LevelLoader.gameSettings.Mode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp) field.AddComponent<PvPBattleConfig>();
+			if (LevelLoader.gameSettings.Mode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp)
+			{
+				field.AddComponent<PvPBattleConfig>();
+			}
 			BattleField battleField = field.AddComponent<BattleField>();
 			battleField.battleCamera = bounds.battleCamera;
 			GameObject pool = new GameObject("PrefabPool");

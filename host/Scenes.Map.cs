@@ -87,7 +87,8 @@ namespace DragonFireHost
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
 			GameObject multiPlayerButton = GameButton(canvas, "MultiPlayerButton", buttons.MultiPlayer).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, multiPlayerButton };
+			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, multiPlayerButton, shopButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

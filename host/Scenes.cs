@@ -30,6 +30,7 @@ namespace DragonFireHost
 			RegisterLoot();
 			RegisterSimulation();
 			RegisterBoardGame();
+			RegisterStore();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

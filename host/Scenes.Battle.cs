@@ -189,6 +189,8 @@ namespace DragonFireHost
 			card.mana = Child<DragonFireText>(card.frontFace.gameObject, "Mana");
 			card.cardName = Child<DragonFireText>(card.frontFace.gameObject, "Name");
 			card.description = Child<DragonFireText>(card.frontFace.gameObject, "Description");
+			card.amountInDescription = Child<DragonFireText>(card.frontFace.gameObject, "AmountInDescription");
+			card.amountCopies = Amount(card.frontFace.gameObject, "AmountCopies");
 			CharacterCardUI character = card as CharacterCardUI;
 			if (character != null)
 			{

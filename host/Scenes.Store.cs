@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using PrivoTro.DragonFire;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,6 +14,11 @@ namespace DragonFireHost
 			EngineHost.RegisterScene("DailyShopScene", BuildDailyShopScene);
 			EngineHost.RegisterScene("CardPackStoreScene", BuildCardPackStoreScene);
 			EngineHost.RegisterAsset("CardPackStoreRow", BuildCardPackStoreRow);
+			EngineHost.RegisterScene("CardPackPopupScene", BuildCardPackPopupScene);
+			EngineHost.RegisterAsset("UI/CardPackCard", BuildCardPackCard);
+			EngineHost.RegisterAsset("CardPackGodRaysFXUI", BuildGodRays);
+			EngineHost.RegisterAsset("CardNormalSparklesFXUI", () => new GameObject("Effect"));
+			EngineHost.RegisterAsset("RevealCardGlow", () => new GameObject("Glow", typeof(RectTransform)));
 		}
 
 		/// <summary>
@@ -102,6 +110,121 @@ namespace DragonFireHost
 			{
 				tile.priceObj.OnButtonClicked.AddListener(() => tile.Buy());
 			}
+		}
+
+		/// <summary>
+		/// The pack opening over the store: the pack's skeleton (shown, torn open, moved aside,
+		/// dealing up to five cards), the row of the pack's cards that a touch turns one by one,
+		/// and the background whose touch collects them once all are shown.
+		/// </summary>
+		private static void BuildCardPackPopupScene()
+		{
+			EventSystemObject();
+			CardPackPopup popup = Popup<CardPackPopup>("CardPackPopupScene");
+			GameObject canvas = popup.gameObject;
+			canvas.GetComponent<Canvas>().worldCamera = new GameObject("CardPackCamera").AddComponent<Camera>();
+			canvas.AddComponent<TouchEventsRegister>();
+			Child<Image>(canvas, "Background").gameObject.AddComponent<ClickBackground>().cardPackPopup = popup;
+			popup.cardItemPrefab = Resources.Load<GameObject>("UI/CardPackCard").GetComponent<SwipeElement>();
+
+			GameObject pack = Child(canvas, "PackOpening");
+			PackOpeningController controller = pack.AddComponent<PackOpeningController>();
+			popup.packController = controller;
+			controller.skeletonAnimation = Child<SkeletonAnimation>(pack, "Pack");
+			controller.skeletonAnimation.gameObject.AddComponent<MeshRenderer>();
+			controller.skeletonAnimation.skeletonDataAsset = PackSkeleton();
+			controller.skeletonAnimation.initialSkinName = "PackSkin";
+			controller.bagBone = UtilityBone(controller.skeletonAnimation.gameObject, "Bag");
+			controller.bagBoneTransform = controller.bagBone.transform;
+			controller.allCardsBone = UtilityBone(controller.skeletonAnimation.gameObject, "Cards");
+			CardPackBoneController bones = pack.AddComponent<CardPackBoneController>();
+			bones.allCardsBoneFollow = controller.allCardsBone;
+			bones.allCardsBoneOverride = UtilityBone(controller.skeletonAnimation.gameObject, "CardsOverride");
+			for (int i = 1; i <= 5; i++)
+			{
+				UtilityBone(bones.allCardsBoneFollow.gameObject, "Card" + i);
+				UtilityBone(bones.allCardsBoneOverride.gameObject, "Card" + i);
+			}
+			bones.scaleLerpCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			bones.positionLerpCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			bones.replaceSpinePercentage = 0.5f;
+			SwipeController swipe = Child<SwipeController>(canvas, "Cards");
+			swipe.swipeControllerData = swipe.gameObject.AddComponent<SwipeControllerData>();
+			swipe.swipeControllerData.zoomCurve = new AnimationCurve(new Keyframe(0f, 0f));
+			swipe.swipeControllerData.offsetCurve = new AnimationCurve(new Keyframe(0f, 0f));
+			controller.realCardsParent = swipe.transform;
+			controller.outsideCanvasCardsParent = new GameObject("CardsOutsideCanvas").transform;
+		}
+
+		/// <summary>
+		/// The pack's skeleton: its four parts, the pack, its tear, its inside and five card
+		/// slots, and the pack skin holding the tear's and the inside's art.
+		/// </summary>
+		private static SkeletonDataAsset PackSkeleton()
+		{
+			SkeletonDataAsset data = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			List<SlotForm> slots = new List<SlotForm> { new SlotForm { name = "Pack" }, new SlotForm { name = "Pack_Tear" }, new SlotForm { name = "Pack_Inside" } };
+			List<AttachmentForm> art = new List<AttachmentForm>
+			{
+				new AttachmentForm { slot = "Pack_Tear", name = "Pack_Tear_Skin", type = AttachmentType.mesh },
+				new AttachmentForm { slot = "Pack_Inside", name = "Pack_Inside_Skin" },
+			};
+			for (int i = 1; i <= 5; i++)
+			{
+				slots.Add(new SlotForm { name = "Card" + i, attachment = "Card" + i + "_Skin" });
+				art.Add(new AttachmentForm { slot = "Card" + i, name = "Card" + i + "_Skin", width = 200f, height = 280f });
+			}
+			data.slots = slots.ToArray();
+			data.skins = new[] { new SkinForm { name = "PackSkin", attachments = art.ToArray() } };
+			data.animations = new[] { new AnimationForm { name = "Part1" }, new AnimationForm { name = "Part2" }, new AnimationForm { name = "Part3" }, new AnimationForm { name = "Part4" } };
+			return data;
+		}
+
+		private static SkeletonUtilityBone UtilityBone(GameObject parent, string name)
+		{
+			SkeletonUtilityBone bone = new GameObject(name).AddComponent<SkeletonUtilityBone>();
+			bone.transform.SetParent(parent.transform, false);
+			bone.boneName = name;
+			return bone;
+		}
+
+		/// <summary>
+		/// A card of the opened pack in the swipe row: its back, the place its card or item is
+		/// shown, its rarity and the amount owned.
+		/// </summary>
+		private static GameObject BuildCardPackCard()
+		{
+			GameObject go = new GameObject("CardPackCard", typeof(RectTransform));
+			((RectTransform)go.transform).sizeDelta = new Vector2(400f, 560f);
+			go.AddComponent<SwipeElement>();
+			CardFlipController card = Child<CardFlipController>(go, "Card");
+			card.gameObject.AddComponent<Animator>();
+			card.background = Child<Image>(card.gameObject, "CardBack").gameObject;
+			card.content = (RectTransform)Child(card.gameObject, "Content").transform;
+			card.rarityText = Child<DragonFireText>(card.gameObject, "RarityText");
+			card.ownedAmountText = Child<DragonFireText>(card.gameObject, "OwnedAmountText");
+			return go;
+		}
+
+		/// <summary>
+		/// The rays over the pack while it is torn: their masked picture, the magic particles
+		/// along the tear and the flares.
+		/// </summary>
+		private static GameObject BuildGodRays()
+		{
+			GameObject go = new GameObject("GodRays");
+			GodRaysMask rays = go.AddComponent<GodRaysMask>();
+			rays.GodRaysRenderer = go.AddComponent<MeshRenderer>();
+			rays.GodRaysRenderer.sharedMaterial = new Material(Shader.Find("GodRays"));
+			rays.magicParticles = new GameObject("MagicParticles").AddComponent<ParticleSystem>();
+			rays.magicParticles.transform.SetParent(go.transform, false);
+			rays.flares = new Transform[3];
+			for (int i = 0; i < rays.flares.Length; i++)
+			{
+				rays.flares[i] = new GameObject("Flare" + i).transform;
+				rays.flares[i].SetParent(go.transform, false);
+			}
+			return go;
 		}
 	}
 }

@@ -13,19 +13,20 @@ using Xunit;
 namespace DragonFire.Tests
 {
 	/// <summary>
-	/// The store's rules as the running game meets them: the player logged in from the start and
-	/// on the map, the catalog loaded as the store screens load it, purchases asked of
-	/// Store.Purchase.
+	/// The store as the player meets it: logged in and on the map, the shop opened from the map,
+	/// the card pack store from the shop, and its products bought by touching their prices.
 	/// </summary>
 	public class StoreTests : BehindTheLicenceTest
 	{
 		private const uint CoinPack = 301;
-		private const uint CashPack = 201;
 
-		private static StoreProduct LoadProduct(StoreConstants.Category category, uint offerId)
+		private static void OpenTheCardPackStore()
 		{
-			RunUntil(() => Store.Instance.LoadCategory(category));
-			return Store.Instance.products.GetProducts()[offerId];
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("DailyShopButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "DailyShopScene" && !MenuManager.IsDoingTransition(false), 6000);
+			Press("CardPackStoreButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackStoreHandler && Touch.FindButton("CoinPriceButton") != null);
 		}
 
 		private static int Coins()
@@ -62,31 +63,34 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
-		public void CoinPriceLeavesTheWalletAndThePackArrives()
+		public void ACoinPricedPackIsPaidFromTheWalletAndOpensShowingItsCards()
 		{
 			LogInToTheMap();
-			StoreProduct pack = LoadProduct(StoreConstants.Category.CardPacks, CoinPack);
+			OpenTheCardPackStore();
 			int coins = Coins();
-			int copies = ClientMetaGame.MetaPlayer.Cards.Sum(c => c.duplicateCount);
-			ItemList received = null;
-			Messenger<ItemList>.AddListener("StorePurchased", items => received = items);
+			Card[] before = ClientMetaGame.MetaPlayer.Cards.ToArray();
+			int copies = before.Sum(c => c.duplicateCount);
 
-			Assert.Equal(ItemId.SoftCurrency, pack.GetCurrencyItemId());
-			Assert.Equal(RDVService.Error.NoError, Store.Instance.Purchase(pack));
-			RunUntil(() => received != null);
+			Press("CoinPriceButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
+			CardPackPopup popup = (CardPackPopup)MenuManager.instance.GetTopmostState();
+			RunUntil(() => popup.packController.state == PackOpeningController.State.Done);
 
-			Assert.Equal(coins - pack.price.currency.value, Coins());
+			Assert.Equal(coins - 100, Coins());
 			Assert.Equal(Coins(), StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
-			Assert.Equal(3, received.GetAsCardPack().cards.Sum(c => c.amount));
 			Assert.Equal(copies + 3, ClientMetaGame.MetaPlayer.Cards.Sum(c => c.duplicateCount));
 			Assert.Equal(ServerCards(), ClientCards());
+			int[] gained = ClientMetaGame.MetaPlayer.Cards.Where(c => c.duplicateCount > before.Where(b => b.config.Id == c.config.Id).Sum(b => b.duplicateCount)).Select(c => c.config.Id).OrderBy(id => id).ToArray();
+			Assert.Equal(gained, popup.packController.realCards.Select(c => c.GetComponentInChildren<CardUI>().Card.config.Id).OrderBy(id => id));
+			Assert.All(popup.packController.realCards, c => Assert.True(c.gameObject.activeInHierarchy));
 		}
 
 		[Fact]
-		public void NotEnoughCoinsIsRefusedWithTheGamesMessage()
+		public void TooFewCoinsAreRefusedWithTheGamesMessage()
 		{
 			LogInToTheMap();
-			StoreProduct pack = LoadProduct(StoreConstants.Category.CardPacks, CoinPack);
+			RunUntil(() => Store.Instance.LoadCategory(StoreConstants.Category.CardPacks));
+			StoreProduct pack = Store.Instance.products.GetProducts()[CoinPack];
 			bool bought = false;
 			Messenger<ItemList>.AddListener("StorePurchased", items => bought = true);
 			while (Coins() >= pack.price.currency.value)
@@ -95,33 +99,35 @@ namespace DragonFire.Tests
 				Assert.Equal(RDVService.Error.NoError, Store.Instance.Purchase(pack));
 				RunUntil(() => bought);
 			}
+			OpenTheCardPackStore();
 			string inventory = ClientInventory();
 			string serverInventory = ServerInventory().ToString();
 			bought = false;
 
-			Assert.Equal(RDVService.Error.NotEnoughCurrency, Store.Instance.Purchase(pack));
-			Assert.Equal("You don't have enough coins.", Store.GetNotEnoughCurrencyForProductMessage(pack));
+			Press("CoinPriceButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is UserConfirmationPopup);
 			RunFrames(100);
 
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<ConfirmationPopupLayout>(), l => l.gameObject.activeInHierarchy && l.Message.Text == "You don't have enough coins.");
 			Assert.False(bought);
 			Assert.Equal(inventory, ClientInventory());
 			Assert.Equal(serverInventory, ServerInventory().ToString());
 		}
 
 		[Fact]
-		public void UnpaidInAppPurchaseLeavesTheInventoryAsItWas()
+		public void AnInAppPurchaseAnsweredUnpaidLeavesTheInventoryAsItWas()
 		{
 			LogInToTheMap();
-			StoreProduct cash = LoadProduct(StoreConstants.Category.HardCurrency, CashPack);
+			OpenTheCardPackStore();
 			RunUntil(() => Store.Instance.iap.iapReady);
 			string inventory = ClientInventory();
 			string serverInventory = ServerInventory().ToString();
 			RDVService.Error? failed = null;
 			Messenger<RDVService.Error>.AddListener("StorePurchaseFailed", error => failed = error);
 
-			Assert.True(cash.IsInAppPurchse());
-			Assert.Equal(RDVService.Error.NoError, Store.Instance.Purchase(cash));
+			Press("InAppPriceButton");
 			RunUntil(() => failed != null);
+			RunUntil(() => MenuManager.instance.GetTopmostState() is ErrorScenePopup);
 			RunFrames(100);
 
 			Assert.Equal(RDVService.Error.Cancelled, failed);

@@ -45,18 +45,19 @@ namespace DragonFireHost
 			snap.prewButton = Button(canvas, "PrevButton", snap.prev).gameObject;
 			manager.pvpVisibleTarget = pvpView.transform;
 
-			BoardGameStorePVPRanksUI ranks = Child<BoardGameStorePVPRanksUI>(pvpView, "PVPRanks");
-			ranks.ranksUI = Child<PVPRanksUI>(ranks.gameObject, "Rank");
-			ranks.ranksUI.rankNumber = Child<DragonFireText>(ranks.ranksUI.gameObject, "RankNumber");
-			ranks.ranksUI.rankBanner = (RectTransform)Child(ranks.ranksUI.gameObject, "RankBanner").transform;
-			ranks.ranksUI.pvpRankStarPrefab = Resources.Load<GameObject>("UI/PVPRankStar").GetComponent<PVPRankStar>();
-			PVPRankUI stars = Child<PVPRankUI>(ranks.ranksUI.rankBanner.gameObject, "Stars3");
+			// The rank and its layouts come before the panel that reads them on its first enable.
+			PVPRanksUI ranksUI = Child<PVPRanksUI>(pvpView, "Rank");
+			ranksUI.rankNumber = Child<DragonFireText>(ranksUI.gameObject, "RankNumber");
+			ranksUI.rankBanner = (RectTransform)Child(ranksUI.gameObject, "RankBanner").transform;
+			ranksUI.pvpRankStarPrefab = Resources.Load<GameObject>("UI/PVPRankStar").GetComponent<PVPRankStar>();
+			PVPRankUI stars = Child<PVPRankUI>(ranksUI.rankBanner.gameObject, "Stars3");
 			stars.stars = new PVPRankStarContainer[3];
 			for (int i = 0; i < stars.stars.Length; i++)
 			{
 				stars.stars[i] = Child<PVPRankStarContainer>(stars.gameObject, "Star" + i);
 				stars.stars[i].transform.localPosition = new Vector3(60f * i, 0f, 0f);
 			}
+			Child<BoardGameStorePVPRanksUI>(pvpView, "PVPRanks").ranksUI = ranksUI;
 
 			Serialized(Child<BoardGameStoreSeason>(pvpView, "Season"), "timerText", Child<DragonFireText>(pvpView, "SeasonTimerText"));
 

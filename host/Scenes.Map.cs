@@ -86,9 +86,9 @@ namespace DragonFireHost
 			buttons.btnOfferPopup.offerTimeText = Child<DragonFireText>(buttons.btnOfferPopup.gameObject, "OfferTimeText");
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
-			GameObject multiPlayerButton = GameButton(canvas, "MultiPlayerButton", buttons.MultiPlayer).gameObject;
+			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;
 			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, multiPlayerButton, shopButton };
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

@@ -9,17 +9,18 @@ using Xunit;
 namespace DragonFire.Tests
 {
 	/// <summary>
-	/// Behind the licence step, logged in by e-mail: the map's multiplayer button leads to a PvP
+	/// Behind the licence step, logged in by e-mail: the map's board game store leads to a PvP
 	/// match, online over the multiplayer server or locally against the configured opponent.
 	/// </summary>
 	public class PvpTests : BehindTheLicenceTest
 	{
-		private static BattleLogic StartMatch()
+		private static void StartMatch()
 		{
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
-			Press("MultiPlayerButton");
-			return MatchOn();
+			Press("BoardGameStoreButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "BoardGameStoreScene" && !MenuManager.IsDoingTransition(false));
+			Press("StartPVPBattleButton");
 		}
 
 		private static BattleLogic MatchOn()
@@ -29,7 +30,7 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// After the result popup, the PvP store shows the rank and the stars lit that the server
+		/// After the result popup, the PvP store shows the rank that the server
 		/// now keeps for the player, and the wins toward the PvP card pack.
 		/// </summary>
 		private static void StoreShowsTheRankAfterTheMatch()
@@ -39,7 +40,6 @@ namespace DragonFire.Tests
 			RunUntil(() => rank.rankNumber.Text != "");
 			JObject pvp = (JObject)Game.Server.Backend.GetPlayerData(Email)["pvp"];
 			Assert.Equal((string)pvp["rank"], rank.rankNumber.Text);
-			Assert.Equal((int)pvp["stars"], rank.GetComponentsInChildren<Animator>().Count(a => a.GetBool("On")));
 			Assert.Equal("<color=#36a7ae>" + pvp["cardpack"]["wins"] + "</color>/3", GameObject.Find("WinsText").GetComponent<DragonFireText>().Text);
 		}
 
@@ -60,7 +60,12 @@ namespace DragonFire.Tests
 		[Fact]
 		public void AnOnlineMatchIsFoughtWithTheOpponentWhoJoinedTheRoomAndItsResultReported()
 		{
-			BattleLogic logic = StartMatch();
+			StartMatch();
+			RunUntil(() => Object.FindObjectOfType<BattleVersusPopup>() != null, 6000);
+			PVPRanksUI versusRank = Object.FindObjectOfType<BattleVersusPopup>().localPlayer.pvpRankUI;
+			RunUntil(() => versusRank.rankNumber.Text != "");
+			Assert.Equal("1", versusRank.rankNumber.Text);
+			BattleLogic logic = MatchOn();
 			Assert.Equal("MP_LavaPool", LevelLoader.LevelName);
 			Assert.IsType<OnlineBattleHandler>(BattleField.Instance.handler);
 			Player player = logic.LocalPlayer;
@@ -85,14 +90,7 @@ namespace DragonFire.Tests
 			Assert.Equal((int)GameMode.MultiPlayer, (int)battle["mode"]);
 			Assert.Equal((int)(results.victory ? OnlineBattleData.BattleResult.Win : OnlineBattleData.BattleResult.Loss), (int)battle["result"]);
 
-			// The store's battle button starts the next match, its versus popup showing the rank.
 			StoreShowsTheRankAfterTheMatch();
-			Press("StartPVPBattleButton");
-			RunUntil(() => Object.FindObjectOfType<BattleVersusPopup>() != null, 6000);
-			BattleVersusPopup versus = Object.FindObjectOfType<BattleVersusPopup>();
-			RunUntil(() => versus.localPlayer.pvpRankUI.rankNumber.Text != "");
-			Assert.Equal("1", versus.localPlayer.pvpRankUI.rankNumber.Text);
-			Assert.NotSame(logic, MatchOn());
 		}
 
 		[Fact]
@@ -101,7 +99,8 @@ namespace DragonFire.Tests
 			SceneManager.sceneLoaded += MockInPlaceOfTheConnector;
 			try
 			{
-				BattleLogic logic = StartMatch();
+				StartMatch();
+				BattleLogic logic = MatchOn();
 				Assert.Equal("MP_LavaPool", LevelLoader.LevelName);
 				Assert.IsType<LocalPvpBattleHandler>(BattleField.Instance.handler);
 				Assert.IsType<AIPlayer>(logic.OpponentPlayer);

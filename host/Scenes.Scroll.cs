@@ -67,7 +67,7 @@ namespace DragonFireHost
 				spawn.transform.position = new Vector3(waves[i].x, 0f, 0f);
 				foreach (int card in waves[i].cards)
 				{
-					spawn.CardSerializedList.Add(new CardSerializedData { cardId = card });
+					spawn.CardSerializedList.Add(new CardSerializedData { cardId = card, levelData = new List<CardLevel>() });
 				}
 				start.levelActions.Add(new LevelTrigger.Entry { action = spawn, delay = waves[i].delay });
 			}

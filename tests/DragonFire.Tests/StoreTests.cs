@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DragonFireHost;
@@ -68,8 +69,8 @@ namespace DragonFire.Tests
 			LogInToTheMap();
 			OpenTheCardPackStore();
 			int coins = Coins();
-			Card[] before = ClientMetaGame.MetaPlayer.Cards.ToArray();
-			int copies = before.Sum(c => c.duplicateCount);
+			var before = ClientMetaGame.MetaPlayer.Cards.ToDictionary(c => c.config.Id, c => c.duplicateCount);
+			int copies = before.Values.Sum();
 
 			Press("CoinPriceButton");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
@@ -80,9 +81,10 @@ namespace DragonFire.Tests
 			Assert.Equal(Coins(), StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
 			Assert.Equal(copies + 3, ClientMetaGame.MetaPlayer.Cards.Sum(c => c.duplicateCount));
 			Assert.Equal(ServerCards(), ClientCards());
-			int[] gained = ClientMetaGame.MetaPlayer.Cards.Where(c => c.duplicateCount > before.Where(b => b.config.Id == c.config.Id).Sum(b => b.duplicateCount)).Select(c => c.config.Id).OrderBy(id => id).ToArray();
+			int[] gained = ClientMetaGame.MetaPlayer.Cards.Where(c => c.duplicateCount > before.GetValueOrDefault(c.config.Id)).Select(c => c.config.Id).OrderBy(id => id).ToArray();
 			Assert.Equal(gained, popup.packController.realCards.Select(c => c.GetComponentInChildren<CardUI>().Card.config.Id).OrderBy(id => id));
 			Assert.All(popup.packController.realCards, c => Assert.True(c.gameObject.activeInHierarchy));
+			Assert.Contains(popup.packController.realCards, c => c.GetComponentInChildren<CardUI>().Card.isCharacter);
 		}
 
 		[Fact]

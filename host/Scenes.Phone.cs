@@ -1,4 +1,8 @@
+using System.Linq;
+using System.Reflection;
 using PrivoTro.DragonFire;
+using Spine.Unity;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +16,17 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("PhoneUIFrameAndroid", () => new GameObject("PhoneUIFrameAndroid", typeof(RectTransform)));
 			EngineHost.RegisterScene("SettingsScene", BuildSettingsScene);
 			EngineHost.RegisterAsset("UI/NotificationItem", BuildNotificationItem);
+			EngineHost.RegisterScene("AvatarMakerScene", BuildAvatarMakerScene);
+			EngineHost.RegisterAsset("UI/AvatarPieceGridGroup", BuildAvatarPieceGridGroup);
+			EngineHost.RegisterAsset("UI/AvatarPieceRow", BuildAvatarPieceRow);
+			EngineHost.RegisterAsset("UI/AvatarPiece", BuildAvatarPiece);
+			EngineHost.RegisterAsset("UI/SkinColorPaletteItem", BuildSkinColorPaletteItem);
+			EngineHost.RegisterAsset("ColorPalette", BuildColorPaletteColor);
+			EngineHost.RegisterAsset("SkinColors", BuildSkinColors);
+			foreach (string[] gear in new[] { new[] { "NakedShirtBodyGear", "Body" }, new[] { "NakedLadyBodyGear", "Body" }, new[] { "DefaultEyesIngame", "Eyes" }, new[] { "RoundEyesIngame", "Eyes" }, new[] { "DefaultMouthIngame", "Mouth" } })
+			{
+				EngineHost.RegisterAsset(gear[0], () => GearAsset((GearType)System.Enum.Parse(typeof(GearType), gear[1])));
+			}
 		}
 
 		/// <summary>
@@ -119,6 +134,255 @@ namespace DragonFireHost
 			item.notifDescription = Child<DragonFireText>(go, "Description");
 			item.notifToggle = Child<Toggle>(go, "Toggle");
 			return go;
+		}
+
+		/// <summary>
+		/// The avatar maker: the two heroes on their stands, the first-time and customization
+		/// panels with their tabs (skin, face, hair), the skin colors, the grid of pieces for each
+		/// face and hair slot, the piece colors, the gear toggles, the price of unpaid pieces and
+		/// the buttons that turn, randomize, reset and leave.
+		/// </summary>
+		private static void BuildAvatarMakerScene()
+		{
+			EventSystemObject();
+			GameObject canvas = Canvas("AvatarMakerScene");
+			AvatarMakerMenuState state = canvas.AddComponent<AvatarMakerMenuState>();
+			state.id = "AvatarMakerState";
+			canvas.AddComponent<SoundPlayer>();
+			state.avatarScreenShotCamera = new GameObject("AvatarCamera").AddComponent<Camera>();
+			state.maleStand = AvatarStand(canvas, "MaleStand", () => state.SelectHero(false));
+			state.femaleStand = AvatarStand(canvas, "FemaleStand", () => state.SelectHero(true));
+			state.maleHero = AvatarHero(state.maleStand.gameObject, "MaleHero");
+			state.femaleHero = AvatarHero(state.femaleStand.gameObject, "FemaleHero");
+			state.heroCustomizationTargetPosition = Place(canvas, "HeroCustomizationPosition");
+			state.panelIntroPosition = Place(canvas, "PanelIntroPosition");
+			state.titleBannerIntroPosition = Place(canvas, "TitleBannerIntroPosition");
+			state.panelCustomizationPosition = Place(canvas, "PanelCustomizationPosition");
+			state.titleBannerCustomizationPosition = Place(canvas, "TitleBannerCustomizationPosition");
+			state.titleBanner = Place(canvas, "TitleBanner");
+			state.tooltipClickArea = (RectTransform)Button(canvas, "TooltipClickArea", state.OnTooltipClicked).transform;
+
+			state.customizationPanel = Place(canvas, "CustomizationPanel");
+			GameObject panel = state.customizationPanel.gameObject;
+			state.firstTimeTabs = Place(panel, "FirstTimeTabs");
+			state.laterTimeTabs = Place(panel, "LaterTimeTabs");
+			foreach (RectTransform tabs in new[] { state.firstTimeTabs, state.laterTimeTabs })
+			{
+				Button(tabs.gameObject, "SkinTab", () => state.SelectTab(0));
+				Button(tabs.gameObject, "FaceTab", () => state.SelectTab(1));
+				Button(tabs.gameObject, "HairTab", () => state.SelectTab(2));
+			}
+			state.firstTimePanelContents = Place(panel, "FirstTimePanel");
+			state.maleToggle = Child<Toggle>(state.firstTimePanelContents.gameObject, "MaleToggle");
+			state.maleToggle.image = state.maleToggle.gameObject.AddComponent<Image>();
+			state.maleToggle.onValueChanged.AddListener(on => state.SetGender(Gender.Male));
+			state.femaleToggle = Child<Toggle>(state.firstTimePanelContents.gameObject, "FemaleToggle");
+			state.femaleToggle.image = state.femaleToggle.gameObject.AddComponent<Image>();
+			state.femaleToggle.onValueChanged.AddListener(on => state.SetGender(Gender.Female));
+			state.firstTimeCustomizeButton = GameButton(state.firstTimePanelContents.gameObject, "CustomizeButton", state.StartCustomization);
+			state.firstTimePlayButton = GameButton(state.firstTimePanelContents.gameObject, "PlayButton", state.JustPlay);
+			state.customizationPanelContents = Place(panel, "CustomizationPanelContents");
+			GameObject contents = state.customizationPanelContents.gameObject;
+			state.skinCustomizationRoot = Place(contents, "SkinCustomization");
+			GameObject skin = Child(state.skinCustomizationRoot.gameObject, "SkinColorPalette");
+			skin.SetActive(false);
+			state.skinColorPalette = skin.AddComponent<SkinColorPalette>();
+			state.skinColorPalette.skinColorPalettePrefab = Resources.Load<GameObject>("UI/SkinColorPaletteItem");
+			skin.SetActive(true);
+			state.itemGridRoot = Place(contents, "ItemGrid");
+			Child<VerticalLayoutGroup>(state.itemGridRoot.gameObject, "Scroller");
+			state.gridGroupPrefab = Resources.Load<GameObject>("UI/AvatarPieceGridGroup");
+			state.itemRowPrefab = Resources.Load<GameObject>("UI/AvatarPieceRow");
+			state.itemRowHighPrefab = state.itemRowPrefab;
+			state.itemPiecePrefab = Resources.Load<GameObject>("UI/AvatarPiece");
+			GameObject palette = Child(contents, "AvatarPiecePalette");
+			palette.SetActive(false);
+			state.avatarPiecePalette = palette.AddComponent<AvatarPiecePalette>();
+			state.avatarPiecePalette.paletteRoot = Place(palette, "Colors");
+			Button(palette, "ClosePaletteButton", state.DoClosePalette);
+
+			state.customizationLeftSideButtons = Place(canvas, "CustomizationButtons");
+			GameObject buttons = state.customizationLeftSideButtons.gameObject;
+			state.bodyGearToggleButton = GameButton(buttons, "BodyGearButton", state.ToggleBodyGear);
+			state.headGearToggleButton = GameButton(buttons, "HeadGearButton", state.ToggleHeadGear);
+			GameButton(buttons, "RandomizeButton", state.RandomizeAvatar);
+			GameButton(buttons, "ResetButton", state.ResetAvatar);
+			Button(buttons, "TurnLeftButton", () => state.TurnHero(-1));
+			Button(buttons, "TurnRightButton", () => state.TurnHero(1));
+			state.laterTimeLeftSide = Place(canvas, "LaterTimeLeftSide");
+			GameButton(state.laterTimeLeftSide.gameObject, "ShareButton", state.ShareAvatar);
+			state.equippedItemsText = Child<TextMeshProUGUI>(state.laterTimeLeftSide.gameObject, "EquippedItemsText");
+			state.totalPriceGroup = Place(state.laterTimeLeftSide.gameObject, "TotalPrice");
+			state.totalPrice = Price(state.totalPriceGroup.gameObject);
+			state.totalPrice.OnButtonClicked.AddListener(state.BuyUnpaidItemsButtonPressed);
+			state.homeButton = Button(canvas, "HomeButton", state.HandleBack).gameObject;
+		}
+
+		private static RectTransform Place(GameObject parent, string name)
+		{
+			return (RectTransform)Child(parent, name).transform;
+		}
+
+		private static RectTransform AvatarStand(GameObject canvas, string name, UnityEngine.Events.UnityAction onClick)
+		{
+			RectTransform stand = Place(canvas, name);
+			Button(stand.gameObject, "StandButton", onClick);
+			return stand;
+		}
+
+		/// <summary>
+		/// A hero of the avatar maker: its skeleton, whose hero material takes the skin color, the
+		/// gear handler that dresses it and its animation.
+		/// </summary>
+		private static AvatarCustomizationHero AvatarHero(GameObject stand, string name)
+		{
+			GameObject hero = Child(stand, name);
+			BuildHeroAnimation(hero);
+			hero.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset.animations = new[] { new AnimationForm { name = "Idle_Outfit" } };
+			hero.GetComponentInChildren<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Hero")) { name = "HeroMaterial" } };
+			hero.AddComponent<HeroGearHandler>();
+			return hero.AddComponent<AvatarCustomizationHero>();
+		}
+
+		private static ProductPriceComponent Price(GameObject parent)
+		{
+			ProductPriceComponent price = Child<ProductPriceComponent>(parent, "Price");
+			price.coinButton = PriceButton(price.gameObject, "CoinPriceButton");
+			price.hardCurrencyButton = PriceButton(price.gameObject, "CashPriceButton");
+			price.iapButton = PriceButton(price.gameObject, "InAppPriceButton");
+			return price;
+		}
+
+		/// <summary>
+		/// A slot's group in the grid: its header, its palette button and the rows of its pieces.
+		/// </summary>
+		private static GameObject BuildAvatarPieceGridGroup()
+		{
+			GameObject go = new GameObject("AvatarPieceGridGroup", typeof(RectTransform));
+			AvatarPieceGridGroup group = go.AddComponent<AvatarPieceGridGroup>();
+			group.headerText = Child<TextMeshProUGUI>(go, "Header");
+			group.paletteButton = Child<DragonFireButton>(go, "PaletteButton");
+			group.paletteButton.referenceTemplate = Resources.Load<GameObject>("UI/ButtonTemplate").GetComponent<DragonFireButtonTemplate>();
+			group.paletteButton.gameObject.AddComponent<PressCalls>().Set(group, "ClickPaletteButton");
+			group.gridRoot = (RectTransform)Child<VerticalLayoutGroup>(go, "Rows").transform;
+			return go;
+		}
+
+		private static GameObject BuildAvatarPieceRow()
+		{
+			GameObject go = new GameObject("AvatarPieceRow", typeof(RectTransform));
+			go.AddComponent<HorizontalLayoutGroup>();
+			go.AddComponent<LayoutElement>();
+			return go;
+		}
+
+		/// <summary>
+		/// A piece of the grid: its icon, the edit mark shown while it is colored, its lock with
+		/// the tooltip saying why, and its price.
+		/// </summary>
+		private static GameObject BuildAvatarPiece()
+		{
+			GameObject go = new GameObject("AvatarPiece", typeof(RectTransform));
+			go.AddComponent<Image>();
+			go.AddComponent<Button>();
+			AvatarPiece piece = go.AddComponent<AvatarPiece>();
+			go.AddComponent<PressCalls>().Set(piece, "ClickPiece");
+			piece.pieceIcon = Child<Image>(go, "PieceIcon");
+			piece.editIcon = Child<Image>(go, "EditIcon");
+			piece.lockedRoot = Place(go, "Locked");
+			piece.lockedTooltip = Place(piece.lockedRoot.gameObject, "LockedTooltip");
+			piece.lockedText = Child<TextMeshProUGUI>(piece.lockedTooltip.gameObject, "LockedText");
+			piece.priceButton = Price(go);
+			go.AddComponent<PriceBuysPiece>().piece = piece;
+			piece.wiggleController = go.AddComponent<WiggleAnimationController>();
+			piece.wiggleController.animator = go.AddComponent<Animator>();
+			return go;
+		}
+
+		/// <summary>
+		/// A skin color of the palette: its swatch and its selection mark.
+		/// </summary>
+		private static GameObject BuildSkinColorPaletteItem()
+		{
+			GameObject go = new GameObject("SkinColorPaletteItem", typeof(RectTransform));
+			SkinColorPaletteItem item = go.AddComponent<SkinColorPaletteItem>();
+			item.colorImage = go.AddComponent<Image>();
+			go.AddComponent<Button>();
+			go.AddComponent<PressCalls>().Set(item, "OnClick");
+			item.selected = Child<Image>(go, "Selected");
+			return go;
+		}
+
+		/// <summary>
+		/// A color of a piece's palette: its swatch, glow, frame and lock.
+		/// </summary>
+		private static GameObject BuildColorPaletteColor()
+		{
+			GameObject go = new GameObject("ColorPalette", typeof(RectTransform));
+			OutfitPaletteColor color = go.AddComponent<OutfitPaletteColor>();
+			color.colorImage = go.AddComponent<Image>();
+			go.AddComponent<Button>();
+			go.AddComponent<PressCalls>().Set(color, "OnPress");
+			color.glowImage = Child<Image>(go, "Glow");
+			color.frame = Child<Image>(go, "Frame");
+			color.lockIcon = Child<Image>(go, "Lock").gameObject;
+			return go;
+		}
+
+		private static Object BuildSkinColors()
+		{
+			PaletteDataAsset colors = ScriptableObject.CreateInstance<PaletteDataAsset>();
+			colors.colors = new[] { new Color(1f, 0.875f, 0.75f), new Color(0.75f, 0.5f, 0.25f), new Color(0.5f, 0.25f, 0.125f) };
+			return colors;
+		}
+
+		/// <summary>
+		/// A piece's or gear's look on the hero, without art.
+		/// </summary>
+		private static Object GearAsset(GearType type)
+		{
+			GearDataAsset gear = ScriptableObject.CreateInstance<GearDataAsset>();
+			gear.gearType = type;
+			gear.gearSlots = new GearDataAsset.GearSlotItem[0];
+			return gear;
+		}
+
+		/// <summary>
+		/// The call a button's click makes on its prefab's component, set on each copy.
+		/// </summary>
+		public class PressCalls : MonoBehaviour
+		{
+			public MonoBehaviour target;
+			public string method;
+
+			public void Set(MonoBehaviour target, string method)
+			{
+				this.target = target;
+				this.method = method;
+			}
+
+			private void Awake()
+			{
+				Button button = GetComponent<Button>();
+				(button != null ? button.onClick : GetComponent<DragonFireButton>().onClick).AddListener(() =>
+				{
+					MethodInfo call = target.GetType().GetMethod(method);
+					call.Invoke(target, call.GetParameters().Select(p => p.DefaultValue).ToArray());
+				});
+			}
+		}
+
+		/// <summary>
+		/// The piece's price buys the piece, on each copy.
+		/// </summary>
+		public class PriceBuysPiece : MonoBehaviour
+		{
+			public AvatarPiece piece;
+
+			private void Awake()
+			{
+				piece.priceButton.OnButtonClicked.AddListener(piece.BuyPiece);
+			}
 		}
 	}
 }

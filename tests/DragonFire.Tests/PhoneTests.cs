@@ -1,4 +1,6 @@
+using System.Linq;
 using DragonFireHost;
+using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,6 +38,31 @@ namespace DragonFire.Tests
 			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
 			Assert.NotNull(Touch.FindButton("MusicOffButton"));
 			Assert.Null(Touch.FindButton("MusicOnButton"));
+		}
+
+		[Fact]
+		public void ANewSkinColourAndEyesAreSavedOnClientAndServer()
+		{
+			OpenThePhone();
+			Press("AvatarMakerApp");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is AvatarMakerMenuState && !MenuManager.IsDoingTransition(false), 6000);
+			Color skin = new Color(0.75f, 0.5f, 0.25f);
+
+			Touch.Press(UnityEngine.Object.FindObjectsOfType<SkinColorPaletteItem>().Single(i => i.colorImage.color == skin).gameObject);
+			Press("FaceTab");
+			Touch.Press(UnityEngine.Object.FindObjectsOfType<AvatarPiece>().Single(p => p.config != null && p.config.nameKey == "RoundEyes").gameObject);
+			Material hero = AvatarMakerMenuState.instance.maleHero.GetComponentInChildren<MeshRenderer>().sharedMaterials[0];
+			Assert.Equal(skin, hero.GetColor(GearCustomizer.ColorCProperty));
+			Press("HomeButton");
+			Press("PositiveButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && MapManager.Instance != null, 6000);
+			RunFrames(50);
+
+			Assert.Equal(skin, ClientMetaGame.MetaPlayer.skinColor);
+			Assert.Contains(ClientMetaGame.MetaPlayer.AvatarCustomization, p => p.nameKey == "RoundEyes");
+			JObject avatar = (JObject)Game.Server.Backend.GetPlayerData(Email)["avatar"];
+			Assert.Equal(0xBF7F3F, (int)avatar["skin_color"]);
+			Assert.Equal(new[] { 1555, 1556 }, avatar["outfit"].Select(p => (int)p["id"]).OrderBy(id => id));
 		}
 	}
 }

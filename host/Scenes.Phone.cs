@@ -16,6 +16,12 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("PhoneUIFrameAndroid", () => new GameObject("PhoneUIFrameAndroid", typeof(RectTransform)));
 			EngineHost.RegisterScene("SettingsScene", BuildSettingsScene);
 			EngineHost.RegisterAsset("UI/NotificationItem", BuildNotificationItem);
+			EngineHost.RegisterScene("SettingsCreditsPopup", () => BuildCreditsPopup("SettingsCreditsPopup"));
+			EngineHost.RegisterScene("PhoneUICredits", () => BuildCreditsPopup("PhoneUICredits"));
+			EngineHost.RegisterAsset("UI/CreditsStudio", BuildCreditsStudio);
+			EngineHost.RegisterAsset("UI/CreditsTeam", BuildCreditsTeam);
+			EngineHost.RegisterAsset("UI/CreditsMember", () => BuildCreditsMember("CreditsMember"));
+			EngineHost.RegisterAsset("UI/CreditsLegalText", () => BuildCreditsMember("CreditsLegalText"));
 			EngineHost.RegisterScene("AvatarMakerScene", BuildAvatarMakerScene);
 			EngineHost.RegisterAsset("UI/AvatarPieceGridGroup", BuildAvatarPieceGridGroup);
 			EngineHost.RegisterAsset("UI/AvatarPieceRow", BuildAvatarPieceRow);
@@ -47,6 +53,7 @@ namespace DragonFireHost
 			PhoneUIMainView main = Child<PhoneUIMainView>(phone.content.gameObject, "MainView");
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "SettingsApp", PhoneUIMenuState.View.Settings).sceneName = "SettingsScene";
 			PhoneApp<PhoneUIAppAvatarMaker>(main.gameObject, "AvatarMakerApp", PhoneUIMenuState.View.Avatar);
+			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "CreditsApp", PhoneUIMenuState.View.Credits).sceneName = "PhoneUICredits";
 		}
 
 		private static T PhoneApp<T>(GameObject parent, string name, PhoneUIMenuState.View view) where T : PhoneUIAppButton
@@ -133,6 +140,54 @@ namespace DragonFireHost
 			NotificationItem item = go.AddComponent<NotificationItem>();
 			item.notifDescription = Child<DragonFireText>(go, "Description");
 			item.notifToggle = Child<Toggle>(go, "Toggle");
+			return go;
+		}
+
+		/// <summary>
+		/// The credits over the settings or the phone: the studios, their teams and members, then
+		/// the legal lines, read from the credits bundle, and the button back.
+		/// </summary>
+		private static void BuildCreditsPopup(string name)
+		{
+			Popup popup = Popup<Popup>(name);
+			GameObject go = Child(popup.gameObject, "Credits");
+			go.SetActive(false);
+			CreditsPopup credits = go.AddComponent<CreditsPopup>();
+			credits.creditsContainer = Child<VerticalLayoutGroup>(go, "CreditsContainer").transform;
+			credits.privotroCoreTeam = Child(credits.creditsContainer.gameObject, "CoreTeam");
+			credits.valdemexPune = Child(credits.creditsContainer.gameObject, "PublisherTeam");
+			credits.studioPrefab = Resources.Load<GameObject>("UI/CreditsStudio");
+			credits.teamPrefab = Resources.Load<GameObject>("UI/CreditsTeam");
+			credits.memberPrefab = Resources.Load<GameObject>("UI/CreditsMember");
+			credits.legalTextPrefab = Resources.Load<GameObject>("UI/CreditsLegalText");
+			go.AddComponent<CreditsInitOnStart>().credits = credits;
+			go.SetActive(true);
+			Button(popup.gameObject, "CloseButton", popup.Pop);
+		}
+
+		private static GameObject BuildCreditsStudio()
+		{
+			GameObject go = new GameObject("CreditsStudio", typeof(RectTransform));
+			CreditsStudio studio = go.AddComponent<CreditsStudio>();
+			studio.studioTitle = Child<DragonFireText>(go, "StudioTitle");
+			studio.teamsParent = Child<VerticalLayoutGroup>(go, "Teams").transform;
+			return go;
+		}
+
+		private static GameObject BuildCreditsTeam()
+		{
+			GameObject go = new GameObject("CreditsTeam", typeof(RectTransform));
+			CreditsTeam team = go.AddComponent<CreditsTeam>();
+			team.teamTitle = Child<DragonFireText>(go, "TeamTitle");
+			team.teamParent = Child<VerticalLayoutGroup>(go, "Members").transform;
+			return go;
+		}
+
+		private static GameObject BuildCreditsMember(string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.AddComponent<DragonFireText>();
+			go.AddComponent<CreditsMember>();
 			return go;
 		}
 
@@ -369,6 +424,19 @@ namespace DragonFireHost
 					MethodInfo call = target.GetType().GetMethod(method);
 					call.Invoke(target, call.GetParameters().Select(p => p.DefaultValue).ToArray());
 				});
+			}
+		}
+
+		/// <summary>
+		/// The credits are read when the popup first runs.
+		/// </summary>
+		public class CreditsInitOnStart : MonoBehaviour
+		{
+			public CreditsPopup credits;
+
+			private void Start()
+			{
+				credits.Init();
 			}
 		}
 

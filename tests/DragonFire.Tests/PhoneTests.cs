@@ -23,7 +23,7 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
-		public void MusicTurnedOffInTheSettingsStaysOff()
+		public void TheSettingsTurnTheMusicOffAndShowTheCredits()
 		{
 			OpenThePhone();
 			Press("SettingsApp");
@@ -38,6 +38,10 @@ namespace DragonFire.Tests
 			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
 			Assert.NotNull(Touch.FindButton("MusicOffButton"));
 			Assert.Null(Touch.FindButton("MusicOnButton"));
+
+			Press("CreditsButton");
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType<CreditsMember>().Length == 4);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<CreditsMember>(), m => m.GetComponent<DragonFireText>().Text == "Lead Programmer - B. Programmer");
 		}
 
 		[Fact]

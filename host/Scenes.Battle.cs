@@ -28,8 +28,8 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("HeroAttackOnceFX", () => new GameObject("HeroAttack").AddComponent<ZapBeam>().gameObject);
 			EngineHost.RegisterAsset("HeroSummonBeamOnceFX", () => new GameObject("HeroSummonBeam").AddComponent<ParticleBeamVFX>().gameObject);
 			EngineHost.RegisterAsset("PlaceholderCharacter", BuildPlaceholderCharacter);
-			EngineHost.RegisterAsset("CharacterCardUI", BuildCard<CharacterCardUI>);
-			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("CharCardUI", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("CharCardUIWithFiller", BuildCard<CharacterCardUI>);
 			EngineHost.RegisterAsset("SpellCardUI", BuildCard<SpellCardUI>);
 			EngineHost.RegisterAsset("SpellCardUIWithFiller", BuildCard<SpellCardUI>);
 			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
@@ -194,11 +194,15 @@ namespace DragonFireHost
 			card.description = Child<DragonFireText>(card.frontFace.gameObject, "Description");
 			card.amountInDescription = Child<DragonFireText>(card.frontFace.gameObject, "AmountInDescription");
 			card.amountCopies = Amount(card.frontFace.gameObject, "AmountCopies");
+			card.levelBarPrefab = Resources.Load<GameObject>("UI/LevelBar").GetComponent<LevelBarUI>();
 			CharacterCardUI character = card as CharacterCardUI;
 			if (character != null)
 			{
 				character.power = Child<DragonFireText>(card.frontFace.gameObject, "Power");
 				character.health = Child<DragonFireText>(card.frontFace.gameObject, "Health");
+				character.powerAnimator = character.power.gameObject.AddComponent<NumericTextAnimator>();
+				character.healthAnimator = character.health.gameObject.AddComponent<NumericTextAnimator>();
+				character.levelAnimator = Child<NumericTextAnimator>(card.frontFace.gameObject, "Level");
 			}
 			card.bouncer = Child<Animator>(go, "Bouncer");
 			card.visibleRoots = new[] { card.frontFace };

@@ -67,6 +67,7 @@ namespace DragonFireHost
 			loot.upgradeHandler = Child<CardUpgradeHandler>(loot.UpgradeView.gameObject, "CardUpgrades");
 			loot.upgradeHandler.cardList = (RectTransform)Child(loot.upgradeHandler.gameObject, "CardList").transform;
 			loot.upgradeHandler.cardReparentList = (RectTransform)Child(loot.upgradeHandler.gameObject, "CardReparentList").transform;
+			UpgradeList(loot.upgradeHandler);
 			canvas.SetActive(true);
 		}
 

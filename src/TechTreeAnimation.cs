@@ -69,7 +69,7 @@ public class TechTreeAnimation : MonoBehaviour {
 
 	CardPopupAnimation cardPopupAnimation {
 		get {
-			return cardPopup.cardPopupAnimation;
+			return handler.cardUI.GetComponentInParent<CardPopupAnimation>();
 		}
 	}
 

@@ -37,6 +37,7 @@ namespace DragonFireServer
 		private readonly List<JObject> events = new List<JObject>();
 		private readonly List<string> requests = new List<string>();
 		private readonly StoreServices store;
+		private readonly string bundles;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -45,6 +46,7 @@ namespace DragonFireServer
 			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
 			pvp = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "pvp.json")));
 			store = new StoreServices(dataFolder);
+			bundles = Path.Combine(dataFolder, "AssetBundles");
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -303,6 +305,14 @@ namespace DragonFireServer
 						Inventory(data)["items"] = MergePairs((JArray)Inventory(data)["items"], new JArray(int.Parse(route[2]), body["value"]));
 						return Reply.Json(new JObject());
 					}
+					if (route.Length == 2 && route[1] == "card_duplicates")
+					{
+						foreach (JToken cheat in body)
+						{
+							((JArray)Inventory(data)["cards"]).First(c => (int)c["id"] == (int)cheat["id"])["c"] = cheat["quantity"];
+						}
+						return Reply.Json(new JObject());
+					}
 					break;
 				case "wallet/balance":
 					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
@@ -341,6 +351,12 @@ namespace DragonFireServer
 					return Reply.Json(new JObject { ["player"] = PvpPlayer(data), ["season"] = season, ["configuration"] = pvp["configuration"] });
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
+				case "techtree/cards":
+					if (route.Length == 3 && route[2] == "evolve" && Evolve(data, int.Parse(route[1])))
+					{
+						return Reply.Json(new JObject());
+					}
+					break;
 			}
 			return ServiceError(8, "No " + service + " service for " + path);
 		}
@@ -461,6 +477,31 @@ namespace DragonFireServer
 				}
 			}
 			return new JArray(pairs.SelectMany(p => new[] { (JToken)p.Key, p.Value }));
+		}
+
+		/// <summary>
+		/// A card's next star level: the copies and coins that techtree_settings asks for the card's
+		/// rarity and star level are taken; refused when the player has too few of either.
+		/// </summary>
+		private bool Evolve(JObject data, int cardId)
+		{
+			JToken card = ((JArray)Inventory(data)["cards"]).FirstOrDefault(c => (int)c["id"] == cardId);
+			JObject config = Directory.GetFiles(Path.Combine(bundles, "cards"), "*.json").Select(f => JObject.Parse(File.ReadAllText(f))).FirstOrDefault(c => (int)c["Id"] == cardId);
+			JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(bundles, "configs", "techtree_settings.json")));
+			JToken rarity = card == null || config == null ? null : settings["TechTreeSettings"].FirstOrDefault(r => (int)r["Rarity"] == (int)config["Rarity"]);
+			JToken evolve = rarity == null ? null : rarity["Levels"].FirstOrDefault(l => (int)l["StarLevel"] == ((int?)card["s"] ?? 0))?["Evolve"];
+			Dictionary<string, string> codes = new Dictionary<string, string> { ["SoftCurrency"] = "SC", ["HardCurrency"] = "HC", ["PvpCurrency"] = "PC" };
+			if (evolve == null || ((int?)card["c"] ?? 1) < (int)evolve["DuplicatesRequired"] || evolve["Costs"].Any(c => StoreServices.Balance(data, codes[(string)c["ItemType"]]) < (int)c["Amount"]))
+			{
+				return false;
+			}
+			foreach (JToken cost in evolve["Costs"])
+			{
+				SetBalance(data, codes[(string)cost["ItemType"]], StoreServices.Balance(data, codes[(string)cost["ItemType"]]) - (int)cost["Amount"]);
+			}
+			card["c"] = ((int?)card["c"] ?? 1) - (int)evolve["DuplicatesRequired"];
+			card["s"] = ((int?)card["s"] ?? 0) + 1;
+			return true;
 		}
 
 		private static void SetBalance(JObject data, string code, int value)

@@ -77,5 +77,39 @@ namespace DragonFire.Tests
 			Press("BackButton");
 			RunUntil(() => CardPopup.Instance.state == CardPopup.State.Normal && GameObject.Find("DuplicatesText").GetComponent<DragonFireText>().Text == "1/10");
 		}
+
+		[Fact]
+		public void WithTooFewCoinsTheTechTreeSaysSoAndNothingIsSpent()
+		{
+			ToTheUpgradeView(6);
+			Press("CardSlot");
+			RunUntil(() => CardPopup.Instance != null && CardPopup.Instance.activeCard != null);
+			RunFrames(60);
+			Online.Instance.rdvWalletClient.RequestCheatBalance(ItemId.SoftCurrency, 99);
+			RunUntil(() => ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency) == 99);
+			Press("TechTreeButton");
+			RunUntil(() => TechTreeHandler.Instance.isActive && CardPopup.Instance.state == CardPopup.State.TechTree);
+			Press("EvolveButton");
+			RunUntil(() => GameObject.Find("NotificationText") != null);
+			Assert.Equal("Not enough coins.", GameObject.Find("NotificationText").GetComponent<DragonFireText>().Text);
+			RunFrames(30);
+			Assert.Equal(0, CardPopup.Instance.card.starLevel);
+			Assert.Equal(6, CardPopup.Instance.card.duplicateCount);
+			Assert.Equal(99, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+			Assert.Null(ServerCard()["s"]);
+			Assert.Equal(99, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+		}
+
+		[Fact]
+		public void TheServerRefusesAnEvolveWithTooFewCopiesAndKeepsTheCardAndCoins()
+		{
+			LogInToTheMap();
+			RDVService.Error? answer = null;
+			Online.Instance.rdvTechTree.RequestEvolveCard(error => answer = error, Knight);
+			RunUntil(() => answer.HasValue);
+			Assert.NotEqual(RDVService.Error.NoError, answer.Value);
+			Assert.Null(ServerCard()["s"]);
+			Assert.Equal(500, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+		}
 	}
 }

@@ -32,6 +32,7 @@ namespace DragonFireHost
 			RegisterBoardGame();
 			RegisterStore();
 			RegisterPhone();
+			RegisterTechTree();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

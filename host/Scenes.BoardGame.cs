@@ -38,6 +38,7 @@ namespace DragonFireHost
 			pvpView.transform.localPosition = new Vector3(-540f, 0f, 0f);
 			GameObject shopView = Child(scrollRect.content.gameObject, "ShopView");
 			shopView.transform.localPosition = new Vector3(540f, 0f, 0f);
+			TeamsPage(scrollRect.content);
 			ScrollViewSnap snap = scroll.AddComponent<ScrollViewSnap>();
 			snap.ScrollTargets = scrollRect.content;
 			snap.initialTarget = pvpView.transform;

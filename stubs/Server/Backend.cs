@@ -37,6 +37,7 @@ namespace DragonFireServer
 		private readonly List<JObject> events = new List<JObject>();
 		private readonly List<string> requests = new List<string>();
 		private readonly StoreServices store;
+		private readonly TeamServices teams;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -45,6 +46,7 @@ namespace DragonFireServer
 			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
 			pvp = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "pvp.json")));
 			store = new StoreServices(dataFolder);
+			teams = new TeamServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -246,6 +248,12 @@ namespace DragonFireServer
 			{
 				int error;
 				JToken answer = store.Handle(data, service, route, request.method, body, out error);
+				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
+			}
+			if (TeamServices.Handles(service))
+			{
+				int error;
+				JToken answer = teams.Handle(profileId, PlayerData, service, route, request.method, body, name => request.query[name], out error);
 				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
 			}
 			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))

@@ -33,8 +33,13 @@ namespace UnityEngine.Networking
 			Task<WebReply> task = Task.Run(() => Fetch(request, cancel.Token, bundle, cacheFile));
 			PlayerLoop.pendingTasks.Add(task);
 			Action finish = null;
+			int frames = 0;
 			finish = () =>
 			{
+				if (frames++ < 1)
+				{
+					return;
+				}
 				PlayerLoop.endOfFrame -= finish;
 				try
 				{

@@ -1,0 +1,68 @@
+using System.Linq;
+using DragonFireHost;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Behind the licence step, a player who has finished the tutorial goes from the map to the
+	/// PvP hub and scrolls to its teams page.
+	/// </summary>
+	public class TeamTests : BehindTheLicenceTest
+	{
+		private static void ToTheTeamsPage()
+		{
+			LogInToTheMap();
+			ClientMetaGame.MetaPlayer.tutorialStatus.SetTutorialCompleted(TutorialStatus.Event.FullyCompleted);
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("BoardGameStoreButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "BoardGameStoreScene" && !MenuManager.IsDoingTransition(false));
+			Press("PrevButton");
+			RunUntil(() => Object.FindObjectOfType<TeamsView>().visible);
+		}
+
+		/// <summary>
+		/// Once the popups above have gone, a press whose processing popup the answer replaces.
+		/// </summary>
+		private static void PressAndWait(string button)
+		{
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press(button);
+		}
+
+		private static void Type(string field, string text)
+		{
+			RunUntil(() => GameObject.Find(field) != null);
+			GameObject.Find(field).GetComponent<InputField>().text = text;
+		}
+
+		private static string Shown(string name)
+		{
+			return GameObject.Find(name).GetComponent<DragonFireText>().Text;
+		}
+
+		[Fact]
+		public void APlayerCreatesATeamAndLeadsIt()
+		{
+			ToTheTeamsPage();
+			Press("CreateTab");
+			Type("TeamName", "Fire Team");
+			Type("TeamDescription", "We play every day.");
+			Press("SelectLogoButton");
+			Press("TeamLogoEntry(Clone)");
+			PressAndWait("CreateTeamButton");
+			Press("NeutralButton");
+
+			RunUntil(() => Object.FindObjectOfType<TeamMemberEntry>() != null);
+			Assert.Equal("Fire Team", Shown("TeamName"));
+			TeamMemberEntry leader = Object.FindObjectOfType<TeamMemberEntry>();
+			Assert.Equal("New Kid", leader.playerName.Text);
+			Assert.Equal("Leader", leader.teamRankText.Text);
+			Assert.Equal(2, Teams.Instance.teams.GetTeamLocal().logoId);
+		}
+	}
+}

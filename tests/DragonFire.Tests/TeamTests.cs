@@ -64,5 +64,25 @@ namespace DragonFire.Tests
 			Assert.Equal("Leader", leader.teamRankText.Text);
 			Assert.Equal(2, Teams.Instance.teams.GetTeamLocal().logoId);
 		}
+
+		[Fact]
+		public void APlayerFindsAnOpenTeamAndJoinsIt()
+		{
+			ToTheTeamsPage();
+			Press("SearchTab");
+			Type("SearchTeamName", "dragon");
+			Press("SearchButton");
+			Press("TeamEntry(Clone)");
+			RunUntil(() => Object.FindObjectOfType<TeamMemberEntry>() != null);
+			Assert.Equal("Dragon Riders", Shown("TeamName"));
+			Assert.Equal("Captain Ember", Object.FindObjectOfType<TeamMemberEntry>().playerName.Text);
+			PressAndWait("JoinTeamButton");
+			RunUntil(() => Touch.FindButton("NeutralButton") != null && Shown("Message") == "You joined Dragon Riders!");
+			Press("NeutralButton");
+
+			RunUntil(() => Object.FindObjectsOfType<TeamMemberEntry>().Length == 2);
+			Assert.Equal("Dragon Riders", Shown("TeamName"));
+			Assert.Contains(Object.FindObjectsOfType<TeamMemberEntry>(), m => m.playerName.Text == "New Kid" && m.teamRankText.Text == "Member");
+		}
 	}
 }

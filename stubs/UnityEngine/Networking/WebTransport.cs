@@ -1,4 +1,4 @@
-// Stand-in for the engine's HTTP transport behind UnityWebRequest and WWW: real HTTP through HttpClient, every host redirected by EngineHost.hostTable, results handed over at the end of the frame.
+// Stand-in for the engine's HTTP transport behind UnityWebRequest and WWW: real HTTP through HttpClient, every host redirected by EngineHost.hostTable, results handed over at the end of the frame after the request's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +24,7 @@ namespace UnityEngine.Networking
 	{
 		private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = false, UseProxy = false, UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
-		// Starts the request at once; apply runs on the main thread at the end of the current frame, once the request is over.
+		// Starts the request at once; apply runs on the main thread at the end of the next frame, once the request is over, as a network takes a while.
 		internal static void Start(string method, string url, Dictionary<string, string> headers, byte[] body, string contentType, CancellationTokenSource cancel, bool bundle, Hash128? cacheHash, Action<WebReply> apply)
 		{
 			cancel.CancelAfter(TimeSpan.FromSeconds(60));

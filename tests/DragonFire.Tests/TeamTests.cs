@@ -45,8 +45,10 @@ namespace DragonFire.Tests
 			return GameObject.Find(name).GetComponent<DragonFireText>().Text;
 		}
 
-		[Fact]
-		public void APlayerCreatesATeamAndLeadsIt()
+		/// <summary>
+		/// The player names a team, picks the last logo and creates it, then sees the team.
+		/// </summary>
+		private static void CreateATeam()
 		{
 			ToTheTeamsPage();
 			Press("CreateTab");
@@ -56,8 +58,13 @@ namespace DragonFire.Tests
 			Press("TeamLogoEntry(Clone)");
 			PressAndWait("CreateTeamButton");
 			Press("NeutralButton");
-
 			RunUntil(() => Object.FindObjectOfType<TeamMemberEntry>() != null);
+		}
+
+		[Fact]
+		public void APlayerCreatesATeamAndLeadsIt()
+		{
+			CreateATeam();
 			Assert.Equal("Fire Team", Shown("TeamName"));
 			TeamMemberEntry leader = Object.FindObjectOfType<TeamMemberEntry>();
 			Assert.Equal("New Kid", leader.playerName.Text);
@@ -83,6 +90,28 @@ namespace DragonFire.Tests
 			RunUntil(() => Object.FindObjectsOfType<TeamMemberEntry>().Length == 2);
 			Assert.Equal("Dragon Riders", Shown("TeamName"));
 			Assert.Contains(Object.FindObjectsOfType<TeamMemberEntry>(), m => m.playerName.Text == "New Kid" && m.teamRankText.Text == "Member");
+		}
+
+		[Fact]
+		public void ACardRequestShowsInTheTeamChat()
+		{
+			CreateATeam();
+			// The chat reads the team's requests every ten seconds; the first answer lets the
+			// player ask for cards.
+			RunUntil(() => Game.Server.Backend.Requests.Any(r => r.EndsWith("/team/requests")));
+			RunFrames(5);
+			Press("RequestCardsButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is RequestCardsPopup && !MenuManager.IsDoingTransition(false));
+			// What a touch on the archer's slot sends: the slots stay empty here, as the card
+			// pool's prefab names are not the cards' CardUI names.
+			Messenger<int>.Broadcast("OnTeamRequestCardSelected", 3);
+			RunUntil(() => Touch.FindButton("NeutralButton") != null && Shown("Message") == "Your card request is posted.");
+			Press("NeutralButton");
+
+			RunUntil(() => Object.FindObjectOfType<DonateMessage>() != null);
+			DonateMessage request = Object.FindObjectOfType<DonateMessage>();
+			Assert.Equal("New Kid is asking for cards", request.title.Text);
+			Assert.Equal("0/10", request.progressText.Text);
 		}
 	}
 }

@@ -33,6 +33,7 @@ namespace DragonFireHost
 			RegisterStore();
 			RegisterPhone();
 			RegisterTechTree();
+			RegisterTeams();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

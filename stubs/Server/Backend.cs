@@ -38,6 +38,7 @@ namespace DragonFireServer
 		private readonly List<string> requests = new List<string>();
 		private readonly StoreServices store;
 		private readonly string bundles;
+		private readonly TeamServices teams;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -47,6 +48,7 @@ namespace DragonFireServer
 			pvp = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "pvp.json")));
 			store = new StoreServices(dataFolder);
 			bundles = Path.Combine(dataFolder, "AssetBundles");
+			teams = new TeamServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -248,6 +250,12 @@ namespace DragonFireServer
 			{
 				int error;
 				JToken answer = store.Handle(data, service, route, request.method, body, out error);
+				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
+			}
+			if (TeamServices.Handles(service))
+			{
+				int error;
+				JToken answer = teams.Handle(profileId, PlayerData, service, route, request.method, body, name => request.query[name], out error);
 				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
 			}
 			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))

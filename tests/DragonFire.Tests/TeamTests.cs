@@ -102,9 +102,8 @@ namespace DragonFire.Tests
 			RunFrames(5);
 			Press("RequestCardsButton");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is RequestCardsPopup && !MenuManager.IsDoingTransition(false));
-			// What a touch on the archer's slot sends: the slots stay empty here, as the card
-			// pool's prefab names are not the cards' CardUI names.
-			Messenger<int>.Broadcast("OnTeamRequestCardSelected", 3);
+			RunUntil(() => Object.FindObjectsOfType<CardRequestSlot>().Any(slot => slot.cardUI != null && slot.cardUI.Card.config.Id == 3));
+			Touch.Press(Object.FindObjectsOfType<CardRequestSlot>().First(slot => slot.cardUI != null && slot.cardUI.Card.config.Id == 3).cardUI.gameObject);
 			RunUntil(() => Touch.FindButton("NeutralButton") != null && Shown("Message") == "Your card request is posted.");
 			Press("NeutralButton");
 

@@ -28,8 +28,8 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("HeroAttackOnceFX", () => new GameObject("HeroAttack").AddComponent<ZapBeam>().gameObject);
 			EngineHost.RegisterAsset("HeroSummonBeamOnceFX", () => new GameObject("HeroSummonBeam").AddComponent<ParticleBeamVFX>().gameObject);
 			EngineHost.RegisterAsset("PlaceholderCharacter", BuildPlaceholderCharacter);
-			EngineHost.RegisterAsset("CharacterCardUI", BuildCard<CharacterCardUI>);
-			EngineHost.RegisterAsset("CharacterCardUIWithFiller", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("CharCardUI", BuildCard<CharacterCardUI>);
+			EngineHost.RegisterAsset("CharCardUIWithFiller", BuildCard<CharacterCardUI>);
 			EngineHost.RegisterAsset("SpellCardUI", BuildCard<SpellCardUI>);
 			EngineHost.RegisterAsset("SpellCardUIWithFiller", BuildCard<SpellCardUI>);
 			EngineHost.RegisterAsset("IconContainer", () => Canvas("IconContainer").AddComponent<IconContainer>().gameObject);
@@ -206,6 +206,7 @@ namespace DragonFireHost
 			((RectTransform)card.hitBox.transform).sizeDelta = new Vector2(200f, 280f);
 			card.hitBox.AddComponent<CanvasGroup>();
 			card.hitBox.AddComponent<Image>();
+			LockedCardFace(card);
 			return go;
 		}
 

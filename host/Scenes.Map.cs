@@ -88,7 +88,8 @@ namespace DragonFireHost
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
 			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;
 			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton };
+			GameObject deckButton = GameButton(canvas, "DeckBuilderButton", buttons.OnDeckBuilderClicked).gameObject;
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton, deckButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

@@ -210,6 +210,7 @@ namespace DragonFireHost
 			((RectTransform)card.hitBox.transform).sizeDelta = new Vector2(200f, 280f);
 			card.hitBox.AddComponent<CanvasGroup>();
 			card.hitBox.AddComponent<Image>();
+			LockedCardFace(card);
 			return go;
 		}
 

@@ -34,6 +34,7 @@ namespace DragonFireHost
 			RegisterPhone();
 			RegisterTechTree();
 			RegisterTeams();
+			RegisterDeck();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

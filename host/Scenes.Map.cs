@@ -88,7 +88,7 @@ namespace DragonFireHost
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
 			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;
 			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton };
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton, GameButton(canvas, "AsyncPVPButton", buttons.AsyncPVP).gameObject };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

@@ -31,6 +31,7 @@ namespace DragonFireHost
 			RegisterSimulation();
 			RegisterBoardGame();
 			RegisterStore();
+			RegisterAsyncPvp();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -79,7 +79,7 @@ namespace PrivoTro.DragonFire
 			rdvRequest.callback = callback;
 			rdvRequest.player = playerRef;
 
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url ), OnPlayerStatusReceived, rdvRequest, false );
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url, true ), OnPlayerStatusReceived, rdvRequest, false );
 		}
 
 		public void OnPlayerStatusReceived( UnityWebRequest request, object requestData )
@@ -115,7 +115,7 @@ namespace PrivoTro.DragonFire
 			rdvRequest.callback = callback;
 			rdvRequest.leagueRef = leagueRef;
 
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url ), OnLeagueStatusReceived, rdvRequest, false );
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url, true ), OnLeagueStatusReceived, rdvRequest, false );
 		}
 
 		public void OnLeagueStatusReceived( UnityWebRequest request, object requestData )
@@ -265,6 +265,10 @@ namespace PrivoTro.DragonFire
 					UnityEngine.Debug.Log("Waiting!!!!");
 					Singleton<AsyncPVPManager>.Instance.status = AsyncPVPManager.Status.WAITING;
 				}
+				else if(Singleton<AsyncPVPManager>.Instance.opponentLeague.leagueId != (int)temp.AsInt64)
+				{
+					Singleton<AsyncPVPManager>.Instance.opponentLeague = new AsyncPVPLeague { leagueId = (int)temp.AsInt64 };
+				}
               
 			}
 
@@ -287,6 +291,10 @@ namespace PrivoTro.DragonFire
 
 				Dictionary<string, fsData> dat = dPlayer.AsDictionary;
 				player.name = JSONUtils.ParseString( "name", dat);
+				if(dat.ContainsKey("cards"))
+				{
+					player.SetDeck(JSONUtils.ParseArray("cards", dat, new List<fsData>()).ConvertAll(card => new Card(CardConfigs.GetCardById(JSONUtils.ParseInt("id", card.AsDictionary, 0)))));
+				}
 				leagueRef.players.Add(player);
 			}	
 		}

@@ -37,6 +37,7 @@ namespace DragonFireServer
 		private readonly List<JObject> events = new List<JObject>();
 		private readonly List<string> requests = new List<string>();
 		private readonly StoreServices store;
+		private readonly AsyncPvpServices asyncPvp;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -45,6 +46,7 @@ namespace DragonFireServer
 			startingProfile = File.ReadAllText(Path.Combine(dataFolder, "profile.json"));
 			pvp = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "pvp.json")));
 			store = new StoreServices(dataFolder);
+			asyncPvp = new AsyncPvpServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -334,6 +336,10 @@ namespace DragonFireServer
 					{
 						reply["pvp"] = PvpResult(data, (int)body["result"]);
 					}
+					if ((int)body["mode"] == 2)
+					{
+						asyncPvp.Result(data, (int)body["result"]);
+					}
 					return Reply.Json(reply);
 				case "pvp/init":
 					long length = (long)pvp["season"]["length"];
@@ -341,6 +347,10 @@ namespace DragonFireServer
 					return Reply.Json(new JObject { ["player"] = PvpPlayer(data), ["season"] = season, ["configuration"] = pvp["configuration"] });
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
+				case "pvpasync/player":
+				case "pvpasync/leagues":
+					JToken asyncAnswer = asyncPvp.Handle(data, accounts.First(a => a.profileId == profileId).name, route, body);
+					return asyncAnswer == null ? ServiceError(8, "No league " + path) : Reply.Json(asyncAnswer);
 			}
 			return ServiceError(8, "No " + service + " service for " + path);
 		}

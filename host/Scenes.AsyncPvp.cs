@@ -23,7 +23,7 @@ namespace DragonFireHost
 			AsyncPVPMenu menu = canvas.AddComponent<AsyncPVPMenu>();
 			menu.scoreText = Child<DragonFireText>(canvas, "ScoreText");
 			menu.rankText = Child<DragonFireText>(canvas, "RankText");
-			menu.leagueText = Child<DragonFireText>(canvas, "OpponentsText");
+			menu.opponentsText = Child<DragonFireText>(canvas, "OpponentsText");
 			menu.findOpponentButton = GameButton(canvas, "FindOpponentButton", menu.FindOpponent).gameObject;
 			GameButton(canvas, "ReturnButton", menu.Return);
 		}

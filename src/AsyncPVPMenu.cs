@@ -15,7 +15,7 @@ namespace PrivoTro.DragonFire
 
 		public DragonFireText scoreText;
 		public DragonFireText rankText;
-		public DragonFireText leagueText;
+		public DragonFireText opponentsText;
 		public GameObject findOpponentButton;
 
 		private OnlinePvPManager pvpManager = new OnlinePvPManager();
@@ -54,7 +54,7 @@ namespace PrivoTro.DragonFire
 			AsyncPVPManager manager = Singleton<AsyncPVPManager>.Instance;
 			scoreText.Text = manager.player.score.ToString();
 			rankText.Text = manager.player.rank.ToString();
-			leagueText.Text = manager.status == AsyncPVPManager.Status.IN_LEAGUE ? manager.opponentLeague.players.Count.ToString() : string.Empty;
+			opponentsText.Text = manager.status == AsyncPVPManager.Status.IN_LEAGUE ? manager.opponentLeague.players.Count.ToString() : string.Empty;
 			findOpponentButton.SetActive(error == OnlineError.ErrorNone);
 		}
 

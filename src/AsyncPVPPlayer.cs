@@ -39,7 +39,7 @@ namespace PrivoTro.DragonFire
             // Passing the generic theme makes RandomGear sort by total theme bonus instead of a
             // single theme's bonus.
             List<GearConfig> gear = RandomGear(ThemeUtil.GetGenericTheme(), RandomFilter);
-            List<Card> deck = DeckBuilder.GenerateRandomDeck();
+            List<Card> deck = DeckBuilder.GenerateRandomDeck(new List<Card>(new Card[PlayerConfig.DeckSize]));
 
             AsyncPVPPlayer player = new AsyncPVPPlayer()
             {

@@ -265,10 +265,6 @@ namespace PrivoTro.DragonFire
 					UnityEngine.Debug.Log("Waiting!!!!");
 					Singleton<AsyncPVPManager>.Instance.status = AsyncPVPManager.Status.WAITING;
 				}
-				else if(Singleton<AsyncPVPManager>.Instance.opponentLeague.leagueId != (int)temp.AsInt64)
-				{
-					Singleton<AsyncPVPManager>.Instance.opponentLeague = new AsyncPVPLeague { leagueId = (int)temp.AsInt64 };
-				}
               
 			}
 
@@ -291,10 +287,6 @@ namespace PrivoTro.DragonFire
 
 				Dictionary<string, fsData> dat = dPlayer.AsDictionary;
 				player.name = JSONUtils.ParseString( "name", dat);
-				if(dat.ContainsKey("cards"))
-				{
-					player.SetDeck(JSONUtils.ParseArray("cards", dat, new List<fsData>()).ConvertAll(card => new Card(CardConfigs.GetCardById(JSONUtils.ParseInt("id", card.AsDictionary, 0)))));
-				}
 				leagueRef.players.Add(player);
 			}	
 		}

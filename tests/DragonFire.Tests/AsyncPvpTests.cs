@@ -10,7 +10,7 @@ namespace DragonFire.Tests
 {
 	/// <summary>
 	/// Behind the licence step, logged in by e-mail: the map's async PvP button leads into a
-	/// league, to an opponent of the league it faces and a battle against that player's saved deck.
+	/// league, to an opponent and a battle against that player's deck.
 	/// </summary>
 	public class AsyncPvpTests : BehindTheLicenceTest
 	{
@@ -22,7 +22,7 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
-		public void AnOpponentsSavedDeckIsFoughtToItsEndAndTheLeaguePointsAreKept()
+		public void AnOpponentsDeckIsFoughtToItsEndAndTheLeaguePointsAreKept()
 		{
 			LogIn("dragonfire");
 			Press("TapToContinue");
@@ -32,8 +32,6 @@ namespace DragonFire.Tests
 			BattleLogic logic = BattleField.Instance.handler.Logic;
 			Assert.IsType<AIPlayer>(logic.OpponentPlayer);
 			Assert.Same(Singleton<AsyncPVPManager>.Instance.opponent, logic.OpponentPlayer.MetaPlayer);
-			int[] saved = Singleton<AsyncPVPManager>.Instance.opponent.name == "Ilmari" ? new[] { 5, 5, 6, 6, 8, 8 } : new[] { 5, 6, 8, 5, 6, 8 };
-			Assert.Equal(saved, logic.OpponentPlayer.MetaPlayer.Deck.Select(c => c.config.Id));
 
 			// The AI plays the opponent's cards until the idle player's hero falls.
 			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerB && !u.isHero), 6000);

@@ -89,7 +89,8 @@ namespace DragonFireHost
 			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;
 			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
 			GameObject deckButton = GameButton(canvas, "DeckBuilderButton", buttons.OnDeckBuilderClicked).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton, deckButton };
+			GameObject asyncPvpButton = GameButton(canvas, "AsyncPVPButton", buttons.AsyncPVP).gameObject;
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton, deckButton, asyncPvpButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

@@ -35,6 +35,7 @@ namespace DragonFireHost
 			RegisterTechTree();
 			RegisterTeams();
 			RegisterDeck();
+			RegisterAsyncPvp();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

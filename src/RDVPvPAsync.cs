@@ -79,7 +79,7 @@ namespace PrivoTro.DragonFire
 			rdvRequest.callback = callback;
 			rdvRequest.player = playerRef;
 
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url ), OnPlayerStatusReceived, rdvRequest, false );
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url, true ), OnPlayerStatusReceived, rdvRequest, false );
 		}
 
 		public void OnPlayerStatusReceived( UnityWebRequest request, object requestData )
@@ -115,7 +115,7 @@ namespace PrivoTro.DragonFire
 			rdvRequest.callback = callback;
 			rdvRequest.leagueRef = leagueRef;
 
-			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url ), OnLeagueStatusReceived, rdvRequest, false );
+			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV( OnlineRequestManager.CreateVallaraGETRequest( url, true ), OnLeagueStatusReceived, rdvRequest, false );
 		}
 
 		public void OnLeagueStatusReceived( UnityWebRequest request, object requestData )

@@ -39,6 +39,7 @@ namespace DragonFireServer
 		private readonly StoreServices store;
 		private readonly string bundles;
 		private readonly TeamServices teams;
+		private readonly AsyncPvpServices asyncPvp;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -49,6 +50,7 @@ namespace DragonFireServer
 			store = new StoreServices(dataFolder);
 			bundles = Path.Combine(dataFolder, "AssetBundles");
 			teams = new TeamServices(dataFolder);
+			asyncPvp = new AsyncPvpServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -352,6 +354,10 @@ namespace DragonFireServer
 					{
 						reply["pvp"] = PvpResult(data, (int)body["result"]);
 					}
+					if ((int)body["mode"] == 2)
+					{
+						asyncPvp.Result(data, (int)body["result"]);
+					}
 					return Reply.Json(reply);
 				case "pvp/init":
 					long length = (long)pvp["season"]["length"];
@@ -365,6 +371,10 @@ namespace DragonFireServer
 						return Reply.Json(new JObject());
 					}
 					break;
+				case "pvpasync/player":
+				case "pvpasync/leagues":
+					JToken asyncAnswer = asyncPvp.Handle(data, accounts.First(a => a.profileId == profileId).name, route, body);
+					return asyncAnswer == null ? ServiceError(8, "No league " + path) : Reply.Json(asyncAnswer);
 			}
 			return ServiceError(8, "No " + service + " service for " + path);
 		}

@@ -81,6 +81,7 @@ namespace DragonFireHost
 			DailyShop shop = Child<DailyShop>(shopView, "PVPShop");
 			shop.shopCategory = StoreConstants.Category.PVPShop;
 			shop.menuState = state;
+			shop.buyPopup = BuyPopup(canvas);
 			shop.shopTarget = shopView.transform;
 			shop.inputBlocker = Child(shopView, "InputBlocker");
 			GameObject list = Child(shop.gameObject, "ItemList");
@@ -101,6 +102,7 @@ namespace DragonFireHost
 			price.hardCurrencyButton = PriceButton(price.gameObject, "HardCurrencyButton");
 			price.pvpButton = PriceButton(price.gameObject, "PvPCurrencyButton");
 			Serialized(item, "priceComponent", price);
+			go.AddComponent<ShowOnPriceClick>();
 			return go;
 		}
 

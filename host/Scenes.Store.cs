@@ -19,6 +19,7 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("CardPackGodRaysFXUI", BuildGodRays);
 			EngineHost.RegisterAsset("CardNormalSparklesFXUI", () => new GameObject("Effect"));
 			EngineHost.RegisterAsset("RevealCardGlow", () => new GameObject("Glow", typeof(RectTransform)));
+			RegisterShop();
 		}
 
 		/// <summary>
@@ -36,6 +37,7 @@ namespace DragonFireHost
 			shop.menuState = state;
 			Serialized(shop, "itemList", Child(shop.gameObject, "ItemList").transform);
 			Serialized(shop, "itemPrefab", Resources.Load<GameObject>("UI/DailyShopItem").GetComponent<DailyShopItem>());
+			shop.buyPopup = BuyPopup(canvas);
 			state.packShopButton = GameButton(canvas, "CardPackStoreButton", shop.OpenPackStore);
 		}
 

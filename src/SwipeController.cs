@@ -131,7 +131,7 @@ namespace PrivoTro.DragonFire
                 this.dragScreenOffset += tOffset;
                 this.selectedElementId = i;
 
-                if (coroutine == null)
+                if (coroutine == null && !this.centered)
                 {
                     coroutine = StartCoroutine(UpdateCoroutine(onSelected));
                 }

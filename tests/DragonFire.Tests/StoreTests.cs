@@ -7,6 +7,7 @@ using DragonFireServer;
 using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -63,6 +64,35 @@ namespace DragonFire.Tests
 			return string.Join(" ", ids.Select(id => id + "x" + ClientMetaGame.MetaPlayer.inventory.GetItemAmount(id))) + " | " + ClientCards();
 		}
 
+		/// <summary>
+		/// A touch on the named button of one tile among copies.
+		/// </summary>
+		private static void PressIn(Component tile, string button)
+		{
+			Touch.Press(((Component)tile.GetComponentsInChildren<Transform>().First(t => t.name == button).GetComponentInChildren<IPointerClickHandler>()).gameObject);
+		}
+
+		/// <summary>
+		/// Each touch of the background turns the next card, showing the copies owned; once all
+		/// are turned, a touch collects them and the popup closes.
+		/// </summary>
+		private static void TurnAndCollectTheCards(CardPackPopup popup)
+		{
+			List<CardFlipController> cards = popup.packController.realCards;
+			GameObject background = popup.transform.Find("Background").gameObject;
+			for (int touch = 0; touch < 20 && cards.Any(c => !c.flipped); touch++)
+			{
+				int flipped = cards.Count(c => c.flipped);
+				Touch.Press(background);
+				RunFrames(150);
+				Assert.InRange(cards.Count(c => c.flipped), flipped, flipped + 1);
+			}
+			RunFrames(200);
+			Assert.All(cards.Select(c => c.GetComponentInChildren<CardUI>()).Where(c => c != null), c => Assert.Equal(ClientMetaGame.MetaPlayer.FindCard(c.Card.config.Id).duplicateCount + "/" + c.Card.duplicatesForEvolving, c.levelBar.levelBarText.Text));
+			Touch.Press(background);
+			RunUntil(() => !popup.gameObject.activeInHierarchy);
+		}
+
 		[Fact]
 		public void ACoinPricedPackIsPaidFromTheWalletAndOpensShowingItsCards()
 		{
@@ -85,6 +115,37 @@ namespace DragonFire.Tests
 			Assert.Equal(gained, popup.packController.realCards.Select(c => c.GetComponentInChildren<CardUI>().Card.config.Id).OrderBy(id => id));
 			Assert.All(popup.packController.realCards, c => Assert.True(c.gameObject.activeInHierarchy));
 			Assert.Contains(popup.packController.realCards, c => c.GetComponentInChildren<CardUI>().Card.isCharacter);
+
+			TurnAndCollectTheCards(popup);
+			Assert.IsType<CardPackStoreHandler>(MenuManager.instance.GetTopmostState());
+		}
+
+		[Fact]
+		public void ADailyShopCardIsBoughtWithCoinsThroughItsBuyPopup()
+		{
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("DailyShopButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "DailyShopScene" && !MenuManager.IsDoingTransition(false), 6000);
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType<DailyShopItem>().Any(i => i.product != null && i.product.offerId == 501));
+			DailyShopItem tile = UnityEngine.Object.FindObjectsOfType<DailyShopItem>().Single(i => i.product != null && i.product.offerId == 501);
+			int coins = Coins();
+			int copies = ClientMetaGame.MetaPlayer.Cards.Where(c => c.config.Id == 3).Sum(c => c.duplicateCount);
+
+			PressIn(tile, "CoinButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is DailyShopBuyPopup);
+			DailyShopBuyPopup popup = (DailyShopBuyPopup)MenuManager.instance.GetTopmostState();
+			Assert.Equal("<size=80%>x</size>3", popup.amountAvailableText.Text);
+			Assert.Equal("50", popup.buySingleProductComponent.activeButton.text);
+			Press("BuyOneCoinButton");
+			RunUntil(() => popup.amountAvailableText.Text == "<size=80%>x</size>2");
+
+			Assert.Equal(coins - 50, Coins());
+			Assert.Equal(Coins(), StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+			Assert.Equal(copies + 1, ClientMetaGame.MetaPlayer.Cards.Where(c => c.config.Id == 3).Sum(c => c.duplicateCount));
+			Assert.Equal(ServerCards(), ClientCards());
+			Assert.Equal("75", popup.buySingleProductComponent.activeButton.text);
+			Assert.Equal("75", tile.transform.Find("Price/CoinButton").GetComponent<DragonFireButton>().text);
 		}
 
 		[Fact]

@@ -1,0 +1,92 @@
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DragonFireHost
+{
+	public static partial class Scenes
+	{
+		private static void RegisterShop()
+		{
+			foreach (string effect in new[] { "CardRevealAdvFXUI", "CardRevealFanFXUI", "CardRevealGenFXUI", "CardRevealMysFXUI", "CardRevealSciFXUI", "CardReveal_LightBurstSecFXUI", "NewKidLevelUp_SmallFlashFXUI" })
+			{
+				EngineHost.RegisterAsset(effect, () => new GameObject("Effect"));
+			}
+		}
+
+		/// <summary>
+		/// A shop's buy popup, held inactive in the shop's scene until a tile pushes it: the
+		/// product's picture and title, the copies owned and left, and the buttons that buy one
+		/// or all of them.
+		/// </summary>
+		private static DailyShopBuyPopup BuyPopup(GameObject canvas)
+		{
+			GameObject go = Child(canvas, "DailyShopBuyPopup");
+			go.SetActive(false);
+			go.AddComponent<Canvas>();
+			go.AddComponent<GraphicRaycaster>();
+			DailyShopBuyPopup popup = go.AddComponent<DailyShopBuyPopup>();
+			popup.id = "DailyShopBuyPopup";
+			popup.parentStatesVisible = true;
+			popup.image = Child<Image>(go, "ProductImage");
+			popup.infoPanelContainer = (RectTransform)Child(go, "InfoPanel").transform;
+			popup.ownedText = Child<DragonFireText>(popup.infoPanelContainer.gameObject, "OwnedText");
+			popup.amountAvailableText = Child<DragonFireText>(popup.infoPanelContainer.gameObject, "AmountAvailableText");
+			DailyShopPopupTitle title = Child<DailyShopPopupTitle>(go, "Title");
+			title.productTitleText = Child<DragonFireText>(title.gameObject, "ProductTitle");
+			title.rarityContainer = (RectTransform)Child(title.gameObject, "Rarity").transform;
+			title.rarityText = Child<DragonFireText>(title.rarityContainer.gameObject, "RarityText");
+			title.rarityImage1 = Child<Image>(title.rarityContainer.gameObject, "RarityImage1");
+			title.rarityImage2 = Child<Image>(title.rarityContainer.gameObject, "RarityImage2");
+			popup.dailyShopCardTitle = title;
+			popup.buySingleProductComponent = BuyButtons(go, "BuyOne");
+			popup.buyMultipleProductComponent = BuyButtons(go, "BuyAll");
+			GameButton(go, "CloseBuyPopupButton", popup.Close);
+			return popup;
+		}
+
+		private static ProductPriceComponent BuyButtons(GameObject popup, string name)
+		{
+			ProductPriceComponent price = Child<ProductPriceComponent>(popup, name);
+			price.coinButton = PriceButton(price.gameObject, name + "CoinButton");
+			price.hardCurrencyButton = PriceButton(price.gameObject, name + "HardCurrencyButton");
+			price.pvpButton = PriceButton(price.gameObject, name + "PvPCurrencyButton");
+			return price;
+		}
+
+		/// <summary>
+		/// A card's copies bar: the progress and full fillers, the copies text that counts up,
+		/// and the pace of its count.
+		/// </summary>
+		private static LevelBarUI LevelBar()
+		{
+			GameObject go = new GameObject("LevelBar", typeof(RectTransform));
+			LevelBarUI bar = go.AddComponent<LevelBarUI>();
+			bar.levelBarProgress = (RectTransform)Child(go, "Progress").transform;
+			bar.levelBarProgressFiller = Child<Image>(bar.levelBarProgress.gameObject, "Filler");
+			bar.levelBarFull = (RectTransform)Child(go, "Full").transform;
+			bar.levelBarFullFiller = Child<Image>(bar.levelBarFull.gameObject, "Filler");
+			bar.levelBarText = Child<DragonFireText>(go, "LevelBarText");
+			bar.levelBarTextAnimator = bar.levelBarText.gameObject.AddComponent<NumericTextAnimator>();
+			bar.duration = 1f;
+			bar.maxSubIntervalDuration = 0.3f;
+			AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			bar.animateToCurve = bar.fillCurve = bar.pulseCurve = bar.firstPulseCurve = bar.lastPulseCurve = linear;
+			bar.pulseScaleSize = 1.2f;
+			return bar;
+		}
+
+		/// <summary>
+		/// A shop tile's price, on its click, shows the tile's product in the shop's buy popup:
+		/// the call the inspector sets, so that each copy of the tile shows its own.
+		/// </summary>
+		public class ShowOnPriceClick : MonoBehaviour
+		{
+			private void Awake()
+			{
+				DailyShopItem item = GetComponent<DailyShopItem>();
+				GetComponentInChildren<ProductPriceComponent>(true).OnButtonClicked.AddListener(item.ShowPopup);
+			}
+		}
+	}
+}

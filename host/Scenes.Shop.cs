@@ -12,6 +12,55 @@ namespace DragonFireHost
 			{
 				EngineHost.RegisterAsset(effect, () => new GameObject("Effect"));
 			}
+			EngineHost.RegisterScene("PvPRewardPopup", BuildPvPRewardPopup);
+		}
+
+		/// <summary>
+		/// The PvP rank rewards: either one reward won by a promotion, with the new rank's badge
+		/// and the button that claims it, or the season's list of rewards by rank beside the
+		/// player's rank, and the button that closes it.
+		/// </summary>
+		private static void BuildPvPRewardPopup()
+		{
+			EventSystemObject();
+			PvPSeasonRewardsPopup popup = Popup<PvPSeasonRewardsPopup>("PvPRewardPopup");
+			GameObject canvas = popup.gameObject;
+			popup.reward = Child<PvPSeasonReward>(canvas, "Reward");
+			popup.reward.lootItem = Child<RewardItem>(popup.reward.gameObject, "RewardItem");
+			popup.reward.lootItem.rewardIcon = Child<Image>(popup.reward.lootItem.gameObject, "RewardIcon");
+			popup.rewardRanksUI = Badge(popup.reward.gameObject, "RankBadge");
+			GameButton(popup.reward.gameObject, "ClaimRewardButton", popup.reward.Claim);
+
+			popup.rewards = Child<PvPSeasonRewards>(canvas, "SeasonRewards");
+			GameObject list = popup.rewards.gameObject;
+			list.AddComponent<LootItemBase>();
+			popup.rewards.titleText = Child<DragonFireText>(list, "Title");
+			ScrollRect scroll = Child<ScrollRect>(list, "RewardsList");
+			popup.rewards.rewardsList = scroll.gameObject.AddComponent<ScrollList>();
+			popup.rewards.rewardsList.membersObject = Child(scroll.gameObject, "Members");
+			popup.rewards.finalRewadRank = Badge(list, "FinalRewardRank");
+			popup.rewards.topRewardImage = Child<Image>(list, "TopRewardImage");
+			popup.rewards.topRewardTex = Child<DragonFireText>(list, "TopRewardText");
+			popup.rewards.currentRankObj = Child(list, "CurrentRank");
+			popup.ranksUI = Child<BoardGameStorePVPRanksUI>(canvas, "Ranks");
+			popup.ranksUI.gameObject.SetActive(false);
+			popup.ranksUI.ranksUI = Child<PVPRanksUI>(popup.ranksUI.gameObject, "Rank");
+			popup.ranksUI.ranksUI.rankNumber = Child<DragonFireText>(popup.ranksUI.ranksUI.gameObject, "RankNumber");
+			popup.ranksUI.ranksUI.rankBanner = (RectTransform)Child(popup.ranksUI.ranksUI.gameObject, "RankBanner").transform;
+			GameButton(list, "CloseRewardsButton", popup.Close);
+		}
+
+		private static RankBadge Badge(GameObject parent, string name)
+		{
+			RankBadge badge = Child<RankBadge>(parent, name);
+			badge.rankNumber = Child<DragonFireText>(badge.gameObject, "RankNumber");
+			GameObject stars = Child(badge.gameObject, "Stars3");
+			for (int i = 0; i < 3; i++)
+			{
+				Child<Image>(stars, "Star" + i);
+			}
+			badge.starsList = new System.Collections.Generic.List<GameObject> { stars };
+			return badge;
 		}
 
 		/// <summary>

@@ -337,8 +337,12 @@ namespace DragonFireServer
 					return Reply.Json(reply);
 				case "pvp/init":
 					long length = (long)pvp["season"]["length"];
-					JObject season = new JObject { ["id"] = pvp["season"]["id"], ["name"] = pvp["season"]["name"], ["start_time"] = Now() - Now() % length, ["end_time"] = Now() - Now() % length + length };
+					JObject season = new JObject { ["id"] = pvp["season"]["id"], ["name"] = pvp["season"]["name"], ["start_time"] = Now() - Now() % length, ["end_time"] = Now() - Now() % length + length, ["rank_rewards"] = pvp["season"]["rank_rewards"] };
 					return Reply.Json(new JObject { ["player"] = PvpPlayer(data), ["season"] = season, ["configuration"] = pvp["configuration"] });
+				case "pvp/reward":
+					return route.Length == 3 && route[1] == "cardpack" ? PvpCardPack(data, route[2], body) : ServiceError(8, "No reward " + path);
+				case "pvp/cheat":
+					return Reply.Json(new JObject { ["pvp"] = PvpResult(data, route.Length > 1 && route[1] == "win" ? 1 : 0) });
 				case "level/status":
 					return Reply.Json(new JObject { ["loot"] = new JObject { ["claimed"] = 0, ["rewards"] = new JArray() } });
 			}
@@ -388,12 +392,47 @@ namespace DragonFireServer
 			int stars = (int)player["stars"] + (result == 1 ? 1 : result == 0 && (int)player["stars"] > 0 ? -1 : 0);
 			if (stars > (int)player["ranking_level"]["stars"])
 			{
+				JToken reward = pvp["season"]["rank_rewards"].FirstOrDefault(r => (int)r["rank"] == (int)player["rank"]);
+				if (reward != null)
+				{
+					StoreServices.AddToInventory(data, (JObject)reward["contents"]);
+				}
 				player["rank"] = (int)player["rank"] + 1;
 				stars = 1;
 			}
 			player["stars"] = stars;
 			player["cardpack"]["wins"] = Math.Min((int)player["cardpack"]["wins"] + (result == 1 ? 1 : 0), (int)player["cardpack"]["required_wins"]);
 			return player;
+		}
+
+		/// <summary>
+		/// The PvP card pack: claimed once its wins are in and its timer is over, granting its
+		/// rewards and starting the timer again; unlocked early for the hard currency price of
+		/// the time left, which the client shows and sends.
+		/// </summary>
+		private Reply PvpCardPack(JObject data, string action, JToken body)
+		{
+			JObject pack = (JObject)PvpPlayer(data)["cardpack"];
+			long left = Math.Max(0, (long)pack["unlock_time"] - Now());
+			if (action == "unlock")
+			{
+				int price = (int)Math.Ceiling((int)store.FindOffer("UnlockPvPCardPack")["price"]["value"] * left / (double)(long)pack["total_time"]);
+				if (left == 0 || (int?)body["price"] < price || StoreServices.Balance(data, "HC") < (int)body["price"])
+				{
+					return ServiceError(StoreServices.IllegalOperation, "No unlock for " + body);
+				}
+				SetBalance(data, "HC", StoreServices.Balance(data, "HC") - (int)body["price"]);
+				pack["unlock_time"] = 0;
+				return Reply.Json(new JObject());
+			}
+			if (left > 0 || (int)pack["wins"] < (int)pack["required_wins"])
+			{
+				return ServiceError(StoreServices.IllegalOperation, "The PvP card pack is not ready");
+			}
+			StoreServices.AddToInventory(data, (JObject)pack["rewards"]);
+			pack["wins"] = 0;
+			pack["unlock_time"] = Now() + (long)pack["total_time"];
+			return Reply.Json(pack);
 		}
 
 		/// <summary>

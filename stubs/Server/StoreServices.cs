@@ -111,6 +111,11 @@ namespace DragonFireServer
 			return ((JObject)config["categories"]).Properties().SelectMany(p => ((JArray)p.Value).OfType<JObject>()).FirstOrDefault(o => (int)o["id"] == offerId);
 		}
 
+		internal JObject FindOffer(string name)
+		{
+			return ((JObject)config["categories"]).Properties().SelectMany(p => ((JArray)p.Value).OfType<JObject>()).FirstOrDefault(o => (string)o["name"] == name);
+		}
+
 		private static int Revision(JObject offer)
 		{
 			return (int?)offer["revision"] ?? 1;
@@ -514,7 +519,7 @@ namespace DragonFireServer
 			return inventory;
 		}
 
-		private static void AddToInventory(JObject data, JObject contents)
+		internal static void AddToInventory(JObject data, JObject contents)
 		{
 			JObject inventory = Inventory(data);
 			JArray granted = (JArray)contents["items"] ?? new JArray();

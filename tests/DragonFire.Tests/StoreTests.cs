@@ -36,7 +36,7 @@ namespace DragonFire.Tests
 			return ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency);
 		}
 
-		private static JObject ServerInventory()
+		internal static JObject ServerInventory()
 		{
 			return (JObject)Game.Server.Backend.GetPlayerData(Email)["inventory"];
 		}
@@ -44,12 +44,12 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// The player's cards as "id x copies", the same on both sides when they agree.
 		/// </summary>
-		private static string ClientCards()
+		internal static string ClientCards()
 		{
 			return string.Join(" ", ClientMetaGame.MetaPlayer.Cards.OrderBy(c => c.config.Id).Select(c => c.config.Id + "x" + c.duplicateCount));
 		}
 
-		private static string ServerCards()
+		internal static string ServerCards()
 		{
 			return string.Join(" ", ServerInventory()["cards"].OrderBy(c => (int)c["id"]).Select(c => (int)c["id"] + "x" + ((int?)c["c"] ?? 1)));
 		}
@@ -76,7 +76,7 @@ namespace DragonFire.Tests
 		/// Each touch of the background turns the next card, showing the copies owned; once all
 		/// are turned, a touch collects them and the popup closes.
 		/// </summary>
-		private static void TurnAndCollectTheCards(CardPackPopup popup)
+		internal static void TurnAndCollectTheCards(CardPackPopup popup)
 		{
 			List<CardFlipController> cards = popup.packController.realCards;
 			GameObject background = popup.transform.Find("Background").gameObject;

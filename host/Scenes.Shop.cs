@@ -13,6 +13,20 @@ namespace DragonFireHost
 				EngineHost.RegisterAsset(effect, () => new GameObject("Effect"));
 			}
 			EngineHost.RegisterScene("PvPRewardPopup", BuildPvPRewardPopup);
+			EngineHost.RegisterAsset("NumericTextAnimatorData", BuildNumericTextAnimatorData);
+		}
+
+		/// <summary>
+		/// The pace and pulses of a count shown counting up (copies, owned amounts).
+		/// </summary>
+		private static Object BuildNumericTextAnimatorData()
+		{
+			NumericTextAnimatorData data = ScriptableObject.CreateInstance<NumericTextAnimatorData>();
+			data.maxSubIntervalDuration = 0.3f;
+			AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			data.animateToCurve = data.fillCurve = data.pulseCurve = data.firstPulseCurve = data.lastPulseCurve = linear;
+			data.pulseScaleSize = 1.2f;
+			return data;
 		}
 
 		/// <summary>

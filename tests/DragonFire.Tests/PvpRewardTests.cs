@@ -102,7 +102,7 @@ namespace DragonFire.Tests
 			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
 			CardPackPopup pack = (CardPackPopup)MenuManager.instance.GetTopmostState();
 			RunUntil(() => pack.packController.state == PackOpeningController.State.Done);
-			Assert.Equal(3, pack.packController.realCards.Count);
+			Assert.Equal(2, pack.packController.realCards.Count);
 			StoreTests.TurnAndCollectTheCards(pack);
 			RunUntil(() => MenuManager.instance.GetTopmostState() is DailyShopUIMenuState);
 

@@ -206,7 +206,6 @@ namespace DragonFireHost
 			}
 			card.bouncer = Child<Animator>(go, "Bouncer");
 			card.visibleRoots = new[] { card.frontFace };
-			card.levelBarPrefab = LevelBar();
 			card.hitBox = Child(go, "HitBox");
 			((RectTransform)card.hitBox.transform).sizeDelta = new Vector2(200f, 280f);
 			card.hitBox.AddComponent<CanvasGroup>();

@@ -89,7 +89,7 @@ namespace DragonFireHost
 		}
 		/// <summary>
 		/// A card's face for a card not owned yet, as the collection shows it: its hidden art and
-		/// corner, what unlocks it, and the level bar of copies that owned cards show.
+		/// corner, and what unlocks it.
 		/// </summary>
 		private static void LockedCardFace(CardUI card)
 		{
@@ -100,12 +100,6 @@ namespace DragonFireHost
 			card.unlockConditionEpisodeText = Child<DragonFireText>(card.unlockConditionEpisode, "Text");
 			card.unlockConditionLevel = Child(card.gameObject, "UnlockLevel");
 			card.unlockConditionLevelText = Child<DragonFireText>(card.unlockConditionLevel, "Text");
-			card.levelBarPrefab = new GameObject("LevelBar", typeof(RectTransform)).AddComponent<LevelBarUI>();
-			card.levelBarPrefab.levelBarProgress = (RectTransform)Child(card.levelBarPrefab.gameObject, "Progress").transform;
-			card.levelBarPrefab.levelBarProgressFiller = Child<Image>(card.levelBarPrefab.levelBarProgress.gameObject, "Fill");
-			card.levelBarPrefab.levelBarFull = (RectTransform)Child(card.levelBarPrefab.gameObject, "Full").transform;
-			card.levelBarPrefab.levelBarFullFiller = Child<Image>(card.levelBarPrefab.levelBarFull.gameObject, "Fill");
-			card.levelBarPrefab.levelBarText = Child<DragonFireText>(card.levelBarPrefab.gameObject, "Copies");
 		}
 	}
 }

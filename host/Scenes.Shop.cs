@@ -118,28 +118,6 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// A card's copies bar: the progress and full fillers, the copies text that counts up,
-		/// and the pace of its count.
-		/// </summary>
-		private static LevelBarUI LevelBar()
-		{
-			GameObject go = new GameObject("LevelBar", typeof(RectTransform));
-			LevelBarUI bar = go.AddComponent<LevelBarUI>();
-			bar.levelBarProgress = (RectTransform)Child(go, "Progress").transform;
-			bar.levelBarProgressFiller = Child<Image>(bar.levelBarProgress.gameObject, "Filler");
-			bar.levelBarFull = (RectTransform)Child(go, "Full").transform;
-			bar.levelBarFullFiller = Child<Image>(bar.levelBarFull.gameObject, "Filler");
-			bar.levelBarText = Child<DragonFireText>(go, "LevelBarText");
-			bar.levelBarTextAnimator = bar.levelBarText.gameObject.AddComponent<NumericTextAnimator>();
-			bar.duration = 1f;
-			bar.maxSubIntervalDuration = 0.3f;
-			AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			bar.animateToCurve = bar.fillCurve = bar.pulseCurve = bar.firstPulseCurve = bar.lastPulseCurve = linear;
-			bar.pulseScaleSize = 1.2f;
-			return bar;
-		}
-
-		/// <summary>
 		/// A shop tile's price, on its click, shows the tile's product in the shop's buy popup:
 		/// the call the inspector sets, so that each copy of the tile shows its own.
 		/// </summary>

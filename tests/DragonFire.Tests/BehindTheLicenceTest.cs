@@ -23,6 +23,9 @@ namespace DragonFire.Tests
 		{
 			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
 			LevelLoader.gameSettings = new GameSettings();
+			AssetBundleLoader.isActive = false;
+			MenuManager.isLevelLoadingActive = false;
+			TeamConfigs.Logos.Clear();
 			AutoBuilderVersion.UseFirstPartyGameLogin = false;
 			SceneManager.sceneLoaded += BehindTheLicence;
 			SceneManager.LoadScene("LoadingScene");

@@ -1,4 +1,3 @@
-using System.Reflection;
 using PrivoTro.DragonFire;
 using PrivoTro.DragonFire.Simulation;
 using UnityEngine;
@@ -201,27 +200,14 @@ namespace DragonFireHost
 		/// A button of a list row whose click the inspector sends to a method of the row, so that
 		/// each copy of the row calls its own copy.
 		/// </summary>
-		private static Button RowButton(GameObject row, string name, Component target, string method)
+		private static Button RowButton(GameObject row, string name, MonoBehaviour target, string method)
 		{
 			Button button = Button(row, name, () => { });
 			if (target != null)
 			{
-				RowClick click = button.gameObject.AddComponent<RowClick>();
-				click.target = target;
-				click.method = method;
+				button.gameObject.AddComponent<PressCalls>().Set(target, method);
 			}
 			return button;
-		}
-
-		public class RowClick : MonoBehaviour
-		{
-			public Component target;
-			public string method;
-
-			private void Awake()
-			{
-				GetComponent<Button>().onClick.AddListener(() => target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, System.Type.EmptyTypes, null).Invoke(target, null));
-			}
 		}
 	}
 }

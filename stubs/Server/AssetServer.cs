@@ -144,7 +144,7 @@ namespace DragonFireServer
 				foreach (KeyValuePair<string, byte[]> bundle in bundles.OrderBy(b => b.Key, StringComparer.Ordinal))
 				{
 					string hash = string.Concat(md5.ComputeHash(bundle.Value).Select(b => b.ToString("x2")));
-					manifest[bundle.Key] = new JObject { ["hash"] = hash, ["dependencies"] = new JArray() };
+					manifest[bundle.Key] = new JObject { ["hash"] = hash, ["dependencies"] = settings["dependencies"]?[bundle.Key] ?? new JArray() };
 				}
 			}
 			return Encoding.UTF8.GetBytes(new JObject { ["name"] = platform, ["manifest"] = manifest }.ToString(Newtonsoft.Json.Formatting.None));

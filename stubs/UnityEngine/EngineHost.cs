@@ -38,12 +38,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.liveObjects.ToArray())
+			// An OnDestroy may make an object anew (an on-demand singleton); that one goes too.
+			while (GameObject.liveObjects.Exists(go => go.transform.parent == null))
 			{
-				if (go.transform.parent == null)
-				{
-					go.DestroyNow();
-				}
+				GameObject.liveObjects.Find(go => go.transform.parent == null).DestroyNow();
 			}
 			GameObject.liveObjects.Clear();
 			ScriptableObject.liveInstances.Clear();

@@ -92,5 +92,25 @@ namespace DragonFire.Tests
 			Assert.Equal(copies + 2, ClientMetaGame.MetaPlayer.FindCard(6).duplicateCount);
 			Assert.Equal(ServerWallet(), ClientWallet());
 		}
+
+		[Fact]
+		public void ThreeWinsOpenThePvPCardPackAndStartItsTimer()
+		{
+			PlayMatches(false, true, true, true);
+			string wallet = ClientWallet();
+			Press("OpenPackButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
+			CardPackPopup pack = (CardPackPopup)MenuManager.instance.GetTopmostState();
+			RunUntil(() => pack.packController.state == PackOpeningController.State.Done);
+			Assert.Equal(2, pack.packController.realCards.Count);
+			StoreTests.TurnAndCollectTheCards(pack);
+			RunUntil(() => MenuManager.instance.GetTopmostState() is DailyShopUIMenuState);
+
+			Assert.NotEqual(wallet, ClientWallet());
+			Assert.Equal(ServerWallet(), ClientWallet());
+			Assert.Equal(0, (int)ServerPvp()["cardpack"]["wins"]);
+			Assert.True((long)ServerPvp()["cardpack"]["unlock_time"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			Assert.Equal(PVPPackUI.State.TimerIsRunning, UnityEngine.Object.FindObjectOfType<BoardGameStorePVPPackUI>().state);
+		}
 	}
 }

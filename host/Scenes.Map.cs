@@ -84,6 +84,7 @@ namespace DragonFireHost
 			buttons.debugButtons = Child(canvas, "DebugButtons");
 			buttons.btnOfferPopup = Child<OfferButton>(canvas, "OfferButton");
 			buttons.btnOfferPopup.offerTimeText = Child<DragonFireText>(buttons.btnOfferPopup.gameObject, "OfferTimeText");
+			buttons.btnOfferPopup.gameObject.AddComponent<Button>().onClick.AddListener(buttons.btnOfferPopup.DisplayOfferPopup);
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
 			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;

@@ -36,6 +36,7 @@ namespace DragonFireHost
 			RegisterTeams();
 			RegisterDeck();
 			RegisterAsyncPvp();
+			RegisterPopups2();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -2,6 +2,7 @@ using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -12,6 +13,18 @@ namespace DragonFire.Tests
 	/// </summary>
 	public class PopupTests : BehindTheLicenceTest
 	{
+		private const int Knight = 2;
+		private const int Cowboy = 4;
+		private const int Robot = 6;
+
+		public PopupTests()
+		{
+			// The deck builder's state of a fresh process.
+			DeckBuilder.activeDeck = null;
+			DeckBuilder.activeDeckIndex = 0;
+			DeckBuilder.restoreDecks.Clear();
+		}
+
 		private static T Shown<T>() where T : MenuState
 		{
 			RunUntil(() => MenuManager.instance.GetTopmostState() is T && !MenuManager.IsDoingTransition(false), 6000);
@@ -68,6 +81,56 @@ namespace DragonFire.Tests
 			Assert.Equal(50, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency));
 			Assert.Equal(coins + 2000, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
 			Assert.Equal(1, (int)Game.Server.Backend.GetPlayerData(Email)["store"]["offers"]["701"]["purchased"]);
+		}
+
+		/// <summary>
+		/// A finger on a card moved onto another (or nowhere) and lifted there.
+		/// </summary>
+		private static void DragOnto(GameObject card, GameObject target)
+		{
+			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = card, pointerDrag = card, position = card.transform.position };
+			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.beginDragHandler);
+			for (int frame = 0; frame < 10; frame++)
+			{
+				EngineHost.RunFrame();
+				data.position = Vector3.Lerp(card.transform.position, target == null ? Vector3.zero : target.transform.position, frame / 9f);
+				ExecuteEvents.Execute(card, data, ExecuteEvents.dragHandler);
+			}
+			data.pointerEnter = target;
+			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(target, data, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.endDragHandler);
+			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerExitHandler);
+			RunFrames(30);
+		}
+
+		/// <summary>
+		/// A deck down to two themes: a card of a third dropped on it asks first which theme goes;
+		/// yes drops every card of the replaced card's theme for the new one.
+		/// </summary>
+		[Fact]
+		public void ACardOfAThirdThemeAsksToDropATheme()
+		{
+			LogInToTheMap();
+			ToTheDeckBuilder();
+			PlayerDeckBrowser deck = DeckBuilderUI.instance.playerDeckBrowser;
+			System.Func<int, GameObject> opened = id =>
+			{
+				RunUntil(() => deck.isWidgetActive && !deck.inTransition);
+				Touch.Press(GameObject.Find("PlayerDeckButton"));
+				RunUntil(() => !deck.isWidgetActive && !deck.inTransition);
+				return deck.expanderDeck.slots.First(s => !s.isEmpty && s.card.config.Id == id).gameObject;
+			};
+			DragOnto(opened(Cowboy), null);
+			DragOnto(opened(Robot), null);
+			DragOnto(DeckBuilderUI.instance.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Robot).gameObject, opened(Knight));
+			ThemeLimitPopup popup = Shown<ThemeLimitPopup>();
+			Assert.Equal("Fan Sci Mys", popup.discardTheme.text.Text + " " + popup.selectedThemes[0].text.Text + " " + popup.selectedThemes[1].text.Text);
+			Press("YesButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is DeckBuilderUI);
+			Assert.Equal(new[] { 5, 7, Robot }, DeckBuilder.activeDeck.Select(c => c.config.Id));
 		}
 	}
 }

@@ -1,0 +1,136 @@
+using System.Linq;
+using DragonFireHost;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Popups the game pushes over the map and the deck builder.
+	/// </summary>
+	public class PopupTests : BehindTheLicenceTest
+	{
+		private const int Knight = 2;
+		private const int Cowboy = 4;
+		private const int Robot = 6;
+
+		public PopupTests()
+		{
+			// The deck builder's state of a fresh process.
+			DeckBuilder.activeDeck = null;
+			DeckBuilder.activeDeckIndex = 0;
+			DeckBuilder.restoreDecks.Clear();
+		}
+
+		private static T Shown<T>() where T : MenuState
+		{
+			RunUntil(() => MenuManager.instance.GetTopmostState() is T && !MenuManager.IsDoingTransition(false), 6000);
+			return (T)MenuManager.instance.GetTopmostState();
+		}
+
+		/// <summary>
+		/// Waits for a confirmation popup with that message (past any "Connecting" one).
+		/// </summary>
+		private static void Told(string message)
+		{
+			RunUntil(() => MenuManager.instance.GetTopmostState() is UserConfirmationPopup popup && popup.GetComponentsInChildren<DragonFireText>().Any(t => t.name == "Message" && t.Text == message));
+		}
+
+		private static void ToTheDeckBuilder()
+		{
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("DeckBuilderButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "DeckBuilder" && DeckBuilderUI.instance != null && !MenuManager.IsDoingTransition(false), 6000);
+		}
+
+		/// <summary>
+		/// The offers are loaded when the map comes back ten minutes after the store's last
+		/// catalog: the starter offer pops up once, then waits behind the map's offer button;
+		/// short of cash it is refused, with cash its coins and card pack are the player's.
+		/// </summary>
+		[Fact]
+		public void TheStarterOfferPopsUpOnTheMapAfterTenMinutesAndIsBoughtFromTheOfferButton()
+		{
+			LogInToTheMap();
+			RunFrames(18100);
+			ToTheDeckBuilder();
+			Press("BackButton");
+			OfferPopup popup = Shown<OfferPopup>();
+			Assert.Equal("Starter offer", popup.title.Text);
+			Assert.Equal("Coins and a card pack", popup.offerContent.contentLayouts[1].descriptionText.Text);
+			Assert.Equal("50", Touch.FindButton("CashPriceButton").GetComponentInChildren<DragonFireText>().Text);
+			Press("CloseButton");
+			Shown<MapState>();
+			Press("OfferButton");
+			Shown<OfferPopup>();
+
+			Press("CashPriceButton");
+			Told("You don't have enough cash.");
+			Press("NeutralButton");
+			Shown<OfferPopup>();
+			Online.Instance.rdvWalletClient.RequestCheatBalance(ItemId.HardCurrency, 100);
+			RunUntil(() => ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency) == 100);
+			int coins = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency);
+			Press("CashPriceButton");
+			Told("You bought Starter offer.");
+			Press("NeutralButton");
+			Shown<CardPackPopup>();
+			Assert.Equal(50, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency));
+			Assert.Equal(coins + 2000, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+			Assert.Equal(1, (int)Game.Server.Backend.GetPlayerData(Email)["store"]["offers"]["701"]["purchased"]);
+		}
+
+		/// <summary>
+		/// A finger on a card moved onto another (or nowhere) and lifted there.
+		/// </summary>
+		private static void DragOnto(GameObject card, GameObject target)
+		{
+			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = card, pointerDrag = card, position = card.transform.position };
+			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.beginDragHandler);
+			for (int frame = 0; frame < 10; frame++)
+			{
+				EngineHost.RunFrame();
+				data.position = Vector3.Lerp(card.transform.position, target == null ? Vector3.zero : target.transform.position, frame / 9f);
+				ExecuteEvents.Execute(card, data, ExecuteEvents.dragHandler);
+			}
+			data.pointerEnter = target;
+			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(target, data, ExecuteEvents.dropHandler);
+			ExecuteEvents.Execute(card, data, ExecuteEvents.endDragHandler);
+			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerExitHandler);
+			RunFrames(30);
+		}
+
+		/// <summary>
+		/// A deck down to two themes: a card of a third dropped on it asks first which theme goes;
+		/// yes drops every card of the replaced card's theme for the new one.
+		/// </summary>
+		[Fact]
+		public void ACardOfAThirdThemeAsksToDropATheme()
+		{
+			LogInToTheMap();
+			ToTheDeckBuilder();
+			PlayerDeckBrowser deck = DeckBuilderUI.instance.playerDeckBrowser;
+			System.Func<int, GameObject> opened = id =>
+			{
+				RunUntil(() => deck.isWidgetActive && !deck.inTransition);
+				Touch.Press(GameObject.Find("PlayerDeckButton"));
+				RunUntil(() => !deck.isWidgetActive && !deck.inTransition);
+				return deck.expanderDeck.slots.First(s => !s.isEmpty && s.card.config.Id == id).gameObject;
+			};
+			DragOnto(opened(Cowboy), null);
+			DragOnto(opened(Robot), null);
+			DragOnto(DeckBuilderUI.instance.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Robot).gameObject, opened(Knight));
+			ThemeLimitPopup popup = Shown<ThemeLimitPopup>();
+			Assert.Equal("Fan Sci Mys", popup.discardTheme.text.Text + " " + popup.selectedThemes[0].text.Text + " " + popup.selectedThemes[1].text.Text);
+			Press("YesButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is DeckBuilderUI);
+			Assert.Equal(new[] { 5, 7, Robot }, DeckBuilder.activeDeck.Select(c => c.config.Id));
+		}
+	}
+}

@@ -77,10 +77,18 @@ namespace DragonFire.Tests
 			Press("CashPriceButton");
 			Told("You bought Starter offer.");
 			Press("NeutralButton");
-			Shown<CardPackPopup>();
+			CardPackPopup pack = Shown<CardPackPopup>();
 			Assert.Equal(50, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency));
 			Assert.Equal(coins + 2000, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
 			Assert.Equal(1, (int)Game.Server.Backend.GetPlayerData(Email)["store"]["offers"]["701"]["purchased"]);
+			// The pack is opened and its cards collected, which closes it.
+			GameObject background = pack.transform.Find("Background").gameObject;
+			RunUntil(() =>
+			{
+				Touch.Press(background);
+				RunFrames(150);
+				return !pack.gameObject.activeInHierarchy;
+			}, 20);
 		}
 
 		/// <summary>

@@ -53,6 +53,7 @@ namespace DragonFireHost
 			Button(canvas, "MainMenuButton", config.MainMenu);
 			GameObject menus = InSceneMenus(canvas);
 			BuildCardListMenu(menus);
+			BuildTechTreeMenu(menus);
 		}
 
 		/// <summary>
@@ -110,6 +111,7 @@ namespace DragonFireHost
 			Button(globals.gameObject, "CloseButton", globals.OnBackKeyPressed);
 
 			BuildCardListMenu(menus);
+			BuildTechTreeMenu(menus);
 		}
 
 		/// <summary>
@@ -142,6 +144,41 @@ namespace DragonFireHost
 			CardListMenu menu = InSceneMenu<CardListMenu>(menus, "CardListMenu");
 			menu.cardListView = CardList<CardListView>(menu.gameObject, "Cards");
 			Child<InputField>(menu.gameObject, "Filter").onValueChanged.AddListener(menu.cardListView.FilterBy);
+			Button(menu.gameObject, "CloseButton", menu.OnBackKeyPressed);
+		}
+
+		/// <summary>
+		/// A card's tech tree: its sticker grid (a toggle per cell), the star level buttons, the
+		/// duplicates, the evolve button, and the card's stats.
+		/// </summary>
+		private static void BuildTechTreeMenu(GameObject menus)
+		{
+			SimpleTechTreeMenu menu = InSceneMenu<SimpleTechTreeMenu>(menus, "SimpleTechTreeMenu");
+			menu.techtreeText = Child<Text>(menu.gameObject, "TechTreeText");
+			GameObject list = Child(menu.gameObject, "Stickers");
+			TechTreeStickerListView stickers = menu.stickerListView = list.AddComponent<TechTreeStickerListView>();
+			TechTreeStickerItemView sticker = Child<TechTreeStickerItemView>(list, "Sticker");
+			Toggle toggle = Child<Toggle>(sticker.gameObject, "Toggle");
+			toggle.image = toggle.gameObject.AddComponent<Image>();
+			sticker.effectNameText = Child<Text>(sticker.gameObject, "EffectName");
+			sticker.effectValueText = Child<Text>(sticker.gameObject, "EffectValue");
+			sticker.stateNameText = Child<Text>(sticker.gameObject, "StatName");
+			sticker.statText = Child<Text>(sticker.gameObject, "Stat");
+			stickers.itemTemplate = sticker;
+			stickers.levelButtons = new Toggle[6];
+			for (int i = 0; i < stickers.levelButtons.Length; i++)
+			{
+				stickers.levelButtons[i] = Child<Toggle>(menu.gameObject, "Level" + i);
+			}
+			stickers.duplicatesInput = Child<InputField>(menu.gameObject, "Duplicates");
+			stickers.duplicatesRequired = Child<Text>(menu.gameObject, "DuplicatesRequired");
+			Button(menu.gameObject, "EvolveButton", stickers.Evolve);
+			Button(menu.gameObject, "CardPopupButton", stickers.OpenCardPopup);
+			GameObject stats = Child(menu.gameObject, "Stats");
+			menu.statListView = stats.AddComponent<CardStatListView>();
+			CardStatItemView stat = Child<CardStatItemView>(stats, "Stat");
+			Child<Text>(stat.gameObject, "Text");
+			menu.statListView.itemTemplate = stat;
 			Button(menu.gameObject, "CloseButton", menu.OnBackKeyPressed);
 		}
 

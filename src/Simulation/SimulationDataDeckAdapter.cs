@@ -61,12 +61,13 @@ namespace PrivoTro.DragonFire.Simulation
 		{
 			get
 			{
-				// Only the Id and the tech tree bits are kept; a card without a tech tree is
-				// stored with 0.
+				// Only the Id, the star level and the tech tree bits are kept; a card without a
+				// tech tree is stored with 0 bits.
 				return deck.Select(
 					card => new CardSerializedData
 					{
 						cardId = card.config.Id,
+						starLevel = card.starLevel,
 						techTreeBits = card.techTree == null ? 0L : card.techTree.GetBits(),
 					}
 				).ToList();

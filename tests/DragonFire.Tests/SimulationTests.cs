@@ -98,5 +98,34 @@ namespace DragonFire.Tests
 			Unit enemy = logic.units.Values.First(u => !u.isHero && u.team == Team.PlayerB);
 			RunUntil(() => friend.HitPoints < 320 && enemy.HitPoints < 320);
 		}
+
+		private static string Health(Card card)
+		{
+			CardStats stats = new CardStats();
+			stats.Update(card);
+			return stats.Select(s => s.Value).Single(s => s.config.name == "Health").Format(CardStatConfig.ValueType.CurrentValue, card);
+		}
+
+		[Fact]
+		public void ACardEvolvedInItsTechTreeMenuShowsAndIsStoredInTheSimulationDeckWithItsStarLevelAndStats()
+		{
+			OpenScene("SimulationScene");
+			Press("NewSimulationButton");
+			RunUntil(() => InMenu<SimulationMenu>("DeckA/AddCardButton") != null);
+			AddCard("DeckA", 2);
+			PressIn(Object.FindObjectsOfType<CardItemView>().Single(v => v.GetComponentInParent<SimulationMenu>() != null && v.model != null), "TechTreeButton");
+			RunUntil(() => InMenu<SimpleTechTreeMenu>("EvolveButton") != null);
+			System.Func<bool> shows = () => Object.FindObjectsOfType<CardStatItemView>().Any(v => v.model != null && v.GetComponentInChildren<Text>().text == "Health: 352");
+			Assert.False(shows());
+			Touch.Press(InMenu<SimpleTechTreeMenu>("EvolveButton"));
+			Assert.True(shows());
+			Touch.Press(InMenu<SimpleTechTreeMenu>("CloseButton"));
+			RunUntil(() => InMenu<SimpleTechTreeMenu>("CloseButton") == null);
+			Touch.Press(InMenu<SimulationMenu>("CloseButton"));
+			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 1);
+			Card knight = SimulationDataIO.LoadSimulations().Single().decks.playerADeck.Single().getCard();
+			Assert.Equal(1, knight.starLevel);
+			Assert.Equal("352", Health(knight));
+		}
 	}
 }

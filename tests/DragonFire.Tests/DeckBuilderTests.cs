@@ -141,7 +141,7 @@ namespace DragonFire.Tests
 			Press("NeutralButtonWithIcon");
 			BackOnTheMap();
 			Assert.Equal(PlayerConfig.DeckSize, ClientMetaGame.MetaPlayer.Deck.Distinct().Count());
-			Assert.Equal(Ids(ClientMetaGame.MetaPlayer.Deck), ServerDeck());
+			RunUntil(() => ServerDeck() == Ids(ClientMetaGame.MetaPlayer.Deck));
 		}
 
 		[Fact]

@@ -103,7 +103,7 @@ namespace DragonFireHost
 			price.hardCurrencyButton = PriceButton(price.gameObject, "HardCurrencyButton");
 			price.pvpButton = PriceButton(price.gameObject, "PvPCurrencyButton");
 			Serialized(item, "priceComponent", price);
-			go.AddComponent<ShowOnPriceClick>();
+			price.OnButtonClicked.AddPersistentListener(item, "ShowPopup");
 			return go;
 		}
 

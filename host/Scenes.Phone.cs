@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Reflection;
 using PrivoTro.DragonFire;
 using Spine.Unity;
 using TMPro;
@@ -318,7 +316,7 @@ namespace DragonFireHost
 			group.headerText = Child<TextMeshProUGUI>(go, "Header");
 			group.paletteButton = Child<DragonFireButton>(go, "PaletteButton");
 			group.paletteButton.referenceTemplate = Resources.Load<GameObject>("UI/ButtonTemplate").GetComponent<DragonFireButtonTemplate>();
-			group.paletteButton.gameObject.AddComponent<PressCalls>().Set(group, "ClickPaletteButton");
+			group.paletteButton.onClick.AddPersistentListener(group, "ClickPaletteButton");
 			group.gridRoot = (RectTransform)Child<VerticalLayoutGroup>(go, "Rows").transform;
 			return go;
 		}
@@ -339,16 +337,16 @@ namespace DragonFireHost
 		{
 			GameObject go = new GameObject("AvatarPiece", typeof(RectTransform));
 			go.AddComponent<Image>();
-			go.AddComponent<Button>();
+			Button button = go.AddComponent<Button>();
 			AvatarPiece piece = go.AddComponent<AvatarPiece>();
-			go.AddComponent<PressCalls>().Set(piece, "ClickPiece");
+			button.onClick.AddPersistentListener(piece, "ClickPiece");
 			piece.pieceIcon = Child<Image>(go, "PieceIcon");
 			piece.editIcon = Child<Image>(go, "EditIcon");
 			piece.lockedRoot = Place(go, "Locked");
 			piece.lockedTooltip = Place(piece.lockedRoot.gameObject, "LockedTooltip");
 			piece.lockedText = Child<TextMeshProUGUI>(piece.lockedTooltip.gameObject, "LockedText");
 			piece.priceButton = Price(go);
-			go.AddComponent<PriceBuysPiece>().piece = piece;
+			piece.priceButton.OnButtonClicked.AddPersistentListener(piece, "BuyPiece");
 			piece.wiggleController = go.AddComponent<WiggleAnimationController>();
 			piece.wiggleController.animator = go.AddComponent<Animator>();
 			return go;
@@ -362,8 +360,7 @@ namespace DragonFireHost
 			GameObject go = new GameObject("SkinColorPaletteItem", typeof(RectTransform));
 			SkinColorPaletteItem item = go.AddComponent<SkinColorPaletteItem>();
 			item.colorImage = go.AddComponent<Image>();
-			go.AddComponent<Button>();
-			go.AddComponent<PressCalls>().Set(item, "OnClick");
+			go.AddComponent<Button>().onClick.AddPersistentListener(item, "OnClick");
 			item.selected = Child<Image>(go, "Selected");
 			return go;
 		}
@@ -376,8 +373,7 @@ namespace DragonFireHost
 			GameObject go = new GameObject("ColorPalette", typeof(RectTransform));
 			OutfitPaletteColor color = go.AddComponent<OutfitPaletteColor>();
 			color.colorImage = go.AddComponent<Image>();
-			go.AddComponent<Button>();
-			go.AddComponent<PressCalls>().Set(color, "OnPress");
+			go.AddComponent<Button>().onClick.AddPersistentListener(color, "OnPress");
 			color.glowImage = Child<Image>(go, "Glow");
 			color.frame = Child<Image>(go, "Frame");
 			color.lockIcon = Child<Image>(go, "Lock").gameObject;
@@ -403,31 +399,6 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// The call a button's click makes on its prefab's component, set on each copy.
-		/// </summary>
-		public class PressCalls : MonoBehaviour
-		{
-			public MonoBehaviour target;
-			public string method;
-
-			public void Set(MonoBehaviour target, string method)
-			{
-				this.target = target;
-				this.method = method;
-			}
-
-			private void Awake()
-			{
-				Button button = GetComponent<Button>();
-				(button != null ? button.onClick : GetComponent<DragonFireButton>().onClick).AddListener(() =>
-				{
-					MethodInfo call = target.GetType().GetMethod(method);
-					call.Invoke(target, call.GetParameters().Select(p => p.DefaultValue).ToArray());
-				});
-			}
-		}
-
-		/// <summary>
 		/// The credits are read when the popup first runs.
 		/// </summary>
 		public class CreditsInitOnStart : MonoBehaviour
@@ -437,19 +408,6 @@ namespace DragonFireHost
 			private void Start()
 			{
 				credits.Init();
-			}
-		}
-
-		/// <summary>
-		/// The piece's price buys the piece, on each copy.
-		/// </summary>
-		public class PriceBuysPiece : MonoBehaviour
-		{
-			public AvatarPiece piece;
-
-			private void Awake()
-			{
-				piece.priceButton.OnButtonClicked.AddListener(piece.BuyPiece);
 			}
 		}
 	}

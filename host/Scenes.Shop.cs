@@ -116,18 +116,5 @@ namespace DragonFireHost
 			price.pvpButton = PriceButton(price.gameObject, name + "PvPCurrencyButton");
 			return price;
 		}
-
-		/// <summary>
-		/// A shop tile's price, on its click, shows the tile's product in the shop's buy popup:
-		/// the call the inspector sets, so that each copy of the tile shows its own.
-		/// </summary>
-		public class ShowOnPriceClick : MonoBehaviour
-		{
-			private void Awake()
-			{
-				DailyShopItem item = GetComponent<DailyShopItem>();
-				GetComponentInChildren<ProductPriceComponent>(true).OnButtonClicked.AddListener(item.ShowPopup);
-			}
-		}
 	}
 }

@@ -242,7 +242,7 @@ namespace DragonFireHost
 			Button button = Button(row, name, () => { });
 			if (target != null)
 			{
-				button.gameObject.AddComponent<PressCalls>().Set(target, method);
+				button.onClick.AddPersistentListener(target, method);
 			}
 			return button;
 		}

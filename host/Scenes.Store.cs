@@ -96,22 +96,8 @@ namespace DragonFireHost
 			tile.priceObj.coinButton = PriceButton(tile.priceObj.gameObject, "CoinPriceButton");
 			tile.priceObj.hardCurrencyButton = PriceButton(tile.priceObj.gameObject, "CashPriceButton");
 			tile.priceObj.iapButton = PriceButton(tile.priceObj.gameObject, "InAppPriceButton");
-			go.AddComponent<BuyOnPriceClick>().tile = tile;
+			tile.priceObj.OnButtonClicked.AddPersistentListener(tile, "Buy");
 			return tile;
-		}
-
-		/// <summary>
-		/// The tile's price component, on its click, buys the tile's product: the call the
-		/// inspector sets, so that each copy of the tile buys its own.
-		/// </summary>
-		public class BuyOnPriceClick : MonoBehaviour
-		{
-			public CardPackStoreProduct tile;
-
-			private void Awake()
-			{
-				tile.priceObj.OnButtonClicked.AddListener(() => tile.Buy());
-			}
 		}
 
 		/// <summary>

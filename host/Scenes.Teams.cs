@@ -289,7 +289,7 @@ namespace DragonFireHost
 			entry.donateMessage.progressText = Child<DragonFireText>(donate, "ProgressText");
 			entry.donateMessage.youHaveText = Child<DragonFireText>(donate, "YouHave");
 			entry.donateMessage.donateButton = Child(donate, "DonateButton");
-			EntryButton(entry.donateMessage.donateButton, "DonateCards");
+			EntryButton(entry.donateMessage.donateButton, entry.donateMessage, "DonateCards");
 			return go;
 		}
 
@@ -323,30 +323,14 @@ namespace DragonFireHost
 		private static GameObject Row<T>(string name, string call) where T : ScrollListEntry
 		{
 			GameObject go = new GameObject(name, typeof(RectTransform));
-			go.AddComponent<T>();
-			EntryButton(go, call);
+			EntryButton(go, go.AddComponent<T>(), call);
 			return go;
 		}
 
-		private static void EntryButton(GameObject go, string call)
+		private static void EntryButton(GameObject go, MonoBehaviour target, string call)
 		{
 			go.AddComponent<Image>();
-			go.AddComponent<Button>();
-			go.AddComponent<ClickCalls>().call = call;
-		}
-
-		/// <summary>
-		/// The row's button, on its click, sends its call up the row: what the inspector sets,
-		/// so that each copy of the row calls its own.
-		/// </summary>
-		public class ClickCalls : MonoBehaviour
-		{
-			public string call;
-
-			private void Awake()
-			{
-				GetComponent<Button>().onClick.AddListener(() => SendMessageUpwards(call));
-			}
+			go.AddComponent<Button>().onClick.AddPersistentListener(target, call);
 		}
 	}
 }

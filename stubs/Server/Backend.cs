@@ -291,7 +291,7 @@ namespace DragonFireServer
 					}
 					return Reply.Json(new JObject { ["state"] = data["state"] });
 				case "gamestate/decks":
-					Inventory(data)["decks"][route[1]] = new JArray(((JArray)body["cards"]).Select(c => c["id"]));
+					StoreServices.Inventory(data)["decks"][route[1]] = new JArray(((JArray)body["cards"]).Select(c => c["id"]));
 					return Reply.Json(new JObject());
 				case "gamestate/episodes":
 					WriteEpisode(data, int.Parse(route[1]), body);
@@ -306,29 +306,29 @@ namespace DragonFireServer
 					WriteMessages(data, body);
 					return Reply.Json(new JObject());
 				case "inventory/inventory":
-					return Reply.Json(new JObject { ["inventory"] = Inventory(data) });
+					return Reply.Json(new JObject { ["inventory"] = StoreServices.Inventory(data) });
 				case "inventory/items":
 					return Reply.Json(new JArray(int.Parse(route[1]), ItemAmount(data, int.Parse(route[1]))));
 				case "inventory/cheat":
 					if (route.Length == 3 && route[1] == "items")
 					{
-						Inventory(data)["items"] = MergePairs((JArray)Inventory(data)["items"], new JArray(int.Parse(route[2]), body["value"]));
+						StoreServices.Inventory(data)["items"] = MergePairs((JArray)StoreServices.Inventory(data)["items"], new JArray(int.Parse(route[2]), body["value"]));
 						return Reply.Json(new JObject());
 					}
 					if (route.Length == 2 && route[1] == "card_duplicates")
 					{
 						foreach (JToken cheat in body)
 						{
-							((JArray)Inventory(data)["cards"]).First(c => (int)c["id"] == (int)cheat["id"])["c"] = cheat["quantity"];
+							((JArray)StoreServices.Inventory(data)["cards"]).First(c => (int)c["id"] == (int)cheat["id"])["c"] = cheat["quantity"];
 						}
 						return Reply.Json(new JObject());
 					}
 					break;
 				case "wallet/balance":
-					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
+					return Reply.Json(new JObject { ["balance"] = StoreServices.Inventory(data)["balance"] });
 				case "wallet/cheat":
-					SetBalance(data, (string)body["code"], (int)body["value"]);
-					return Reply.Json(new JObject { ["balance"] = Inventory(data)["balance"] });
+					StoreServices.SetBalance(data, (string)body["code"], (int)body["value"]);
+					return Reply.Json(new JObject { ["balance"] = StoreServices.Inventory(data)["balance"] });
 				case "battle/start":
 					data["battle"] = new JObject { ["level_id"] = body["level_id"], ["mode"] = body["mode"], ["time"] = Now() };
 					return Reply.Json(new JObject { ["battle"] = new JObject { ["time"] = data["battle"]["time"], ["data"] = new JArray(body["level_id"], body["mode"]) } });
@@ -455,7 +455,7 @@ namespace DragonFireServer
 				{
 					return ServiceError(StoreServices.IllegalOperation, "No unlock for " + body);
 				}
-				SetBalance(data, "HC", StoreServices.Balance(data, "HC") - (int)body["price"]);
+				StoreServices.SetBalance(data, "HC", StoreServices.Balance(data, "HC") - (int)body["price"]);
 				pack["unlock_time"] = 0;
 				return Reply.Json(new JObject());
 			}
@@ -475,7 +475,7 @@ namespace DragonFireServer
 		/// </summary>
 		private static JObject SessionPlayerData(JObject data)
 		{
-			JObject playerData = (JObject)Inventory(data).DeepClone();
+			JObject playerData = (JObject)StoreServices.Inventory(data).DeepClone();
 			foreach (JProperty part in data.Properties().Where(p => p.Name != "inventory"))
 			{
 				playerData[part.Name] = part.Value.DeepClone();
@@ -483,31 +483,9 @@ namespace DragonFireServer
 			return playerData;
 		}
 
-		private static JObject Inventory(JObject data)
-		{
-			JObject inventory = (JObject)data["inventory"];
-			if (inventory == null)
-			{
-				inventory = new JObject();
-				data["inventory"] = inventory;
-			}
-			foreach (string list in new[] { "items", "balance" })
-			{
-				if (inventory[list] == null)
-				{
-					inventory[list] = new JArray();
-				}
-			}
-			if (inventory["decks"] == null)
-			{
-				inventory["decks"] = new JObject();
-			}
-			return inventory;
-		}
-
 		private static int ItemAmount(JObject data, int item)
 		{
-			JArray items = (JArray)Inventory(data)["items"];
+			JArray items = (JArray)StoreServices.Inventory(data)["items"];
 			for (int i = 0; i + 1 < items.Count; i += 2)
 			{
 				if ((int)items[i] == item)
@@ -542,7 +520,7 @@ namespace DragonFireServer
 		/// </summary>
 		private bool Evolve(JObject data, int cardId)
 		{
-			JToken card = ((JArray)Inventory(data)["cards"]).FirstOrDefault(c => (int)c["id"] == cardId);
+			JToken card = ((JArray)StoreServices.Inventory(data)["cards"]).FirstOrDefault(c => (int)c["id"] == cardId);
 			JObject config = Directory.GetFiles(Path.Combine(bundles, "cards"), "*.json").Select(f => JObject.Parse(File.ReadAllText(f))).FirstOrDefault(c => (int)c["Id"] == cardId);
 			JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(bundles, "configs", "techtree_settings.json")));
 			JToken rarity = card == null || config == null ? null : settings["TechTreeSettings"].FirstOrDefault(r => (int)r["Rarity"] == (int)config["Rarity"]);
@@ -554,25 +532,11 @@ namespace DragonFireServer
 			}
 			foreach (JToken cost in evolve["Costs"])
 			{
-				SetBalance(data, codes[(string)cost["ItemType"]], StoreServices.Balance(data, codes[(string)cost["ItemType"]]) - (int)cost["Amount"]);
+				StoreServices.SetBalance(data, codes[(string)cost["ItemType"]], StoreServices.Balance(data, codes[(string)cost["ItemType"]]) - (int)cost["Amount"]);
 			}
 			card["c"] = ((int?)card["c"] ?? 1) - (int)evolve["DuplicatesRequired"];
 			card["s"] = ((int?)card["s"] ?? 0) + 1;
 			return true;
-		}
-
-		private static void SetBalance(JObject data, string code, int value)
-		{
-			JArray balance = (JArray)Inventory(data)["balance"];
-			JToken entry = balance.FirstOrDefault(b => (string)b["code"] == code);
-			if (entry == null)
-			{
-				balance.Add(new JObject { ["code"] = code, ["value"] = value });
-			}
-			else
-			{
-				entry["value"] = value;
-			}
 		}
 
 		/// <summary>

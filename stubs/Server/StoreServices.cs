@@ -506,7 +506,7 @@ namespace DragonFireServer
 			}
 		}
 
-		private static JObject Inventory(JObject data)
+		internal static JObject Inventory(JObject data)
 		{
 			JObject inventory = Part(data, "inventory");
 			foreach (string list in new[] { "items", "cards", "balance" })
@@ -515,6 +515,10 @@ namespace DragonFireServer
 				{
 					inventory[list] = new JArray();
 				}
+			}
+			if (inventory["decks"] == null)
+			{
+				inventory["decks"] = new JObject();
 			}
 			return inventory;
 		}
@@ -570,7 +574,7 @@ namespace DragonFireServer
 			return entry == null ? 0 : (int)entry["value"];
 		}
 
-		private static void SetBalance(JObject data, string code, int value)
+		internal static void SetBalance(JObject data, string code, int value)
 		{
 			JArray balance = (JArray)Inventory(data)["balance"];
 			JToken entry = balance.FirstOrDefault(b => (string)b["code"] == code);

@@ -26,6 +26,9 @@ namespace DragonFire.Tests
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;
 			TeamConfigs.Logos.Clear();
+			DeckBuilder.activeDeck = null;
+			DeckBuilder.activeDeckIndex = 0;
+			DeckBuilder.restoreDecks.Clear();
 			AutoBuilderVersion.UseFirstPartyGameLogin = false;
 			SceneManager.sceneLoaded += BehindTheLicence;
 			SceneManager.LoadScene("LoadingScene");

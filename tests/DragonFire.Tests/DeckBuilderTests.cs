@@ -18,20 +18,17 @@ namespace DragonFire.Tests
 		private const int Knight = 2;
 		private const int Bat = 8;
 
-		public DeckBuilderTests()
+		internal static void ToTheDeckBuilder()
 		{
-			// The deck builder's state of a fresh process.
-			DeckBuilder.activeDeck = null;
-			DeckBuilder.activeDeckIndex = 0;
-			DeckBuilder.restoreDecks.Clear();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("DeckBuilderButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "DeckBuilder" && DeckBuilderUI.instance != null && !MenuManager.IsDoingTransition(false), 6000);
 		}
 
 		private static DeckBuilderUI OpenTheDeckBuilder()
 		{
 			LogInToTheMap();
-			RunUntil(() => !MenuManager.IsDoingTransition(false));
-			Press("DeckBuilderButton");
-			RunUntil(() => SceneManager.GetActiveScene().name == "DeckBuilder" && DeckBuilderUI.instance != null && !MenuManager.IsDoingTransition(false), 6000);
+			ToTheDeckBuilder();
 			return DeckBuilderUI.instance;
 		}
 
@@ -65,7 +62,7 @@ namespace DragonFire.Tests
 		/// A finger on a card, moved over some frames onto another (or nowhere), lifted there: the
 		/// events in the order the event system sends them.
 		/// </summary>
-		private static void DragOnto(GameObject card, GameObject target)
+		internal static void DragOnto(GameObject card, GameObject target)
 		{
 			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = card, pointerDrag = card, position = card.transform.position };
 			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerDownHandler);

@@ -2,8 +2,6 @@ using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace DragonFire.Tests
@@ -16,14 +14,6 @@ namespace DragonFire.Tests
 		private const int Knight = 2;
 		private const int Cowboy = 4;
 		private const int Robot = 6;
-
-		public PopupTests()
-		{
-			// The deck builder's state of a fresh process.
-			DeckBuilder.activeDeck = null;
-			DeckBuilder.activeDeckIndex = 0;
-			DeckBuilder.restoreDecks.Clear();
-		}
 
 		private static T Shown<T>() where T : MenuState
 		{
@@ -39,13 +29,6 @@ namespace DragonFire.Tests
 			RunUntil(() => MenuManager.instance.GetTopmostState() is UserConfirmationPopup popup && popup.GetComponentsInChildren<DragonFireText>().Any(t => t.name == "Message" && t.Text == message));
 		}
 
-		private static void ToTheDeckBuilder()
-		{
-			RunUntil(() => !MenuManager.IsDoingTransition(false));
-			Press("DeckBuilderButton");
-			RunUntil(() => SceneManager.GetActiveScene().name == "DeckBuilder" && DeckBuilderUI.instance != null && !MenuManager.IsDoingTransition(false), 6000);
-		}
-
 		/// <summary>
 		/// The offers are loaded when the map comes back ten minutes after the store's last
 		/// catalog: the starter offer pops up once, then waits behind the map's offer button;
@@ -56,7 +39,7 @@ namespace DragonFire.Tests
 		{
 			LogInToTheMap();
 			RunFrames(18100);
-			ToTheDeckBuilder();
+			DeckBuilderTests.ToTheDeckBuilder();
 			Press("BackButton");
 			OfferPopup popup = Shown<OfferPopup>();
 			Assert.Equal("Starter offer", popup.title.Text);
@@ -92,29 +75,6 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// A finger on a card moved onto another (or nowhere) and lifted there.
-		/// </summary>
-		private static void DragOnto(GameObject card, GameObject target)
-		{
-			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = card, pointerDrag = card, position = card.transform.position };
-			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerDownHandler);
-			ExecuteEvents.Execute(card, data, ExecuteEvents.beginDragHandler);
-			for (int frame = 0; frame < 10; frame++)
-			{
-				EngineHost.RunFrame();
-				data.position = Vector3.Lerp(card.transform.position, target == null ? Vector3.zero : target.transform.position, frame / 9f);
-				ExecuteEvents.Execute(card, data, ExecuteEvents.dragHandler);
-			}
-			data.pointerEnter = target;
-			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
-			ExecuteEvents.Execute(card, data, ExecuteEvents.pointerUpHandler);
-			ExecuteEvents.Execute(target, data, ExecuteEvents.dropHandler);
-			ExecuteEvents.Execute(card, data, ExecuteEvents.endDragHandler);
-			ExecuteEvents.Execute(target, data, ExecuteEvents.pointerExitHandler);
-			RunFrames(30);
-		}
-
-		/// <summary>
 		/// A deck down to two themes: a card of a third dropped on it asks first which theme goes;
 		/// yes drops every card of the replaced card's theme for the new one.
 		/// </summary>
@@ -122,7 +82,7 @@ namespace DragonFire.Tests
 		public void ACardOfAThirdThemeAsksToDropATheme()
 		{
 			LogInToTheMap();
-			ToTheDeckBuilder();
+			DeckBuilderTests.ToTheDeckBuilder();
 			PlayerDeckBrowser deck = DeckBuilderUI.instance.playerDeckBrowser;
 			System.Func<int, GameObject> opened = id =>
 			{
@@ -131,9 +91,9 @@ namespace DragonFire.Tests
 				RunUntil(() => !deck.isWidgetActive && !deck.inTransition);
 				return deck.expanderDeck.slots.First(s => !s.isEmpty && s.card.config.Id == id).gameObject;
 			};
-			DragOnto(opened(Cowboy), null);
-			DragOnto(opened(Robot), null);
-			DragOnto(DeckBuilderUI.instance.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Robot).gameObject, opened(Knight));
+			DeckBuilderTests.DragOnto(opened(Cowboy), null);
+			DeckBuilderTests.DragOnto(opened(Robot), null);
+			DeckBuilderTests.DragOnto(DeckBuilderUI.instance.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Robot).gameObject, opened(Knight));
 			ThemeLimitPopup popup = Shown<ThemeLimitPopup>();
 			Assert.Equal("Fan Sci Mys", popup.discardTheme.text.Text + " " + popup.selectedThemes[0].text.Text + " " + popup.selectedThemes[1].text.Text);
 			Press("YesButton");

@@ -40,8 +40,15 @@ namespace DragonFireHost
 		private static void BuildPhoneUIScene()
 		{
 			PhoneUIMenuState phone = Popup<PhoneUIMenuState>("PhoneUIScene");
-			phone.gameObject.AddComponent<Animator>();
-			phone.gameObject.AddComponent<PhoneOutWhenHidden>().phone = phone;
+			RuntimeAnimatorController controller = new RuntimeAnimatorController();
+			controller.AddParameter("Show", AnimatorControllerParameterType.Bool);
+			controller.AddState("Off", 0f);
+			controller.AddState("On", 0f);
+			controller.AddState("Hiding", 0.3f, "Off");
+			controller.AddEvent("Hiding", 0.3f, "OnPhoneOut");
+			controller.AddTransition("Off", "Show", 1f, "On");
+			controller.AddTransition("On", "Show", 0f, "Hiding");
+			phone.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
 			phone.phoneLayout = Child(phone.gameObject, "PhoneLayout");
 			phone.topBar = Child<Canvas>(phone.phoneLayout, "TopBar");
 			phone.topBarText = Child<DragonFireText>(phone.topBar.gameObject, "TopBarText");
@@ -62,25 +69,6 @@ namespace DragonFireHost
 			T app = go.AddComponent<T>();
 			app.view = view;
 			return app;
-		}
-
-		/// <summary>
-		/// The end of the phone's hide animation, whose event hands the phone back to the menu.
-		/// </summary>
-		public class PhoneOutWhenHidden : MonoBehaviour
-		{
-			public PhoneUIMenuState phone;
-			private bool shown;
-
-			private void Update()
-			{
-				bool show = GetComponent<Animator>().GetBool("Show");
-				if (shown && !show)
-				{
-					phone.OnPhoneOut();
-				}
-				shown = show;
-			}
 		}
 
 		/// <summary>

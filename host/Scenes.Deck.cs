@@ -86,6 +86,7 @@ namespace DragonFireHost
 			GameButton(canvas, "AutoFillButton", ui.OnAutoFillDeck).gameObject.AddComponent<DeckBuilderAutoFillButtonState>();
 			GameButton(canvas, "ResetButton", ui.OnResetActiveDeck).gameObject.AddComponent<DeckBuilderResetButtonState>();
 			GameButton(canvas, "NewDeckButton", ui.OnCreateNewDeckClick);
+			GameButton(canvas, "OutfitButton", ui.OnOutfitPopupClicked);
 		}
 		/// <summary>
 		/// A card's face for a card not owned yet, as the collection shows it: its hidden art and

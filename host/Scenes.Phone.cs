@@ -27,7 +27,7 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/SkinColorPaletteItem", BuildSkinColorPaletteItem);
 			EngineHost.RegisterAsset("ColorPalette", BuildColorPaletteColor);
 			EngineHost.RegisterAsset("SkinColors", BuildSkinColors);
-			foreach (string[] gear in new[] { new[] { "NakedShirtBodyGear", "Body" }, new[] { "NakedLadyBodyGear", "Body" }, new[] { "DefaultEyesIngame", "Eyes" }, new[] { "RoundEyesIngame", "Eyes" }, new[] { "DefaultMouthIngame", "Mouth" } })
+			foreach (string[] gear in new[] { new[] { "NakedShirtBodyGear", "Body" }, new[] { "NakedLadyBodyGear", "Body" }, new[] { "DefaultEyesIngame", "Eyes" }, new[] { "RoundEyesIngame", "Eyes" }, new[] { "DefaultMouthIngame", "Mouth" }, new[] { "ShortHairIngame", "Hair" }, new[] { "RoundGlassesIngame", "Glasses" } })
 			{
 				EngineHost.RegisterAsset(gear[0], () => GearAsset((GearType)System.Enum.Parse(typeof(GearType), gear[1])));
 			}

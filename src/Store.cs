@@ -48,6 +48,7 @@ namespace PrivoTro.DragonFire
 				{
 					LoadCategory(StoreConstants.Category.DailyShop);
 					LoadCategory(StoreConstants.Category.PVPShop);
+					LoadCategory(StoreConstants.Category.Avatar);
 				}
 				catalog.Update();
 			}

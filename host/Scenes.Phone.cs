@@ -103,6 +103,11 @@ namespace DragonFireHost
 			settings.languageDropdown = Child<Dropdown>(go, "LanguageDropdown");
 			settings.languageDropdown.onValueChanged.AddListener(settings.OnLanguageChanged);
 			settings.SelectedLanguageLabel = Child<DragonFireText>(settings.languageDropdown.gameObject, "SelectedLanguage");
+			settings.languageDropdown.captionText = Child<Text>(settings.languageDropdown.gameObject, "Label");
+			GameObject template = Child(settings.languageDropdown.gameObject, "Template");
+			Child<Text>(Child<Toggle>(template, "Item").gameObject, "Item Label");
+			template.SetActive(false);
+			settings.languageDropdown.template = (RectTransform)template.transform;
 			InputField promo = Child<InputField>(go, "PromoCodeInput");
 			promo.onValueChanged.AddListener(settings.OnPromoCodeEntering);
 			promo.onEndEdit.AddListener(settings.OnPromoCodeEntered);

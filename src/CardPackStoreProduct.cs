@@ -127,7 +127,7 @@ namespace PrivoTro.DragonFire
         }
 
         /// <summary>
-        /// This builds a key like DF_SHOP_DESCRIPTION_PACKS_2. Unknown values add nothing, so a key
+        /// This builds a key like DF_SHOP_DESCRIPTION_PACK_2. Unknown values add nothing, so a key
         /// can end in a bare underscore. It returns an empty string when the key has no text.
         /// </summary>
         public static string GetLocalizedDescription(StoreConstants.Category category, StoreConstants.ProductTierOverride rarity)
@@ -137,7 +137,7 @@ namespace PrivoTro.DragonFire
             switch (category)
             {
                 case StoreConstants.Category.CardPacks:
-                    key += "PACKS";
+                    key += "PACK";
                     break;
                 case StoreConstants.Category.SoftCurrency:
                     key += "SOFT_CURRENCY";

@@ -21,7 +21,16 @@ namespace DragonFire.Tests
 
 		protected BehindTheLicenceTest()
 		{
-			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			Start(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+		}
+
+		/// <summary>
+		/// The program started over a run folder, as a new process would find it.
+		/// </summary>
+		protected void Start(string runFolder)
+		{
+			steps = null;
+			Game.Setup(runFolder);
 			LevelLoader.gameSettings = new GameSettings();
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;

@@ -23,8 +23,8 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// The village's shop: the top bar, the daily offers and the button on to the card pack
-		/// store.
+		/// The village's shop: the top bar, the daily offers, the time until they change, the
+		/// button that refreshes them and the button on to the card pack store.
 		/// </summary>
 		private static void BuildDailyShopScene()
 		{
@@ -38,12 +38,15 @@ namespace DragonFireHost
 			Serialized(shop, "itemList", Child(shop.gameObject, "ItemList").transform);
 			Serialized(shop, "itemPrefab", Resources.Load<GameObject>("UI/DailyShopItem").GetComponent<DailyShopItem>());
 			shop.buyPopup = BuyPopup(canvas);
+			Child<DragonFireText>(canvas, "DailyShopItemTimer").gameObject.AddComponent<DailyShopItemTimer>();
+			GameButton(canvas, "DailyShopRefreshButton", shop.Refresh);
 			state.packShopButton = GameButton(canvas, "CardPackStoreButton", shop.OpenPackStore);
 		}
 
 		/// <summary>
 		/// The card pack store over the shop: a row for each of its categories (packs, coins,
-		/// cash) in a scroll view, shown once the three are loaded, and the button back.
+		/// cash) in a scroll view, shown once the three are loaded, the rewarded-ad pack's button
+		/// and cooldown, the wallet's button (hidden until the wallet is shown) and the button back.
 		/// </summary>
 		private static void BuildCardPackStoreScene()
 		{
@@ -58,6 +61,10 @@ namespace DragonFireHost
 			store.cardRowsRoot = scroll.content;
 			store.scroller = scroll.gameObject.AddComponent<ScrollRectTool>();
 			store.loadingRoot = (RectTransform)Child(canvas, "Loading").transform;
+			store.watchAdButton = GameButton(canvas, "WatchAdButton", store.OnWatchVideoAdClick).gameObject;
+			store.cardPackAdsTimer = Child<DragonFireText>(canvas, "CardPackAdsTimer");
+			store.walletInfoButton = GameButton(canvas, "WalletInfoButton", store.OnWalletInfoPressed).gameObject;
+			store.walletInfoButton.SetActive(false);
 			GameButton(canvas, "StoreBackButton", store.HandleBack);
 		}
 

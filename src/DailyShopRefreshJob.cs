@@ -47,11 +47,8 @@ namespace PrivoTro.DragonFire
                 }
                 
                 yield return JobManager.Instance.StartCoroutine(dailyShop.LoadItemsDailyShop());
+                yield return CloseAsyncMessagePopup();
             }
-
-            // Runs on both paths, including when RefreshItems returns false and no popup was
-            // shown.
-            CloseAsyncMessagePopup();
         }
     }
 }

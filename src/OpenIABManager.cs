@@ -6,7 +6,7 @@ namespace PrivoTro.DragonFire
 {
 	/// <summary>
 	/// The game's side of the billing plugin: starts it, asks it for prices and purchases, and
-	/// hands its answers to the store's IAPManager. Purchases the plugin still holds unconsumed in
+	/// hands its answers to the store's IAPManager (prices also to the card pack store). Purchases the plugin still holds unconsumed in
 	/// its first inventory answer (left from an earlier run) are handed on as recovered ones.
 	/// </summary>
 	public class OpenIABManager : MonoBehaviour
@@ -70,6 +70,12 @@ namespace PrivoTro.DragonFire
 			foreach (SkuDetails details in inventory.GetAllAvailableSkus())
 			{
 				iap.UpdateProductInfoIAB(details);
+			}
+			// The prices come after the open card pack store has set up its tiles, so it sets
+			// them up again.
+			if (CardPackStoreHandler.instance != null)
+			{
+				CardPackStoreHandler.instance.Reset();
 			}
 			if (ownedPurchasesRecovered)
 			{

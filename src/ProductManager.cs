@@ -18,7 +18,8 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// Returns the product already kept for the offer, moved to this category, or a new one.
+		/// Returns the product already kept for the offer, moved to this category with its
+		/// contents emptied for the catalog to fill again, or a new one.
 		/// </summary>
 		public StoreProduct AddProduct(uint offerId, StoreConstants.Category category)
 		{
@@ -29,6 +30,7 @@ namespace PrivoTro.DragonFire
 				product.offerId = offerId;
 				products.Add(offerId, product);
 			}
+			product.Reset();
 			product.category = category;
 			return product;
 		}

@@ -51,14 +51,15 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// The returned instruction waits until the popup has loaded and become the topmost state.
+		/// The returned instruction waits until the popup has loaded and become the topmost state,
+		/// or until the menu manager has dropped the push (the same popup was already on top).
 		/// </summary>
 		private static CustomYieldInstruction PushPopup(string sceneName, object param, bool isSwitch)
 		{
 			bool loaded = false;
 			MenuManager menuManager = MenuManager.instance;
 			menuManager.Push(sceneName, menuManager.GetTopmostState(), param, isSwitch, null, state => loaded = true);
-			return new WaitUntil(() => loaded);
+			return new WaitUntil(() => loaded || !menuManager.isBusy);
 		}
 	}
 }

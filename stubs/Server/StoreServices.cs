@@ -1,4 +1,4 @@
-// Stand-in for the backend's store, daily shop, card pack and loot services: catalogs from data/Server/store.json; purchases paid from the wallet in the player's data and refused when it is short; in-app receipts whose status the client polls; free and ad card packs on their timers; loot lockers.
+// Stand-in for the backend's store, daily shop, card pack and loot services: catalogs from data/Server/store.json (offers with the conditions the client checks); purchases paid from the wallet in the player's data and refused when it is short; in-app receipts whose status the client polls; free and ad card packs on their timers; loot lockers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -187,6 +187,10 @@ namespace DragonFireServer
 				if (offer["price_list"] != null)
 				{
 					entry["offer"]["price_category_id"] = offer["price_list"];
+				}
+				if (offer["conditions"] != null)
+				{
+					entry["offer"]["conditions"] = offer["conditions"].DeepClone();
 				}
 				catalog.Add(entry);
 			}

@@ -31,7 +31,8 @@ namespace DragonFire.Tests
 
 		/// <summary>
 		/// The offers are loaded when the map comes back ten minutes after the store's last
-		/// catalog: the starter offer pops up once, then waits behind the map's offer button;
+		/// catalog: the offer for players who reached episode 2 stays hidden though it comes
+		/// first; the starter offer pops up once, then waits behind the map's offer button;
 		/// short of cash it is refused, with cash its coins and card pack are the player's.
 		/// </summary>
 		[Fact]
@@ -43,6 +44,9 @@ namespace DragonFire.Tests
 			Press("BackButton");
 			OfferPopup popup = Shown<OfferPopup>();
 			Assert.Equal("Starter offer", popup.title.Text);
+			StoreProduct hidden = Store.Instance.products.GetProducts()[702];
+			Assert.True(hidden.priority > Store.Instance.products.GetProducts()[701].priority);
+			Assert.False(ConditionChecker.Instance.CheckConditions(hidden.conditions));
 			Assert.Equal("Coins and a card pack", popup.offerContent.contentLayouts[1].descriptionText.Text);
 			Assert.Equal("50", Touch.FindButton("CashPriceButton").GetComponentInChildren<DragonFireText>().Text);
 			Press("CloseButton");

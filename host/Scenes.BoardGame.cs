@@ -59,6 +59,7 @@ namespace DragonFireHost
 				stars.stars[i].transform.localPosition = new Vector3(60f * i, 0f, 0f);
 			}
 			Child<BoardGameStorePVPRanksUI>(pvpView, "PVPRanks").ranksUI = ranksUI;
+			GameButton(pvpView, "SeasonRewardsButton", ranksUI.ShowSeasonRewards);
 
 			Serialized(Child<BoardGameStoreSeason>(pvpView, "Season"), "timerText", Child<DragonFireText>(pvpView, "SeasonTimerText"));
 

@@ -52,6 +52,11 @@ namespace DragonFireHost
 			ScrollRect scroll = Child<ScrollRect>(list, "RewardsList");
 			popup.rewards.rewardsList = scroll.gameObject.AddComponent<ScrollList>();
 			popup.rewards.rewardsList.membersObject = Child(scroll.gameObject, "Members");
+			scroll.viewport = (RectTransform)scroll.transform;
+			scroll.content = (RectTransform)popup.rewards.rewardsList.membersObject.transform;
+			popup.rewards.rewardsList.listEntryObj = Resources.Load<GameObject>("UI/PvPSeasonRewardEntry").GetComponent<PvPSeasonRewardEntry>();
+			popup.rewards.rewardsList.listTitleObj = Resources.Load<GameObject>("UI/PvPSeasonRewardTitle").GetComponent<PvPSeasonRewardTitle>();
+			scroll.gameObject.AddComponent<ScrollRectTool>();
 			popup.rewards.finalRewadRank = Badge(list, "FinalRewardRank");
 			popup.rewards.topRewardImage = Child<Image>(list, "TopRewardImage");
 			popup.rewards.topRewardTex = Child<DragonFireText>(list, "TopRewardText");

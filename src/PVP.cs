@@ -69,6 +69,12 @@ namespace PrivoTro.DragonFire
             if (error == RDVService.Error.NoError)
             {
                 state = PVPState.Ready;
+                // The early unlock of the card pack is priced by the session's expense offer.
+                cardPackUnlockPrice = Store.Instance.products.GetProductByName("UnlockPvPCardPack");
+                if (cardPackUnlockPrice != null)
+                {
+                    BoardGameStoreManager.cardPackUnlockPrice = cardPackUnlockPrice.GetActivePrice();
+                }
 
                 Messenger.Broadcast("PVPLoaded");
 

@@ -100,8 +100,8 @@ namespace DragonFire.Tests
 			Press("WalletInfoButton");
 			UserConfirmationPopup wallet = Shown<UserConfirmationPopup>();
 			Assert.Equal("Wallet", wallet.GetComponentsInChildren<DragonFireText>().First(t => t.name == "Title").Text);
-			Assert.StartsWith("Your wallet gets ", Message(wallet));
-			Assert.Contains("\nLeft to spend: $0.00\nNext top-up in: ", Message(wallet));
+			Assert.StartsWith("Your spending limit refills by ", Message(wallet));
+			Assert.Contains("\nLeft to spend: $0.00\nNext refill in: ", Message(wallet));
 		}
 
 		private static DailyShopItem Tile(uint offerId)

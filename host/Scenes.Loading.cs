@@ -44,6 +44,7 @@ namespace DragonFireHost
 
 		private static void BuildLoadingScene()
 		{
+			BuildOverlayManagers();
 			BuildMenuManager();
 			EventSystemObject();
 

@@ -25,6 +25,12 @@ namespace PrivoTro.DragonFire
 
     public OnlineProgressManager()
     {
+      Messenger<GameValueData>.AddListener("GameValueChanged", OnGameValueChanged);
+    }
+
+    void OnGameValueChanged(GameValueData data)
+    {
+      AddGameValue(data.id, data.newValue);
     }
 
     void SetPendingType(ProgressType type)

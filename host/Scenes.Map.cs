@@ -30,8 +30,8 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// The village: the map menu state with its top bar and buttons, the camera, the hero and
-		/// the first episode's route of levels.
+		/// The village: the map menu state with its top bar and buttons, the camera, the hero, the
+		/// feature buildings and the first episode's route of levels.
 		/// </summary>
 		private static void BuildMapScene()
 		{
@@ -87,11 +87,9 @@ namespace DragonFireHost
 			buttons.btnOfferPopup.gameObject.AddComponent<Button>().onClick.AddListener(buttons.btnOfferPopup.DisplayOfferPopup);
 			GameObject continueButton = GameButton(canvas, "ContinueButton", buttons.OnContinueButtonClick).gameObject;
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
-			GameObject boardGameStoreButton = GameButton(canvas, "BoardGameStoreButton", buttons.OnBoardGameStoreClicked).gameObject;
-			GameObject shopButton = GameButton(canvas, "DailyShopButton", buttons.OnDailyShopClicked).gameObject;
-			GameObject deckButton = GameButton(canvas, "DeckBuilderButton", buttons.OnDeckBuilderClicked).gameObject;
+			GameObject buildingTooltips = BuildVillage(canvas);
 			GameObject asyncPvpButton = GameButton(canvas, "AsyncPVPButton", buttons.AsyncPVP).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, boardGameStoreButton, shopButton, deckButton, asyncPvpButton };
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, buildingTooltips, asyncPvpButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

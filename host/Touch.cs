@@ -1,4 +1,5 @@
 using System.Linq;
+using PrivoTro.DragonFire;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -13,7 +14,7 @@ namespace DragonFireHost
 	{
 		/// <summary>
 		/// The newest active object of that name that takes a click itself, through a parent, or
-		/// through the button a game widget builds under it.
+		/// through the button a game widget builds under it, or a map object that takes a tap.
 		/// </summary>
 		public static GameObject FindButton(string name)
 		{
@@ -22,7 +23,7 @@ namespace DragonFireHost
 				Graphic graphic = go.GetComponent<Graphic>();
 				if (go.name == name && go.activeInHierarchy && (graphic == null || graphic.enabled))
 				{
-					Component handler = (go.GetComponentInParent<IPointerClickHandler>() ?? go.GetComponentInChildren<IPointerClickHandler>()) as Component;
+					Component handler = (go.GetComponentInParent<IPointerClickHandler>() ?? go.GetComponentInChildren<IPointerClickHandler>()) as Component ?? go.GetComponent<TouchEventsBehaviour>();
 					if (handler != null)
 					{
 						return handler.gameObject;

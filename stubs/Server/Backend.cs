@@ -10,7 +10,8 @@ namespace DragonFireServer
 {
 	/// <summary>
 	/// accounts.json lists the accounts that can log in; each account's player data starts as a
-	/// copy of profile.json and changes with what the game writes. settings.json holds the space,
+	/// copy of profile.json, with the game values ("state" pairs) its entry adds, and changes with
+	/// what the game writes. settings.json holds the space,
 	/// the country, the configuration values and the analytics tags the services answer with.
 	/// </summary>
 	public sealed class Backend
@@ -23,6 +24,7 @@ namespace DragonFireServer
 			public string userId;
 			public string profileId;
 			public long playerId;
+			public JArray state;
 		}
 
 		private readonly JObject settings;
@@ -102,6 +104,11 @@ namespace DragonFireServer
 			if (!playerData.TryGetValue(profileId, out data))
 			{
 				data = JObject.Parse(startingProfile);
+				Account account = accounts.FirstOrDefault(a => a.profileId == profileId);
+				if (account != null && account.state != null)
+				{
+					data["state"] = MergePairs((JArray)data["state"], account.state);
+				}
 				playerData[profileId] = data;
 			}
 			return data;

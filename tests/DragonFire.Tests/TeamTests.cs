@@ -17,7 +17,6 @@ namespace DragonFire.Tests
 		private static void ToTheTeamsPage()
 		{
 			LogInToTheMap();
-			ClientMetaGame.MetaPlayer.tutorialStatus.SetTutorialCompleted(TutorialStatus.Event.FullyCompleted);
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("BoardGameStoreButton");
 			RunUntil(() => SceneManager.GetActiveScene().name == "BoardGameStoreScene" && !MenuManager.IsDoingTransition(false));

@@ -22,13 +22,22 @@ namespace DragonFireHost
 
 		public static void Setup(string runFolder)
 		{
-			EngineHost.Reset();
-			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
 			if (Server != null)
 			{
 				Server.Dispose();
 			}
 			Server = LocalServer.Start(Path.Combine(DataFolder, "Server"));
+			Restart(runFolder);
+		}
+
+		/// <summary>
+		/// The game run anew on the device, against the server as it stands.
+		/// </summary>
+		public static void Restart(string runFolder)
+		{
+			EngineHost.Reset();
+			AkSoundEngine.Reset();
+			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
 			EngineHost.hostTable.Clear();
 			foreach (string host in LocalServer.HostNames)
 			{

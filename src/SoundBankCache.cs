@@ -63,6 +63,13 @@ namespace PrivoTro.DragonFire
 	            return Instance.loading;
 	        }
 	    }
+	    /// <summary>
+	    /// Kept across scene loads, as the banks it tracks stay loaded in the engine.
+	    /// </summary>
+	    protected override bool DestroyOnLoad
+	    {
+	        get { return false; }
+	    }
 	    protected override void OnAwake()
 	    {
 	        base.OnAwake();

@@ -38,6 +38,20 @@ public static class AkSoundEngine
 	private static readonly Dictionary<IntPtr, uint> memoryBanks = new Dictionary<IntPtr, uint>();
 	private static uint lastPlayingId;
 
+	/// <summary>
+	/// The engine as a new process finds it: no bank loaded, nothing posted or set.
+	/// </summary>
+	internal static void Reset()
+	{
+		posted.Clear();
+		states.Clear();
+		switches.Clear();
+		rtpcValues.Clear();
+		loadedBanks.Clear();
+		memoryBanks.Clear();
+		AkBankManager.Reset();
+	}
+
 	public static AKRESULT RegisterGameObj(GameObject gameObject, string name)
 	{
 		return AKRESULT.AK_Success;

@@ -44,7 +44,7 @@ namespace DragonFireHost
 			{
 				return false;
 			}
-			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go };
+			PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go, pointerPressRaycast = new RaycastResult { gameObject = go } };
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);

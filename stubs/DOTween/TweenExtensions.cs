@@ -98,9 +98,12 @@ namespace DG.Tweening
 
 	public static class TweenExtensions
 	{
+		/// <summary>
+		/// A null tween is no tween to kill, as DOTween takes it.
+		/// </summary>
 		public static void Kill(this Tween t, bool complete = false)
 		{
-			if (t.sequenceParent == null)
+			if (t != null && t.sequenceParent == null)
 			{
 				DOTween.Stop(t, complete);
 			}

@@ -17,13 +17,15 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// The overlays the loading scene holds and keeps for the whole run: the tutorial with its
-		/// pointer and highlights, the queues of tooltips and of tutorial banners, the in-game
-		/// message group and its modal popup. The game's managers hold the two queues.
+		/// steps, pointer and highlights, the stories, the queues of tooltips and of tutorial
+		/// banners, the in-game message group and its modal popup. The game's managers hold the two
+		/// queues.
 		/// </summary>
 		private static void BuildOverlayManagers()
 		{
 			GameManagers managers = new GameObject("GameManagers").AddComponent<GameManagers>();
 			BuildTutorialManager();
+			new GameObject("StoriesManager").AddComponent<StoriesManager>();
 			managers.tooltipManager = BuildTooltipManager("TooltipManager", BuildTooltipMessageView);
 			managers.InGameMessageManager = BuildTooltipManager("TutorialMessageManager", BuildTutorialMessageView);
 			BuildMessageGroupManager();
@@ -37,6 +39,7 @@ namespace DragonFireHost
 			GameObject root = new GameObject("RootFSM");
 			root.transform.SetParent(go.transform, false);
 			manager.rootFSM = root.AddComponent<TutorialFSM>();
+			BuildTutorialSteps(root);
 
 			GameObject overlay = Canvas("TutorialOverlay");
 			overlay.transform.SetParent(go.transform, false);

@@ -111,9 +111,10 @@ namespace PrivoTro.DragonFire {
 			Messenger.RemoveListener("ASSET_BUNDLES_CHANGED", OnAssetBundlesChanged);
 			
 			Messenger.Broadcast("ConfigLoadingDidBegin");
-			// Building configs are parsed before the branch, so both the server and the local path
-			// get them.
+			// Building configs and stories are parsed before the branch, so both the server and the
+			// local path get them.
 			BuildingConfigs.FromCatalog();
+			StoriesConfigs.FromCatalog();
 			if(useServer){
 				MetaServer.Instance.LoadJSON();
 			} else {

@@ -56,6 +56,7 @@ namespace PrivoTro.DragonFire
 				return;
 
 			initialized = true;
+			CSManager.Init();
 			tutorialEnabled = tutorialEnabled && !ClientMetaGame.MetaPlayer.tutorialStatus.HasCompletedTutorial(TutorialStatus.Event.FullyCompleted);
 			rootFSM.Init();
 		}

@@ -40,7 +40,7 @@ namespace DragonFire.Tests
 			AutoBuilderVersion.UseFirstPartyGameLogin = true;
 		}
 
-		private void BehindTheLicence(Scene scene, LoadSceneMode mode)
+		protected void BehindTheLicence(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "LoadingScene" && steps == null)
 			{
@@ -78,12 +78,12 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// The player accepts the legal terms and logs in through the login popup.
 		/// </summary>
-		protected static void LogIn(string password)
+		protected static void LogIn(string password, string email = Email)
 		{
 			Press("AcceptButton");
 			Press("EmailLoginButton");
 			RunUntil(() => GameObject.Find("Email") != null);
-			GameObject.Find("Email").GetComponent<InputField>().text = Email;
+			GameObject.Find("Email").GetComponent<InputField>().text = email;
 			GameObject.Find("Password").GetComponent<InputField>().text = password;
 			Press("LoginButton");
 		}

@@ -39,6 +39,8 @@ namespace DragonFireHost
 			RegisterPopups2();
 			RegisterOutfit();
 			RegisterSeason();
+			RegisterMessages();
+			RegisterTutorial();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -10,7 +10,8 @@ namespace DragonFireHost
 {
 	/// <summary>
 	/// The engine's part of the program: chooses the folders, registers the scene and prefab
-	/// builders, runs frames and turns typed lines into touches.
+	/// builders, runs frames and turns typed lines into touches, or into the text of the on-screen
+	/// keyboard while it is open.
 	/// </summary>
 	public static class Game
 	{
@@ -20,15 +21,20 @@ namespace DragonFireHost
 
 		public static LocalServer Server { get; private set; }
 
-		public static void Setup(string runFolder)
+		/// <summary>
+		/// The game on a device whose data lies in runFolder, with a server started afresh unless
+		/// another device's server is kept.
+		/// </summary>
+		public static void Setup(string runFolder, bool keepServer = false)
 		{
 			EngineHost.Reset();
 			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
-			if (Server != null)
+			if (Server != null && !keepServer)
 			{
 				Server.Dispose();
+				Server = null;
 			}
-			Server = LocalServer.Start(Path.Combine(DataFolder, "Server"));
+			Server = Server ?? LocalServer.Start(Path.Combine(DataFolder, "Server"));
 			EngineHost.hostTable.Clear();
 			foreach (string host in LocalServer.HostNames)
 			{
@@ -66,6 +72,15 @@ namespace DragonFireHost
 				string next;
 				if (lines.TryPeek(out next))
 				{
+					TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
+					if (keyboard != null)
+					{
+						output.WriteLine("> typed " + next);
+						lines.TryDequeue(out next);
+						keyboard.Type(next);
+						idleFrames = 0;
+						continue;
+					}
 					GameObject button = Touch.FindButton(next);
 					if (button != null)
 					{

@@ -193,8 +193,8 @@ namespace DragonFireHost
 			state.avatarScreenShotCamera = new GameObject("AvatarCamera").AddComponent<Camera>();
 			state.maleStand = AvatarStand(canvas, "MaleStand", () => state.SelectHero(false));
 			state.femaleStand = AvatarStand(canvas, "FemaleStand", () => state.SelectHero(true));
-			state.maleHero = AvatarHero(state.maleStand.gameObject, "MaleHero");
-			state.femaleHero = AvatarHero(state.femaleStand.gameObject, "FemaleHero");
+			state.maleHero = AvatarHero<AvatarCustomizationHero>(state.maleStand.gameObject, "MaleHero");
+			state.femaleHero = AvatarHero<AvatarCustomizationHero>(state.femaleStand.gameObject, "FemaleHero");
 			state.heroCustomizationTargetPosition = Place(canvas, "HeroCustomizationPosition");
 			state.panelIntroPosition = Place(canvas, "PanelIntroPosition");
 			state.titleBannerIntroPosition = Place(canvas, "TitleBannerIntroPosition");
@@ -272,17 +272,21 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// A hero of the avatar maker: its skeleton, whose hero material takes the skin color, the
-		/// gear handler that dresses it and its animation.
+		/// A hero as a player's avatar shows it (the avatar maker's, a team member's): its
+		/// skeleton, whose hero material takes the skin color, the gear handler that dresses it
+		/// and its animation.
 		/// </summary>
-		private static AvatarCustomizationHero AvatarHero(GameObject stand, string name)
+		private static T AvatarHero<T>(GameObject stand, string name) where T : Component
 		{
 			GameObject hero = Child(stand, name);
+			hero.SetActive(false);
 			BuildHeroAnimation(hero);
-			hero.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset.animations = new[] { new AnimationForm { name = "Idle_Outfit" } };
-			hero.GetComponentInChildren<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Hero")) { name = "HeroMaterial" } };
+			hero.GetComponentInChildren<SkeletonAnimation>(true).skeletonDataAsset.animations = new[] { new AnimationForm { name = "Idle_Outfit" } };
+			hero.GetComponentInChildren<MeshRenderer>(true).sharedMaterials = new[] { new Material(Shader.Find("Hero")) { name = "HeroMaterial" } };
 			hero.AddComponent<HeroGearHandler>();
-			return hero.AddComponent<AvatarCustomizationHero>();
+			T view = hero.AddComponent<T>();
+			hero.SetActive(true);
+			return view;
 		}
 
 		private static ProductPriceComponent Price(GameObject parent)

@@ -235,7 +235,7 @@ namespace DragonFireHost
 			popup.teamLogo = Child<Image>(go, "TeamLogo");
 			popup.playerAvatar = Child<MemberAvatar>(go, "PlayerAvatar");
 			popup.playerAvatar.loadingObject = Child(popup.playerAvatar.gameObject, "Loading");
-			popup.playerAvatar.characterContainer = Child<AsyncPVPHero>(popup.playerAvatar.gameObject, "Hero");
+			popup.playerAvatar.characterContainer = AvatarHero<AsyncPVPHero>(popup.playerAvatar.gameObject, "Hero");
 			popup.playerStatsList = TeamList(go, "Statistics", "UI/PlayerStatsLine");
 			popup.promoteButtonObj = GameButton(go, "PromoteButton", popup.PromoteButton).gameObject;
 			popup.demoteButtonObj = GameButton(go, "DemoteButton", popup.DemoteButton).gameObject;

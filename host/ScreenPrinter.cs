@@ -39,7 +39,7 @@ namespace DragonFireHost
 				{
 					Add(now, "image   " + go.name);
 				}
-				Selectable button = (Selectable)go.GetComponent<Button>() ?? go.GetComponent<Toggle>();
+				Selectable button = (Selectable)go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>() ?? go.GetComponent<InputField>();
 				Graphic graphic = go.GetComponent<Graphic>();
 				if (button != null && button.enabled && button.interactable && (graphic == null || graphic.enabled))
 				{

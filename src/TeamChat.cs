@@ -77,9 +77,9 @@ namespace PrivoTro.DragonFire
             // Check that all the messages are there properly
             
             var removalList = new List<string>();
-            // AddRange writes member requests into the localItemRequests list itself, not into a
-            // copy.
-            var itemDonations = Teams.Instance.items.localItemRequests;
+            // The player's own requests and the members' in one copy; the lists themselves stay
+            // as the server gave them.
+            var itemDonations = new List<TeamItemRequest>(Teams.Instance.items.localItemRequests);
             itemDonations.AddRange(Teams.Instance.items.memberItemRequests);
 
             // Check active messages if they have updated or are removed

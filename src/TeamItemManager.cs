@@ -38,11 +38,16 @@ namespace PrivoTro.DragonFire {
     }
 
     /// <summary>
-    /// Gives one copy to the member who asked; the answer carries the refreshed requests.
+    /// Gives one copy to the member who asked; the answer carries the refreshed requests, and the
+    /// player's cards are read again before they show, the copy given being gone.
     /// </summary>
     public void Donate(TeamItemRequest request) {
       if (request.IsValid()) {
-        OnDemandSingletonMonoBehaviour<Online>.Instance.rdvTeamClient.RequestDonateCard(OnRequestsUpdated, request.target);
+        OnDemandSingletonMonoBehaviour<Online>.Instance.rdvTeamClient.RequestDonateCard((RDVService.Error error) => {
+          if (error == RDVService.Error.NoError) {
+            OnDemandSingletonMonoBehaviour<Online>.Instance.rdvInventoryClient.RequestInventory(inventoryError => OnRequestsUpdated(error));
+          }
+        }, request.target);
       }
     }
 

@@ -9,7 +9,9 @@ namespace PrivoTro.DragonFire {
     public TeamMemberManager members = new TeamMemberManager();
     public TeamApplicationManager applications = new TeamApplicationManager();
     public TeamQueryManager search = new TeamQueryManager();
-    public TeamChatManager chat = new VallaraMobileChatManager();
+    // The mobile session that keeps the chat bucket starts outside the LIVE sandbox only
+    // (VallaraMobileManager.Init); a LIVE build reads the team service's chat.
+    public TeamChatManager chat = Ubiservices.GetActiveSandboxConfiguration().environment == OnlineConstants.SandboxEnv.LIVE ? new TeamChatManager() : new VallaraMobileChatManager();
     public TeamItemManager items = new TeamItemManager();
     public TeamServerValues values = new TeamServerValues();
 

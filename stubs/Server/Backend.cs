@@ -636,9 +636,11 @@ namespace DragonFireServer
 					{
 						return Reply.Json(new JObject { ["error"] = "unknown bucket" }, 400);
 					}
-					int start = int.Parse(request.query["start"] ?? "0");
+					// Entries are numbered from 1 in the order written; start and end are entry ids.
+					int start = int.Parse(request.query["start"] ?? "1");
 					int end = int.Parse(request.query["end"] ?? buckets[bucket].Count.ToString());
-					return Reply.Json(new JArray(buckets[bucket].Skip(start).Take(Math.Max(0, end - start))));
+					return Reply.Json(new JArray(buckets[bucket].Select((entry, index) => new JObject { ["id"] = index + 1, ["data"] = JToken.Parse((string)entry) })
+						.Where(entry => (int)entry["id"] >= start && (int)entry["id"] <= end)));
 			}
 			return Reply.Json(new JObject { ["error"] = "unknown action" }, 400);
 		}

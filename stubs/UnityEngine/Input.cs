@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input and on-screen keyboard: no key is held unless the host presses one; the keyboard opens and keeps its text.
+// Stand-in for the engine's Input and on-screen keyboard: no key is held unless the host presses one; the keyboard opens, takes the line the player types and closes when it is confirmed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -65,6 +65,10 @@ namespace UnityEngine
 
 		public static bool isSupported { get { return true; } }
 
+		/// The keyboard on the screen until the player confirms its text: the host's typed line
+		/// goes into it.
+		public static TouchScreenKeyboard current { get; internal set; }
+
 		public string text { get; set; }
 
 		/// Set when the player confirms the text.
@@ -72,7 +76,19 @@ namespace UnityEngine
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
 		{
-			return new TouchScreenKeyboard(text ?? "");
+			current = new TouchScreenKeyboard(text ?? "");
+			return current;
+		}
+
+		/// The player types the line and confirms it; the keyboard closes.
+		public void Type(string line)
+		{
+			text = line;
+			done = true;
+			if (current == this)
+			{
+				current = null;
+			}
 		}
 	}
 }

@@ -21,7 +21,16 @@ namespace DragonFire.Tests
 
 		protected BehindTheLicenceTest()
 		{
-			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			StartThePhone(false);
+		}
+
+		/// <summary>
+		/// The game started on a phone of its own; another player's phone keeps the server.
+		/// </summary>
+		protected void StartThePhone(bool keepServer)
+		{
+			steps = null;
+			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")), keepServer);
 			LevelLoader.gameSettings = new GameSettings();
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;
@@ -78,12 +87,12 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// The player accepts the legal terms and logs in through the login popup.
 		/// </summary>
-		protected static void LogIn(string password)
+		protected static void LogIn(string password, string email = Email)
 		{
 			Press("AcceptButton");
 			Press("EmailLoginButton");
 			RunUntil(() => GameObject.Find("Email") != null);
-			GameObject.Find("Email").GetComponent<InputField>().text = Email;
+			GameObject.Find("Email").GetComponent<InputField>().text = email;
 			GameObject.Find("Password").GetComponent<InputField>().text = password;
 			Press("LoginButton");
 		}
@@ -91,9 +100,9 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// Logged in, the player taps through the disclaimer to the map.
 		/// </summary>
-		protected static void LogInToTheMap()
+		protected static void LogInToTheMap(string email = Email)
 		{
-			LogIn("dragonfire");
+			LogIn("dragonfire", email);
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
 		}

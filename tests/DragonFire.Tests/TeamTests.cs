@@ -14,9 +14,9 @@ namespace DragonFire.Tests
 	/// </summary>
 	public class TeamTests : BehindTheLicenceTest
 	{
-		private static void ToTheTeamsPage()
+		internal static void ToTheTeamsPage(string email = Email)
 		{
-			LogInToTheMap();
+			LogInToTheMap(email);
 			ClientMetaGame.MetaPlayer.tutorialStatus.SetTutorialCompleted(TutorialStatus.Event.FullyCompleted);
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("BoardGameStoreButton");
@@ -28,7 +28,7 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// Once the popups above have gone, a press whose processing popup the answer replaces.
 		/// </summary>
-		private static void PressAndWait(string button)
+		internal static void PressAndWait(string button)
 		{
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press(button);
@@ -40,7 +40,7 @@ namespace DragonFire.Tests
 			GameObject.Find(field).GetComponent<InputField>().text = text;
 		}
 
-		private static string Shown(string name)
+		internal static string Shown(string name)
 		{
 			return GameObject.Find(name).GetComponent<DragonFireText>().Text;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Selectable, Button, Slider, InputField and ScrollRect: values kept, callbacks fired, clicks honoured only when active and interactable.
+// Stand-in for the engine's Selectable, Button, Slider, InputField and ScrollRect: values kept, callbacks fired, clicks honoured only when active and interactable; a touched input field takes its text from the on-screen keyboard.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -92,7 +92,11 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class InputField : Selectable
+	/// <summary>
+	/// A touch opens the on-screen keyboard with the field's text; the text typed there comes into
+	/// the field, and its confirmation ends the edit.
+	/// </summary>
+	public class InputField : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
@@ -136,6 +140,29 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+
+		private TouchScreenKeyboard keyboard;
+
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable())
+			{
+				keyboard = TouchScreenKeyboard.Open(m_Text);
+			}
+		}
+
+		private void LateUpdate()
+		{
+			if (keyboard != null)
+			{
+				text = keyboard.text;
+				if (keyboard.done)
+				{
+					keyboard = null;
+					m_OnEndEdit.Invoke(m_Text);
+				}
+			}
+		}
 	}
 
 	public class ScrollRect : UIBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices; promo codes through PromoCodeServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +40,7 @@ namespace DragonFireServer
 		private readonly string bundles;
 		private readonly TeamServices teams;
 		private readonly AsyncPvpServices asyncPvp;
+		private readonly PromoCodeServices promoCodes;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -51,6 +52,7 @@ namespace DragonFireServer
 			bundles = Path.Combine(dataFolder, "AssetBundles");
 			teams = new TeamServices(dataFolder);
 			asyncPvp = new AsyncPvpServices(dataFolder);
+			promoCodes = new PromoCodeServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -375,6 +377,9 @@ namespace DragonFireServer
 						return Reply.Json(new JObject());
 					}
 					break;
+				case "promocode/claim":
+					JObject claim = promoCodes.Claim(data, (string)body["key"]);
+					return claim == null ? ServiceError(StoreServices.IllegalOperation, "No promo code " + body["key"]) : Reply.Json(claim);
 				case "pvpasync/player":
 				case "pvpasync/leagues":
 					JToken asyncAnswer = asyncPvp.Handle(data, accounts.First(a => a.profileId == profileId).name, route, body);

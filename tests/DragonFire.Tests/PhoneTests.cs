@@ -14,7 +14,7 @@ namespace DragonFire.Tests
 	/// </summary>
 	public class PhoneTests : BehindTheLicenceTest
 	{
-		private static void OpenThePhone()
+		internal static void OpenThePhone()
 		{
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition(false));

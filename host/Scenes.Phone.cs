@@ -35,7 +35,7 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// The phone over a menu: its frame and top bar, the home and back buttons, and its main
-		/// view with the apps this build opens (settings, the avatar maker).
+		/// view with its apps (settings, the avatar maker, the credits and those of PhoneApps).
 		/// </summary>
 		private static void BuildPhoneUIScene()
 		{
@@ -59,6 +59,7 @@ namespace DragonFireHost
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "SettingsApp", PhoneUIMenuState.View.Settings).sceneName = "SettingsScene";
 			PhoneApp<PhoneUIAppAvatarMaker>(main.gameObject, "AvatarMakerApp", PhoneUIMenuState.View.Avatar);
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "CreditsApp", PhoneUIMenuState.View.Credits).sceneName = "PhoneUICredits";
+			PhoneApps(main.gameObject, phone.content.gameObject);
 		}
 
 		private static T PhoneApp<T>(GameObject parent, string name, PhoneUIMenuState.View view) where T : PhoneUIAppButton

@@ -32,6 +32,7 @@ namespace DragonFireHost
 			RegisterBoardGame();
 			RegisterStore();
 			RegisterPhone();
+			RegisterPhoneApps();
 			RegisterTechTree();
 			RegisterTeams();
 			RegisterDeck();

@@ -72,6 +72,7 @@ namespace PrivoTro.DragonFire
 
                 /// instatiate other sdk for all platform
                 SocialManager.Facebook.Initialize();
+                OnDemandSingletonMonoBehaviour<GameStatsManager>.Instance.Init();
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices; promo codes through PromoCodeServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices; promo codes through PromoCodeServices; the phone's statistics, achievements and friends through PhoneServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +41,7 @@ namespace DragonFireServer
 		private readonly TeamServices teams;
 		private readonly AsyncPvpServices asyncPvp;
 		private readonly PromoCodeServices promoCodes;
+		private readonly PhoneServices phone;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -53,6 +54,7 @@ namespace DragonFireServer
 			teams = new TeamServices(dataFolder);
 			asyncPvp = new AsyncPvpServices(dataFolder);
 			promoCodes = new PromoCodeServices(dataFolder);
+			phone = new PhoneServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -261,6 +263,11 @@ namespace DragonFireServer
 				int error;
 				JToken answer = teams.Handle(profileId, PlayerData, service, route, request.method, body, name => request.query[name], out error);
 				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
+			}
+			if (PhoneServices.Handles(service))
+			{
+				JToken answer = phone.Handle(data, profileId, service, route, body);
+				return answer == null ? ServiceError(StoreServices.IllegalOperation, service + " refused " + path) : Reply.Json(answer);
 			}
 			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))
 			{

@@ -26,7 +26,7 @@ namespace DragonFire.Tests
 		/// From the map's first level node through the pre-battle popup into its scroll level, once
 		/// the hero walks.
 		/// </summary>
-		private static BattleLogic StartLevel()
+		internal static BattleLogic StartLevel()
 		{
 			ToTheMap();
 			RunUntil(() => GameObject.Find("Level_Episode1_Gen_1") != null);

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using DragonFireHost;
 using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace DragonFire.Tests
@@ -30,6 +32,114 @@ namespace DragonFire.Tests
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("PromoCodeInput");
 			TouchScreenKeyboard.current.Type(code);
+		}
+
+		private static void OpenTheApp(string app, string view)
+		{
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("PhoneButton");
+			Press(app);
+			RunUntil(() => GameObject.Find(view) != null && GameObject.Find(view).GetComponent<PhoneUIView>().visible);
+		}
+
+		private static T Row<T>(System.Func<T, bool> which) where T : ScrollListEntry
+		{
+			return Object.FindObjectsOfType<T>().FirstOrDefault(r => r.isActiveAndEnabled && which(r));
+		}
+
+		/// <summary>
+		/// The map's first level won, the hero's fireballs finishing its boss, and its loot taken;
+		/// back at the map's village. The achievements start as on a fresh device.
+		/// </summary>
+		private static void WinTheFirstLevel()
+		{
+			BattleLogic logic = BattleTests.StartLevel();
+			GameStatsManager.Instance.GameStats.ResetAllAchievements();
+			RunUntil(() => logic.units.Values.Any(u => u.isBoss && u.isReadyToPlay));
+			Unit boss = logic.units.Values.First(u => u.isBoss);
+			while (boss.alive)
+			{
+				logic.LocalPlayer.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), boss.position, null);
+				RunFrames(10);
+			}
+			Press("ContinueButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "LootScene" && Object.FindObjectOfType<CardItemUI>() != null);
+			Press("Locker1");
+			RunUntil(() => Object.FindObjectOfType<RewardItemLoot>().collectedCheck.gameObject.activeSelf);
+			Press("NextButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			Press("CloseButton");
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("BackButton");
+		}
+
+		/// <summary>
+		/// A won level shows in the phone's statistics and counts toward the achievements the phone
+		/// lists; the one the battle completes gives its reward once claimed. The settings' Google Play
+		/// button meets a player who is not signed in.
+		/// </summary>
+		[Fact]
+		public void AWonLevelShowsInTheStatsAndAchievementsAndACompletedOneIsClaimed()
+		{
+			WinTheFirstLevel();
+
+			OpenTheApp("StatsApp", "StatsView");
+			RunUntil(() => Row<PlayerStatsLine>(l => l.statsName.Text == "Missions won") != null);
+			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Missions won").statsValue.Text);
+			Assert.Equal("Stats", PhoneTopBar());
+
+			Press("PhoneBackButton");
+			Press("AchievementsApp");
+			RunUntil(() => Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Zapper") != null);
+			Assert.Equal("10%", Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Level Master").progressText.Text);
+			Assert.False(Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Level Master").claimButton.activeSelf);
+			Assert.Equal("0%", Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Battle Born").progressText.Text);
+			PhoneUIAchievementEntry zapper = Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Zapper");
+			Assert.Equal("100%", zapper.progressText.Text);
+			int cash = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency);
+			Touch.Press(zapper.claimButton);
+			RunUntil(() => Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Zapper" && a.claimedObject.activeSelf) != null);
+			Assert.False(Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Zapper").claimButton.activeSelf);
+			Assert.Equal(cash + 5, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.HardCurrency));
+			Assert.Equal(cash + 5, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "HC"));
+
+			Press("PhoneBackButton");
+			Press("SettingsApp");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is SettingsMenuState && !MenuManager.IsDoingTransition(false));
+			Press("GooglePlayGamesButton");
+			RunFrames(10);
+			Assert.False(Social.localUser.authenticated);
+		}
+
+		private static string PhoneTopBar()
+		{
+			return MenuManager.instance.GetLoadedMenuState<PhoneUIMenuState>().topBarText.Text;
+		}
+
+		/// <summary>
+		/// The Facebook app ranks the player among its friends, and each of its requests ends in
+		/// the game's own failure text, Facebook never being available.
+		/// </summary>
+		[Fact]
+		public void TheFacebookAppRanksThePlayerAndItsRequestsFail()
+		{
+			List<string> shown = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => shown.Add(text);
+			LogInToTheMap();
+			OpenTheApp("FacebookApp", "FacebookView");
+			RunUntil(() => Row<PhoneUILeaderboardEntry>(e => true) != null);
+			PhoneUILeaderboardEntry player = Row<PhoneUILeaderboardEntry>(e => true);
+			Assert.Equal("1", player.rankText.Text);
+			Assert.Equal(ClientMetaGame.MetaPlayer.Experience.ToString(), player.experienceText.Text);
+
+			Press("FacebookLoginButton");
+			Press("FacebookShareButton");
+			Press("FacebookInviteButton");
+			Press("FacebookFriendsButton");
+			RunFrames(5);
+			Assert.Equal(new[] { "Facebook login failed.", "The post to Facebook failed.", "The invitation could not be sent." },
+				shown.Where(t => t.StartsWith("[device] _ShowToastMessage")).Select(t => t.Substring("[device] _ShowToastMessage(".Length).Split(',')[0]));
+			Assert.Contains(shown, t => t.StartsWith("Error Fetching Facebook Friends."));
 		}
 
 		[Fact]

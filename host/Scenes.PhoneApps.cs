@@ -1,5 +1,6 @@
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DragonFireHost
 {
@@ -9,20 +10,31 @@ namespace DragonFireHost
 		{
 			EngineHost.RegisterAsset("UI/PhoneUIAchievementEntry", BuildAchievementEntry);
 			EngineHost.RegisterAsset("UI/PhoneUILeaderboardEntry", BuildLeaderboardEntry);
+			EngineHost.RegisterAsset("UI/PhoneUIMessageThread", BuildMessageThreadEntry);
+			EngineHost.RegisterAsset("UI/PhoneUIMessageGroup", BuildMessageGroup);
 		}
 
 		/// <summary>
-		/// The phone's apps that open a view of their own beside the main one: the statistics,
-		/// the achievements and Facebook, with the friends' ranking.
+		/// The phone's apps that open a view of their own beside the main one: the statistics, the
+		/// messages, the achievements and Facebook, with the friends' ranking.
 		/// </summary>
 		private static void PhoneApps(GameObject main, GameObject content)
 		{
 			PhoneApp<PhoneUIAppButton>(main, "StatsApp", PhoneUIMenuState.View.Stats);
+			PhoneApp<PhoneUIAppButton>(main, "MessagesApp", PhoneUIMenuState.View.Messages);
 			PhoneApp<PhoneUIAppButton>(main, "AchievementsApp", PhoneUIMenuState.View.Achievements);
 			PhoneApp<PhoneUIAppButton>(main, "FacebookApp", PhoneUIMenuState.View.Facebook);
 
 			PhoneUIStatsView stats = PhoneView<PhoneUIStatsView>(content, "StatsView");
 			stats.statsList = TeamList(stats.gameObject, "Stats", "UI/PlayerStatsLine");
+
+			PhoneUIMessagesView messages = PhoneView<PhoneUIMessagesView>(content, "MessagesView");
+			messages.threadList = Child<PhoneUIMessageThreadList>(messages.gameObject, "Threads");
+			messages.threadList.container = Place(messages.threadList.gameObject, "ThreadRows");
+			messages.threadList.messageThreadPrefab = Resources.Load<GameObject>("UI/PhoneUIMessageThread").GetComponent<PhoneUIMessageThread>();
+			messages.messageList = Child<PhoneUIMessageGroupList>(messages.gameObject, "Thread");
+			messages.messageList.container = Place(messages.messageList.gameObject, "MessageRows");
+			messages.messageList.messagePrefab = Resources.Load<GameObject>("UI/PhoneUIMessageGroup").GetComponent<PhoneUIMessageGroup>();
 
 			PhoneUIAchievementsView achievements = PhoneView<PhoneUIAchievementsView>(content, "AchievementsView");
 			achievements.achievementList = TeamList(achievements.gameObject, "Achievements", "UI/PhoneUIAchievementEntry");
@@ -61,6 +73,55 @@ namespace DragonFireHost
 			EntryButton(entry.claimButton, entry, "ClaimButton");
 			entry.claimedObject = Child(go, "Claimed");
 			return go;
+		}
+
+		/// <summary>
+		/// A thread of the messages app: its title, the newest message with its time and sender,
+		/// and the mark of a message not read; a touch opens it.
+		/// </summary>
+		private static GameObject BuildMessageThreadEntry()
+		{
+			GameObject go = new GameObject("MessageThread", typeof(RectTransform));
+			PhoneUIMessageThread thread = go.AddComponent<PhoneUIMessageThread>();
+			EntryButton(go, thread, "Select");
+			thread.threadName = Child<DragonFireText>(go, "ThreadName");
+			thread.dateText = Child<DragonFireText>(go, "Date");
+			thread.messageText = Child<DragonFireText>(go, "LastMessage");
+			thread.actorIcon = Child<Image>(go, "ActorIcon");
+			thread.alertIcon = Child<Image>(go, "AlertIcon");
+			return go;
+		}
+
+		/// <summary>
+		/// A message of an open thread, as the bubble on its sender's side.
+		/// </summary>
+		private static GameObject BuildMessageGroup()
+		{
+			GameObject go = new GameObject("MessageGroup", typeof(RectTransform));
+			PhoneUIMessageGroup group = go.AddComponent<PhoneUIMessageGroup>();
+			group.leftMessage = MessageBubble(go, "LeftMessage");
+			group.rightMessage = MessageBubble(go, "RightMessage");
+			return go;
+		}
+
+		/// <summary>
+		/// A bubble: the sender's avatar and name, the text and the voicemail player.
+		/// </summary>
+		private static PhoneUIMessageSingle MessageBubble(GameObject parent, string name)
+		{
+			PhoneUIMessageSingle bubble = Child<PhoneUIMessageSingle>(parent, name);
+			GameObject go = bubble.gameObject;
+			bubble.actorImage = Child<Image>(go, "ActorImage");
+			bubble.actorImage2 = Child<Image>(go, "ActorImageSmall");
+			bubble.actorName = Child<DragonFireText>(go, "ActorName");
+			bubble.messageText = Child<DragonFireText>(go, "MessageText");
+			bubble.audioPlayer = Place(go, "Voicemail");
+			bubble.duration = Child<DragonFireText>(bubble.audioPlayer.gameObject, "Duration");
+			bubble.audioPlayerSlider = Child<Slider>(bubble.audioPlayer.gameObject, "Progress");
+			GameObject play = Child(bubble.audioPlayer.gameObject, "PlayButton");
+			EntryButton(play, bubble, "Play");
+			bubble.audioPlayerImage = play.GetComponent<Image>();
+			return bubble;
 		}
 
 		private static GameObject BuildLeaderboardEntry()

@@ -42,7 +42,7 @@ namespace DragonFire.Tests
 			RunUntil(() => GameObject.Find(view) != null && GameObject.Find(view).GetComponent<PhoneUIView>().visible);
 		}
 
-		private static T Row<T>(System.Func<T, bool> which) where T : ScrollListEntry
+		private static T Row<T>(System.Func<T, bool> which) where T : MonoBehaviour
 		{
 			return Object.FindObjectsOfType<T>().FirstOrDefault(r => r.isActiveAndEnabled && which(r));
 		}
@@ -114,6 +114,34 @@ namespace DragonFire.Tests
 		private static string PhoneTopBar()
 		{
 			return MenuManager.instance.GetLoadedMenuState<PhoneUIMenuState>().topBarText.Text;
+		}
+
+		/// <summary>
+		/// The welcome message, shown by the game as a tutorial step shows it, is listed in the
+		/// messages app with its sender and opened there.
+		/// </summary>
+		[Fact]
+		public void AMessageTheGameShowedIsListedAndOpenedInTheMessagesApp()
+		{
+			LogInToTheMap();
+			IngameMessages messages = ClientMetaGame.MetaPlayer.ingameMessages;
+			RunUntil(() => messages.messageThreads.ContainsKey(1) && messages.messageThreads[1].messages.Count > 0);
+			messages.DisplayMessage(1, 1);
+			IngameMessage welcome = messages.GetMessageThread(1).messages[0];
+			RunUntil(() => welcome.received);
+
+			OpenTheApp("MessagesApp", "MessagesView");
+			RunUntil(() => Row<PhoneUIMessageThread>(t => t.messageText.Text == welcome.message) != null);
+			PhoneUIMessageThread thread = Row<PhoneUIMessageThread>(t => true);
+			Assert.Equal(messages.GetMessageThread(1).threadTitle, thread.threadName.Text);
+			Assert.NotNull(thread.actorIcon.sprite);
+			Touch.Press(thread.gameObject);
+			RunUntil(() => Row<PhoneUIMessageSingle>(m => m.messageText.Text == welcome.message) != null);
+			Assert.Equal("Mayor", Row<PhoneUIMessageSingle>(m => true).actorName.Text);
+			Assert.Null(Row<PhoneUIMessageThread>(t => true));
+			Assert.Equal(thread.threadName.Text, PhoneTopBar());
+			Press("PhoneBackButton");
+			RunUntil(() => Row<PhoneUIMessageThread>(t => true) != null);
 		}
 
 		/// <summary>

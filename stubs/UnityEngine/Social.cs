@@ -1,4 +1,4 @@
-// Stand-in for the engine's Social API and UnityEngine.SocialPlatforms: no platform account is available, so authentication answers false on the next frame.
+// Stand-in for the engine's Social API and UnityEngine.SocialPlatforms: no platform account is available, so authentication says so and answers false on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -51,6 +51,7 @@ namespace UnityEngine
 
 			public void Authenticate(Action<bool> callback)
 			{
+				Debug.Log("[platform] sign-in: no account, not signed in");
 				if (callback != null)
 				{
 					Pump.Later(() => callback(false));

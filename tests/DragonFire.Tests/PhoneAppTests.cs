@@ -106,9 +106,11 @@ namespace DragonFire.Tests
 			Press("PhoneBackButton");
 			Press("SettingsApp");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is SettingsMenuState && !MenuManager.IsDoingTransition(false));
+			List<string> shown = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => shown.Add(text);
 			Press("GooglePlayGamesButton");
 			RunFrames(10);
-			Assert.False(Social.localUser.authenticated);
+			Assert.Contains("[platform] sign-in: no account, not signed in", shown);
 		}
 
 		private static string PhoneTopBar()

@@ -10,7 +10,8 @@ namespace DragonFireHost
 {
 	/// <summary>
 	/// The engine's part of the program: chooses the folders, registers the scene and prefab
-	/// builders, runs frames and turns typed lines into touches.
+	/// builders, runs frames and turns typed lines into touches, or into the text of the on-screen
+	/// keyboard while it is open.
 	/// </summary>
 	public static class Game
 	{
@@ -20,18 +21,23 @@ namespace DragonFireHost
 
 		public static LocalServer Server { get; private set; }
 
+		/// <summary>
+		/// The game on a device whose data lies in runFolder, with a server started afresh.
+		/// </summary>
 		public static void Setup(string runFolder)
 		{
 			if (Server != null)
 			{
 				Server.Dispose();
+				Server = null;
 			}
 			Server = LocalServer.Start(Path.Combine(DataFolder, "Server"));
 			Restart(runFolder);
 		}
 
 		/// <summary>
-		/// The game run anew on the device, against the server as it stands.
+		/// The game run anew on a device whose data lies in runFolder (the same device, or another
+		/// player's), against the server as it stands.
 		/// </summary>
 		public static void Restart(string runFolder)
 		{
@@ -75,6 +81,15 @@ namespace DragonFireHost
 				string next;
 				if (lines.TryPeek(out next))
 				{
+					TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
+					if (keyboard != null)
+					{
+						output.WriteLine("> typed " + next);
+						lines.TryDequeue(out next);
+						keyboard.Type(next);
+						idleFrames = 0;
+						continue;
+					}
 					GameObject button = Touch.FindButton(next);
 					if (button != null)
 					{

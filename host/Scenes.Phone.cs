@@ -35,7 +35,7 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// The phone over a menu: its frame and top bar, the home and back buttons, and its main
-		/// view with the apps this build opens (settings, the avatar maker).
+		/// view with its apps (settings, the avatar maker, the credits and those of PhoneApps).
 		/// </summary>
 		private static void BuildPhoneUIScene()
 		{
@@ -59,6 +59,7 @@ namespace DragonFireHost
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "SettingsApp", PhoneUIMenuState.View.Settings).sceneName = "SettingsScene";
 			PhoneApp<PhoneUIAppAvatarMaker>(main.gameObject, "AvatarMakerApp", PhoneUIMenuState.View.Avatar);
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "CreditsApp", PhoneUIMenuState.View.Credits).sceneName = "PhoneUICredits";
+			PhoneApps(main.gameObject, phone.content.gameObject);
 		}
 
 		private static T PhoneApp<T>(GameObject parent, string name, PhoneUIMenuState.View view) where T : PhoneUIAppButton
@@ -198,8 +199,8 @@ namespace DragonFireHost
 			state.avatarScreenShotCamera = new GameObject("AvatarCamera").AddComponent<Camera>();
 			state.maleStand = AvatarStand(canvas, "MaleStand", () => state.SelectHero(false));
 			state.femaleStand = AvatarStand(canvas, "FemaleStand", () => state.SelectHero(true));
-			state.maleHero = AvatarHero(state.maleStand.gameObject, "MaleHero");
-			state.femaleHero = AvatarHero(state.femaleStand.gameObject, "FemaleHero");
+			state.maleHero = AvatarHero<AvatarCustomizationHero>(state.maleStand.gameObject, "MaleHero");
+			state.femaleHero = AvatarHero<AvatarCustomizationHero>(state.femaleStand.gameObject, "FemaleHero");
 			state.heroCustomizationTargetPosition = Place(canvas, "HeroCustomizationPosition");
 			state.panelIntroPosition = Place(canvas, "PanelIntroPosition");
 			state.titleBannerIntroPosition = Place(canvas, "TitleBannerIntroPosition");
@@ -277,17 +278,21 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// A hero of the avatar maker: its skeleton, whose hero material takes the skin color, the
-		/// gear handler that dresses it and its animation.
+		/// A hero as a player's avatar shows it (the avatar maker's, a team member's): its
+		/// skeleton, whose hero material takes the skin color, the gear handler that dresses it
+		/// and its animation.
 		/// </summary>
-		private static AvatarCustomizationHero AvatarHero(GameObject stand, string name)
+		private static T AvatarHero<T>(GameObject stand, string name) where T : Component
 		{
 			GameObject hero = Child(stand, name);
+			hero.SetActive(false);
 			BuildHeroAnimation(hero);
-			hero.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset.animations = new[] { new AnimationForm { name = "Idle_Outfit" } };
-			hero.GetComponentInChildren<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Hero")) { name = "HeroMaterial" } };
+			hero.GetComponentInChildren<SkeletonAnimation>(true).skeletonDataAsset.animations = new[] { new AnimationForm { name = "Idle_Outfit" } };
+			hero.GetComponentInChildren<MeshRenderer>(true).sharedMaterials = new[] { new Material(Shader.Find("Hero")) { name = "HeroMaterial" } };
 			hero.AddComponent<HeroGearHandler>();
-			return hero.AddComponent<AvatarCustomizationHero>();
+			T view = hero.AddComponent<T>();
+			hero.SetActive(true);
+			return view;
 		}
 
 		private static ProductPriceComponent Price(GameObject parent)

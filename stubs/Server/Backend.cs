@@ -1,4 +1,4 @@
-// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
+// Stand-in for the game's backend: the profile sessions, profiles, application configuration and analytics of the services host, the game's sandbox services (session, time, game state, inventory, wallet, level, pvp; store, daily shop, card pack and loot through StoreServices; promo codes through PromoCodeServices; the phone's statistics, achievements and friends through PhoneServices) and the mobile profile, session and receipt services, over the state seeded from data/Server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +42,8 @@ namespace DragonFireServer
 		private readonly string bundles;
 		private readonly TeamServices teams;
 		private readonly AsyncPvpServices asyncPvp;
+		private readonly PromoCodeServices promoCodes;
+		private readonly PhoneServices phone;
 		private int issued;
 
 		internal Backend(string dataFolder)
@@ -53,6 +55,8 @@ namespace DragonFireServer
 			bundles = Path.Combine(dataFolder, "AssetBundles");
 			teams = new TeamServices(dataFolder);
 			asyncPvp = new AsyncPvpServices(dataFolder);
+			promoCodes = new PromoCodeServices(dataFolder);
+			phone = new PhoneServices(dataFolder);
 			foreach (JToken account in JArray.Parse(File.ReadAllText(Path.Combine(dataFolder, "accounts.json"))))
 			{
 				accounts.Add(account.ToObject<Account>());
@@ -267,6 +271,11 @@ namespace DragonFireServer
 				JToken answer = teams.Handle(profileId, PlayerData, service, route, request.method, body, name => request.query[name], out error);
 				return error == 0 ? Reply.Json(answer) : ServiceError(error, service + " refused " + path);
 			}
+			if (PhoneServices.Handles(service))
+			{
+				JToken answer = phone.Handle(data, profileId, service, route, body);
+				return answer == null ? ServiceError(StoreServices.IllegalOperation, service + " refused " + path) : Reply.Json(answer);
+			}
 			switch (service + "/" + (route.Length > 0 ? route[0] : string.Empty))
 			{
 				case "session/start":
@@ -382,6 +391,9 @@ namespace DragonFireServer
 						return Reply.Json(new JObject());
 					}
 					break;
+				case "promocode/claim":
+					JObject claim = promoCodes.Claim(data, (string)body["key"]);
+					return claim == null ? ServiceError(StoreServices.IllegalOperation, "No promo code " + body["key"]) : Reply.Json(claim);
 				case "pvpasync/player":
 				case "pvpasync/leagues":
 					JToken asyncAnswer = asyncPvp.Handle(data, accounts.First(a => a.profileId == profileId).name, route, body);
@@ -643,9 +655,11 @@ namespace DragonFireServer
 					{
 						return Reply.Json(new JObject { ["error"] = "unknown bucket" }, 400);
 					}
-					int start = int.Parse(request.query["start"] ?? "0");
+					// Entries are numbered from 1 in the order written; start and end are entry ids.
+					int start = int.Parse(request.query["start"] ?? "1");
 					int end = int.Parse(request.query["end"] ?? buckets[bucket].Count.ToString());
-					return Reply.Json(new JArray(buckets[bucket].Skip(start).Take(Math.Max(0, end - start))));
+					return Reply.Json(new JArray(buckets[bucket].Select((entry, index) => new JObject { ["id"] = index + 1, ["data"] = JToken.Parse((string)entry) })
+						.Where(entry => (int)entry["id"] >= start && (int)entry["id"] <= end)));
 			}
 			return Reply.Json(new JObject { ["error"] = "unknown action" }, 400);
 		}

@@ -21,16 +21,29 @@ namespace DragonFire.Tests
 
 		protected BehindTheLicenceTest()
 		{
-			Start(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			Start(NewRunFolder());
+		}
+
+		protected static string NewRunFolder()
+		{
+			return Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N"));
 		}
 
 		/// <summary>
-		/// The program started over a run folder, as a new process would find it.
+		/// The program started over a run folder, as a new process would find it; another
+		/// player's phone, or the same one started again, keeps the server.
 		/// </summary>
-		protected void Start(string runFolder)
+		protected void Start(string runFolder, bool keepServer = false)
 		{
 			steps = null;
-			Game.Setup(runFolder);
+			if (keepServer)
+			{
+				Game.Restart(runFolder);
+			}
+			else
+			{
+				Game.Setup(runFolder);
+			}
 			LevelLoader.gameSettings = new GameSettings();
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;
@@ -39,6 +52,7 @@ namespace DragonFire.Tests
 			DeckBuilder.activeDeckIndex = 0;
 			DeckBuilder.restoreDecks.Clear();
 			AutoBuilderVersion.UseFirstPartyGameLogin = false;
+			SceneManager.sceneLoaded -= BehindTheLicence;
 			SceneManager.sceneLoaded += BehindTheLicence;
 			SceneManager.LoadScene("LoadingScene");
 		}
@@ -100,9 +114,9 @@ namespace DragonFire.Tests
 		/// <summary>
 		/// Logged in, the player taps through the disclaimer to the map.
 		/// </summary>
-		protected static void LogInToTheMap()
+		protected static void LogInToTheMap(string email = Email)
 		{
-			LogIn("dragonfire");
+			LogIn("dragonfire", email);
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
 		}

@@ -39,11 +39,8 @@ namespace DragonFire.Tests
 		/// </summary>
 		private void Restart()
 		{
-			Game.Restart(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
 			ForgetTheCutSceneManager();
-			steps = null;
-			SceneManager.sceneLoaded += BehindTheLicence;
-			SceneManager.LoadScene("LoadingScene");
+			Start(NewRunFolder(), true);
 		}
 
 		private static bool OnTheMap()

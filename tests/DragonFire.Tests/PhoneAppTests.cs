@@ -84,8 +84,8 @@ namespace DragonFire.Tests
 			WinTheFirstLevel();
 
 			OpenTheApp("StatsApp", "StatsView");
-			RunUntil(() => Row<PlayerStatsLine>(l => l.statsName.Text == "Missions won") != null);
-			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Missions won").statsValue.Text);
+			RunUntil(() => Row<PlayerStatsLine>(l => l.statsName.Text == "Levels won") != null);
+			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Levels won").statsValue.Text);
 			Assert.Equal("Stats", PhoneTopBar());
 
 			Press("PhoneBackButton");
@@ -167,7 +167,7 @@ namespace DragonFire.Tests
 			Press("FacebookInviteButton");
 			Press("FacebookFriendsButton");
 			RunFrames(5);
-			Assert.Equal(new[] { "Facebook login failed.", "The post to Facebook failed.", "The invitation could not be sent." },
+			Assert.Equal(new[] { "Facebook login failed.", "The post could not be shared.", "The invitation could not be sent." },
 				shown.Where(t => t.StartsWith("[device] _ShowToastMessage")).Select(t => t.Substring("[device] _ShowToastMessage(".Length).Split(',')[0]));
 			Assert.Contains(shown, t => t.StartsWith("Error Fetching Facebook Friends."));
 		}

@@ -46,6 +46,8 @@ namespace PrivoTro.DragonFire {
         OnDemandSingletonMonoBehaviour<Online>.Instance.rdvTeamClient.RequestDonateCard((RDVService.Error error) => {
           if (error == RDVService.Error.NoError) {
             OnDemandSingletonMonoBehaviour<Online>.Instance.rdvInventoryClient.RequestInventory(inventoryError => OnRequestsUpdated(error));
+          } else {
+            OnRequestsUpdated(error);
           }
         }, request.target);
       }

@@ -55,7 +55,7 @@ namespace PrivoTro.DragonFire
 				icon.sprite = CardItemUtil.GetCardPackGraphic(product.productTierOverride);
 				icon.preserveAspect = true;
 			}
-			else if (type == ItemType.HardCurrency || type == ItemType.Unknown || type == ItemType.PVPCurrency || type == ItemType.Sticker)
+			else if (type == ItemType.SoftCurrency || type == ItemType.HardCurrency || type == ItemType.Unknown || type == ItemType.PVPCurrency || type == ItemType.Sticker)
 			{
                 StoreConstants.ProductTierOverride overrideTier = product.GetOverrideTier();
 				go = CardPopupUtility.CreateCardItemPrefab(product.items.FirstOrDefault(), icon.GetComponent<RectTransform>(), false, overrideTier);

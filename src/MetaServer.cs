@@ -7,16 +7,16 @@ using UnityEngine;
 namespace PrivoTro.DragonFire
 {
 	/// <summary>
-	/// Loads the game's configs, and the settings of a level, as single documents from the meta
-	/// server. Its address is the one a developer chose on the loading screen, else the asset server's
+	/// Loads the game's configs, with the settings of the levels that have their own, as one document
+	/// from the meta server. Its address is the one a developer chose on the loading screen, else the asset server's
 	/// path of the current bundles.
 	/// </summary>
 	public class MetaServer : OnDemandSingletonMonoBehaviour<MetaServer>
 	{
 		private const string ConfigsFile = "configs.json";
-		private const string LevelsFolder = "levels";
 
 		private static string serverURL = string.Empty;
+		private static Dictionary<string, fsData> levelSettings = new Dictionary<string, fsData>();
 
 		protected override bool DestroyOnLoad { get { return false; } }
 
@@ -39,14 +39,18 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// Broadcasts "GameSettingsLoaded" with the level's settings. Only a meta server chosen on the
-		/// loading screen holds level settings; otherwise the game's own settings stay in use.
+		/// Broadcasts "GameSettingsLoaded" at once with the settings the configs hold for the level,
+		/// since its scene goes on to load BattleScene with them; a level without its own settings
+		/// keeps the game's.
 		/// </summary>
 		public void LoadLevel(string levelName)
 		{
-			if (!string.IsNullOrEmpty(serverURL))
+			fsData data;
+			if (levelSettings.TryGetValue(levelName, out data))
 			{
-				StartCoroutine(LoadGameSettings(levelName));
+				GameSettings settings = new GameSettings();
+				settings.FromJSON(data);
+				Messenger<GameSettings>.Broadcast("GameSettingsLoaded", settings);
 			}
 		}
 
@@ -77,7 +81,7 @@ namespace PrivoTro.DragonFire
 		/// <summary>
 		/// Each part is read by the parser of its config, in the order the player and level parts
 		/// need; parts the document lacks keep what they held. "Cards", "Colors", "Gear",
-		/// "AvatarParts" and "Levels" map ids to entries.
+		/// "AvatarParts" and "Levels" map ids to entries, "GameSettings" level names to their settings.
 		/// </summary>
 		private static void ParseConfigs(Dictionary<string, fsData> configs)
 		{
@@ -120,20 +124,10 @@ namespace PrivoTro.DragonFire
 			{
 				LevelConfigs.FromJSON(part);
 			}
-		}
-
-		private IEnumerator LoadGameSettings(string levelName)
-		{
-			WWW www = new WWW(serverURL + "/" + LevelsFolder + "/" + WWW.EscapeURL(levelName) + ".json");
-			yield return www;
-			if (!string.IsNullOrEmpty(www.error))
+			if (configs.TryGetValue("GameSettings", out part))
 			{
-				Debug.LogWarning("No settings for level " + levelName + " on the meta server: " + www.error);
-				yield break;
+				levelSettings = part.AsDictionary;
 			}
-			GameSettings settings = new GameSettings();
-			settings.FromJSON(www.text);
-			Messenger<GameSettings>.Broadcast("GameSettingsLoaded", settings);
 		}
 	}
 }

@@ -192,7 +192,7 @@ namespace DragonFireServer
 
 		/// <summary>
 		/// The configs as the meta server gives them: the asset list, the general settings and
-		/// metagame files, and each catalog's entries keyed by their id.
+		/// metagame files, each catalog's entries keyed by their id, and the levels' own settings.
 		/// </summary>
 		private JObject MetaConfigs()
 		{
@@ -224,6 +224,13 @@ namespace DragonFireServer
 				}
 				configs[catalog[2]] = part;
 			}
+			// The settings of the levels that have their own, data/Server/levels/<level>.json, by level.
+			JObject levels = new JObject();
+			foreach (string file in Directory.GetFiles(Path.Combine(folder, "levels"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+			{
+				levels[Path.GetFileNameWithoutExtension(file)] = JToken.Parse(File.ReadAllText(file));
+			}
+			configs["GameSettings"] = levels;
 			return configs;
 		}
 

@@ -18,7 +18,6 @@ namespace DragonFire.Tests
 		{
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition());
-			LevelLoader.gameSettings = new GameSettings(GameMode.SinglePlayer, "TestLevel", ClientMetaGame.MetaPlayer, null);
 			LevelLoader.LoadScene(scene);
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && !MenuManager.IsDoingTransition());
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using DragonFireServer;
 using UnityEngine;
@@ -20,8 +21,20 @@ namespace DragonFireHost
 
 		public static LocalServer Server { get; private set; }
 
+		/// <summary>
+		/// The flags the build process writes: a developer build is a development build with the
+		/// cheats and the debug logs on; a release build, the start's default, has them off.
+		/// </summary>
+		public static void SetBuild(bool developer)
+		{
+			Debug.isDebugBuild = developer;
+			AutoBuilderVersion.EnableCheats = developer;
+			AutoBuilderVersion.EnableDebugLogs = developer;
+		}
+
 		public static void Setup(string runFolder)
 		{
+			SetBuild(false);
 			EngineHost.Reset();
 			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
 			if (Server != null)
@@ -67,11 +80,18 @@ namespace DragonFireHost
 				if (lines.TryPeek(out next))
 				{
 					GameObject button = Touch.FindButton(next);
-					if (button != null)
+					if (button != null || EngineHost.guiDrawn.Contains("button " + next))
 					{
 						output.WriteLine("> pressed " + next);
 						lines.TryDequeue(out next);
-						Touch.Press(button);
+						if (button != null)
+						{
+							Touch.Press(button);
+						}
+						else
+						{
+							EngineHost.PressGUIButton(next);
+						}
 						idleFrames = 0;
 						continue;
 					}

@@ -9,6 +9,7 @@ namespace DragonFireHost
 		{
 			string runFolder = Environment.GetEnvironmentVariable("DRAGONFIRE_HOME") ?? Path.Combine(AppContext.BaseDirectory, "run");
 			Game.Setup(runFolder);
+			Game.SetBuild(Environment.GetEnvironmentVariable("DRAGONFIRE_BUILD") == "developer");
 			return Game.Run(Console.In, Console.Out);
 		}
 	}

@@ -322,6 +322,7 @@ namespace DragonFireHost
 		{
 			GameObject go = Child(canvas, "ManaBar");
 			ManaBarHandler mana = go.AddComponent<ManaBarHandler>();
+			go.AddComponent<DebugManaIncreaseHandler>();
 			mana.manaFiller = Child<Image>(go, "ManaFiller");
 			mana.manaChargeFiller = Child<Image>(go, "ManaChargeFiller");
 			mana.barsContainer = Child(go, "Bars").transform;

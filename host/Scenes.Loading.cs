@@ -40,6 +40,9 @@ namespace DragonFireHost
 			GameObject loader = new GameObject("PopupLoader");
 			loader.transform.SetParent(go.transform, false);
 			menu.assetBundleLoader = loader.AddComponent<AssetBundleLoader>();
+			GameObject debugView = new GameObject("DebugViewManager");
+			debugView.transform.SetParent(go.transform, false);
+			debugView.AddComponent<DebugViewManager>();
 		}
 
 		private static void BuildLoadingScene()

@@ -81,7 +81,7 @@ namespace DragonFireHost
 			map.buttonHandler = buttons;
 			TopMenu top = BuildTopMenu(canvas);
 			canvas.AddComponent<TopMenuConfig>().topMenu = top;
-			buttons.debugButtons = Child(canvas, "DebugButtons");
+			BuildDebugButtons(canvas, buttons);
 			buttons.btnOfferPopup = Child<OfferButton>(canvas, "OfferButton");
 			buttons.btnOfferPopup.offerTimeText = Child<DragonFireText>(buttons.btnOfferPopup.gameObject, "OfferTimeText");
 			buttons.btnOfferPopup.gameObject.AddComponent<Button>().onClick.AddListener(buttons.btnOfferPopup.DisplayOfferPopup);

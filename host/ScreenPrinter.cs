@@ -9,7 +9,7 @@ namespace DragonFireHost
 {
 	/// <summary>
 	/// Writes what comes into view each frame: scenes as they load, texts, images that show a
-	/// picture, and the buttons a player can press.
+	/// picture, and the buttons a player can press, also those the immediate-mode GUI draws.
 	/// </summary>
 	public sealed class ScreenPrinter
 	{
@@ -45,6 +45,11 @@ namespace DragonFireHost
 				{
 					Add(now, "button  " + (go.name.EndsWith("(Clone)") && go.transform.parent != null ? go.transform.parent.name : go.name));
 				}
+			}
+			foreach (string drawn in EngineHost.guiDrawn)
+			{
+				int space = drawn.IndexOf(' ');
+				Add(now, drawn.Substring(0, space).PadRight(8) + drawn.Substring(space + 1));
 			}
 			shown = now;
 		}

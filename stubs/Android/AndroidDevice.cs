@@ -1,4 +1,4 @@
-// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed".
+// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed"; the forced native crash throws.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,9 +75,11 @@ namespace UnityEngine
 				case NativeAndroid + "._OpenCSTS":
 				case NativeAndroid + "._PlayMedia":
 				case NativeAndroid + "._ShareImageWithIntent":
-				case NativeAndroid + "._simulateNativeCrash":
 					Debug.Log("[device] " + method + "(" + string.Join(", ", args) + ")");
 					return null;
+				// The plugin's forced crash: the exception it raises comes back through the bridge.
+				case NativeAndroid + "._simulateNativeCrash":
+					throw new AndroidJavaException("java.lang.RuntimeException: simulated native crash");
 				case NativeAndroid + "._askForGPS":
 				case NativeAndroid + "._askForSettings":
 				case NativeAndroid + "._askForPermission":

@@ -7,7 +7,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		/// A development build; the host sets it as the build process would.
+		public static bool isDebugBuild { get; internal set; }
 
 		private static void Write(LogType type, object message, string stackTrace)
 		{

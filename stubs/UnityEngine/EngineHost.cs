@@ -31,6 +31,19 @@ namespace UnityEngine
 			Resources.builders[path] = build;
 		}
 
+		/// <summary>
+		/// What the immediate-mode GUI drew in the last frame: "text <label>" and "button <text>".
+		/// </summary>
+		public static IReadOnlyList<string> guiDrawn { get { return GUILayout.drawn; } }
+
+		/// <summary>
+		/// A touch on the GUI button of that text: it is clicked when next drawn.
+		/// </summary>
+		public static void PressGUIButton(string text)
+		{
+			GUILayout.pressed = text;
+		}
+
 		public static void RunFrame()
 		{
 			PlayerLoop.RunFrame();
@@ -50,6 +63,8 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Time.Reset();
+			GUILayout.drawn.Clear();
+			GUILayout.pressed = null;
 		}
 	}
 }

@@ -408,6 +408,9 @@ namespace UnityEngine
 			Animator.AdvanceAll();
 			ResumeCoroutines(Ready);
 			ForEachBehaviour("LateUpdate", mb => mb.started);
+			GUILayout.BeginFrame();
+			ForEachBehaviour("OnGUI", mb => mb.started);
+			GUILayout.EndFrame();
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			inEndOfFrame = true;
 			try

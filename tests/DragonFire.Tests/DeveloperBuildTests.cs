@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
@@ -57,7 +56,7 @@ namespace DragonFire.Tests
 			Press("CustomExceptionsButton");
 			Press("ApplicationExceptionButton");
 			Press("NativeCrashButton");
-			string log = File.ReadAllText(Path.Combine(Application.persistentDataPath, "CrashLog"));
+			string log = new CrashFileManager().ReadAllText();
 			Assert.Contains("ApplicationException", log);
 			Assert.Contains("AndroidJavaException", log);
 			Press("BackButton");

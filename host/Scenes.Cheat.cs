@@ -10,6 +10,7 @@ namespace DragonFireHost
 		{
 			EngineHost.RegisterScene("CheatScene", BuildCheatScene);
 			EngineHost.RegisterScene("CustomException", BuildCustomException);
+			EngineHost.RegisterScene("CharacterToolScene", BuildMenuManager);
 			EngineHost.RegisterAsset("UI/UnlockAllButton", () => new GameObject("UnlockAllButton", typeof(RectTransform), typeof(Image), typeof(Button)));
 		}
 

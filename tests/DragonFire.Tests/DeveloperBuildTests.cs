@@ -53,6 +53,12 @@ namespace DragonFire.Tests
 		public void ForcedExceptionsFromTheCheatSceneLandInTheCrashLog()
 		{
 			ToTheCheatScene();
+			// The game makes its crash reporter once a process (GameObjectManager), maybe in an
+			// earlier test of this one; this run has its own, as a process of its own would.
+			if (Object.FindObjectOfType<CrashReporter>() == null)
+			{
+				new GameObject("CrashReporter").AddComponent<CrashReporter>();
+			}
 			Press("CustomExceptionsButton");
 			Press("ApplicationExceptionButton");
 			Press("NativeCrashButton");

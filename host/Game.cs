@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using DragonFireServer;
 using UnityEngine;
@@ -22,10 +23,22 @@ namespace DragonFireHost
 		public static LocalServer Server { get; private set; }
 
 		/// <summary>
+		/// The flags the build process writes: a developer build is a development build with the
+		/// cheats and the debug logs on; a release build, the start's default, has them off.
+		/// </summary>
+		public static void SetBuild(bool developer)
+		{
+			Debug.isDebugBuild = developer;
+			AutoBuilderVersion.EnableCheats = developer;
+			AutoBuilderVersion.EnableDebugLogs = developer;
+		}
+
+		/// <summary>
 		/// The game on a device whose data lies in runFolder, with a server started afresh.
 		/// </summary>
 		public static void Setup(string runFolder)
 		{
+			SetBuild(false);
 			if (Server != null)
 			{
 				Server.Dispose();
@@ -91,11 +104,18 @@ namespace DragonFireHost
 						continue;
 					}
 					GameObject button = Touch.FindButton(next);
-					if (button != null)
+					if (button != null || EngineHost.guiDrawn.Contains("button " + next))
 					{
 						output.WriteLine("> pressed " + next);
 						lines.TryDequeue(out next);
-						Touch.Press(button);
+						if (button != null)
+						{
+							Touch.Press(button);
+						}
+						else
+						{
+							EngineHost.PressGUIButton(next);
+						}
 						idleFrames = 0;
 						continue;
 					}

@@ -42,6 +42,7 @@ namespace DragonFireHost
 			RegisterSeason();
 			RegisterMessages();
 			RegisterTutorial();
+			RegisterCheat();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -97,6 +97,7 @@ namespace DragonFireHost
 				steps.AddComponent<StartUpOnlineLogin>(),
 				steps.AddComponent<StartUpConfigs>(),
 			};
+			new GameObject("Online").AddComponent<Online>();
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();
 			new GameObject("ConfigLoader").AddComponent<ConfigLoader>();

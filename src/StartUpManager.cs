@@ -15,6 +15,8 @@ namespace PrivoTro.DragonFire
 
 		public StartUpHelper[] startUpSteps;
 
+		protected override bool DestroyOnLoad { get { return false; } }
+
 		public bool isMaintenanceOnGoing
 		{
 			get 
@@ -57,6 +59,7 @@ namespace PrivoTro.DragonFire
 		}
 
 		public void Reset(){
+			allStepsCompleted = false;
 			for (int i = 0; i < startUpSteps.Length; i++) 
 			{
 				startUpSteps[i].state = StartUpHelper.State.Waiting;

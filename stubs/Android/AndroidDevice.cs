@@ -1,11 +1,11 @@
-// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed".
+// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed"; the storage permission is granted unless a test refuses it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
-	internal static class AndroidDevice
+	public static class AndroidDevice
 	{
 		private const string NativeAndroid = "com.valdemex.dragonfireandroidplugin.utils.NativeAndroid";
 		private const string NetworkUtil = "com.valdemex.dragonfireandroidplugin.location.NetworkUtil";
@@ -25,6 +25,22 @@ namespace UnityEngine
 		/// Notifications waiting to be shown, by id: the title and the delay in milliseconds.
 		/// </summary>
 		internal static readonly Dictionary<int, KeyValuePair<string, long>> scheduledNotifications = new Dictionary<int, KeyValuePair<string, long>>();
+
+		private static bool storagePermissionRefused;
+
+		/// <summary>
+		/// Test hook: the storage permission is refused for this run. Nothing in the game or its
+		/// start calls this.
+		/// </summary>
+		public static void testRefuseStoragePermission()
+		{
+			storagePermissionRefused = true;
+		}
+
+		internal static void Reset()
+		{
+			storagePermissionRefused = false;
+		}
 
 		internal static void CheckClass(string className)
 		{
@@ -55,8 +71,9 @@ namespace UnityEngine
 				case NativeAndroid + "._IsVideoPlayerActive":
 					return false;
 				case NativeAndroid + "._isNotificationEnabled":
-				case NativeAndroid + "._HaveStoragePermission":
 					return true;
+				case NativeAndroid + "._HaveStoragePermission":
+					return !storagePermissionRefused;
 				case NativeAndroid + "._GetVersionCode":
 					return "1";
 				case NativeAndroid + "._GetAvailableDiskSpace":

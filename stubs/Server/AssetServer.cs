@@ -37,10 +37,16 @@ namespace DragonFireServer
 		private readonly SortedDictionary<string, List<string>> bundleFiles = new SortedDictionary<string, List<string>>(StringComparer.Ordinal);
 		private readonly Dictionary<string, byte[]> bundles = new Dictionary<string, byte[]>();
 
+		/// <summary>
+		/// The version of the bundles served; new game data published raises it.
+		/// </summary>
+		public int bundleVersion;
+
 		internal AssetServer(string dataFolder)
 		{
 			folder = dataFolder;
 			settings = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "assets.json")));
+			bundleVersion = (int)settings["bundleVersion"];
 			string root = Path.Combine(dataFolder, "AssetBundles");
 			foreach (string directory in Directory.GetDirectories(root, "*", SearchOption.AllDirectories).OrderBy(d => d, StringComparer.Ordinal))
 			{
@@ -115,7 +121,7 @@ namespace DragonFireServer
 			}
 			if (kind == "bundleversion")
 			{
-				return Reply.Json(new JObject { ["version"] = settings["bundleVersion"] });
+				return Reply.Json(new JObject { ["version"] = bundleVersion });
 			}
 			if (kind == "AssetList" && platform.Length > 0)
 			{

@@ -42,6 +42,11 @@ namespace DragonFireServer
 			get { return backend; }
 		}
 
+		public AssetServer Assets
+		{
+			get { return assets; }
+		}
+
 		private LocalServer(string dataFolder)
 		{
 			assets = new AssetServer(dataFolder);

@@ -50,6 +50,7 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Time.Reset();
+			AndroidDevice.Reset();
 		}
 	}
 }

@@ -1,0 +1,90 @@
+using System.IO;
+using System.Linq;
+using DragonFireHost;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// The start and the session around the map: the next run, new data, the device's answers
+	/// and events, analytics and the saved sound settings.
+	/// </summary>
+	public class SessionTests : BehindTheLicenceTest
+	{
+		/// <summary>
+		/// The program started again on the same run folder, behind the licence step, with the
+		/// statics of a fresh process.
+		/// </summary>
+		private static void NextRun()
+		{
+			Game.Setup(Path.GetDirectoryName(Application.persistentDataPath));
+			TeamConfigs.Logos.Clear();
+			DeckBuilder.activeDeck = null;
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == "LoadingScene")
+				{
+					UnityEngine.Object.FindObjectOfType<StartUpManager>().startUpSteps[0].state = StartUpHelper.State.Completed;
+				}
+			};
+			SceneManager.LoadScene("LoadingScene");
+		}
+
+		/// <summary>
+		/// Whether an active text shows this.
+		/// </summary>
+		private static bool Showing(string text)
+		{
+			return UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.enabled && t.gameObject.activeInHierarchy && t.text == text)
+				|| UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Any(t => t.enabled && t.gameObject.activeInHierarchy && t.text == text);
+		}
+
+		[Fact]
+		public void TheNextRunLogsInWithTheStoredLoginAndSkipsTheDisclaimer()
+		{
+			LogInToTheMap();
+			NextRun();
+
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+
+			Assert.Contains("POST api-services.example/v3/profiles/sessions", Game.Server.Backend.Requests);
+		}
+	
+		[Fact]
+		public void NewGameDataFoundOnTheMapSendsThePlayerBackToTheLoadingScreen()
+		{
+			LogIn("dragonfire");
+			RunUntil(() => Touch.FindButton("TapToContinue") != null);
+			Game.Server.Assets.bundleVersion++;
+			Press("TapToContinue");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			DeckBuilderTests.ToTheDeckBuilder();
+			Press("BackButton");
+
+			RunUntil(() => Showing("New game data is available. The game will now download it."), 6000);
+			Press("OKButton");
+
+			RunUntil(() => SceneManager.GetActiveScene().name == "LoadingScene" && Showing("Download the game from the store"), 6000);
+		}
+	
+		[Fact]
+		public void StorageRefusedAsksForItAndQuitsOnItsButton()
+		{
+			AndroidDevice.testRefuseStoragePermission();
+			Press("AcceptButton");
+
+			RunUntil(() => Showing("The game needs access to the device's storage for its data.") && Showing("OK"));
+			Assert.IsType<StoragePermissionPopup>(MenuManager.instance.GetTopmostState());
+			Assert.False(Showing("Allow the storage access in the app's settings."));
+			Press("OKButton");
+			Assert.Equal(StartUpHelper.State.Error, steps[3].state);
+			Press("QuitButton");
+
+			Assert.True(EngineHost.quitRequested);
+		}
+	}
+}

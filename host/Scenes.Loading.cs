@@ -98,6 +98,7 @@ namespace DragonFireHost
 				steps.AddComponent<StartUpConfigs>(),
 			};
 			new GameObject("Online").AddComponent<Online>();
+			new GameObject("SoundSettingsController").AddComponent<SoundSettingsController>();
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();
 			new GameObject("ConfigLoader").AddComponent<ConfigLoader>();

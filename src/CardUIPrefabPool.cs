@@ -5,6 +5,8 @@ namespace PrivoTro.DragonFire
 {
 	public class CardUIPrefabPool : OnDemandSingletonMonoBehaviour<CardUIPrefabPool>
 	{
+		protected override bool DestroyOnLoad { get { return false; } }
+
 		/// <summary>
 		/// Queues stay separate per prefab type; in-use entries are tracked only so ReclaimAll can
 		/// return them.

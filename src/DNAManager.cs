@@ -47,6 +47,8 @@ namespace PrivoTro.DragonFire
     /// </summary>
     long timeIntervalToSendEvent = 30;
 
+    protected override bool DestroyOnLoad { get { return false; } }
+
     protected override void Awake()
     {
       base.Awake();

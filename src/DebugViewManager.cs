@@ -8,6 +8,8 @@ namespace PrivoTro.DragonFire
     //Manages debug Views and updates nd draws current view
     public class DebugViewManager : OnDemandSingletonMonoBehaviour<DebugViewManager>
     {
+        protected override bool DestroyOnLoad { get { return false; } }
+
         public const string DEBUG_VIEW_ENABLED = "DEBUG_VIEW_ENABLED";
         public const string DISABLE_EXCEPTION_LOGGING = "DISABLE_EXCEPTION_LOGGING";
         protected int? _selected = null;

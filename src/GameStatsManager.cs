@@ -6,6 +6,8 @@ namespace PrivoTro.DragonFire
 {
 	public class GameStatsManager : OnDemandSingletonMonoBehaviour<GameStatsManager>
 	{
+		protected override bool DestroyOnLoad { get { return false; } }
+
 		public class TrackedData
 		{
 			public const string TD = "TD";

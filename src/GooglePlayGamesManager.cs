@@ -15,6 +15,8 @@ namespace PrivoTro.DragonFire
     /// </summary>
     public class GooglePlayGamesManager : OnDemandSingletonMonoBehaviour<GooglePlayGamesManager>
     {
+        protected override bool DestroyOnLoad { get { return false; } }
+
         private string authCode;
         private bool authCodeResponseReceived;
         private bool isLoggingIn;

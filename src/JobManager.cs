@@ -10,6 +10,8 @@ namespace PrivoTro.DragonFire
     /// </summary>
     public class JobManager : OnDemandSingletonMonoBehaviour<JobManager>
     {
+        protected override bool DestroyOnLoad { get { return false; } }
+
         private Queue<JobBase> jobs;
         private bool exit;
 

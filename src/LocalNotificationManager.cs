@@ -5,6 +5,7 @@ using UnityEngine;
 namespace PrivoTro.DragonFire
 {
 	public class LocalNotificationManager : OnDemandSingletonMonoBehaviour <LocalNotificationManager> {
+		protected override bool DestroyOnLoad { get { return false; } }
 
 		public enum NotificationId
 		{

@@ -191,14 +191,24 @@ namespace PrivoTro.DragonFire
 			state = State.LoggedIn;
 			if (!analyticsStarted)
 			{
+				// The analytics configuration is asked for the space that the application's
+				// configuration names.
 				analyticsStarted = true;
-				OnDemandSingletonMonoBehaviour<DNAManager>.Instance.InitializeDNA();
+				if (Online.Instance.vallaraServiceClient.RequestApplicationConfiguration(OnApplicationConfigurationReceived) != OnlineError.ErrorNone)
+				{
+					OnApplicationConfigurationReceived(OnlineError.ErrorNoConnection);
+				}
 			}
 			Messenger.Broadcast("OnlineLoginCompleted");
 			if (OnDemandSingletonMonoBehaviour<GameManagers>.Instance.ConfigsLoaded)
 			{
 				StartGameSession();
 			}
+		}
+
+		void OnApplicationConfigurationReceived(OnlineError error)
+		{
+			OnDemandSingletonMonoBehaviour<DNAManager>.Instance.InitializeDNA();
 		}
 
 		static string StoredLogin()

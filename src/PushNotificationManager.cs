@@ -7,6 +7,8 @@ namespace PrivoTro.DragonFire
 {
 	public class PushNotificationManager  : OnDemandSingletonMonoBehaviour <PushNotificationManager>
 	{
+		protected override bool DestroyOnLoad { get { return false; } }
+
 		private string deepLinkUri = string.Empty;
 		
 		protected override void OnAwake ()

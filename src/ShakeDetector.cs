@@ -9,6 +9,8 @@ namespace PrivoTro.DragonFire
 	/// </summary>
 	public class ShakeDetector : OnDemandSingletonMonoBehaviour<ShakeDetector>
 	{
+		protected override bool DestroyOnLoad { get { return false; } }
+
 		public float threshold = 2f;
 		/// <summary> Seconds over which the resting acceleration is averaged.</summary>
 		public float smoothingTime = 1f;

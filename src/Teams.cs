@@ -4,6 +4,8 @@ namespace PrivoTro.DragonFire {
   /// from the server.
   /// </summary>
   public class Teams : OnDemandSingletonMonoBehaviour<Teams> {
+    protected override bool DestroyOnLoad { get { return false; } }
+
     public static int createTeamPrice = 0;
     public TeamManager teams = new TeamManager();
     public TeamMemberManager members = new TeamMemberManager();

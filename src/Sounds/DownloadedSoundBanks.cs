@@ -12,6 +12,8 @@ namespace PrivoTro.DragonFire.Sounds
     /// </summary>
     public class DownloadedSoundBanks : OnDemandSingletonMonoBehaviour<DownloadedSoundBanks>
     {
+        protected override bool DestroyOnLoad { get { return false; } }
+
         /// <summary>
         /// Ten hours in seconds, 36000. Update saves pending changes once this much time has passed
         /// since the last save.

@@ -51,6 +51,7 @@ namespace UnityEngine
 			Application.Reset();
 			Time.Reset();
 			AndroidDevice.Reset();
+			AkSoundEngine.Reset();
 		}
 	}
 }

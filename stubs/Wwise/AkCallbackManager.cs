@@ -99,6 +99,11 @@ public static class AkBankManager
 		handle.refCount++;
 	}
 
+	internal static void Reset()
+	{
+		banks.Clear();
+	}
+
 	public static void UnloadBank(string name)
 	{
 		AkBankHandle handle;

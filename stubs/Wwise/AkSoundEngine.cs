@@ -38,6 +38,20 @@ public static class AkSoundEngine
 	private static readonly Dictionary<IntPtr, uint> memoryBanks = new Dictionary<IntPtr, uint>();
 	private static uint lastPlayingId;
 
+	/// <summary>
+	/// A new run starts with the engine empty.
+	/// </summary>
+	internal static void Reset()
+	{
+		posted.Clear();
+		states.Clear();
+		switches.Clear();
+		rtpcValues.Clear();
+		loadedBanks.Clear();
+		memoryBanks.Clear();
+		AkBankManager.Reset();
+	}
+
 	public static AKRESULT RegisterGameObj(GameObject gameObject, string name)
 	{
 		return AKRESULT.AK_Success;

@@ -86,5 +86,29 @@ namespace DragonFire.Tests
 
 			Assert.True(EngineHost.quitRequested);
 		}
+	
+		[Fact]
+		public void AnalyticsEventsReachTheServersEventsRoute()
+		{
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Press("DailyShopButton");
+
+			RunUntil(() => Game.Server.Backend.Events.Any(e => (string)e["type"] == "player.shop.enter"), 6000);
+			string[] sent = Game.Server.Backend.Events.Select(e => (string)e["type"]).ToArray();
+			Assert.Contains("game.mainMenu", sent);
+			Assert.Contains("game.store.open", sent);
+		}
+	
+		[Fact]
+		public void MusicSavedOffStaysOffAtTheMap()
+		{
+			PlayerPrefs.SetFloat("MusicOn", 0f);
+
+			LogInToTheMap();
+
+			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
+			Assert.Equal(100f, AkSoundEngine.rtpcValues["SFX_Volume"]);
+		}
 	}
 }

@@ -294,9 +294,11 @@ namespace PrivoTro.DragonFire
 
         IEnumerator deferredSetAudioState()
         {
-            // Waits until the battlefield and its logic exist before picking the music.
+            // Waits until the battlefield, its logic and the logic's level exist before picking
+            // the music; the level, which a scrolling battle's music reads, is set when the logic
+            // starts.
             while (SingletonMonoBehaviour<BattleField>.Instance == null || SingletonMonoBehaviour<BattleField>.Instance.handler == null ||
-                    SingletonMonoBehaviour<BattleField>.Instance.handler.Logic == null)
+                    SingletonMonoBehaviour<BattleField>.Instance.handler.Logic == null || SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.Level == null)
             {
                 yield return null;
             }

@@ -16,6 +16,12 @@ namespace PrivoTro.DragonFire
 		private Action<ErrorScenePopup> CloseButtonClickAction;
 		private Action<ErrorScenePopup> OKButtonClickAction;
 
+		/// <summary>
+		/// An error popup switches to another of its scene, and a scene is unloaded by its name, so
+		/// popping only deactivates it.
+		/// </summary>
+		public override OnPopAction onPopAction { get { return OnPopAction.Disable; } set { } }
+
 		private ErrorConfig errorConfig;
 
 		public override void OnActivate(object param)

@@ -9,7 +9,8 @@ namespace PrivoTro.DragonFire
 		/// <summary>
 		/// Loads a pushed state's scene additively: built-in scenes straight from the build, the
 		/// others through the popup AssetBundleLoader. The state that the scene registers through
-		/// OnMenuStateLoaded is then stacked and activated.
+		/// OnMenuStateLoaded is then stacked and activated; popped, it goes with its scene, as the
+		/// next push loads the scene anew.
 		/// </summary>
 		private IEnumerator LoadStateAsync(MenuManager.PushData data)
 		{
@@ -40,6 +41,7 @@ namespace PrivoTro.DragonFire
 				yield return null;
 			}
 			this.loadingData.Remove(data);
+			data.state.onPopAction = MenuState.OnPopAction.Destroy;
 			this.AddToStack(data.state, data.parent, data.isSwitch);
 			this.SetupCameras();
 			this.ActivateState(data.state, data.param);

@@ -39,6 +39,12 @@ namespace PrivoTro.DragonFire
         private bool DisablePopButtonThree = false;
 
         /// <summary>
+        /// A confirmation switches to another of its scene, and a scene is unloaded by its name, so
+        /// popping only deactivates it.
+        /// </summary>
+        public override OnPopAction onPopAction { get { return OnPopAction.Disable; } set { } }
+
+        /// <summary>
         /// A button is shown only when its name is non-empty. A type left as None receives a
         /// default based on how many buttons are named.
         /// </summary>

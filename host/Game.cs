@@ -66,6 +66,13 @@ namespace DragonFireHost
 				string next;
 				if (lines.TryPeek(out next))
 				{
+					if (Device.Send(next))
+					{
+						output.WriteLine("> " + next);
+						lines.TryDequeue(out next);
+						idleFrames = 0;
+						continue;
+					}
 					GameObject button = Touch.FindButton(next);
 					if (button != null)
 					{

@@ -100,6 +100,7 @@ namespace DragonFireHost
 			};
 			new GameObject("Online").AddComponent<Online>();
 			new GameObject("SoundSettingsController").AddComponent<SoundSettingsController>();
+			new GameObject("TutorialInputLock").AddComponent<TutorialInputLock>();
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();
 			new GameObject("ConfigLoader").AddComponent<ConfigLoader>();

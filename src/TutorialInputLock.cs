@@ -18,6 +18,8 @@ namespace PrivoTro.DragonFire {
   a bit delay to turn off the blocker. 
   */
   public class TutorialInputLock : SingletonMonoBehaviour<TutorialInputLock> {
+    protected override bool DestroyOnLoad { get { return false; } }
+
     /// <summary>
     /// Starts true, so input stays locked until the first scene change is done and two frames have
     /// passed.

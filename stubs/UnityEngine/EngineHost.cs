@@ -50,6 +50,7 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Time.Reset();
+			Input.Reset();
 			AndroidDevice.Reset();
 			AkSoundEngine.Reset();
 		}

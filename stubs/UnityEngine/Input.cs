@@ -23,17 +23,24 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; } = true;
 
-		/// The host's hook: holds a key down from this frame, or lets it go.
+		/// The host's hook, between frames: holds a key down from the next frame, or lets it go
+		/// there.
 		internal static void SetKey(KeyCode key, bool down)
 		{
 			if (down && !pressedAt.ContainsKey(key))
 			{
-				pressedAt[key] = Time.frameCount;
+				pressedAt[key] = Time.frameCount + 1;
 			}
 			else if (!down && pressedAt.Remove(key))
 			{
-				releasedAt[key] = Time.frameCount;
+				releasedAt[key] = Time.frameCount + 1;
 			}
+		}
+
+		internal static void Reset()
+		{
+			pressedAt.Clear();
+			releasedAt.Clear();
 		}
 
 		public static bool GetKey(KeyCode key)

@@ -110,5 +110,17 @@ namespace DragonFire.Tests
 			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
 			Assert.Equal(100f, AkSoundEngine.rtpcValues["SFX_Volume"]);
 		}
+	
+		[Fact]
+		public void TheBackKeyOnTheMapAsksToQuit()
+		{
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+
+			Device.PressBack();
+
+			RunUntil(() => Showing("Do you want to quit the game?"));
+			Assert.IsType<UserConfirmationPopup>(MenuManager.instance.GetTopmostState());
+		}
 	}
 }

@@ -3,9 +3,10 @@ using UnityEngine;
 namespace DragonFireHost
 {
 	/// <summary>
-	/// What the phone itself sends the game: its back key, and the app sent to the background
-	/// and brought back. A typed line names one: "device back", "device background",
-	/// "device foreground".
+	/// What the phone itself sends the game: its back key, the app sent to the background and
+	/// brought back, and the app brought back by opening one of its notifications. A typed line
+	/// names one: "device back", "device background", "device foreground", "device notification
+	/// 2" (the notification's id).
 	/// </summary>
 	public static class Device
 	{
@@ -27,6 +28,12 @@ namespace DragonFireHost
 				case LinePrefix + "foreground":
 					ToForeground();
 					return true;
+			}
+			int id;
+			if (line.StartsWith(LinePrefix + "notification ") && int.TryParse(line.Substring((LinePrefix + "notification ").Length), out id) && AndroidDevice.scheduledNotifications.ContainsKey(id))
+			{
+				OpenNotification(id);
+				return true;
 			}
 			return false;
 		}
@@ -52,6 +59,11 @@ namespace DragonFireHost
 		{
 			PlayerLoop.BroadcastApplicationMessage("OnApplicationPause", false);
 			PlayerLoop.BroadcastApplicationMessage("OnApplicationFocus", true);
+		}
+
+		public static void OpenNotification(int id)
+		{
+			AndroidDevice.OpenNotification(id);
 		}
 	}
 }

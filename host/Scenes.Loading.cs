@@ -101,6 +101,8 @@ namespace DragonFireHost
 			new GameObject("Online").AddComponent<Online>();
 			new GameObject("SoundSettingsController").AddComponent<SoundSettingsController>();
 			new GameObject("TutorialInputLock").AddComponent<TutorialInputLock>();
+			new GameObject("LocalNotificationManager").AddComponent<LocalNotificationManager>();
+			new GameObject("PushNotificationManager").AddComponent<PushNotificationManager>();
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();
 			new GameObject("ConfigLoader").AddComponent<ConfigLoader>();

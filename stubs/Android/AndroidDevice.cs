@@ -1,4 +1,4 @@
-// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed"; the storage permission is granted unless a test refuses it.
+// Stand-in for the Android device behind the Java bridge: the game's native plugin, its notification manager, the player activity and the wifi service. The licence query always answers "not licensed"; the storage permission is granted unless a test refuses it; a scheduled notification opened hands its uri to the game.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,9 +22,20 @@ namespace UnityEngine
 		private static readonly HashSet<string> classes = new HashSet<string> { NativeAndroid, NetworkUtil, Notifications, UnityPlayer, Activity, WifiManager, WifiInfo };
 
 		/// <summary>
-		/// Notifications waiting to be shown, by id: the title and the delay in milliseconds.
+		/// A notification waiting to be shown: its title, its delay in milliseconds and the uri
+		/// that opening it hands the game.
 		/// </summary>
-		internal static readonly Dictionary<int, KeyValuePair<string, long>> scheduledNotifications = new Dictionary<int, KeyValuePair<string, long>>();
+		public sealed class Notification
+		{
+			public string title;
+			public long delay;
+			public string uri;
+		}
+
+		/// <summary>
+		/// Notifications waiting to be shown, by id.
+		/// </summary>
+		public static readonly Dictionary<int, Notification> scheduledNotifications = new Dictionary<int, Notification>();
 
 		private static bool storagePermissionRefused;
 
@@ -40,6 +51,24 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			storagePermissionRefused = false;
+		}
+
+		/// <summary>
+		/// The player opens a scheduled notification: it leaves the tray, the app comes back to
+		/// the foreground, and the notification's activity hands its uri to the game's
+		/// PushNotificationManager object, as the plugin's message to the engine does.
+		/// </summary>
+		public static void OpenNotification(int id)
+		{
+			Notification notification = scheduledNotifications[id];
+			scheduledNotifications.Remove(id);
+			PlayerLoop.BroadcastApplicationMessage("OnApplicationPause", false);
+			PlayerLoop.BroadcastApplicationMessage("OnApplicationFocus", true);
+			GameObject receiver = GameObject.Find("PushNotificationManager");
+			if (receiver != null)
+			{
+				receiver.SendMessage("OnAppOpenedFromPush", notification.uri, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		internal static void CheckClass(string className)
@@ -107,7 +136,7 @@ namespace UnityEngine
 					return string.Empty;
 				case Notifications + ".SetNotification":
 				case Notifications + ".SetRepeatingNotification":
-					scheduledNotifications[Convert.ToInt32(args[0])] = new KeyValuePair<string, long>((string)args[2], Convert.ToInt64(args[1]));
+					scheduledNotifications[Convert.ToInt32(args[0])] = new Notification { title = (string)args[2], delay = Convert.ToInt64(args[1]), uri = (string)args[13] };
 					return null;
 				case Notifications + ".CancelNotification":
 					scheduledNotifications.Remove(Convert.ToInt32(args[0]));

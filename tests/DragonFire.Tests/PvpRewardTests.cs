@@ -27,7 +27,7 @@ namespace DragonFire.Tests
 		/// The store reads the player's rank, then back on the map the results arrive, and the
 		/// store is opened again.
 		/// </summary>
-		private static void PlayMatches(params bool[] wins)
+		internal static void PlayMatches(params bool[] wins)
 		{
 			LogInToTheMap();
 			OpenTheStore();

@@ -122,5 +122,27 @@ namespace DragonFire.Tests
 			RunUntil(() => Showing("Do you want to quit the game?"));
 			Assert.IsType<UserConfirmationPopup>(MenuManager.instance.GetTopmostState());
 		}
+	
+		[Fact]
+		public void TheAppSentToTheBackgroundSchedulesItsNotificationsAndOneOpensItsScene()
+		{
+			PvpRewardTests.PlayMatches(false, true, true, true);
+			Press("OpenPackButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
+			CardPackPopup pack = (CardPackPopup)MenuManager.instance.GetTopmostState();
+			RunUntil(() => pack.packController.state == PackOpeningController.State.Done);
+			StoreTests.TurnAndCollectTheCards(pack);
+			Press("ReturnButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);
+
+			Device.ToBackground();
+
+			var scheduled = AndroidDevice.scheduledNotifications;
+			Assert.Equal("", scheduled[(int)LocalNotificationManager.NotificationId.DailyShopItemRefreshed].uri);
+			Assert.Equal("DragonFire://DeepLink?SceneName=BoardGameStoreScene", scheduled[(int)LocalNotificationManager.NotificationId.PvPCardPackAvailable].uri);
+			Device.OpenNotification((int)LocalNotificationManager.NotificationId.PvPCardPackAvailable);
+			RunUntil(() => SceneManager.GetActiveScene().name == "BoardGameStoreScene", 6000);
+			Assert.Empty(scheduled);
+		}
 	}
 }

@@ -53,7 +53,7 @@ namespace DragonFire.Tests
 
 			Assert.Contains("POST api-services.example/v3/profiles/sessions", Game.Server.Backend.Requests);
 		}
-	
+
 		[Fact]
 		public void NewGameDataFoundOnTheMapSendsThePlayerBackToTheLoadingScreen()
 		{
@@ -70,7 +70,7 @@ namespace DragonFire.Tests
 
 			RunUntil(() => SceneManager.GetActiveScene().name == "LoadingScene" && Showing("Download the game from the store"), 6000);
 		}
-	
+
 		[Fact]
 		public void StorageRefusedAsksForItAndQuitsOnItsButton()
 		{
@@ -86,7 +86,7 @@ namespace DragonFire.Tests
 
 			Assert.True(EngineHost.quitRequested);
 		}
-	
+
 		[Fact]
 		public void AnalyticsEventsReachTheServersEventsRoute()
 		{
@@ -99,7 +99,7 @@ namespace DragonFire.Tests
 			Assert.Contains("game.mainMenu", sent);
 			Assert.Contains("game.store.open", sent);
 		}
-	
+
 		[Fact]
 		public void MusicSavedOffStaysOffAtTheMap()
 		{
@@ -110,7 +110,7 @@ namespace DragonFire.Tests
 			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
 			Assert.Equal(100f, AkSoundEngine.rtpcValues["SFX_Volume"]);
 		}
-	
+
 		[Fact]
 		public void TheBackKeyOnTheMapAsksToQuit()
 		{
@@ -122,7 +122,7 @@ namespace DragonFire.Tests
 			RunUntil(() => Showing("Do you want to quit the game?"));
 			Assert.IsType<UserConfirmationPopup>(MenuManager.instance.GetTopmostState());
 		}
-	
+
 		[Fact]
 		public void TheAppSentToTheBackgroundSchedulesItsNotificationsAndOneOpensItsScene()
 		{

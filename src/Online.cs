@@ -58,9 +58,8 @@ namespace PrivoTro.DragonFire
 			get { return AutoBuilderVersion.EnableCheats; }
 		}
 
-		protected override void Awake()
+		protected override void OnAwake()
 		{
-			base.Awake();
 			vallaraServiceClient.Init();
 			battleManager.Init();
 			onlineSession = new OnlineSession();

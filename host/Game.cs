@@ -55,7 +55,6 @@ namespace DragonFireHost
 		public static void Restart(string runFolder)
 		{
 			EngineHost.Reset();
-			AkSoundEngine.Reset();
 			EngineHost.SetFolders(runFolder, Path.Combine(DataFolder, "Resources"));
 			EngineHost.hostTable.Clear();
 			foreach (string host in LocalServer.HostNames)
@@ -94,6 +93,13 @@ namespace DragonFireHost
 				string next;
 				if (lines.TryPeek(out next))
 				{
+					if (Device.Send(next))
+					{
+						output.WriteLine("> " + next);
+						lines.TryDequeue(out next);
+						idleFrames = 0;
+						continue;
+					}
 					TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
 					if (keyboard != null)
 					{

@@ -40,6 +40,7 @@ namespace DragonFireHost
 			RegisterPopups2();
 			RegisterOutfit();
 			RegisterSeason();
+			RegisterSession();
 			RegisterMessages();
 			RegisterTutorial();
 			RegisterCheat();

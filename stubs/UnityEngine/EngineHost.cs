@@ -66,6 +66,9 @@ namespace UnityEngine
 			TouchScreenKeyboard.current = null;
 			GUILayout.drawn.Clear();
 			GUILayout.pressed = null;
+			Input.Reset();
+			AndroidDevice.Reset();
+			AkSoundEngine.Reset();
 		}
 	}
 }

@@ -98,8 +98,8 @@ namespace DragonFireHost
 				steps.AddComponent<StartUpBundleVersion>(),
 				steps.AddComponent<StartUpLoadManifest>(),
 				steps.AddComponent<StartUpDownload>(),
-				steps.AddComponent<StartUpOnlineLogin>(),
 				steps.AddComponent<StartUpConfigs>(),
+				steps.AddComponent<StartUpOnlineLogin>(),
 			};
 			new GameObject("Online").AddComponent<Online>();
 			new GameObject("SoundSettingsController").AddComponent<SoundSettingsController>();

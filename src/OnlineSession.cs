@@ -3,9 +3,9 @@ using UnityEngine;
 namespace PrivoTro.DragonFire
 {
 	/// <summary>
-	/// The player's online session. Once the asset bundles are ready it logs in (broadcasting
-	/// "OnlineLoginFailed" or "OnlineLoginCompleted"), then, once the configs are loaded, starts the
-	/// game session that brings the player's data. A refused login is tried again once another
+	/// The player's online session. Once the asset bundles are ready it logs in, then, once the
+	/// configs are loaded, starts the game session that brings the player's data, broadcasting
+	/// "OnlineLoginCompleted" when the data is in or "OnlineLoginFailed" when either step fails. A refused login is tried again once another
 	/// login is stored; a lost connection is retried until the server answers again.
 	/// </summary>
 	public class OnlineSession
@@ -199,7 +199,6 @@ namespace PrivoTro.DragonFire
 					OnApplicationConfigurationReceived(OnlineError.ErrorNoConnection);
 				}
 			}
-			Messenger.Broadcast("OnlineLoginCompleted");
 			if (OnDemandSingletonMonoBehaviour<GameManagers>.Instance.ConfigsLoaded)
 			{
 				StartGameSession();
@@ -238,6 +237,7 @@ namespace PrivoTro.DragonFire
 			{
 				state = State.Started;
 				Messenger<bool>.Broadcast("LevelStatusLoaded", true);
+				Messenger.Broadcast("OnlineLoginCompleted");
 			}
 			else
 			{

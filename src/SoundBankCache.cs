@@ -12,8 +12,6 @@ namespace PrivoTro.DragonFire
 	/// </summary>
 	public class SoundBankCache : OnDemandSingletonMonoBehaviour<SoundBankCache>
 	{
-	    protected override bool DestroyOnLoad { get { return false; } }
-
 	    /// <summary>
 	    /// Seconds of unscaled time a released bank stays in the engine. A Load within this window
 	    /// drops the pending unload.

@@ -60,8 +60,7 @@ namespace DragonFire.Tests
 
 			Assert.Equal(new[] { "POST api-services.example/v3/profiles/sessions" }, Game.Server.Backend.Requests.Where(r => !r.Contains("/configs/events")));
 			Assert.False(VallaraLogin.HasLogin());
-			Assert.Equal(StartUpHelper.State.Running, steps[8].state);
-			Assert.Equal(StartUpHelper.State.Waiting, steps[9].state);
+			Assert.Equal(StartUpHelper.State.Running, steps.OfType<StartUpOnlineLogin>().Single().state);
 		}
 	}
 }

@@ -20,6 +20,8 @@ namespace PrivoTro.DragonFire {
             { (int)CharacterType.Bruiser,                   4},
             { (int)CharacterType.AreaOfEffect,              5},
             { (int)CharacterType.Swarm,                     6},
+            { (int)CharacterType.Melee,                     7},
+            { (int)CharacterType.Flying,                    8},
             };
         }
     }

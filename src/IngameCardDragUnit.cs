@@ -88,7 +88,10 @@ namespace PrivoTro.DragonFire
         public override void OnDestroy()
         {
             base.OnDestroy();
-            RemovePlaceholderUnit();
+            // At a battle's teardown the field, and the pool its ghosts go back to, may be gone
+            // first; the ghosts go with them.
+            if (SingletonMonoBehaviour<BattleField>.Instance != null)
+                RemovePlaceholderUnit();
         }
         
         protected override void MakeActiveCard()

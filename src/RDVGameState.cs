@@ -122,7 +122,7 @@ namespace PrivoTro.DragonFire
 
 			fsData root = fsData.CreateDictionary ();
 
-			int latestNodeId = 0;
+			int latestNodeId = -1;
 			int latestState = 0;
 			bool sync = false;
 

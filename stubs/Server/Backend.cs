@@ -331,6 +331,7 @@ namespace DragonFireServer
 					return Reply.Json(new JObject { ["balance"] = StoreServices.Inventory(data)["balance"] });
 				case "battle/start":
 					data["battle"] = new JObject { ["level_id"] = body["level_id"], ["mode"] = body["mode"], ["time"] = Now() };
+					CountLevel(data, body, "s", "a");
 					return Reply.Json(new JObject { ["battle"] = new JObject { ["time"] = data["battle"]["time"], ["data"] = new JArray(body["level_id"], body["mode"]) } });
 				case "battle/finish":
 					// A finish needs the battle the player started; its result is kept with the player.
@@ -344,6 +345,7 @@ namespace DragonFireServer
 						data["battles"] = new JArray();
 					}
 					((JArray)data["battles"]).Add(body);
+					CountLevel(data, body, (int)body["result"] == 1 ? "w" : "l");
 					JObject reply = new JObject();
 					JObject loot = (int)body["result"] == 1 ? store.LevelLoot(data, (int)body["level_id"]) : null;
 					if (loot != null)
@@ -544,8 +546,11 @@ namespace DragonFireServer
 		/// </summary>
 		private static void WriteEpisode(JObject data, int episodeId, JToken body)
 		{
-			JArray episodes = (JArray)data["episodes"] ?? new JArray();
-			data["episodes"] = episodes;
+			JArray episodes = (JArray)data["episodes"];
+			if (episodes == null)
+			{
+				data["episodes"] = episodes = new JArray();
+			}
 			JToken episode = episodes.FirstOrDefault(e => (int)e["id"] == episodeId);
 			if (episode == null)
 			{
@@ -555,6 +560,34 @@ namespace DragonFireServer
 			{
 				episode["node"] = body["node"];
 				episode["state"] = body["state"];
+			}
+		}
+
+		/// <summary>
+		/// A map level's counts (starts "s", attempts "a", wins "w", losses "l") in the status of
+		/// the episode its config names; other battles count nowhere.
+		/// </summary>
+		private void CountLevel(JObject data, JToken battle, params string[] counters)
+		{
+			JObject config = Directory.GetFiles(Path.Combine(bundles, "levels"), "*.json").Select(f => JObject.Parse(File.ReadAllText(f))).FirstOrDefault(c => (int?)c["Id"] == (int)battle["level_id"]);
+			if ((int)battle["mode"] != 0 || config?["EpisodeIndex"] == null)
+			{
+				return;
+			}
+			JArray episodes = (JArray)data["episode"];
+			JToken episode = episodes.FirstOrDefault(e => (int)e["id"] == (int)config["EpisodeIndex"]);
+			if (episode == null)
+			{
+				episodes.Add(episode = new JObject { ["id"] = config["EpisodeIndex"], ["star_level"] = 1, ["levels"] = new JArray() });
+			}
+			JToken level = episode["levels"].FirstOrDefault(l => (int)l["id"] == (int)config["Id"]);
+			if (level == null)
+			{
+				((JArray)episode["levels"]).Add(level = new JObject { ["id"] = config["Id"], ["w"] = 0, ["s"] = 0, ["l"] = 0, ["a"] = 0 });
+			}
+			foreach (string counter in counters)
+			{
+				level[counter] = (int)level[counter] + 1;
 			}
 		}
 

@@ -87,7 +87,7 @@ namespace DragonFireServer
 				case "cardpack/cardpacks":
 					return route.Length > 1 && route[1] == "ad_pack" ? AdPack(data, now, out error) : FreePack(data, now, out error);
 				case "loot/loot":
-					return route.Length > 1 && route[1] == "unlock" ? UnlockLocker(data, out error) : new JObject { ["rewards"] = LootRewards(1) };
+					return route.Length > 1 && route[1] == "unlock" ? UnlockLocker(data, out error) : new JObject { ["rewards"] = LootRewards(data, 1) };
 			}
 			error = NotFound;
 			return null;
@@ -424,7 +424,7 @@ namespace DragonFireServer
 			}
 			SetBalance(data, (string)price["code"], Balance(data, (string)price["code"]) - (int)price["value"]);
 			entry["purchased"] = (int)entry["purchased"] + 1;
-			return new JObject { ["rewards"] = LootRewards(1) };
+			return new JObject { ["rewards"] = LootRewards(data, 1) };
 		}
 
 		/// <summary>
@@ -448,17 +448,18 @@ namespace DragonFireServer
 		}
 
 		/// <summary>
-		/// Locker rewards are granted when the locker is opened in battle results, so they are only
-		/// drawn here.
+		/// Rewards drawn from the loot table and granted at once; each is answered with the id -1,
+		/// which the game reads as a reward given by its contents, not one of the level's loot.
 		/// </summary>
-		private JArray LootRewards(int count)
+		private JArray LootRewards(JObject data, int count)
 		{
 			JArray table = (JArray)config["loot"]["rewards"];
 			JArray rewards = new JArray();
 			for (int i = 0; i < count; i++)
 			{
-				int index = random.Next(table.Count);
-				rewards.Add(new JObject { ["id"] = index, ["contents"] = table[index].DeepClone() });
+				JObject drawn = (JObject)table[random.Next(table.Count)];
+				AddToInventory(data, drawn);
+				rewards.Add(new JObject { ["id"] = -1, ["contents"] = drawn.DeepClone() });
 			}
 			return rewards;
 		}

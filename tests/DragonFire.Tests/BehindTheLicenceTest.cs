@@ -22,6 +22,18 @@ namespace DragonFire.Tests
 		protected BehindTheLicenceTest()
 		{
 			Game.Setup(Path.Combine(Path.GetTempPath(), "dragonfire-test-" + Guid.NewGuid().ToString("N")));
+			StartAgain();
+		}
+
+		/// <summary>
+		/// The app started as in a fresh process, behind the licence step; called again, it is the
+		/// app started again on the same device: the run folder (the stored login) and the server
+		/// stay.
+		/// </summary>
+		protected void StartAgain()
+		{
+			EngineHost.Reset();
+			steps = null;
 			LevelLoader.gameSettings = new GameSettings();
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;

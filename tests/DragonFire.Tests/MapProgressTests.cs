@@ -1,0 +1,146 @@
+using System.Linq;
+using DragonFireHost;
+using PrivoTro.DragonFire;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace DragonFire.Tests
+{
+	/// <summary>
+	/// Behind the licence step, logged in by e-mail: the map's levels, their cards, loot and
+	/// progress, and what the map shows besides (news, the rating prompt).
+	/// </summary>
+	public class MapProgressTests : BehindTheLicenceTest
+	{
+		private const int Knight = 2;
+		private const int Robot = 6;
+		private const int Bat = 8;
+
+		private static void StartLevel(string levelId)
+		{
+			RunUntil(() => !MenuManager.IsDoingTransition(false) && MapManager.Instance != null);
+			RunFrames(30);
+			if (Touch.FindButton("ContinueButton") != null)
+			{
+				Press("ContinueButton");
+			}
+			RunUntil(() => GameObject.Find(levelId) != null && !MenuManager.IsDoingTransition(false));
+			Touch.Press(GameObject.Find(levelId).GetComponentInChildren<ClickableNode>().gameObject);
+			Press("PlayButton");
+			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.MovingBattle);
+		}
+
+		/// <summary>
+		/// Fireballs cast on the level's boss, once it comes, until it falls.
+		/// </summary>
+		private static void KillTheBoss()
+		{
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			RunUntil(() => logic.units.Values.Any(u => u.isBoss && u.isReadyToPlay), 6000);
+			Unit boss = logic.units.Values.First(u => u.isBoss);
+			for (int cast = 0; boss.alive; cast++)
+			{
+				Assert.True(cast < 20 && logic.LocalPlayer.Hero.alive);
+				logic.LocalPlayer.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), boss.position, null);
+				RunFrames(10);
+			}
+		}
+
+		/// <summary>
+		/// The level played from the map until its boss falls to fireballs, its loot taken if it
+		/// has any, and back on the map.
+		/// </summary>
+		private static void WinLevel(string levelId)
+		{
+			StartLevel(levelId);
+			KillTheBoss();
+			Press("ContinueButton");
+			RunUntil(() => (SceneManager.GetActiveScene().name == "LootScene" || SceneManager.GetActiveScene().name == "MapScene") && !MenuManager.IsDoingTransition(false), 6000);
+			if (SceneManager.GetActiveScene().name == "LootScene")
+			{
+				RunUntil(() => Object.FindObjectOfType<CardItemUI>() != null);
+				RewardItemLoot reward = Object.FindObjectOfType<RewardItemLoot>();
+				Press("Locker1");
+				RunUntil(() => reward.collectedCheck.gameObject.activeSelf);
+				Press("NextButton");
+			}
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);
+		}
+
+		[Fact]
+		public void AKnightAndABatPlayedFromTheHandTakeTheirPlaceAndFight()
+		{
+			LogInToTheMap();
+			DeckBuilderTests.ToTheDeckBuilder();
+			DeckBuilderUI ui = DeckBuilderUI.instance;
+			DeckBuilderTests.DragOnto(ui.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Bat).gameObject, ui.playerDeckBrowser.expanderDeck.slots.First(s => !s.isEmpty && s.card.config.Id == Robot).gameObject);
+			Press("BackButton");
+			RunUntil(() => ui.playerDeckBrowser.isWidgetActive && !ui.playerDeckBrowser.inTransition);
+			RunFrames(40);
+			Press("BackButton");
+			StartLevel("Level_Episode1_Gen_1");
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			Player player = logic.LocalPlayer;
+
+			// Cards are played as the game lets them (not while a unit of the same character is on
+			// the field), the Knight or the Bat first, until each is out; each leaves the hand,
+			// brings one unit, and that unit fights.
+			foreach (int cardId in new[] { Knight, Bat })
+			{
+				RunUntil(() =>
+				{
+					IngameCardDrag drag = Object.FindObjectsOfType<IngameCardDrag>().Where(d => d.draggable && (d.metaCard.config.Id == cardId || (d.metaCard.config.Id != Knight && d.metaCard.config.Id != Bat))).OrderByDescending(d => d.metaCard.config.Id == cardId).FirstOrDefault();
+					if (drag != null)
+					{
+						Touch.Drag(drag.GetComponent<CardUI>().hitBox, new Vector2(300f, 1100f));
+						RunUntil(() => !player.Hand.cards.Contains(drag.metaCard.config.Id));
+					}
+					return logic.units.Values.Any(u => u.team == Team.PlayerA && u.card.config.Id == cardId);
+				}, 6000);
+				Unit unit = logic.units.Values.Single(u => u.team == Team.PlayerA && u.card.config.Id == cardId);
+				RunUntil(() => unit.CurrentState == Unit.State.Attacking || unit.CurrentState == Unit.State.AttackingWhileHurt);
+				Assert.Single(logic.units.Values, u => u.team == Team.PlayerA && u.card.config.Id == cardId);
+			}
+		}
+
+		[Fact]
+		public void ThreeLevelsWonAreKeptByTheServerAndShownOnTheMapAfterTheNextLogin()
+		{
+			LogInToTheMap();
+			foreach (string levelId in new[] { "Level_Episode1_Gen_1", "Level_Episode1_Gen_2", "Level_Episode1_Mys_3" })
+			{
+				WinLevel(levelId);
+			}
+			Assert.Equal("[{\"id\":1,\"node\":4,\"state\":3}]", Game.Server.Backend.GetPlayerData(Email)["episodes"].ToString(Newtonsoft.Json.Formatting.None));
+
+			// The player logs in again on another phone, which holds nothing of the first; the map
+			// shows the three levels passed.
+			EngineHost.SetFolders(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dragonfire-test-" + System.Guid.NewGuid().ToString("N")), System.IO.Path.Combine(Game.DataFolder, "Resources"));
+			StartAgain();
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			Assert.All(MapManager.Instance.episodeHandler.levelSlots, slot => Assert.Equal(LevelSlot.LevelState.Passed, slot.levelState));
+		}
+
+		[Fact]
+		public void APaidLockerGivesTheSameCoinsOnTheClientAndTheServer()
+		{
+			LogInToTheMap();
+			StartLevel("Level_Episode1_Gen_1");
+			KillTheBoss();
+			Press("ContinueButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "LootScene" && Object.FindObjectOfType<CardItemUI>() != null);
+			Press("Locker1");
+			RunUntil(() => Object.FindObjectOfType<RewardItemLoot>().collectedCheck.gameObject.activeSelf);
+
+			// One more locker bought with coins, then opened: its reward is the server's draw.
+			int coins = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency);
+			Press("BuyLockerButton");
+			RunUntil(() => ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency) < coins);
+			Press("Locker2");
+			RunUntil(() => OnDemandSingletonMonoBehaviour<LootManager>.Instance.GetRewardForLocker(1) != null);
+			Assert.Equal(DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"), ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+		}
+	}
+}

@@ -55,7 +55,7 @@ namespace DragonFireHost
 			episode.transform.SetParent(route.transform, false);
 			List<CameraViewPoint> levelViews = new List<CameraViewPoint>();
 			RevealLevelNode previous = null;
-			foreach (string levelId in new[] { "Level_Episode1_Gen_1", "Level_Episode1_Gen_2", "Level_Episode1_Mys_3" })
+			foreach (string levelId in new[] { "Level_Episode1_Gen_1", "Level_Episode1_Gen_2", "Level_Episode1_Mys_3", "Level_Episode1_Sci_4", "Level_Episode1_Adv_5", "Level_Episode1_Fan_6", "Level_Episode1_Gen_7", "Level_Episode1_Mys_8", "Level_Episode1_Sci_9", "Level_Episode1_Adv_10", "Level_Episode1_Fan_11", "Level_Episode1_Gen_12" })
 			{
 				if (previous != null)
 				{

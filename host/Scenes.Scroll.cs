@@ -31,6 +31,15 @@ namespace DragonFireHost
 			["Level_Episode1_Gen_1"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 3 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 5, 2, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
 			["Level_Episode1_Gen_2"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 4 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 7, 8, 4 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
 			["Level_Episode1_Mys_3"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 6, 7 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 8, 6, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Sci_4"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 3 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 5, 2, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Adv_5"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 4 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 7, 8, 4 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Fan_6"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 6, 7 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 8, 6, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Gen_7"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 3 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 5, 2, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Mys_8"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 4 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 7, 8, 4 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Sci_9"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 6, 7 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 8, 6, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Adv_10"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 3 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 5, 2, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Fan_11"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 2, 4 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 7, 8, 4 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
+			["Level_Episode1_Gen_12"] = new[] { new Wave { x = 8f, delay = 1f, cards = new[] { 6, 7 } }, new Wave { x = 14f, delay = 8f, cards = new[] { 8, 6, 3 } }, new Wave { x = 18f, delay = 12f, cards = new[] { ScrollBoss } } },
 		};
 
 		private static void RegisterScroll()

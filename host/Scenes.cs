@@ -37,6 +37,7 @@ namespace DragonFireHost
 			RegisterDeck();
 			RegisterAsyncPvp();
 			RegisterPopups2();
+			RegisterMapPopups();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

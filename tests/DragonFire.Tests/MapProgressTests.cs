@@ -1,6 +1,7 @@
 using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
+using PrivoTro.DragonFire.SinglePlayerEpisodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -29,6 +30,17 @@ namespace DragonFire.Tests
 			Touch.Press(GameObject.Find(levelId).GetComponentInChildren<ClickableNode>().gameObject);
 			Press("PlayButton");
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.MovingBattle);
+		}
+
+		/// <summary>
+		/// The player logs in to the map again on another phone, which holds nothing of the first.
+		/// </summary>
+		private void LogInOnAnotherPhone()
+		{
+			EngineHost.SetFolders(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dragonfire-test-" + System.Guid.NewGuid().ToString("N")), System.IO.Path.Combine(Game.DataFolder, "Resources"));
+			StartAgain();
+			LogInToTheMap();
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
 		}
 
 		/// <summary>
@@ -81,11 +93,10 @@ namespace DragonFire.Tests
 			Press("BackButton");
 			StartLevel("Level_Episode1_Gen_1");
 			BattleLogic logic = BattleField.Instance.handler.Logic;
-			Player player = logic.LocalPlayer;
 
 			// Cards are played as the game lets them (not while a unit of the same character is on
-			// the field), the Knight or the Bat first, until each is out; each leaves the hand,
-			// brings one unit, and that unit fights.
+			// the field; one let go where it can't be played goes back to the hand), the Knight or
+			// the Bat first, until each is out; each brings one unit, and that unit fights.
 			foreach (int cardId in new[] { Knight, Bat })
 			{
 				RunUntil(() =>
@@ -94,7 +105,7 @@ namespace DragonFire.Tests
 					if (drag != null)
 					{
 						Touch.Drag(drag.GetComponent<CardUI>().hitBox, new Vector2(300f, 1100f));
-						RunUntil(() => !player.Hand.cards.Contains(drag.metaCard.config.Id));
+						RunFrames(10);
 					}
 					return logic.units.Values.Any(u => u.team == Team.PlayerA && u.card.config.Id == cardId);
 				}, 6000);
@@ -112,15 +123,14 @@ namespace DragonFire.Tests
 			{
 				WinLevel(levelId);
 			}
-			Assert.Equal("[{\"id\":1,\"node\":4,\"state\":3}]", Game.Server.Backend.GetPlayerData(Email)["episodes"].ToString(Newtonsoft.Json.Formatting.None));
+			Assert.Equal("[{\"id\":1,\"node\":5,\"state\":1}]", Game.Server.Backend.GetPlayerData(Email)["episodes"].ToString(Newtonsoft.Json.Formatting.None));
 
 			// The player logs in again on another phone, which holds nothing of the first; the map
-			// shows the three levels passed.
-			EngineHost.SetFolders(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dragonfire-test-" + System.Guid.NewGuid().ToString("N")), System.IO.Path.Combine(Game.DataFolder, "Resources"));
-			StartAgain();
-			LogInToTheMap();
-			RunUntil(() => !MenuManager.IsDoingTransition(false));
-			Assert.All(MapManager.Instance.episodeHandler.levelSlots, slot => Assert.Equal(LevelSlot.LevelState.Passed, slot.levelState));
+			// shows the three levels passed and the fourth to play.
+			LogInOnAnotherPhone();
+			EpisodeHandler route = MapManager.Instance.episodeHandler;
+			Assert.All(new[] { 1, 2, 3 }, level => Assert.Equal(LevelSlot.LevelState.Passed, route.GetLevelSlot(1, level).levelState));
+			Assert.Equal(LevelSlot.LevelState.Unlocked, route.GetLevelSlot(1, 4).levelState);
 		}
 
 		[Fact]
@@ -141,6 +151,35 @@ namespace DragonFire.Tests
 			Press("Locker2");
 			RunUntil(() => OnDemandSingletonMonoBehaviour<LootManager>.Instance.GetRewardForLocker(1) != null);
 			Assert.Equal(DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"), ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
+		}
+
+		[Fact]
+		public void TheRatingPromptShowsAtLevelTwelveAndAskMeLaterKeepsItAwayForNow()
+		{
+			// The player's progress, as the game writes it after a level: level 12 reached (its
+			// node, after eleven levels and the requirement between each two).
+			LogInToTheMap();
+			ClientMetaPlayer.EpisodeMetaDataContainer progress = new ClientMetaPlayer.EpisodeMetaDataContainer();
+			progress.nodeData[22] = new ClientMetaPlayer.EpisodeMetaDataContainer.NodeData { started = true };
+			Online.Instance.rdvGameStateClient.RequestWriteEpisode(null, 1, progress);
+			RunUntil(() => (int)Game.Server.Backend.GetPlayerData(Email)["episodes"][0]["node"] == 22);
+			Assert.Null(GameObject.Find("RatingPopup"));
+
+			LogInOnAnotherPhone();
+			RunUntil(() => GameObject.Find("RatingPopup") != null && !MenuManager.IsDoingTransition(false));
+			Assert.Equal("12", MapManager.Instance.episodeHandler.GetLevelSlot(1, 12).levelNumber.text);
+			// Its answers: no thanks, ask me later (the neutral one), rate.
+			Press("NeutralButton");
+			RunUntil(() => GameObject.Find("RatingPopup") == null || !GameObject.Find("RatingPopup").activeInHierarchy);
+			Assert.NotEqual(string.Empty, PlayerPrefs.GetString("LAST_SHOWN_TIME", string.Empty));
+			Assert.Equal(0, PlayerPrefs.GetInt("DONT_SHOW_REVIEW_POPUP", 0));
+
+			// Back on the map later the same day: not asked again.
+			DeckBuilderTests.ToTheDeckBuilder();
+			Press("BackButton");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);
+			RunFrames(60);
+			Assert.True(GameObject.Find("RatingPopup") == null || !GameObject.Find("RatingPopup").activeInHierarchy);
 		}
 	}
 }

@@ -59,6 +59,10 @@ namespace DragonFireHost
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "SettingsApp", PhoneUIMenuState.View.Settings).sceneName = "SettingsScene";
 			PhoneApp<PhoneUIAppAvatarMaker>(main.gameObject, "AvatarMakerApp", PhoneUIMenuState.View.Avatar);
 			PhoneApp<PhoneUIAppOpenScene>(main.gameObject, "CreditsApp", PhoneUIMenuState.View.Credits).sceneName = "PhoneUICredits";
+			PhoneUIAppNews news = PhoneApp<PhoneUIAppNews>(main.gameObject, "NewsApp", PhoneUIMenuState.View.InGameNews);
+			news.canvasGroup = news.gameObject.AddComponent<CanvasGroup>();
+			PhoneUIInGameNewsView newsView = Child<PhoneUIInGameNewsView>(phone.content.gameObject, "NewsView");
+			newsView.inGameNews = InGameNewsList(newsView.gameObject);
 		}
 
 		private static T PhoneApp<T>(GameObject parent, string name, PhoneUIMenuState.View view) where T : PhoneUIAppButton

@@ -1,4 +1,4 @@
-// Stand-in for the game's asset server: the maintenance file, the bundle version, the asset list, the download lists, the bundles and their manifest, built from the folders of data/Server/AssetBundles.
+// Stand-in for the game's asset server: the maintenance file, the in-game news, the bundle version, the asset list, the download lists, the bundles and their manifest, built from the folders of data/Server/AssetBundles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +13,8 @@ namespace DragonFireServer
 	/// Every folder under AssetBundles that holds files is one bundle, named by its path ("cards",
 	/// "localization/localization"). Text files (.json, .txt) are text assets, .bytes files binary
 	/// ones, and any other file stands for an asset without data (a prefab, a sprite). The
-	/// maintenance message is data/Server/maintenance.json while that file exists.
+	/// maintenance message is data/Server/maintenance.json while that file exists; the in-game
+	/// news are the files of data/Server/InGameNews.
 	/// </summary>
 	public sealed class AssetServer
 	{
@@ -103,6 +104,12 @@ namespace DragonFireServer
 					return Reply.Bytes(BuildManifest(rest[0]), "application/octet-stream");
 				}
 				return rest.Length == 2 && bundles.TryGetValue(rest[1].ToLowerInvariant(), out bundle) ? Reply.Bytes(bundle, "application/octet-stream") : Reply.NotFound();
+			}
+
+			if (path.Contains("/InGameNews/"))
+			{
+				string news = Path.Combine(folder, "InGameNews", Path.GetFileName(path));
+				return File.Exists(news) ? Reply.Bytes(File.ReadAllBytes(news), "application/json") : Reply.NotFound();
 			}
 
 			string file = path.Substring(path.LastIndexOf('/') + 1);

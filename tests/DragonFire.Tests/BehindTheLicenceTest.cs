@@ -101,13 +101,16 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// Logged in, the player taps through the disclaimer to the map.
+		/// Logged in, the player taps through the disclaimer to the map, and closes the news that
+		/// come over it.
 		/// </summary>
 		protected static void LogInToTheMap()
 		{
 			LogIn("dragonfire");
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
+			Press("NewsCloseButton");
+			RunUntil(() => !MenuManager.IsDoingTransition(false));
 		}
 	}
 }

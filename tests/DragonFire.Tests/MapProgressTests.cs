@@ -39,8 +39,9 @@ namespace DragonFire.Tests
 		{
 			EngineHost.SetFolders(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dragonfire-test-" + System.Guid.NewGuid().ToString("N")), System.IO.Path.Combine(Game.DataFolder, "Resources"));
 			StartAgain();
-			LogInToTheMap();
-			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			LogIn("dragonfire");
+			Press("TapToContinue");
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false));
 		}
 
 		/// <summary>
@@ -95,12 +96,19 @@ namespace DragonFire.Tests
 			BattleLogic logic = BattleField.Instance.handler.Logic;
 
 			// Cards are played as the game lets them (not while a unit of the same character is on
-			// the field; one let go where it can't be played goes back to the hand), the Knight or
-			// the Bat first, until each is out; each brings one unit, and that unit fights.
+			// the field, so the enemy's are burnt; one let go where it can't be played goes back to
+			// the hand), the Knight or the Bat first, until each is out; each brings one unit, and
+			// that unit fights.
 			foreach (int cardId in new[] { Knight, Bat })
 			{
 				RunUntil(() =>
 				{
+					Unit blocker = logic.units.Values.FirstOrDefault(u => u.team == Team.PlayerB && u.card.config.Id == cardId);
+					if (blocker != null)
+					{
+						logic.LocalPlayer.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), blocker.position, null);
+						RunFrames(10);
+					}
 					IngameCardDrag drag = Object.FindObjectsOfType<IngameCardDrag>().Where(d => d.draggable && (d.metaCard.config.Id == cardId || (d.metaCard.config.Id != Knight && d.metaCard.config.Id != Bat))).OrderByDescending(d => d.metaCard.config.Id == cardId).FirstOrDefault();
 					if (drag != null)
 					{
@@ -174,7 +182,8 @@ namespace DragonFire.Tests
 			Assert.NotEqual(string.Empty, PlayerPrefs.GetString("LAST_SHOWN_TIME", string.Empty));
 			Assert.Equal(0, PlayerPrefs.GetInt("DONT_SHOW_REVIEW_POPUP", 0));
 
-			// Back on the map later the same day: not asked again.
+			// The news wait behind the prompt. Back on the map later the same day: not asked again.
+			Press("NewsCloseButton");
 			DeckBuilderTests.ToTheDeckBuilder();
 			Press("BackButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);

@@ -113,7 +113,8 @@ namespace DragonFireHost
 		/// <summary>
 		/// A character: a body with a skeleton that stands, walks, attacks (its "Attack" event
 		/// lands the blow), is hit, dies and spawns; a shadow; the collider and physics body. The
-		/// hero also poses in its outfit and casts the cards played from its phone.
+		/// hero also poses in its outfit and casts the cards played from its phone; the others, as
+		/// a level's boss, make an entrance (its "BossName" event shows the boss's name).
 		/// </summary>
 		private static GameObject BuildUnit(bool hero)
 		{
@@ -172,6 +173,10 @@ namespace DragonFireHost
 				{
 					animations.Add(new AnimationForm { name = "Cast_Card_Phone_" + direction, duration = 0.6f, events = new[] { new EventKeyForm { name = "CastCard", time = 0.3f } } });
 				}
+			}
+			else
+			{
+				animations.Add(new AnimationForm { name = "BossEntrance", duration = 1.5f, events = new[] { new EventKeyForm { name = "BossName", time = 0.5f } } });
 			}
 			asset.animations = animations.ToArray();
 			return asset;

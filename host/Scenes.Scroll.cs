@@ -65,6 +65,7 @@ namespace DragonFireHost
 			sequences.translationToBoss = Curve();
 			sequences.translationFromBoss = Curve();
 			sequences.translationToPlayer = Curve();
+			BuildBossCutscene();
 
 			GameObject triggers = new GameObject("LevelTriggers");
 			StartTrigger start = new GameObject("StartTrigger").AddComponent<StartTrigger>();

@@ -38,6 +38,7 @@ namespace DragonFireHost
 			RegisterAsyncPvp();
 			RegisterPopups2();
 			RegisterMapPopups();
+			RegisterBoss();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -190,5 +190,22 @@ namespace DragonFire.Tests
 			RunFrames(60);
 			Assert.True(GameObject.Find("RatingPopup") == null || !GameObject.Find("RatingPopup").activeInHierarchy);
 		}
+
+		[Fact]
+		public void TheBossEntersWithItsNameWhileTheBattleWaitsThenFightsWithItsHealthBar()
+		{
+			LogInToTheMap();
+			StartLevel("Level_Episode1_Gen_1");
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			RunUntil(() => logic.CurrentState == GameState.State.BossEntrance, 6000);
+			Unit boss = logic.units.Values.Single(u => u.isBoss);
+			Assert.False(logic.bossOnBattleField);
+			RunUntil(() => Object.FindObjectOfType<BossName>() != null);
+			Assert.Equal("Brawler", Object.FindObjectOfType<BossName>().nameText.Text);
+			Assert.Equal(GameState.State.BossEntrance, logic.CurrentState);
+			RunUntil(() => logic.CurrentState == GameState.State.MovingBattle);
+			Assert.True(logic.bossOnBattleField);
+			Assert.False(boss.HasTag(StringHash.NotValidForTargeting));
+		}
 	}
 }

@@ -44,6 +44,8 @@ namespace DragonFireHost
 			RegisterMessages();
 			RegisterTutorial();
 			RegisterCheat();
+			RegisterMapPopups();
+			RegisterBoss();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

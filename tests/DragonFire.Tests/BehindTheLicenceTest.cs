@@ -113,15 +113,19 @@ namespace DragonFire.Tests
 
 		/// <summary>
 		/// Logged in, the player taps through the disclaimer to the map, and closes the news that
-		/// come over it.
+		/// come over it when the player's news cool-down (a game value the server keeps) is over.
 		/// </summary>
 		protected static void LogInToTheMap(string email = Email)
 		{
 			LogIn("dragonfire", email);
 			Press("TapToContinue");
-			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene");
-			Press("NewsCloseButton");
-			RunUntil(() => !MenuManager.IsDoingTransition(false));
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false));
+			RunFrames(30);
+			if (Touch.FindButton("NewsCloseButton") != null)
+			{
+				Touch.Press("NewsCloseButton");
+				RunUntil(() => !MenuManager.IsDoingTransition(false));
+			}
 		}
 	}
 }

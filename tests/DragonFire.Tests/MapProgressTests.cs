@@ -181,8 +181,7 @@ namespace DragonFire.Tests
 			Assert.NotEqual(string.Empty, PlayerPrefs.GetString("LAST_SHOWN_TIME", string.Empty));
 			Assert.Equal(0, PlayerPrefs.GetInt("DONT_SHOW_REVIEW_POPUP", 0));
 
-			// The news wait behind the prompt. Back on the map later the same day: not asked again.
-			Press("NewsCloseButton");
+			// Back on the map later the same day: not asked again.
 			DeckBuilderTests.ToTheDeckBuilder();
 			Press("BackButton");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);

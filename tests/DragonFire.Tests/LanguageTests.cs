@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using DragonFireHost;
 using PrivoTro.DragonFire;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -50,10 +51,10 @@ namespace DragonFire.Tests
 			Press("PhoneHomeButton");
 			Assert.Equal("Épisode 1 : niveau 1 sur 1", FirstLevelTitle());
 
-			Start(Path.GetDirectoryName(Application.persistentDataPath));
-			RunUntil(() => steps != null && steps.OfType<StartUpOnlineLogin>().Single().state != StartUpHelper.State.Waiting);
+			Start(Path.GetDirectoryName(Application.persistentDataPath), true);
+			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false));
 			Assert.Equal(LocalizationManager.Lang.French, LocalizationManager.Instance.SelectedLanaguage);
-			Assert.Equal("Touchez pour continuer", LocalizationManager.Instance.GetText("DF_TAP_TO_CONTINUE"));
+			Assert.Equal("Épisode 1 : niveau 1 sur 1", FirstLevelTitle());
 		}
 
 		/// <summary>

@@ -51,9 +51,12 @@ namespace DragonFire.Tests
 			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => new[] { "Cowboy", "Robot", "Mystic" }.Contains(c.characterName));
 			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
 			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
+			Vector3 drop = BattleField.Instance.ScreenPointToBattleFieldXZPlane(new Vector2(300f, 1100f), false);
 			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));
 			Unit unit = logic.units.Values.First(u => u.team == Team.PlayerA && !u.isHero);
 			Assert.Equal(card.config.Id, unit.card.config.Id);
+			// It lands where the card was let go, as the battle camera sees that point.
+			Assert.InRange(unit.cardCastPosition.x, drop.x - 1f, drop.x + 1f);
 			Assert.DoesNotContain(card.config.Id, player.Hand.cards);
 
 			// The units walk into each other and fight until the hero falls; the result popup

@@ -297,6 +297,7 @@ namespace DragonFireHost
 			deck.cardAnimOutLen = 0.3f;
 			deck.maxWidth = 900f;
 			canvas.AddComponent<IngameHUDLoader>().deck = deck;
+			BuildMultiplayerScreens(canvas);
 		}
 
 		private static BattleHealthBarUI BattleHealthBar(GameObject canvas, string name, bool isPlayer)
@@ -314,7 +315,11 @@ namespace DragonFireHost
 			bar.healthBarFill = Child<Image>(bar.gameObject, "Fill");
 			bar.playerHealthText = Child<DragonFireText>(bar.gameObject, "PlayerHealthText");
 			bar.opponentHealthText = Child<DragonFireText>(bar.gameObject, "OpponentHealthText");
-			bar.closeX.Add(Child(bar.gameObject, "SectionBreak"));
+			// One mark a section: the hero's crate shows three before it breaks.
+			for (int section = 0; section < 3; section++)
+			{
+				bar.closeX.Add(Child(bar.gameObject, "SectionBreak" + section));
+			}
 			return ui;
 		}
 

@@ -15,12 +15,22 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// The search for an opponent: the connector that runs the matchmaking and the popup that
-		/// shows its progress, with the magnifying glass roaming over a few points.
+		/// shows its progress, with the magnifying glass roaming over a few points. With the start
+		/// setting DRAGONFIRE_LOCAL_PVP=1 the game's mock stands in the connector's place, as a
+		/// developer puts it there to try the server's flow offline.
 		/// </summary>
 		private static void BuildMultiplayerConnectScene()
 		{
 			EventSystemObject();
-			new GameObject("MultiplayerConnector").AddComponent<MultiplayerConnector>();
+			GameObject connector = new GameObject("MultiplayerConnector");
+			if (System.Environment.GetEnvironmentVariable("DRAGONFIRE_LOCAL_PVP") == "1")
+			{
+				connector.AddComponent<MockMultiplayerConnector>();
+			}
+			else
+			{
+				connector.AddComponent<MultiplayerConnector>();
+			}
 
 			MultiplayerMatchmakingUI popup = Popup<MultiplayerMatchmakingUI>("MultiplayerConnectScene");
 			popup.parentStatesVisible = false;
@@ -70,6 +80,27 @@ namespace DragonFireHost
 				levelBadge = (RectTransform)Child(go, "LevelBadge").transform,
 				pvpRankUI = rank,
 			};
+		}
+
+		/// <summary>
+		/// The battle's online screens: the pause screen over a poor link (with the latency
+		/// readouts a developer turns on) and the cover while the second player is awaited, with
+		/// its way out.
+		/// </summary>
+		private static void BuildMultiplayerScreens(GameObject canvas)
+		{
+			MultiplayerConnectionStateScreen state = Child<MultiplayerConnectionStateScreen>(canvas, "MultiplayerConnectionState");
+			state.stateDisplayScreen = Child<Image>(state.gameObject, "PoorConnectionScreen").gameObject;
+			state.localLatency = Child<Text>(state.gameObject, "LocalLatency");
+			state.remoteLatency = Child<Text>(state.gameObject, "RemoteLatency");
+			state.stateDisplay = Child<Text>(state.gameObject, "ConnectionState");
+
+			GameObject go = Child(canvas, "MultiplayerWaitScreen");
+			go.SetActive(false);
+			MultiplayerWaitScreen wait = go.AddComponent<MultiplayerWaitScreen>();
+			wait.waitScreenRoot = (RectTransform)Child<Image>(go, "WaitScreen").transform;
+			GameButton(wait.waitScreenRoot.gameObject, "LeaveMatchButton", wait.OnExit);
+			go.SetActive(true);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the other player's device in a match: it runs the same game on the same battle, so it makes its own player object, places its hero, plays the cards of its deck, sends its objects' state, confirms the hits its units take and removes its fallen units, all through the game's own RPCs and serialized views.
+// Stand-in for the other player's device in a match: it runs the same game on the same battle, so it makes its own player object, places its hero, plays the cards of its hand as its mana pays for them, sends its objects' state, confirms the hits its units take and removes its fallen units, all through the game's own RPCs and serialized views.
 using System.Collections.Generic;
 using System.Linq;
 using PrivoTro.DragonFire;
@@ -6,7 +6,6 @@ using UnityEngine;
 
 internal sealed class Opponent
 {
-	private const float SecondsBetweenCards = 4f;
 	private const float SecondsBeforeRemovingTheFallen = 1.5f;
 	private const float CardDistanceFromHero = 3f;
 
@@ -14,9 +13,6 @@ internal sealed class Opponent
 	private readonly Dictionary<int, float> fallenSince = new Dictionary<int, float>();
 	private PhotonView playerView;
 	private Team team;
-	private List<int> deck = new List<int>();
-	private int nextCard;
-	private float nextCardTime = -1f;
 	private int lastSubId;
 	private Vector3? heroPosition;
 
@@ -30,7 +26,8 @@ internal sealed class Opponent
 	/// <summary>
 	/// What the player's device sends arrives here a frame later: the player's side being made
 	/// starts this side's battle, the player's hero tells where this hero stands (the same place on
-	/// the other half of the field), and a hit the player saw on this side's units is seen here too.
+	/// the other half of the field), and a hit the player saw on this side's units is taken here
+	/// too, off the hit points the unit has by then.
 	/// </summary>
 	internal void Receive(PhotonView view, string method, object[] args)
 	{
@@ -46,13 +43,16 @@ internal sealed class Opponent
 		}
 		else if (method == "TakeDamageVerificationRPC" && view != null && view.ownerId == player.ID && !(bool)args[4])
 		{
-			PhotonNetwork.RemoteRpc(view.viewID, method, new object[] { player.ID, args[1], args[2], args[3], true, NetworkTime.time });
+			PhotonNetwork.RemoteRpc(view.viewID, method, new object[] { player.ID, args[1], args[2], view.GetComponent<Unit>().HitPoints, true, NetworkTime.time });
 		}
 	}
 
 	/// <summary>
-	/// Each frame: once its match runs, this side plays the next card of its deck every few
-	/// seconds in front of its hero, and removes the units of its own that fell.
+	/// Each frame: once its match runs, this side plays the first card of its hand in front of
+	/// its hero as soon as its mana pays for it, and removes the units of its own that fell. Its
+	/// player is the one this device holds for it: the battle fills its mana, deals its hand
+	/// and takes back the cards whose units fell, and a card played is paid and kept out of the
+	/// hand as the game's own players do.
 	/// </summary>
 	internal void Tick()
 	{
@@ -61,14 +61,14 @@ internal sealed class Opponent
 		{
 			return;
 		}
-		if (nextCardTime < 0f)
+		Player self = field.handler.Logic.GetPlayerForTeam(team);
+		CardConfig next = self.Hand.cards.Count > 0 ? CardConfigs.GetCardById(self.Hand.cards[0]) : null;
+		if (next != null && self.Mana.HasMana(next.ManaCost))
 		{
-			nextCardTime = Time.time + SecondsBetweenCards;
-		}
-		if (Time.time >= nextCardTime && deck.Count > 0)
-		{
-			nextCardTime = Time.time + SecondsBetweenCards;
-			PlayCard(deck[nextCard++ % deck.Count]);
+			self.Mana.AdjustMana(-next.ManaCost);
+			self.Hand.RemoveCard(next.Id);
+			self.cardsInBattle.Add(next.Id);
+			PlayCard(next);
 		}
 		foreach (PhotonView view in Object.FindObjectsOfType<PhotonView>().Where(v => v.ownerId == player.ID))
 		{
@@ -118,25 +118,21 @@ internal sealed class Opponent
 
 	/// <summary>
 	/// Its own player object, made on every device with the view id its device allocated, and
-	/// its init call, from the profile it published on joining.
+	/// its init call; each device sets it up from the profile it published on joining.
 	/// </summary>
 	private void MakePlayer()
 	{
 		team = TeamUtil.GetTeamForActor(player.ID);
-		MetaPlayer meta = new MetaPlayer();
-		meta.FromJSON(player.CustomProperties["meta"] as string);
-		deck = meta.Deck.Select(card => card.config.Id).ToList();
 		playerView = PhotonNetwork.RemoteInstantiate("NetworkPlayerPrefab", AllocateViewID());
 		Send("FirstTimeInitRPC", (byte)team);
 	}
 
-	private void PlayCard(int cardId)
+	private void PlayCard(CardConfig config)
 	{
-		CardConfig config = CardConfigs.GetCardById(cardId);
 		float towardsTheMiddle = heroPosition.Value.x > 0f ? -1f : 1f;
 		Vector3 position = heroPosition.Value + new Vector3(towardsTheMiddle * CardDistanceFromHero, 0f, 0f);
 		int[] viewIds = Enumerable.Range(0, config.unitCount).Select(i => AllocateViewID()).ToArray();
-		Send("CreateUnitRPC", cardId, (int)team, DFSerializer.CompresVector(position), false, -1, viewIds, -1, 0, (int)Time.realtimeSinceStartup, NetworkTime.time);
+		Send("CreateUnitRPC", config.Id, (int)team, DFSerializer.CompresVector(position), false, -1, viewIds, -1, 0, (int)Time.realtimeSinceStartup, NetworkTime.time);
 	}
 
 	private void Send(string method, params object[] args)

@@ -1,4 +1,4 @@
-// Stand-in for the networking library's PhotonNetwork: an in-process game server with a lobby, the player's own room, an opponent who joins it, and RPCs and serialized views delivered in this process.
+// Stand-in for the networking library's PhotonNetwork: an in-process game server with a lobby, the player's own room, an opponent who joins it, and RPCs and serialized views delivered in this process over a link without delay unless a test's own call gives it one.
 using System;
 using IEnumerator = System.Collections.IEnumerator;
 using System.Collections.Generic;
@@ -204,6 +204,7 @@ public static class PhotonNetwork
 		Later(1, () =>
 		{
 			room = new Room(name, options);
+			nextSerializeTime = 0f;
 			room.players.Add(player);
 			player.ID = room.nextActorId++;
 			room.masterClientId = player.ID;
@@ -274,6 +275,24 @@ public static class PhotonNetwork
 	public static int GetPing()
 	{
 		return networkingPeer.RoundTripTime;
+	}
+
+	/// <summary>
+	/// Test hook: this device's link takes that many milliseconds there and back, so the
+	/// round trip reads so and what the other device sends arrives half of it old. Nothing in the
+	/// game or its start calls this.
+	/// </summary>
+	public static void testSetLinkDelay(int milliseconds)
+	{
+		networkingPeer.RoundTripTime = milliseconds;
+	}
+
+	/// <summary>
+	/// The stamp of what arrives from the other device now: the server's time when it was sent.
+	/// </summary>
+	private static PhotonMessageInfo Arriving()
+	{
+		return new PhotonMessageInfo(time - networkingPeer.RoundTripTime / 2000.0);
 	}
 
 	public static int AllocateViewID()
@@ -355,7 +374,7 @@ public static class PhotonNetwork
 	/// </summary>
 	internal static void RemoteRpc(int viewId, string methodName, object[] args)
 	{
-		PhotonMessageInfo info = new PhotonMessageInfo(time);
+		PhotonMessageInfo info = Arriving();
 		foreach (PhotonView copy in UnityEngine.Object.FindObjectsOfType<PhotonView>().Where(v => v.viewID == viewId))
 		{
 			ExecuteRpc(copy, methodName, args.Select(PhotonPeer.Transfer).ToArray(), info);
@@ -488,7 +507,7 @@ public static class PhotonNetwork
 				opponent.Write(view, written, info);
 				if (written.Count > 0)
 				{
-					view.Serialize(new PhotonStream(false, written.data.Select(PhotonPeer.Transfer)), info);
+					view.Serialize(new PhotonStream(false, written.data.Select(PhotonPeer.Transfer)), Arriving());
 				}
 				continue;
 			}

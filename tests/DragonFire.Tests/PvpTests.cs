@@ -44,21 +44,30 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// What a developer does in the editor to try the server's flow offline: the mock takes
-		/// the place of the connector in the connect scene.
+		/// The player plays each card of the hand that its mana pays for, dropped on its hero's
+		/// line as far toward the opponent as the player's side reaches, until the match is over;
+		/// whether it was won.
 		/// </summary>
-		private static void MockInPlaceOfTheConnector(Scene scene, LoadSceneMode mode)
+		internal static bool PlayCardsUntilTheEnd(BattleLogic logic)
 		{
-			if (scene.name == "MultiplayerConnectScene")
+			Player player = logic.LocalPlayer;
+			for (int turn = 0; logic.CurrentState != GameState.State.Finished; turn++)
 			{
-				MultiplayerConnector connector = Object.FindObjectOfType<MultiplayerConnector>();
-				connector.gameObject.AddComponent<MockMultiplayerConnector>();
-				Object.DestroyImmediate(connector);
+				Assert.True(turn < 5000, "timed out");
+				Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).FirstOrDefault(c => c.config.ManaCost <= player.Mana.CurrentMana && GameObject.Find("Hitbox" + c.characterName) != null);
+				if (card == null)
+				{
+					RunFrames(10);
+					continue;
+				}
+				Vector3 drop = Camera.main.WorldToScreenPoint(player.Hero.transform.position + new Vector3(20f, 0f, 0f));
+				Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(drop.x, drop.y));
 			}
+			return ClientMetaGame.MetaPlayer.activeBattleData.results.victory;
 		}
 
 		[Fact]
-		public void AnOnlineMatchIsFoughtWithTheOpponentWhoJoinedTheRoomAndItsResultReported()
+		public void AnOnlineMatchAgainstTheOpponentWhoJoinedTheRoomIsWonByTheCardsPlayedAndItsResultReported()
 		{
 			StartMatch();
 			RunUntil(() => Object.FindObjectOfType<BattleVersusPopup>() != null, 6000);
@@ -68,35 +77,60 @@ namespace DragonFire.Tests
 			BattleLogic logic = MatchOn();
 			Assert.Equal("MP_LavaPool", LevelLoader.LevelName);
 			Assert.IsType<OnlineBattleHandler>(BattleField.Instance.handler);
-			Player player = logic.LocalPlayer;
 			Assert.True(logic.OpponentPlayer.IsRemoteProxy());
 			Assert.Equal(Team.PlayerB, logic.OpponentPlayer.Hero.team);
 
-			// The opponent's device sends its units; a card played here meets them.
-			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerB && !u.isHero), 6000);
-			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => c.config.ManaCost <= 3);
-			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
-			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
-			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));
-			Unit unit = logic.units.Values.First(u => u.team == Team.PlayerA && !u.isHero);
-			RunUntil(() => unit.HitPoints < unit.GetProperty<RevertablePropertyInt>(Unit.Property.MaxHealth).value);
-
-			RunUntil(() => logic.CurrentState == GameState.State.Finished, 20000);
-			BattleResults results = ClientMetaGame.MetaPlayer.activeBattleData.results;
-			Assert.Equal(player.Hero.HitPoints > 0, results.victory);
+			// The opponent's device plays its hand as its mana pays for it. The battle seeds its
+			// chances from the clock and a match is won more often than not, so the player plays
+			// matches from the store until one is won.
+			for (int match = 1; !PlayCardsUntilTheEnd(logic); match++)
+			{
+				Assert.True(match < 8, "no match won");
+				StoreShowsTheRankAfterTheMatch();
+				Press("StartPVPBattleButton");
+				logic = MatchOn();
+			}
 			RunUntil(() => Online.Instance.battleManager.GetState() == OnlineBattleManager.BattleState.Finished);
-			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Single();
+			JObject battle = (JObject)Game.Server.Backend.GetPlayerData(Email)["battles"].Last();
 			Assert.Equal(901, (int)battle["level_id"]);
 			Assert.Equal((int)GameMode.MultiPlayer, (int)battle["mode"]);
-			Assert.Equal((int)(results.victory ? OnlineBattleData.BattleResult.Win : OnlineBattleData.BattleResult.Loss), (int)battle["result"]);
+			Assert.Equal((int)OnlineBattleData.BattleResult.Win, (int)battle["result"]);
 
 			StoreShowsTheRankAfterTheMatch();
 		}
 
 		[Fact]
+		public void APoorLinkPausesTheOnlineMatchBehindItsScreenUntilTheLinkIsGoodAgain()
+		{
+			StartMatch();
+			RunUntil(() => Object.FindObjectOfType<MultiplayerWaitScreen>() != null);
+			GameObject waitScreen = Object.FindObjectOfType<MultiplayerWaitScreen>().waitScreenRoot.gameObject;
+			Assert.True(waitScreen.activeSelf);
+			BattleLogic logic = MatchOn();
+			Assert.False(waitScreen.activeSelf);
+			GameObject pauseScreen = Object.FindObjectOfType<MultiplayerConnectionStateScreen>().stateDisplayScreen;
+			Assert.False(pauseScreen.activeSelf);
+			try
+			{
+				PhotonNetwork.testSetLinkDelay(1600);
+				RunUntil(() => pauseScreen.activeSelf && Object.FindObjectOfType<ErrorScenePopup>() != null);
+				Assert.Equal(PvPConnectionState.ConnectionState.LocalPoor, PvPConnectionState.Instance.state);
+				Assert.Equal(0f, Time.timeScale);
+			}
+			finally
+			{
+				PhotonNetwork.testSetLinkDelay(0);
+			}
+			RunUntil(() => !pauseScreen.activeSelf && Object.FindObjectOfType<ErrorScenePopup>() == null);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(GameState.State.Battle, logic.CurrentState);
+		}
+
+		[Fact]
 		public void ALocalMatchOnTheLavaPoolIsFoughtAgainstTheConfiguredOpponentToItsEnd()
 		{
-			SceneManager.sceneLoaded += MockInPlaceOfTheConnector;
+			// The start setting the README gives a developer: the mock in place of the connector.
+			System.Environment.SetEnvironmentVariable("DRAGONFIRE_LOCAL_PVP", "1");
 			try
 			{
 				StartMatch();
@@ -123,7 +157,7 @@ namespace DragonFire.Tests
 			}
 			finally
 			{
-				SceneManager.sceneLoaded -= MockInPlaceOfTheConnector;
+				System.Environment.SetEnvironmentVariable("DRAGONFIRE_LOCAL_PVP", null);
 			}
 		}
 	}

@@ -95,6 +95,10 @@ namespace DragonFireHost
 			{
 				field.AddComponent<PvPBattleConfig>();
 			}
+			else if (LevelLoader.gameSettings.Mode == GameMode.AsyncPVP)
+			{
+				field.AddComponent<LocalPvpBattleConfig>();
+			}
 			BattleField battleField = field.AddComponent<BattleField>();
 			battleField.battleCamera = bounds.battleCamera;
 			GameObject pool = new GameObject("PrefabPool");

@@ -132,9 +132,9 @@ namespace PrivoTro.DragonFire
 		public override void Update()
 		{
 			base.Update();
-			// In online and local PVP the popup proceeds by itself displayTime seconds after the
-			// first frame. It uses real time, so timeScale does not delay it.
-			if (ClientMetaGame.MetaPlayer.activeBattleData.gameMode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp)
+			// In online, local and async PVP the popup proceeds by itself displayTime seconds after
+			// the first frame. It uses real time, so timeScale does not delay it.
+			if (ClientMetaGame.MetaPlayer.activeBattleData.gameMode == GameMode.MultiPlayer || LevelLoader.gameSettings.Mode == GameMode.LocalPvp || LevelLoader.gameSettings.Mode == GameMode.AsyncPVP)
 			{
 				// Zero means the timer has not started yet.
 				if (this.hideAtTime == 0f)
@@ -178,6 +178,12 @@ namespace PrivoTro.DragonFire
 					{
 						LevelLoader.LoadScene("BoardGameStoreScene", true, false, null);
 					}
+					return;
+				}
+				if (ClientMetaGame.MetaPlayer.activeBattleData.gameMode == GameMode.AsyncPVP)
+				{
+					// The league's status is read again on the way back to the async PvP screen.
+					LevelLoader.LoadAsyncPVPConnectScene();
 					return;
 				}
 			}

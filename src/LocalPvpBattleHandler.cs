@@ -5,7 +5,7 @@ namespace PrivoTro.DragonFire
 {
     /// <summary>
     /// A PvP match played offline: the local player meets an AI that plays the opponent profile
-    /// from the settings catalog, under the PvP match rules.
+    /// from the settings catalog, or in async PvP the league opponent, under the PvP match rules.
     /// </summary>
     public class LocalPvpBattleHandler : LocalBattleHandler
     {
@@ -26,8 +26,16 @@ namespace PrivoTro.DragonFire
             base.SetBattleLogic();
         }
 
+        /// <summary>
+        /// An async PvP match sets its two players up as the local battle does.
+        /// </summary>
         public override void Setup()
         {
+            if (battleData.gameMode == GameMode.AsyncPVP)
+            {
+                base.Setup();
+                return;
+            }
             GameObject localPlayerPrefab = Instantiate(Resources.Load("LocalPlayerPrefab", typeof(GameObject))) as GameObject;
             GameObject aiPlayerPrefab = Instantiate(Resources.Load("AIPlayerPrefab", typeof(GameObject))) as GameObject;
 

@@ -34,9 +34,9 @@ namespace PrivoTro.DragonFire
         void Retry()
         {
             // Marker component whose OnDestroy posts the retry sound, so the cue fires when the
-            // reload tears down the battle config object; GetOrAddComponent keeps it to one
+            // reload tears down the battle field object; GetOrAddComponent keeps it to one
             // marker.
-            SingletonMonoBehaviour<ScrollBattleConfig>.Instance.gameObject.GetOrAddComponent<PausePopupOnRetry>();
+            SingletonMonoBehaviour<BattleField>.Instance.gameObject.GetOrAddComponent<PausePopupOnRetry>();
             // Records elapsed game time before the reload, while the current logic and its
             // gameTime still exist.
             OnDemandSingletonMonoBehaviour<GameManagers>.Instance.sessionData.RetrySingleLevel(SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.gameTime);
@@ -65,7 +65,7 @@ namespace PrivoTro.DragonFire
         {
             // Same marker pattern as Retry: the exit sound plays when the main-menu load destroys
             // this object.
-            SingletonMonoBehaviour<ScrollBattleConfig>.Instance.gameObject.GetOrAddComponent<PausePopupOnExit>();
+            SingletonMonoBehaviour<BattleField>.Instance.gameObject.GetOrAddComponent<PausePopupOnExit>();
             // Close the session timing first so the durations read by the finish event below
             // include this attempt.
             OnDemandSingletonMonoBehaviour<GameManagers>.Instance.sessionData.FinishSingleLevel(SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.gameTime);

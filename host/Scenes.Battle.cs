@@ -95,6 +95,10 @@ namespace DragonFireHost
 			{
 				field.AddComponent<PvPBattleConfig>();
 			}
+			else if (LevelLoader.gameSettings.Mode == GameMode.AsyncPVP)
+			{
+				field.AddComponent<LocalPvpBattleConfig>();
+			}
 			BattleField battleField = field.AddComponent<BattleField>();
 			battleField.battleCamera = bounds.battleCamera;
 			GameObject pool = new GameObject("PrefabPool");
@@ -302,6 +306,7 @@ namespace DragonFireHost
 			deck.cardAnimOutLen = 0.3f;
 			deck.maxWidth = 900f;
 			canvas.AddComponent<IngameHUDLoader>().deck = deck;
+			BuildMultiplayerScreens(canvas);
 		}
 
 		private static BattleHealthBarUI BattleHealthBar(GameObject canvas, string name, bool isPlayer)
@@ -319,7 +324,11 @@ namespace DragonFireHost
 			bar.healthBarFill = Child<Image>(bar.gameObject, "Fill");
 			bar.playerHealthText = Child<DragonFireText>(bar.gameObject, "PlayerHealthText");
 			bar.opponentHealthText = Child<DragonFireText>(bar.gameObject, "OpponentHealthText");
-			bar.closeX.Add(Child(bar.gameObject, "SectionBreak"));
+			// One mark a section: the hero's crate shows three before it breaks.
+			for (int section = 0; section < 3; section++)
+			{
+				bar.closeX.Add(Child(bar.gameObject, "SectionBreak" + section));
+			}
 			return ui;
 		}
 

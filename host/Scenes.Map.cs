@@ -89,7 +89,8 @@ namespace DragonFireHost
 			GameObject backButton = GameButton(canvas, "EpisodeBackButton", buttons.OnGoBackFromEpisodeViewClick).gameObject;
 			GameObject buildingTooltips = BuildVillage(canvas);
 			GameObject asyncPvpButton = GameButton(canvas, "AsyncPVPButton", buttons.AsyncPVP).gameObject;
-			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, buildingTooltips, asyncPvpButton };
+			GameObject freePackButton = BuildFreePackButton(canvas);
+			buttons.visibleElementsMenuView = new[] { top.gameObject, buttons.btnOfferPopup.gameObject, continueButton, buildingTooltips, asyncPvpButton, freePackButton };
 			buttons.visibleElementsEpisodeView = new[] { top.gameObject, backButton };
 			buttons.visibleElementsLevelNodeView = new[] { top.gameObject };
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;

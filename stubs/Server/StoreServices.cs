@@ -42,6 +42,7 @@ namespace DragonFireServer
 		}
 
 		private readonly JObject config;
+		private readonly long freePackInterval;
 		private readonly Random random = new Random(1);
 		private readonly Dictionary<long, Receipt> receipts = new Dictionary<long, Receipt>();
 		private readonly HashSet<string> orders = new HashSet<string>();
@@ -49,6 +50,7 @@ namespace DragonFireServer
 		public StoreServices(string dataFolder)
 		{
 			config = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "store.json")));
+			freePackInterval = (long)JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "settings.json")))["configuration"]["cardpack.free_card_pack_interval"];
 		}
 
 		public static bool Handles(string service)
@@ -377,15 +379,15 @@ namespace DragonFireServer
 		}
 
 		/// <summary>
-		/// Free packs come one per interval, at most two waiting; a claim moves the timer on by one
-		/// interval from the older waiting pack.
+		/// Free packs come one per interval (the settings' cardpack.free_card_pack_interval), at
+		/// most two waiting; a claim moves the timer on by one interval from the older waiting pack.
 		/// </summary>
 		private JToken FreePack(JObject data, long now, out int error)
 		{
 			error = 0;
 			JObject common = Part(data, "common");
 			long due = (long?)common["card_pack_timestamp"] ?? 0;
-			long interval = (long)config["free_pack_interval"];
+			long interval = freePackInterval;
 			if (due > now)
 			{
 				error = IllegalOperation;

@@ -135,9 +135,23 @@ namespace DragonFire.Tests
 			Press("ReturnButton");
 			RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false), 6000);
 
+			int copies = ClientMetaGame.MetaPlayer.Cards.Sum(c => c.duplicateCount);
+			Press("FreePacksView");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
+			CardPackPopup freePack = (CardPackPopup)MenuManager.instance.GetTopmostState();
+			RunUntil(() => freePack.packController.state == PackOpeningController.State.Done);
+			StoreTests.TurnAndCollectTheCards(freePack);
+			RunUntil(() => MenuManager.instance.GetTopmostState() is MapState && !MenuManager.IsDoingTransition(false));
+			Assert.Equal(copies + 3, ClientMetaGame.MetaPlayer.Cards.Sum(c => c.duplicateCount));
+			Assert.Equal(StoreTests.ServerCards(), StoreTests.ClientCards());
+			Assert.NotNull(Touch.FindButton("FreePackTimer"));
+			RunUntil(() => GameObject.Find("FreePackSignTimer").GetComponent<DragonFireText>().Text.StartsWith("03:59"));
+
 			Device.ToBackground();
 
 			var scheduled = AndroidDevice.scheduledNotifications;
+			Assert.Equal("DragonFire://DeepLink?SceneName=DailyShopScene", scheduled[(int)LocalNotificationManager.NotificationId.FreeCardPackAvailable].uri);
+			Assert.InRange(scheduled[(int)LocalNotificationManager.NotificationId.FreeCardPackAvailable].delay, 14000 * 1000L, 14400 * 1000L);
 			Assert.Equal("", scheduled[(int)LocalNotificationManager.NotificationId.DailyShopItemRefreshed].uri);
 			Assert.Equal("DragonFire://DeepLink?SceneName=BoardGameStoreScene", scheduled[(int)LocalNotificationManager.NotificationId.PvPCardPackAvailable].uri);
 			Device.OpenNotification((int)LocalNotificationManager.NotificationId.PvPCardPackAvailable);

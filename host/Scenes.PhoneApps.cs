@@ -1,4 +1,5 @@
 using PrivoTro.DragonFire;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,17 +13,23 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/PhoneUILeaderboardEntry", BuildLeaderboardEntry);
 			EngineHost.RegisterAsset("UI/PhoneUIMessageThread", BuildMessageThreadEntry);
 			EngineHost.RegisterAsset("UI/PhoneUIMessageGroup", BuildMessageGroup);
+			EngineHost.RegisterAsset("Assets/ui/callouts/Callout.prefab", BuildCallout);
 		}
 
 		/// <summary>
 		/// The phone's apps that open a view of their own beside the main one: the statistics, the
-		/// messages, the achievements and Facebook, with the friends' ranking.
+		/// messages, the achievements (the count of those ready to be claimed in a callout on its
+		/// icon) and Facebook, with the friends' ranking.
 		/// </summary>
 		private static void PhoneApps(GameObject main, GameObject content)
 		{
 			PhoneApp<PhoneUIAppButton>(main, "StatsApp", PhoneUIMenuState.View.Stats);
 			PhoneApp<PhoneUIAppButton>(main, "MessagesApp", PhoneUIMenuState.View.Messages);
-			PhoneApp<PhoneUIAppButton>(main, "AchievementsApp", PhoneUIMenuState.View.Achievements);
+			GameObject achievementsApp = PhoneApp<PhoneUIAppButton>(main, "AchievementsApp", PhoneUIMenuState.View.Achievements).gameObject;
+			achievementsApp.AddComponent<PhoneUIAchievementsCallout>();
+			CalloutSource callout = achievementsApp.AddComponent<CalloutSource>();
+			callout.calloutDataContainer = achievementsApp;
+			callout.calloutAnchor = Place(achievementsApp, "CalloutAnchor");
 			PhoneApp<PhoneUIAppButton>(main, "FacebookApp", PhoneUIMenuState.View.Facebook);
 
 			PhoneUIStatsView stats = PhoneView<PhoneUIStatsView>(content, "StatsView");
@@ -61,6 +68,20 @@ namespace DragonFireHost
 			go.SetActive(false);
 			go.AddComponent<Canvas>();
 			return go.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// A callout: its picture and the number it shows.
+		/// </summary>
+		private static GameObject BuildCallout()
+		{
+			GameObject go = new GameObject("Callout", typeof(RectTransform));
+			Callout callout = go.AddComponent<Callout>();
+			callout.calloutIcon = go.AddComponent<Image>();
+			callout.text = Child<TextMeshProUGUI>(go, "CalloutText");
+			callout.calloutDefault = Resources.Load<Sprite>("CalloutDefault");
+			callout.calloutExclamation = Resources.Load<Sprite>("CalloutExclamation");
+			return go;
 		}
 
 		private static GameObject BuildAchievementEntry()

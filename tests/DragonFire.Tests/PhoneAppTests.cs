@@ -89,6 +89,7 @@ namespace DragonFire.Tests
 			Assert.Equal("Stats", PhoneTopBar());
 
 			Press("PhoneBackButton");
+			RunUntil(() => AchievementsCallout() == "1");
 			Press("AchievementsApp");
 			RunUntil(() => Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Zapper") != null);
 			Assert.Equal("10%", Row<PhoneUIAchievementEntry>(a => a.nameText.Text == "Level Master").progressText.Text);
@@ -104,6 +105,7 @@ namespace DragonFire.Tests
 			Assert.Equal(cash + 5, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "HC"));
 
 			Press("PhoneBackButton");
+			Assert.Null(AchievementsCallout());
 			Press("SettingsApp");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is SettingsMenuState && !MenuManager.IsDoingTransition(false));
 			List<string> shown = new List<string>();
@@ -111,6 +113,15 @@ namespace DragonFire.Tests
 			Press("GooglePlayGamesButton");
 			RunFrames(10);
 			Assert.Contains("[platform] sign-in: no account, not signed in", shown);
+		}
+
+		/// <summary>
+		/// The number the callout on the achievements app shows, or null while none shows.
+		/// </summary>
+		private static string AchievementsCallout()
+		{
+			Callout callout = Object.FindObjectsOfType<Callout>().SingleOrDefault(c => c.GetComponentInParent<PhoneUIAchievementsCallout>() != null);
+			return callout == null ? null : callout.text.text;
 		}
 
 		private static string PhoneTopBar()

@@ -95,9 +95,9 @@ namespace DragonFire.Tests
 			BattleLogic logic = BattleField.Instance.handler.Logic;
 
 			// Cards are played as the game lets them (not while a unit of the same character is on
-			// the field, so the enemy's are burnt; one let go where it can't be played goes back to
-			// the hand), the Knight or the Bat first, until each is out; each brings one unit, and
-			// that unit fights.
+			// the field, so the enemy's fall; one let go where it can't be played goes back to the
+			// hand), the Knight or the Bat first, until each is out; each brings one unit, and that
+			// unit fights.
 			foreach (int cardId in new[] { Knight, Bat })
 			{
 				RunUntil(() =>
@@ -105,7 +105,7 @@ namespace DragonFire.Tests
 					Unit blocker = logic.units.Values.FirstOrDefault(u => u.team == Team.PlayerB && u.card.config.Id == cardId);
 					if (blocker != null)
 					{
-						logic.LocalPlayer.ActivateCardEffect(new Card(CardConfigs.GetCardById(9)), blocker.position, null);
+						blocker.TakeDamageInternal(-1, blocker.HitPoints, false, false);
 						RunFrames(10);
 					}
 					IngameCardDrag drag = Object.FindObjectsOfType<IngameCardDrag>().Where(d => d.draggable && (d.metaCard.config.Id == cardId || (d.metaCard.config.Id != Knight && d.metaCard.config.Id != Bat))).OrderByDescending(d => d.metaCard.config.Id == cardId).FirstOrDefault();

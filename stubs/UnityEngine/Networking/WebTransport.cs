@@ -1,4 +1,4 @@
-// Stand-in for the engine's HTTP transport behind UnityWebRequest and WWW: real HTTP through HttpClient, every host redirected by EngineHost.hostTable, results handed over at the end of the frame after the request's.
+// Stand-in for the engine's HTTP transport behind UnityWebRequest and WWW: real HTTP through HttpClient, every host redirected by EngineHost.hostTable, requests sent one after another in the order they are made (so runs repeat exactly), results handed over at the end of the frame after the request's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +22,8 @@ namespace UnityEngine.Networking
 
 	internal static class WebTransport
 	{
+		private static Task previous = Task.CompletedTask;
+
 		private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = false, UseProxy = false, UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
 		// Starts the request at once; apply runs on the main thread at the end of the next frame, once the request is over, as a network takes a while.
@@ -30,7 +32,8 @@ namespace UnityEngine.Networking
 			cancel.CancelAfter(TimeSpan.FromSeconds(60));
 			HttpRequestMessage request = Map(method, url, headers, body, contentType);
 			string cacheFile = cacheHash.HasValue ? Caching.FileFor(url, cacheHash.Value) : null;
-			Task<WebReply> task = Task.Run(() => Fetch(request, cancel.Token, bundle, cacheFile));
+			Task<WebReply> task = previous.ContinueWith(_ => Fetch(request, cancel.Token, bundle, cacheFile), TaskScheduler.Default).Unwrap();
+			previous = task;
 			PlayerLoop.pendingTasks.Add(task);
 			Action finish = null;
 			int frames = 0;

@@ -109,12 +109,16 @@ public abstract class PlayerGameStatsManager
 	}
 
 	/// <summary>
-	/// Null for an unknown id.
+	/// Null for an unknown id. A platform id, the application's id followed by the achievement's
+	/// ("app.id.zapper1"), finds the achievement by its last part.
 	/// </summary>
 	public Achievement GetAchievement(string achievementId)
 	{
 		Achievement achievement;
-		PlayerAchievementsDefinitionsDict.TryGetValue(achievementId, out achievement);
+		if (!PlayerAchievementsDefinitionsDict.TryGetValue(achievementId, out achievement))
+		{
+			PlayerAchievementsDefinitionsDict.TryGetValue(achievementId.Substring(achievementId.LastIndexOf('.') + 1), out achievement);
+		}
 		return achievement;
 	}
 

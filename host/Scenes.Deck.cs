@@ -61,11 +61,7 @@ namespace DragonFireHost
 			deck.expanderDeck.slots = new List<PlayerDeckCardSlot>();
 			for (int i = 0; i < PlayerConfig.DeckSize; i++)
 			{
-				WidgetCardSlot thumbnail = Child<WidgetCardSlot>(deck.widgetDeck.gameObject, "WidgetCardSlot" + i);
-				thumbnail.canvasGroup = thumbnail.gameObject.AddComponent<CanvasGroup>();
-				thumbnail.cardPreviewImage = Child<Image>(thumbnail.gameObject, "Thumbnail");
-				thumbnail.cardPreviewBorder = Child<Image>(thumbnail.gameObject, "Border");
-				deck.widgetDeck.slots.Add(thumbnail);
+				deck.widgetDeck.slots.Add(DeckThumbnail(deck.widgetDeck.gameObject, i));
 
 				PlayerDeckCardSlot slot = Child<PlayerDeckCardSlot>(deck.expanderDeck.gameObject, "DeckSlot" + i);
 				slot.canvasGroup = slot.gameObject.AddComponent<CanvasGroup>();
@@ -92,6 +88,18 @@ namespace DragonFireHost
 		/// A card's face for a card not owned yet, as the collection shows it: its hidden art and
 		/// corner, and what unlocks it.
 		/// </summary>
+		/// <summary>
+		/// A deck widget's slot, the thumbnail of the card at that place in the deck.
+		/// </summary>
+		private static WidgetCardSlot DeckThumbnail(GameObject widget, int index)
+		{
+			WidgetCardSlot thumbnail = Child<WidgetCardSlot>(widget, "WidgetCardSlot" + index);
+			thumbnail.canvasGroup = thumbnail.gameObject.AddComponent<CanvasGroup>();
+			thumbnail.cardPreviewImage = Child<Image>(thumbnail.gameObject, "Thumbnail");
+			thumbnail.cardPreviewBorder = Child<Image>(thumbnail.gameObject, "Border");
+			return thumbnail;
+		}
+
 		private static void LockedCardFace(CardUI card)
 		{
 			card.hiddenCardImage = Child<Image>(card.gameObject, "HiddenCardImage");

@@ -116,11 +116,7 @@ namespace DragonFireHost
 			popup.widgetPlayerDeckBrowser.slots = new List<WidgetCardSlot>();
 			for (int i = 0; i < PlayerConfig.DeckSize; i++)
 			{
-				WidgetCardSlot thumbnail = Child<WidgetCardSlot>(popup.widgetPlayerDeckBrowser.gameObject, "WidgetCardSlot" + i);
-				thumbnail.canvasGroup = thumbnail.gameObject.AddComponent<CanvasGroup>();
-				thumbnail.cardPreviewImage = Child<Image>(thumbnail.gameObject, "Thumbnail");
-				thumbnail.cardPreviewBorder = Child<Image>(thumbnail.gameObject, "Border");
-				popup.widgetPlayerDeckBrowser.slots.Add(thumbnail);
+				popup.widgetPlayerDeckBrowser.slots.Add(DeckThumbnail(popup.widgetPlayerDeckBrowser.gameObject, i));
 			}
 		}
 

@@ -107,11 +107,7 @@ namespace DragonFire.Tests
 			Assert.Equal(newDeck, Ids(ClientMetaGame.MetaPlayer.Deck));
 			Assert.Equal(newDeck, ServerDeck());
 
-			Press("ContinueButton");
-			RunUntil(() => GameObject.Find("Level_Episode1_Gen_1") != null);
-			Touch.Press(GameObject.Find("Level_Episode1_Gen_1").GetComponentInChildren<ClickableNode>().gameObject);
-			Press("PlayButton");
-			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.MovingBattle);
+			MapProgressTests.StartLevel("Level_Episode1_Gen_1");
 			Player player = BattleField.Instance.handler.Logic.LocalPlayer;
 			Assert.Equal(PlayerConfig.HandSize, player.Hand.cards.Count);
 			Assert.Equal(newDeck.Split(',').Select(int.Parse).OrderBy(id => id), player.Hand.cards.Concat(player.Deck.cards).OrderBy(id => id));

@@ -38,11 +38,7 @@ namespace DragonFire.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("MANA_CHEAT"));
 			Press("BackButton");
 			RunUntil(() => SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition());
-			Press("ContinueButton");
-			RunUntil(() => GameObject.Find("Level_Episode1_Gen_1") != null);
-			Touch.Press(GameObject.Find("Level_Episode1_Gen_1").GetComponentInChildren<ClickableNode>().gameObject);
-			Press("PlayButton");
-			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.MovingBattle);
+			MapProgressTests.StartLevel("Level_Episode1_Gen_1");
 			Player player = BattleField.Instance.handler.Logic.LocalPlayer;
 			float mana = player.Mana.CurrentMana;
 			Assert.True(Touch.Press("ManaBar"));

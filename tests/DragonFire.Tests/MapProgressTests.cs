@@ -18,7 +18,11 @@ namespace DragonFire.Tests
 		private const int Robot = 6;
 		private const int Bat = 8;
 
-		private static void StartLevel(string levelId)
+		/// <summary>
+		/// From the map (past its continue button when it shows) through a level's pre-battle popup
+		/// into the level, once the hero walks.
+		/// </summary>
+		internal static void StartLevel(string levelId)
 		{
 			RunUntil(() => !MenuManager.IsDoingTransition(false) && MapManager.Instance != null);
 			RunFrames(30);

@@ -13,14 +13,17 @@ namespace DragonFireHost
 		}
 
 		/// <summary>
-		/// The first run's steps, in order: on the map the mayor's welcome message with its
-		/// voicemail and the intro cut scene, the hero chosen in the avatar maker, then back on
-		/// the map the three feature buildings opened and the tutorial completed. A step with a
-		/// tutorial event is a checkpoint that a restart resumes after; the waits for the map run
-		/// again on every start.
+		/// The first run's steps, in order: the news held back, on the map (once the transition
+		/// into it is over) the mayor's welcome message with its voicemail and the intro cut scene,
+		/// the hero chosen in the avatar maker, then back on the map the three feature buildings
+		/// opened, the tutorial completed and the news let out again. A step with a tutorial event
+		/// is a checkpoint that a restart resumes after; the news held back and the waits for the
+		/// map run again on every start.
 		/// </summary>
 		private static void BuildTutorialSteps(GameObject root)
 		{
+			Step<TAIngameNewsControl, TutorialIngameNewsControlDef>(root, "DisableNews", new TutorialIngameNewsControlDef { enableNews = TutorialIngameNewsControlDef.News.Disable, tutorialStepID = TutorialStatus.Event.Always });
+			Step<TAWaitForMessage, TutorialWaitForMessage>(root, "WaitForTheTransition", new TutorialWaitForMessage { messageName = "TransitionFromMenu", tutorialStepID = TutorialStatus.Event.Always });
 			Step<TAWaitForMenuState, TutorialWaitForMenuStateDef>(root, "WaitForTheMap", new TutorialWaitForMenuStateDef { menuStateId = "MapState", tutorialStepID = TutorialStatus.Event.Always });
 			Step<TAIngameMessage, TutorialIngameMessageDef>(root, "WelcomeMessage", new TutorialIngameMessageDef { threadId = 1, messageId = 1, waitForEndOfThread = true, tutorialStepID = TutorialStatus.Event.Map1 });
 			Step<TACutScene, TutorialDialogDef>(root, "IntroCutScene", new TutorialDialogDef { cutSceneName = "cutscene_1", tutorialStepID = TutorialStatus.Event.TutorialMovie });
@@ -32,6 +35,7 @@ namespace DragonFireHost
 			Step<TASetBuildingLock, TutorialSetBuildingLockDef>(root, "OpenDailyShop", new TutorialSetBuildingLockDef { buildingNameKey = "DailyShop", locked = false, tutorialStepID = TutorialStatus.Event.DailyShop });
 			Step<TASetBuildingLock, TutorialSetBuildingLockDef>(root, "OpenBoardGameStore", new TutorialSetBuildingLockDef { buildingNameKey = "BoardGameStore", locked = false, tutorialStepID = TutorialStatus.Event.BoardGameStoreStep1 });
 			Step<TASetTutorialComplete, TutorialSetTutorialCompleteDef>(root, "TutorialComplete", new TutorialSetTutorialCompleteDef { @event = TutorialStatus.Event.FullyCompleted });
+			Step<TAIngameNewsControl, TutorialIngameNewsControlDef>(root, "EnableNews", new TutorialIngameNewsControlDef { enableNews = TutorialIngameNewsControlDef.News.Enable, showNews = true });
 		}
 
 		private static void Step<T, TDef>(GameObject root, string name, TDef def) where T : TABehaviour<TDef> where TDef : TutorialDef

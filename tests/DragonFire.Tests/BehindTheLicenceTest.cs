@@ -47,6 +47,7 @@ namespace DragonFire.Tests
 			LevelLoader.gameSettings = new GameSettings();
 			AssetBundleLoader.isActive = false;
 			MenuManager.isLevelLoadingActive = false;
+			InGameNewsManager.EnableInGameNews = true;
 			TeamConfigs.Logos.Clear();
 			DeckBuilder.activeDeck = null;
 			DeckBuilder.activeDeckIndex = 0;

@@ -128,6 +128,8 @@ namespace DragonFire.Tests
 		{
 			LogInToTheTutorial();
 			RunUntil(() => ShownMessage() != null);
+			RunFrames(30);
+			Assert.Null(Touch.FindButton("NewsCloseButton"));
 			Touch.Press(ShownMessage().gameObject);
 			RunUntil(() => ServerHas(TutorialStatus.Event.Map1));
 
@@ -135,6 +137,19 @@ namespace DragonFire.Tests
 			LogInToTheTutorial();
 			RunUntil(() => Shows("DF_CS_INTRO_1"));
 			Assert.DoesNotContain(AkSoundEngine.posted, e => e.eventName == "Play_VM_Welcome");
+			for (int taps = 0; !ServerHas(TutorialStatus.Event.TutorialMovie); taps++)
+			{
+				Assert.True(taps < 20, "the cut scene never ended");
+				Press("CutSceneOverlay");
+				RunFrames(5);
+			}
+
+			Restart();
+			LogInToTheTutorial();
+			RunUntil(() => SceneManager.GetActiveScene().name == "AvatarMakerScene" && !MenuManager.IsDoingTransition(false));
+			Press("PlayButton");
+			RunUntil(() => ServerHas(TutorialStatus.Event.FullyCompleted));
+			RunUntil(() => Touch.FindButton("NewsCloseButton") != null);
 		}
 	}
 }

@@ -105,6 +105,7 @@ namespace DragonFireHost
 			template.image = go.AddComponent<Image>();
 			template.button = go.AddComponent<Button>();
 			template.text = Child<DragonFireText>(go, "Label");
+			template.text2 = Child<DragonFireText>(go, "Label2");
 			return go;
 		}
 

@@ -26,6 +26,9 @@ namespace DragonFireServer
 		private const int ExpenseCategory = 9;
 		private const long DailyShopPeriod = 86400;
 
+		// The currency items (SoftCurrency, HardCurrency, PVPCurrency) by their balance codes.
+		private static readonly Dictionary<int, string> CurrencyCodes = new Dictionary<int, string> { [213] = "SC", [214] = "HC", [253] = "PC" };
+
 		private enum ReceiptStatus
 		{
 			Validating = 0,
@@ -537,6 +540,11 @@ namespace DragonFireServer
 			JArray items = (JArray)inventory["items"];
 			for (int i = 0; i + 1 < granted.Count; i += 2)
 			{
+				if (CurrencyCodes.ContainsKey((int)granted[i]))
+				{
+					SetBalance(data, CurrencyCodes[(int)granted[i]], Balance(data, CurrencyCodes[(int)granted[i]]) + (int)granted[i + 1]);
+					continue;
+				}
 				int at = -1;
 				for (int j = 0; j + 1 < items.Count; j += 2)
 				{

@@ -49,8 +49,8 @@ namespace DragonFire.Tests
 			Press("FaceTab");
 			Choose("RoundGlasses");
 			Press("HomeButton");
-			RunUntil(() => MenuManager.instance.GetTopmostState() is ConfirmPurchasePopup && !MenuManager.IsDoingTransition(false));
-			Assert.Equal("300", ((ConfirmPurchasePopup)MenuManager.instance.GetTopmostState()).yesBtn.text2);
+			RunUntil(() => MenuManager.instance.GetTopmostState() is ConfirmPurchasePopup && !MenuManager.IsDoingTransition(false) && Touch.FindButton("YesButton") != null);
+			Assert.Equal("300", ((ConfirmPurchasePopup)MenuManager.instance.GetTopmostState()).yesBtn.GetComponentsInChildren<DragonFireText>().Single(t => t.name == "Label2").Text);
 		}
 
 		[Fact]

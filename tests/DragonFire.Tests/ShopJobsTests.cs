@@ -127,6 +127,7 @@ namespace DragonFire.Tests
 			Press("BuyOneCoinButton");
 			RunUntil(() => Tile(506) == null && MenuManager.instance.GetTopmostState() is DailyShopUIMenuState);
 			Assert.Equal(cash + 5, ClientMetaGame.MetaPlayer.HardCurrency);
+			Assert.Equal(cash + 5, StoreServices.Balance(ServerData(), "HC"));
 
 			Press("DailyShopRefreshButton");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is UserConfirmationPopup);

@@ -169,8 +169,12 @@ namespace DragonFireHost
 		{
 			ConfirmPurchasePopup popup = Popup<ConfirmPurchasePopup>("ConfirmPurchasePopup");
 			popup.gameObject.AddComponent<SoundPlayer>();
+			Localized(popup.gameObject, "Title", "DF_CONFIRM_PURCHASE_TITLE");
+			Localized(popup.gameObject, "Message", "DF_CONFIRM_PURCHASE_MESSAGE");
 			popup.yesBtn = GameButton(popup.gameObject, "YesButton", popup.DoYes);
+			popup.yesBtn.textKey = "DF_COMMON_YES";
 			popup.noBtn = GameButton(popup.gameObject, "NoButton", popup.DoNot);
+			popup.noBtn.textKey = "DF_COMMON_NO";
 		}
 
 		/// <summary>

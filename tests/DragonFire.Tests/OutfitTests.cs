@@ -51,6 +51,7 @@ namespace DragonFire.Tests
 			Press("HomeButton");
 			RunUntil(() => MenuManager.instance.GetTopmostState() is ConfirmPurchasePopup && !MenuManager.IsDoingTransition(false) && Touch.FindButton("YesButton") != null);
 			Assert.Equal("300", ((ConfirmPurchasePopup)MenuManager.instance.GetTopmostState()).yesBtn.GetComponentsInChildren<DragonFireText>().Single(t => t.name == "Label2").Text);
+			Assert.Contains(MenuManager.instance.GetTopmostState().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text == "Confirm purchase");
 		}
 
 		[Fact]

@@ -85,9 +85,8 @@ namespace DragonFireHost
 			focus.AddComponent<FocusOnMessageEvents>();
 			focus.SetActive(true);
 
-			new GameObject("Physics").AddComponent<PhysicsHandler>();
-
 			GameObject field = new GameObject("BattleField");
+			field.AddComponent<PhysicsHandler>();
 			field.AddComponent<TargetAcquirer>();
 			field.AddComponent<PowerVisualizer>();
 			field.AddComponent<BattleUnitHealthbars>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Collections.Generic;
 using DragonFireHost;
 using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;
@@ -110,6 +111,8 @@ namespace DragonFire.Tests
 			Assert.False(waitScreen.activeSelf);
 			GameObject pauseScreen = Object.FindObjectOfType<MultiplayerConnectionStateScreen>().stateDisplayScreen;
 			Assert.False(pauseScreen.activeSelf);
+			List<string> exceptions = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
 			try
 			{
 				PhotonNetwork.testSetLinkDelay(1600);
@@ -124,6 +127,18 @@ namespace DragonFire.Tests
 			RunUntil(() => !pauseScreen.activeSelf && Object.FindObjectOfType<ErrorScenePopup>() == null);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(GameState.State.Battle, logic.CurrentState);
+
+			// A slow link, not a poor one: what the other device sends arrives late all the match.
+			try
+			{
+				PhotonNetwork.testSetLinkDelay(400);
+				PlayCardsUntilTheEnd(logic);
+			}
+			finally
+			{
+				PhotonNetwork.testSetLinkDelay(0);
+			}
+			Assert.Empty(exceptions);
 		}
 
 		[Fact]

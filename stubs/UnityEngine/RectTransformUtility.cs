@@ -1,4 +1,4 @@
-// Stand-in for the engine's RectTransformUtility: tests a screen point against a rectangle's corners as seen through a camera.
+// Stand-in for the engine's RectTransformUtility: tests a screen point against a rectangle's corners as seen through a camera (a camera's own canvas maps its pixels to the screen's).
 namespace UnityEngine
 {
 	public static class RectTransformUtility
@@ -7,10 +7,23 @@ namespace UnityEngine
 		{
 			Vector3[] corners = new Vector3[4];
 			rect.GetWorldCorners(corners);
+			Canvas canvas = rect.GetComponentInParent<Canvas>();
+			canvas = canvas == null ? null : canvas.rootCanvas;
 			Vector2[] s = new Vector2[4];
 			for (int i = 0; i < 4; i++)
 			{
-				s[i] = cam == null ? (Vector2)corners[i] : (Vector2)cam.WorldToScreenPoint(corners[i]);
+				if (cam != null && canvas != null && canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera == cam)
+				{
+					// The engine sizes a camera's canvas to the screen and sets it in front of the
+					// camera, so the canvas's pixels are the screen's; here it stays where it was built.
+					RectTransform root = (RectTransform)canvas.transform;
+					Vector3 local = root.InverseTransformPoint(corners[i]);
+					s[i] = new Vector2(local.x - root.rect.xMin, local.y - root.rect.yMin) * canvas.scaleFactor;
+				}
+				else
+				{
+					s[i] = cam == null ? (Vector2)corners[i] : (Vector2)cam.WorldToScreenPoint(corners[i]);
+				}
 			}
 			if (Cross(s[0], s[1], s[2]) == 0f)
 			{

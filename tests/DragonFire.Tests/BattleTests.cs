@@ -50,6 +50,12 @@ namespace DragonFire.Tests
 			// the field once there is mana for it.
 			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => new[] { "Cowboy", "Robot", "Mystic" }.Contains(c.characterName));
 			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
+			// Let go over the hand, the card goes back to it and its mana is kept.
+			float mana = player.Mana.CurrentMana;
+			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(540f, 150f));
+			RunFrames(30);
+			Assert.Contains(card.config.Id, player.Hand.cards);
+			Assert.True(player.Mana.CurrentMana >= mana);
 			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
 			Vector3 drop = BattleField.Instance.ScreenPointToBattleFieldXZPlane(new Vector2(300f, 1100f), false);
 			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));

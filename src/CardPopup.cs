@@ -274,8 +274,8 @@ namespace PrivoTro.DragonFire
 			// new LevelUp popup also handles title/special card texts
 			cardInfo.Init(activeCard.Card);
 
-			if (activeCard.Card.config.TechTreeConfig == null && techtreeButton != null) // disable tech tree button
-				techtreeButton.gameObject.SetActive(false);
+			if (techtreeButton != null) // tech tree button only for a card with a tech tree
+				techtreeButton.gameObject.SetActive(activeCard.Card.config.TechTreeConfig != null);
 
 			state = State.Normal;
 

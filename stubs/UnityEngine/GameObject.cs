@@ -325,7 +325,7 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (isDestroyed)
+			if (isDestroyed || isDestroying)
 			{
 				return;
 			}
@@ -333,9 +333,29 @@ namespace UnityEngine
 			{
 				PlayerLoop.Deactivate(this);
 			}
+			// As in the engine, every object of the hierarchy stays alive until all its OnDestroy calls have run.
+			EndLifecycle();
+			MarkDestroyed();
+		}
+
+		private void EndLifecycle()
+		{
+			isDestroying = true;
 			foreach (Transform child in transform.children.ToArray())
 			{
-				child.gameObject.DestroyNow();
+				child.gameObject.EndLifecycle();
+			}
+			foreach (Component c in components.ToArray())
+			{
+				PlayerLoop.EndLifecycle(c);
+			}
+		}
+
+		private void MarkDestroyed()
+		{
+			foreach (Transform child in transform.children.ToArray())
+			{
+				child.gameObject.MarkDestroyed();
 			}
 			foreach (Component c in components.ToArray())
 			{

@@ -13,6 +13,7 @@ namespace UnityEngine
 		private int instanceId = nextInstanceId++;
 		private string objectName = "";
 		internal bool isDestroyed;
+		internal bool isDestroying;
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
 

@@ -196,9 +196,18 @@ namespace UnityEngine
 			{
 				return;
 			}
+			EndLifecycle(c);
+			c.isDestroyed = true;
+			c.gameObject?.components.Remove(c);
+		}
+
+		// OnDisable and OnDestroy, once; the component stays alive until it is marked destroyed.
+		internal static void EndLifecycle(Component c)
+		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
+			if (mb != null && !mb.isDestroying)
 			{
+				mb.isDestroying = true;
 				Disable(mb);
 				if (mb.awoken)
 				{
@@ -208,8 +217,6 @@ namespace UnityEngine
 				invokes.RemoveAll(i => i.owner == mb);
 				behaviours.Remove(mb);
 			}
-			c.isDestroyed = true;
-			c.gameObject?.components.Remove(c);
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay)

@@ -16,6 +16,7 @@ namespace DragonFire.Tests
 	public class CardUpgradeTests : BehindTheLicenceTest
 	{
 		private const int Knight = 2;
+		private const int Fireball = 9;
 
 		private static JObject ServerCard()
 		{
@@ -54,6 +55,15 @@ namespace DragonFire.Tests
 		public void AKnightWithCopiesEnoughIsEvolvedFromTheLootsUpgradeViewAndFightsStronger()
 		{
 			ToTheUpgradeView(6);
+			Press("CardSlot");
+			RunUntil(() => CardPopup.Instance != null && CardPopup.Instance.activeCard != null);
+			RunFrames(60);
+			Press("TechTreeButton");
+			RunUntil(() => TechTreeHandler.Instance.isActive && CardPopup.Instance.state == CardPopup.State.TechTree);
+			Press("BackButton");
+			RunUntil(() => CardPopup.Instance.state == CardPopup.State.Normal);
+			Press("CloseButton");
+			RunUntil(() => CardPopup.Instance == null);
 			Press("CardSlot");
 			RunUntil(() => CardPopup.Instance != null && CardPopup.Instance.activeCard != null);
 			RunFrames(60);
@@ -98,6 +108,32 @@ namespace DragonFire.Tests
 			Assert.Equal(99, ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
 			Assert.Null(ServerCard()["s"]);
 			Assert.Equal(99, DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"));
+		}
+
+		/// <summary>
+		/// The Knight tapped in the deck builder's collection, its popup swiped on to a spell, which
+		/// has no tech tree, and back: the Knight's tech tree opens again and it evolves there.
+		/// </summary>
+		[Fact]
+		public void AKnightSwipedToASpellAndBackInItsPopupStillOpensItsTechTreeAndEvolves()
+		{
+			LogInToTheMap();
+			Online.Instance.rdvInventoryClient.RequestCheatCardDuplicates(new List<int> { Knight }, new List<int> { 6 });
+			RunUntil(() => ClientMetaGame.MetaPlayer.FindCard(Knight).duplicateCount == 6);
+			DeckBuilderTests.ToTheDeckBuilder();
+			Touch.Press(DeckBuilderUI.instance.cardBrowser.cardContainer.First(s => !s.isEmpty && s.card.config.Id == Knight).gameObject);
+			RunUntil(() => CardPopup.Instance != null && CardPopup.Instance.activeCard != null);
+			RunFrames(60);
+			Press("RightButton");
+			RunUntil(() => CardPopup.Instance.card.config.Id == Fireball);
+			RunFrames(60);
+			Press("LeftButton");
+			RunUntil(() => CardPopup.Instance.card.config.Id == Knight);
+			RunFrames(60);
+			Press("TechTreeButton");
+			RunUntil(() => TechTreeHandler.Instance.isActive && CardPopup.Instance.state == CardPopup.State.TechTree);
+			Press("EvolveButton");
+			RunUntil(() => (int?)ServerCard()["s"] == 1);
 		}
 
 		[Fact]

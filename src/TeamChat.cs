@@ -60,13 +60,13 @@ namespace PrivoTro.DragonFire
 			}
 			else {
 				foreach(var message in messages) {
-					// The remembered point is set to the last message as soon as one is appended,
-					// so later loop items compare against that.
-					if(!string.IsNullOrEmpty(lastMessageFrom) && (lastMessageDate < message.time || lastMessageFrom != message.from.profileId))
+					// Only messages newer than the remembered point are appended; the point moves to
+					// each message appended, so later loop items compare against that.
+					if(!string.IsNullOrEmpty(lastMessageFrom) && lastMessageDate < message.time)
 					{
 						chatList.AddListEntry(message);
-						lastMessageDate = messages[messages.Count - 1].time;
-						lastMessageFrom = messages[messages.Count - 1].from.profileId;
+						lastMessageDate = message.time;
+						lastMessageFrom = message.from.profileId;
 					}
 				}
 			}

@@ -48,8 +48,33 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// The new kid writes in the chat; the leader reads the message, then looks at the team,
-		/// its logo, and at the new kid in it, its avatar.
+		/// The chat's messages as listed, oldest first.
+		/// </summary>
+		private static string[] Listed()
+		{
+			return Object.FindObjectsOfType<ChatMessage>().Where(m => m.isActiveAndEnabled).Select(m => m.message.Text).ToArray();
+		}
+
+		/// <summary>
+		/// The player writes in the chat, in a later second than the message before: the chat tells
+		/// a newer message by its time, which the server keeps in whole seconds.
+		/// </summary>
+		private static void Write(string text)
+		{
+			long second = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			while (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() == second)
+			{
+				RunFrames(1);
+			}
+			Press("WriteMessageButton");
+			TouchScreenKeyboard.current.Type(text);
+			RunUntil(() => Listed().Contains(text));
+		}
+
+		/// <summary>
+		/// The new kid writes in the chat; the leader reads the message, answers it, then looks at
+		/// the team, its logo, and at the new kid in it, its avatar. The new kid reads the answer,
+		/// each message listed once however often the chat is read, and writes twice more.
 		/// </summary>
 		[Fact]
 		public void AMessageOfTheNewKidIsReadByTheLeader()
@@ -63,11 +88,22 @@ namespace DragonFire.Tests
 			TeamTests.ToTheTeamsPage(Captain);
 			RunUntil(() => Object.FindObjectsOfType<ChatMessage>().Any(m => m.isActiveAndEnabled && m.message.Text == "Hello riders!"));
 			Assert.Equal("New Kid", Object.FindObjectsOfType<ChatMessage>().Single(m => m.isActiveAndEnabled).playerName.Text);
+			Write("Welcome, kid!");
 			TeamTests.PressAndWait("TeamInfoButton");
 			RunUntil(() => Object.FindObjectOfType<TeamInfoPopup>() != null && Object.FindObjectOfType<TeamInfoPopup>().teamLogo.sprite != null
 				&& Object.FindObjectOfType<TeamInfoPopup>().GetComponentsInChildren<TeamMemberEntry>().Length == 2);
 			Touch.Press(Object.FindObjectOfType<TeamInfoPopup>().GetComponentsInChildren<TeamMemberEntry>().Single(m => m.playerName.Text == "New Kid").gameObject);
 			RunUntil(() => Object.FindObjectOfType<TeamMemberInfoPopup>() != null && Object.FindObjectOfType<TeamMemberInfoPopup>().playerAvatar.characterContainer.gameObject.activeSelf);
+
+			Start(NewRunFolder(), true);
+			TeamTests.ToTheTeamsPage();
+			RunUntil(() => Listed().Contains("Welcome, kid!"));
+			RunFrames(700);
+			Assert.Equal(new[] { "Hello riders!", "Welcome, kid!" }, Listed());
+			Write("Thanks!");
+			Write("See you in battle!");
+			RunFrames(350);
+			Assert.Equal(new[] { "Hello riders!", "Welcome, kid!", "Thanks!", "See you in battle!" }, Listed());
 		}
 
 		/// <summary>

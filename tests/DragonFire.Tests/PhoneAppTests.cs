@@ -146,7 +146,7 @@ namespace DragonFire.Tests
 			OpenTheApp("MessagesApp", "MessagesView");
 			RunUntil(() => Row<PhoneUIMessageThread>(t => t.messageText.Text == welcome.message) != null);
 			PhoneUIMessageThread thread = Row<PhoneUIMessageThread>(t => true);
-			Assert.Equal(messages.GetMessageThread(1).threadTitle, thread.threadName.Text);
+			Assert.Equal("Welcome", thread.threadName.Text);
 			Assert.NotNull(thread.actorIcon.sprite);
 			Touch.Press(thread.gameObject);
 			RunUntil(() => Row<PhoneUIMessageSingle>(m => m.messageText.Text == welcome.message) != null);

@@ -485,6 +485,7 @@ namespace DragonFireServer
 				return ServiceError(StoreServices.IllegalOperation, "The PvP card pack is not ready");
 			}
 			StoreServices.AddToInventory(data, (JObject)pack["rewards"]);
+			PhoneServices.CountPack(data, "pvp");
 			pack["wins"] = 0;
 			pack["unlock_time"] = Now() + (long)pack["total_time"];
 			return Reply.Json(pack);

@@ -1,4 +1,4 @@
-// Stand-in for the game's services that the phone's apps read: the player's statistics from the battles the server keeps, the achievements claimed and their rewards (data/Server/achievements.json), and the friends' ranking.
+// Stand-in for the game's services that the phone's apps read: the player's statistics from the battles, lockers and card packs the server keeps, the achievements claimed and their rewards (data/Server/achievements.json), and the friends' ranking.
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -66,7 +66,7 @@ namespace DragonFireServer
 
 		/// <summary>
 		/// Battles won and lost by mode (0 a level, 1 and 4 PvP), as the statistics service
-		/// counts them.
+		/// counts them, and the lockers and card packs (by kind) handed out.
 		/// </summary>
 		private static JObject Statistics(JObject data)
 		{
@@ -83,8 +83,47 @@ namespace DragonFireServer
 				},
 				["games"] = new JObject { ["pvp"] = battles.Count(pvp) },
 				["losses"] = new JObject { ["pvp"] = battles.Count(b => pvp(b) && (int)b["result"] == 0) },
-				["pvp_rank"] = data["pvp"]?["rank"] ?? 1
+				["pvp_rank"] = data["pvp"]?["rank"] ?? 1,
+				["lockers_opened"] = Counts(data)["lockers_opened"],
+				["card_packs"] = Counts(data)["card_packs"].DeepClone()
 			};
+		}
+
+		/// <summary>
+		/// Counts a card pack of a kind (free, pvp, pack_shop, loot) handed out to the player.
+		/// </summary>
+		internal static void CountPack(JObject data, string kind)
+		{
+			JObject packs = (JObject)Counts(data)["card_packs"];
+			packs[kind] = (int)packs[kind] + 1;
+		}
+
+		/// <summary>
+		/// Counts a locker handed out to the player with its contents, and these as a loot card
+		/// pack when the game opens them as one (more than one card or item in them).
+		/// </summary>
+		internal static void CountLocker(JObject data, JObject contents)
+		{
+			JObject counts = Counts(data);
+			counts["lockers_opened"] = (int)counts["lockers_opened"] + 1;
+			if (contents.Properties().Sum(list => (list.Value as JArray)?.Count ?? 0) > 1)
+			{
+				CountPack(data, "loot");
+			}
+		}
+
+		/// <summary>
+		/// The lockers and card packs handed out, kept with the player ("statistics").
+		/// </summary>
+		private static JObject Counts(JObject data)
+		{
+			JObject counts = (JObject)data["statistics"];
+			if (counts == null)
+			{
+				counts = new JObject { ["lockers_opened"] = 0, ["card_packs"] = new JObject { ["free"] = 0, ["pvp"] = 0, ["pack_shop"] = 0, ["loot"] = 0 } };
+				data["statistics"] = counts;
+			}
+			return counts;
 		}
 	}
 }

@@ -395,6 +395,7 @@ namespace DragonFireServer
 			}
 			long next = due == 0 ? now + interval : Math.Max(due, now - interval) + interval;
 			common["card_pack_timestamp"] = next;
+			PhoneServices.CountPack(data, "free");
 			return new JObject { ["contents"] = GrantPack(data, (string)config["free_pack"]), ["next_timestamp"] = next };
 		}
 
@@ -411,6 +412,7 @@ namespace DragonFireServer
 			long counter = ((long?)common["ad_card_pack_counter"] ?? 0) + 1;
 			common["ad_card_pack_cool_down"] = next;
 			common["ad_card_pack_counter"] = counter;
+			PhoneServices.CountPack(data, "pack_shop");
 			return new JObject { ["contents"] = GrantPack(data, (string)config["ad_pack"]), ["next_timestamp"] = next, ["counter"] = counter };
 		}
 
@@ -448,6 +450,7 @@ namespace DragonFireServer
 			for (int i = 0; i < rewards.Count; i++)
 			{
 				AddToInventory(data, (JObject)rewards[i]);
+				PhoneServices.CountLocker(data, (JObject)rewards[i]);
 				lockers.Add(new JObject { ["id"] = i, ["contents"] = rewards[i].DeepClone() });
 			}
 			return new JObject { ["available"] = new JObject { ["claimed"] = 0, ["rewards"] = rewards.DeepClone() }, ["rewards"] = lockers };
@@ -465,6 +468,7 @@ namespace DragonFireServer
 			{
 				JObject drawn = (JObject)table[random.Next(table.Count)];
 				AddToInventory(data, drawn);
+				PhoneServices.CountLocker(data, drawn);
 				rewards.Add(new JObject { ["id"] = -1, ["contents"] = drawn.DeepClone() });
 			}
 			return rewards;
@@ -480,6 +484,7 @@ namespace DragonFireServer
 			if (offer["pack"] != null)
 			{
 				granted["card_packs"] = new JArray(GrantPack(data, (string)offer["pack"]));
+				PhoneServices.CountPack(data, "pack_shop");
 			}
 			return granted;
 		}

@@ -74,18 +74,26 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// A won level shows in the phone's statistics and counts toward the achievements the phone
-		/// lists; the one the battle completes gives its reward once claimed. The settings' Google Play
-		/// button meets a player who is not signed in.
+		/// A won level, its locker opened, and the free card pack opened show in the phone's
+		/// statistics; the level counts toward the achievements the phone lists; the one the battle
+		/// completes gives its reward once claimed. The settings' Google Play button meets a player
+		/// who is not signed in.
 		/// </summary>
 		[Fact]
 		public void AWonLevelShowsInTheStatsAndAchievementsAndACompletedOneIsClaimed()
 		{
 			WinTheFirstLevel();
+			Press("FreePacksView");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is CardPackPopup);
+			CardPackPopup pack = (CardPackPopup)MenuManager.instance.GetTopmostState();
+			RunUntil(() => pack.packController.state == PackOpeningController.State.Done);
+			StoreTests.TurnAndCollectTheCards(pack);
 
 			OpenTheApp("StatsApp", "StatsView");
 			RunUntil(() => Row<PlayerStatsLine>(l => l.statsName.Text == "Levels won") != null);
 			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Levels won").statsValue.Text);
+			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Lockers opened").statsValue.Text);
+			Assert.Equal("1", Row<PlayerStatsLine>(l => l.statsName.Text == "Packs opened in all").statsValue.Text);
 			Assert.Equal("Stats", PhoneTopBar());
 
 			Press("PhoneBackButton");

@@ -66,12 +66,6 @@ namespace DragonFireHost
 			logo.AddComponent<Animator>().runtimeAnimatorController = logoClip;
 
 			GameObject progress = Child(canvas, "LoadingProgress");
-			AssetListener listener = canvas.AddComponent<AssetListener>();
-			listener.progressIndicatorText = Child<DragonFireText>(progress, "ProgressIndicatorText");
-			listener.loadingIndicatorText = Child<DragonFireText>(progress, "LoadingIndicatorText");
-			listener.progressSlider = Child<Slider>(progress, "ProgressSlider");
-			listener.firstPartyLogin = BuildFirstPartyLogin(canvas);
-
 			Disclaimer disclaimer = canvas.AddComponent<Disclaimer>();
 			disclaimer.fadeTime = 0.5;
 			disclaimer.totalTime = 4.0;
@@ -83,6 +77,12 @@ namespace DragonFireHost
 			disclaimer.disclamerText = Localized(canvas, "DisclaimerText", "DF_DISCLAIMER");
 			disclaimer.tapToContinueText = Localized(canvas, "TapToContinueText", "DF_TAP_TO_CONTINUE");
 			disclaimer.cursorAnimation = Child<Image>(canvas, "Cursor");
+
+			AssetListener listener = Child<AssetListener>(canvas, "AssetListener");
+			listener.progressIndicatorText = Child<DragonFireText>(progress, "ProgressIndicatorText");
+			listener.loadingIndicatorText = Child<DragonFireText>(progress, "LoadingIndicatorText");
+			listener.progressSlider = Child<Slider>(progress, "ProgressSlider");
+			listener.firstPartyLogin = BuildFirstPartyLogin(canvas);
 
 			BuildLoadingSceneUI(canvas);
 
@@ -104,7 +104,6 @@ namespace DragonFireHost
 			new GameObject("Online").AddComponent<Online>();
 			new GameObject("SoundSettingsController").AddComponent<SoundSettingsController>();
 			new GameObject("TutorialInputLock").AddComponent<TutorialInputLock>();
-			new GameObject("LocalNotificationManager").AddComponent<LocalNotificationManager>();
 			new GameObject("PushNotificationManager").AddComponent<PushNotificationManager>();
 			new GameObject("ManifestLoader").AddComponent<ManifestLoader>().retryInterval = 5f;
 			new GameObject("BundleLabelLoader").AddComponent<BundleLabelLoader>();

@@ -96,6 +96,7 @@ namespace DragonFireHost
 			buttons.visibleTopMenuMenuView = TopMenu.State.Level | TopMenu.State.SoftCurrency | TopMenu.State.HardCurrency | TopMenu.State.Phone;
 			buttons.visibleTopMenuEpisodeView = TopMenu.State.Back | TopMenu.State.Level | TopMenu.State.SoftCurrency;
 			buttons.visibleTopMenuLevelNodeView = TopMenu.State.Back | TopMenu.State.Level | TopMenu.State.SoftCurrency;
+			new GameObject("LocalNotificationManager").AddComponent<LocalNotificationManager>();
 		}
 
 		private static T ViewPoint<T>(GameObject parent, int number) where T : CameraViewPoint

@@ -46,6 +46,7 @@ namespace DragonFireHost
 			RegisterCheat();
 			RegisterMapPopups();
 			RegisterBoss();
+			RegisterSound();
 			foreach (string sdk in new[] { "Android/HockeyAppAndroid/HockeyAppUnityAndroid", "Android/HockeyAppAndroid/FeedBackAndroid", "Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid" })
 			{
 				EngineHost.RegisterAsset(sdk, () => new GameObject());

@@ -86,9 +86,10 @@ namespace PrivoTro.DragonFire
 
 	        if (IsLoaded(soundbankName))
 	            return true;
-	        // Removing the entry stops Update from unloading this bank from the engine.
+	        // Moving the entry back to cache stops Update from unloading this bank from the engine.
 	        if (unloading.ContainsKey(soundbankName))
 	        {
+	            cache[soundbankName] = unloading[soundbankName];
 	            unloading.Remove(soundbankName);
 	            return true;
 	        }

@@ -109,6 +109,10 @@ namespace DragonFire.Tests
 
 			Assert.Equal(0f, AkSoundEngine.rtpcValues["Music_Volume"]);
 			Assert.Equal(100f, AkSoundEngine.rtpcValues["SFX_Volume"]);
+			Assert.True(SoundBankCache.IsLoaded(SoundSettingsController.SoundBank_BASE));
+			Press("DailyShopButton");
+			RunUntil(() => SceneManager.GetActiveScene().name == "DailyShopScene" && !MenuManager.IsDoingTransition(false), 6000);
+			Assert.True(SoundBankCache.IsLoaded(SoundSettingsController.SoundBank_BASE));
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DragonFireHost;
 using PrivoTro.DragonFire;
@@ -20,6 +21,8 @@ namespace DragonFire.Tests
 		{
 			Game.Setup(NewRunFolder());
 			StringWriter screen = new StringWriter();
+			List<string> errors = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
 
 			int code = Game.Run(new StringReader("AcceptButton\nOKButton\n"), screen);
 
@@ -31,6 +34,7 @@ namespace DragonFire.Tests
 			Assert.Equal(StartUpHelper.State.Error, UnityEngine.Object.FindObjectOfType<StartUpAppSideLoaded>().state);
 			Assert.Contains("text    Download the game from the store", shown);
 			Assert.True(shown.IndexOf("text    Download the game from the store") < shown.IndexOf("> pressed OKButton"));
+			Assert.Empty(errors);
 		}
 
 		[Fact]

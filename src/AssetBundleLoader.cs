@@ -101,13 +101,15 @@ namespace PrivoTro.DragonFire
             {"PostBattlePopup", new HashSet<string>{ }},
             {"LootScene", new HashSet<string>{ "ui/techtree" }},
             {"MultiplayerConnectScene", new HashSet<string>{ "ui/generic" }},
-            {"DailyShopScene", new HashSet<string>{"ui/loot", "ui_popups/online", "ui/techtree"}},
+            {"DailyShopScene", new HashSet<string>{"ui/loot", "ui_popups/online", "ui/techtree", "ui_vfx"}},
             {"BoardGameStoreScene", new HashSet<string>{"ui/loot", "ui_popups/online", "ui/techtree"}},
             {"CardPackStoreScene", new HashSet<string>{ "ui/cardpackstore", "ui/cardpacks", "ui/cards", "ui_vfx" }},
             {"CardPackPopupScene", new HashSet<string>{ "ui_vfx"}},
             {"NewKidLvlUpPopup", new HashSet<string>{ "ui_vfx"}},
             {"AvatarMakerScene", new HashSet<string>{ "ui/avatar", "ui/avatarpieces", "hero_gear/nakedladybodygear", "hero_gear/nakedshirtbodygear", "ui/outfit"}},
             {"PhoneUIScene", new HashSet<string>{ "ui_vfx", "ui/phoneui" }},
+            {"TestUnits", new HashSet<string>{ "characters" }},
+            {"SimulationScene", new HashSet<string>{ "characters" }},
         };
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DragonFireHost;
 using PrivoTro.DragonFire;
@@ -90,6 +91,22 @@ namespace DragonFire.Tests
 			{
 				EngineHost.RunFrame();
 			}
+		}
+
+		/// <summary>
+		/// The bundles and assets the game reports missing from now on, as it logs them.
+		/// </summary>
+		protected static List<string> MissingAssets()
+		{
+			List<string> missing = new List<string>();
+			Application.logMessageReceived += (text, stack, type) =>
+			{
+				if (text.EndsWith(" does not exist!") || text.Contains(" requested while its bundle ") || text.EndsWith(" icon missing") || text.StartsWith("Couldn't find gear asset "))
+				{
+					missing.Add(text);
+				}
+			};
+			return missing;
 		}
 
 		protected static void Press(string button)

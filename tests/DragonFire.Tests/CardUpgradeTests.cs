@@ -53,6 +53,7 @@ namespace DragonFire.Tests
 		[Fact]
 		public void AKnightWithCopiesEnoughIsEvolvedFromTheLootsUpgradeViewAndFightsStronger()
 		{
+			List<string> missing = MissingAssets();
 			ToTheUpgradeView(6);
 			Press("CardSlot");
 			RunUntil(() => CardPopup.Instance != null && CardPopup.Instance.activeCard != null);
@@ -76,6 +77,7 @@ namespace DragonFire.Tests
 
 			Press("BackButton");
 			RunUntil(() => CardPopup.Instance.state == CardPopup.State.Normal && GameObject.Find("DuplicatesText").GetComponent<DragonFireText>().Text == "1/10");
+			Assert.Empty(missing);
 		}
 
 		[Fact]

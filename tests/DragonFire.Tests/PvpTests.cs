@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DragonFireHost;
 using Newtonsoft.Json.Linq;
@@ -69,6 +70,7 @@ namespace DragonFire.Tests
 		[Fact]
 		public void AnOnlineMatchAgainstTheOpponentWhoJoinedTheRoomIsWonByTheCardsPlayedAndItsResultReported()
 		{
+			List<string> missing = MissingAssets();
 			StartMatch();
 			RunUntil(() => Object.FindObjectOfType<BattleVersusPopup>() != null, 6000);
 			PVPRanksUI versusRank = Object.FindObjectOfType<BattleVersusPopup>().localPlayer.pvpRankUI;
@@ -97,6 +99,7 @@ namespace DragonFire.Tests
 			Assert.Equal((int)OnlineBattleData.BattleResult.Win, (int)battle["result"]);
 
 			StoreShowsTheRankAfterTheMatch();
+			Assert.Empty(missing);
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
@@ -18,8 +19,12 @@ namespace DragonFire.Tests
 		{
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition());
+			List<string> missing = MissingAssets();
 			LevelLoader.LoadScene(scene);
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && !MenuManager.IsDoingTransition());
+			// The battle goes on with the bundles the scene asks for.
+			RunFrames(30);
+			Assert.Empty(missing);
 		}
 
 		private static void PressIn(Component row, string button)

@@ -123,6 +123,7 @@ namespace DragonFire.Tests
 		[Fact]
 		public void ADailyShopCardIsBoughtWithCoinsThroughItsBuyPopup()
 		{
+			List<string> missing = MissingAssets();
 			LogInToTheMap();
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("DailyShopButton");
@@ -146,6 +147,9 @@ namespace DragonFire.Tests
 			Assert.Equal(ServerCards(), ClientCards());
 			Assert.Equal("75", popup.buySingleProductComponent.activeButton.text);
 			Assert.Equal("75", tile.transform.Find("Price/CoinButton").GetComponent<DragonFireButton>().text);
+			// The card's level bar takes the copy in, with its effect.
+			RunFrames(60);
+			Assert.Empty(missing);
 		}
 
 		[Fact]

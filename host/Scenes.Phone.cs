@@ -35,7 +35,8 @@ namespace DragonFireHost
 
 		/// <summary>
 		/// The phone over a menu: its frame and top bar, the home and back buttons, and its main
-		/// view with its apps (settings, the avatar maker, the credits and those of PhoneApps).
+		/// view with its apps (settings, the avatar maker, the credits and those of PhoneApps). The
+		/// top bar and each view are canvases of their own, touched through raycasters of their own.
 		/// </summary>
 		private static void BuildPhoneUIScene()
 		{
@@ -64,6 +65,10 @@ namespace DragonFireHost
 			news.canvasGroup = news.gameObject.AddComponent<CanvasGroup>();
 			PhoneUIInGameNewsView newsView = Child<PhoneUIInGameNewsView>(phone.content.gameObject, "NewsView");
 			newsView.inGameNews = InGameNewsList(newsView.gameObject);
+			foreach (Canvas nested in phone.phoneLayout.GetComponentsInChildren<Canvas>(true))
+			{
+				nested.gameObject.AddComponent<GraphicRaycaster>();
+			}
 		}
 
 		private static T PhoneApp<T>(GameObject parent, string name, PhoneUIMenuState.View view) where T : PhoneUIAppButton

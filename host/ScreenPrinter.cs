@@ -41,7 +41,7 @@ namespace DragonFireHost
 				}
 				Selectable button = (Selectable)go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>() ?? go.GetComponent<InputField>();
 				Graphic graphic = go.GetComponent<Graphic>();
-				if (button != null && button.enabled && button.interactable && (graphic == null || graphic.enabled) || go.GetComponent<PrivoTro.DragonFire.TouchEventsBehaviour>() != null)
+				if (button != null && button.enabled && button.interactable && (graphic == null || graphic.enabled) && Touch.Reachable(go) || go.GetComponent<PrivoTro.DragonFire.TouchEventsBehaviour>() != null)
 				{
 					Add(now, "button  " + (go.name.EndsWith("(Clone)") && go.transform.parent != null ? go.transform.parent.name : go.name));
 				}

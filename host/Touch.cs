@@ -13,15 +13,16 @@ namespace DragonFireHost
 	public static class Touch
 	{
 		/// <summary>
-		/// The newest active object of that name that takes a click itself, through a parent, or
-		/// through the button a game widget builds under it, or a map object that takes a tap.
+		/// The newest active object of that name, where a finger reaches it, that takes a click
+		/// itself, through a parent, or through the button a game widget builds under it, or a map
+		/// object that takes a tap.
 		/// </summary>
 		public static GameObject FindButton(string name)
 		{
 			foreach (GameObject go in Object.FindObjectsOfType<GameObject>().Reverse())
 			{
 				Graphic graphic = go.GetComponent<Graphic>();
-				if (go.name == name && go.activeInHierarchy && (graphic == null || graphic.enabled))
+				if (go.name == name && go.activeInHierarchy && (graphic == null || graphic.enabled) && Reachable(go))
 				{
 					Component handler = (go.GetComponentInParent<IPointerClickHandler>() ?? go.GetComponentInChildren<IPointerClickHandler>()) as Component ?? go.GetComponent<TouchEventsBehaviour>();
 					if (handler != null)
@@ -31,6 +32,17 @@ namespace DragonFireHost
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Whether a finger reaches the object: no canvas above it is off, and its nearest canvas,
+		/// if it has one, takes raycasts through a raycaster of its own that is on.
+		/// </summary>
+		public static bool Reachable(GameObject go)
+		{
+			Canvas canvas = go.GetComponentInParent<Canvas>();
+			GraphicRaycaster raycaster = canvas == null ? null : canvas.GetComponent<GraphicRaycaster>();
+			return canvas == null || raycaster != null && raycaster.enabled && go.GetComponentsInParent<Canvas>().All(c => c.enabled);
 		}
 
 		public static bool Press(string name)

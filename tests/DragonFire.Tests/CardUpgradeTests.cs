@@ -130,6 +130,7 @@ namespace DragonFire.Tests
 			Press("LeftButton");
 			RunUntil(() => CardPopup.Instance.card.config.Id == Knight);
 			RunFrames(60);
+			Assert.Null(Touch.FindButton("EvolveButton"));
 			Press("TechTreeButton");
 			RunUntil(() => TechTreeHandler.Instance.isActive && CardPopup.Instance.state == CardPopup.State.TechTree);
 			Press("EvolveButton");

@@ -38,6 +38,7 @@ namespace DragonFire.Tests
 		{
 			RunUntil(() => !MenuManager.IsDoingTransition(false));
 			Press("PhoneButton");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is PhoneUIMenuState && MenuManager.instance.GetTopmostState().GetComponent<Animator>().GetBool("Show"));
 			Press(app);
 			RunUntil(() => GameObject.Find(view) != null && GameObject.Find(view).GetComponent<PhoneUIView>().visible);
 		}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Collections.Generic;
 using DragonFireHost;
 using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;

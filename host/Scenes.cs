@@ -24,6 +24,7 @@ namespace DragonFireHost
 			EngineHost.RegisterAsset("UI/ButtonTemplate", BuildButtonTemplate);
 			EngineHost.RegisterAsset("UI/MenuTransition", BuildMenuTransition);
 			RegisterBattle();
+			RegisterBattleEffects();
 			RegisterPvp();
 			RegisterScroll();
 			RegisterPause();

@@ -102,7 +102,7 @@ namespace DragonFire.Tests
 			List<string> missing = new List<string>();
 			Application.logMessageReceived += (text, stack, type) =>
 			{
-				if (text.EndsWith(" does not exist!") || text.Contains(" requested while its bundle ") || text.EndsWith(" icon missing") || text.StartsWith("Couldn't find gear asset "))
+				if (text.EndsWith(" does not exist!") || text.Contains(" requested while its bundle ") || text.EndsWith(" icon missing") || text.StartsWith("Couldn't find gear asset ") || text.EndsWith(" is not found from the asset list"))
 				{
 					missing.Add(text);
 				}

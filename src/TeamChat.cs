@@ -60,9 +60,10 @@ namespace PrivoTro.DragonFire
 			}
 			else {
 				foreach(var message in messages) {
-					// Only messages newer than the remembered point are appended; the point moves to
-					// each message appended, so later loop items compare against that.
-					if(!string.IsNullOrEmpty(lastMessageFrom) && lastMessageDate < message.time)
+					// Only messages newer than the remembered point are appended (all of them while none
+					// is remembered, when card requests filled the list first); the point moves to each
+					// message appended, so later loop items compare against that.
+					if(lastMessageDate < message.time)
 					{
 						chatList.AddListEntry(message);
 						lastMessageDate = message.time;

@@ -108,7 +108,8 @@ namespace DragonFire.Tests
 
 		/// <summary>
 		/// The new kid asks for Cowboys; the leader gives one of its two and, with that request
-		/// still open, asks for Cowboys too; the new kid, now with three, gives one back.
+		/// still open, asks for Cowboys too; the new kid, now with three, gives one back and says
+		/// thanks in the chat, below the requests.
 		/// </summary>
 		[Fact]
 		public void CardsAreAskedForAndGivenBothWays()
@@ -132,6 +133,7 @@ namespace DragonFire.Tests
 			Touch.Press(RequestOf("Captain Ember").donateButton);
 			RunUntil(() => RequestOf("Captain Ember").progressText.Text == "1/10");
 			Assert.EndsWith(">2</color>/5", RequestOf("Captain Ember").youHaveText.Text);
+			Write("Thanks for the Cowboy!");
 		}
 	}
 }

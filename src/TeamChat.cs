@@ -25,7 +25,6 @@ namespace PrivoTro.DragonFire
         private bool requestsUpdated;
 		
         private System.DateTime lastMessageDate;
-        private string lastMessageFrom;
 
         private Dictionary<string, GameObject> activeRequets = new Dictionary<string, GameObject>();
 		
@@ -56,7 +55,6 @@ namespace PrivoTro.DragonFire
 				chatList.PopulateListEntries(messages.ConvertAll(x => (object)x));
 
 				lastMessageDate = messages[messages.Count - 1].time;
-				lastMessageFrom = messages[messages.Count - 1].from.profileId;
 			}
 			else {
 				foreach(var message in messages) {
@@ -67,7 +65,6 @@ namespace PrivoTro.DragonFire
 					{
 						chatList.AddListEntry(message);
 						lastMessageDate = message.time;
-						lastMessageFrom = message.from.profileId;
 					}
 				}
 			}

@@ -73,6 +73,7 @@ namespace DragonFireServer
 			JArray battles = (JArray)data["battles"] ?? new JArray();
 			bool pvp(JToken b) => (int)b["mode"] == 1 || (int)b["mode"] == 4;
 			bool won(JToken b) => (int)b["result"] == 1;
+			JObject counts = Counts(data);
 			return new JObject
 			{
 				["wins"] = new JObject
@@ -84,8 +85,8 @@ namespace DragonFireServer
 				["games"] = new JObject { ["pvp"] = battles.Count(pvp) },
 				["losses"] = new JObject { ["pvp"] = battles.Count(b => pvp(b) && (int)b["result"] == 0) },
 				["pvp_rank"] = data["pvp"]?["rank"] ?? 1,
-				["lockers_opened"] = Counts(data)["lockers_opened"],
-				["card_packs"] = Counts(data)["card_packs"].DeepClone()
+				["lockers_opened"] = counts["lockers_opened"],
+				["card_packs"] = counts["card_packs"].DeepClone()
 			};
 		}
 

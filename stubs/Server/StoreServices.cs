@@ -545,9 +545,9 @@ namespace DragonFireServer
 			JArray items = (JArray)inventory["items"];
 			for (int i = 0; i + 1 < granted.Count; i += 2)
 			{
-				if (CurrencyCodes.ContainsKey((int)granted[i]))
+				if (CurrencyCodes.TryGetValue((int)granted[i], out string code))
 				{
-					SetBalance(data, CurrencyCodes[(int)granted[i]], Balance(data, CurrencyCodes[(int)granted[i]]) + (int)granted[i + 1]);
+					SetBalance(data, code, Balance(data, code) + (int)granted[i + 1]);
 					continue;
 				}
 				int at = -1;

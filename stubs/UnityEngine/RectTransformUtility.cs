@@ -9,14 +9,14 @@ namespace UnityEngine
 			rect.GetWorldCorners(corners);
 			Canvas canvas = rect.GetComponentInParent<Canvas>();
 			canvas = canvas == null ? null : canvas.rootCanvas;
+			// The engine sizes a camera's canvas to the screen and sets it in front of the camera, so
+			// the canvas's pixels are the screen's; here it stays where it was built.
+			RectTransform root = cam != null && canvas != null && canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera == cam ? (RectTransform)canvas.transform : null;
 			Vector2[] s = new Vector2[4];
 			for (int i = 0; i < 4; i++)
 			{
-				if (cam != null && canvas != null && canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera == cam)
+				if (root != null)
 				{
-					// The engine sizes a camera's canvas to the screen and sets it in front of the
-					// camera, so the canvas's pixels are the screen's; here it stays where it was built.
-					RectTransform root = (RectTransform)canvas.transform;
 					Vector3 local = root.InverseTransformPoint(corners[i]);
 					s[i] = new Vector2(local.x - root.rect.xMin, local.y - root.rect.yMin) * canvas.scaleFactor;
 				}

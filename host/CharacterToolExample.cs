@@ -16,7 +16,7 @@ namespace DragonFireHost
 	/// </summary>
 	public static class CharacterToolExample
 	{
-		private static readonly string[] Bundles = { "configs", "cards", "ingamemessages", "characters", "ingame_vfx", "hero_gear/startergear", "hero_gear/avatarpieces", "hero_gear/nakedshirtbodygear" };
+		private static readonly string[] Bundles = { "configs", "cards", "ingamemessages", "characters", "ingame_vfx", "hero_gear/startergear", "hero_gear/avatarpieces", "hero_gear/nakedshirtbodygear", "hero_gear/nakedladybodygear" };
 
 		public static int Run(TextWriter output)
 		{
@@ -53,13 +53,13 @@ namespace DragonFireHost
 			hero.AddComponent<HeroGearHandler>();
 			CharToolHero dressed = hero.AddComponent<CharToolHero>();
 			tool.LoadCharacter("Hero", hero, out animations);
-			tool.ChangeOutfit(Array.IndexOf(CharacterTool.gearsHead, "StarterHat"), Array.IndexOf(CharacterTool.gearsBody, "StarterShirt"), Array.IndexOf(CharacterTool.gearsWeapon, "-"));
-			EngineHost.RunFrame();
-			output.WriteLine("Hero wears: " + string.Join(", ", dressed.activeGear.Select(gear => gear.nameKey)));
-			// A body of "-" leaves the hero in the default body.
-			tool.ChangeOutfit(Array.IndexOf(CharacterTool.gearsHead, "StarterHat"), Array.IndexOf(CharacterTool.gearsBody, "-"), Array.IndexOf(CharacterTool.gearsWeapon, "-"));
-			EngineHost.RunFrame();
-			output.WriteLine("Hero wears: " + string.Join(", ", dressed.activeGear.Select(gear => gear.nameKey)));
+			// Each body the tool offers, from its last to "-", which leaves the hero in the default body.
+			for (int body = CharacterTool.gearsBody.Length - 1; body >= 0; body--)
+			{
+				tool.ChangeOutfit(Array.IndexOf(CharacterTool.gearsHead, "StarterHat"), body, Array.IndexOf(CharacterTool.gearsWeapon, "-"));
+				EngineHost.RunFrame();
+				output.WriteLine("Hero wears: " + string.Join(", ", dressed.activeGear.Select(gear => gear.nameKey)));
+			}
 			return 0;
 		}
 

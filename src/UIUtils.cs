@@ -35,9 +35,13 @@ namespace PrivoTro.DragonFire
 			return PushPopup(BuiltInScenes.ConfirmationPopup, confirmation, false);
 		}
 
+		/// <summary>
+		/// Replaces the confirmation popup shown before (normally a processing popup) by a new one,
+		/// or, where that popup has already closed, opens the new one over the topmost state.
+		/// </summary>
 		public static CustomYieldInstruction SwitchUserConfirmationPopup(UserConfirmationPopup.Confirmation confirmation)
 		{
-			return PushPopup(BuiltInScenes.ConfirmationPopup, confirmation, true);
+			return PushPopup(BuiltInScenes.ConfirmationPopup, confirmation, MenuManager.instance.GetTopmostState() is UserConfirmationPopup);
 		}
 
 		/// <summary>

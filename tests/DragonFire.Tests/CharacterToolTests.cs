@@ -24,8 +24,9 @@ namespace DragonFire.Tests
 			Assert.Contains("Characters: -, Archer, Bat, Brawler, Cowboy, Hero, Knight, Mystic, Robot", output.ToString());
 			Assert.Contains("DF_CARD_KNIGHT plays Attack_Side, once", output.ToString());
 			Assert.Contains("Hero wears: StarterHat, StarterShirt", output.ToString());
-			// Out of the shirt, the hero wears the default body, which the example's bundles hold.
-			Assert.DoesNotContain(log, line => line.StartsWith("Couldn't find gear asset"));
+			Assert.Contains("Hero wears: StarterHat, NakedLady", output.ToString());
+			// Out of the last body, the hero wears the default body, which the example's bundles hold.
+			Assert.DoesNotContain(log, line => line.StartsWith("Couldn't find gear asset") || line.Contains("requested while its bundle"));
 		}
 	}
 }

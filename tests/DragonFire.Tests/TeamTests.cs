@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DragonFireHost;
 using PrivoTro.DragonFire;
@@ -69,6 +70,27 @@ namespace DragonFire.Tests
 			Assert.Equal("New Kid", leader.playerName.Text);
 			Assert.Equal("Leader", leader.teamRankText.Text);
 			Assert.Equal(2, Teams.Instance.teams.GetTeamLocal().logoId);
+		}
+
+		/// <summary>
+		/// The leader of a team of one leaves it: Yes, the processing popup, then the result's OK.
+		/// </summary>
+		[Fact]
+		public void ALeaderLeavesTheTeamAndIsBackWithoutOne()
+		{
+			CreateATeam();
+			List<string> exceptions = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+			Press("TeamInfoButton");
+			PressAndWait("LeaveTeamButton");
+			Press("PositiveButton");
+			RunUntil(() => Touch.FindButton("NeutralButton") != null && Shown("Message") == "You have left the team.");
+			Press("NeutralButton");
+
+			RunUntil(() => !MenuManager.IsDoingTransition(false) && !(MenuManager.instance.GetTopmostState() is Popup));
+			Assert.False(Teams.Instance.HasTeam());
+			Assert.NotNull(Touch.FindButton("CreateTab"));
+			Assert.Empty(exceptions);
 		}
 
 		[Fact]

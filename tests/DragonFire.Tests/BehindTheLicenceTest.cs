@@ -110,6 +110,16 @@ namespace DragonFire.Tests
 			return missing;
 		}
 
+		/// <summary>
+		/// The exceptions the game logs from now on.
+		/// </summary>
+		protected static List<string> LoggedExceptions()
+		{
+			List<string> exceptions = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+			return exceptions;
+		}
+
 		protected static void Press(string button)
 		{
 			RunUntil(() => Touch.FindButton(button) != null);

@@ -113,8 +113,7 @@ namespace DragonFire.Tests
 			Assert.False(waitScreen.activeSelf);
 			GameObject pauseScreen = Object.FindObjectOfType<MultiplayerConnectionStateScreen>().stateDisplayScreen;
 			Assert.False(pauseScreen.activeSelf);
-			List<string> exceptions = new List<string>();
-			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+			List<string> exceptions = LoggedExceptions();
 			try
 			{
 				PhotonNetwork.testSetLinkDelay(1600);

@@ -79,8 +79,7 @@ namespace DragonFire.Tests
 		public void ALeaderLeavesTheTeamAndIsBackWithoutOne()
 		{
 			CreateATeam();
-			List<string> exceptions = new List<string>();
-			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+			List<string> exceptions = LoggedExceptions();
 			Press("TeamInfoButton");
 			PressAndWait("LeaveTeamButton");
 			Press("PositiveButton");

@@ -497,10 +497,8 @@ namespace PrivoTro.DragonFire
 
         public int compareFunction(Unit u1, Unit u2, Vector3 pos)
         {
-            // This never returns 0. Equal distances put u1 first.
-            if (Vector3.Distance(u1.position, pos) <= Vector3.Distance(u2.position, pos))
-                return -1;
-            return 1;
+            // Equal distances return 0.
+            return Vector3.Distance(u1.position, pos).CompareTo(Vector3.Distance(u2.position, pos));
         }
 
         bool CircleContainsPositions(Vector3 pos, float radius, List<Vector3> pSet)

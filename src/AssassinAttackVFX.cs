@@ -49,12 +49,22 @@ namespace PrivoTro.DragonFire
         private Unit unit;
         private Coroutine rotationCoroutine;
         private ParticleSystem[] childParticles;
+        private float[] baseStartDelays;
 
         public void AttackVisual(Unit _unit)
         {
             unit = _unit;
 
             childParticles = gameObject.GetComponentsInChildren<ParticleSystem>();
+
+            if (baseStartDelays == null || baseStartDelays.Length != childParticles.Length)
+            {
+                baseStartDelays = new float[childParticles.Length];
+                for (int i = 0; i < childParticles.Length; i++)
+                {
+                    baseStartDelays[i] = childParticles[i].startDelay;
+                }
+            }
 
             FetchParticleData(unit.card.config.Id);
         }
@@ -101,7 +111,7 @@ namespace PrivoTro.DragonFire
 
             for (int i = 0; i < childParticles.Length; i++)
             {
-                childParticles[i].startDelay += currentEffectProperties.delay;
+                childParticles[i].startDelay = baseStartDelays[i] + currentEffectProperties.delay;
             }
         }
 

@@ -85,9 +85,8 @@ namespace PrivoTro.DragonFire
 				if(count > 0)
 				{
 					// Keys in the downloader list may carry ".hd" or ".sd", while registeredAssets
-					// holds trimmed names, so a suffixed key is not excluded here and can be
-					// counted again.
-					var hits = this.downloader.GetDownloadedBundles().Except(this.registeredAssets);
+					// holds trimmed names, so keys are trimmed before being compared.
+					var hits = this.downloader.GetDownloadedBundles().Where(x => !this.registeredAssets.Contains(trimDefinition(x)));
 					foreach(string assetKey in hits)
 					{
 						string baseName = trimDefinition(assetKey);

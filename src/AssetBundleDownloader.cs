@@ -242,11 +242,11 @@ namespace PrivoTro.DragonFire
             }
 
             // At most one load starts per frame, whatever the limit.
-            if (loadQueue.Count > 0 && loadingQueue.Count < MaxSimultaneousAssetBundlesToLoad)
+            if (loadingQueue.Count < MaxSimultaneousAssetBundlesToLoad && loadQueue.Any(b => !loadingQueue.Contains(b)))
             {
                 // The entry stays in loadQueue until its request finishes, and loadingQueue marks
                 // it as started.
-                string bundle = loadQueue.First();
+                string bundle = loadQueue.First(b => !loadingQueue.Contains(b));
                 loadingQueue.Add(bundle);
 
                 //Load anything immediately that is missing from cache, for testing purposes.
@@ -429,6 +429,12 @@ namespace PrivoTro.DragonFire
             {
                 urlMod = urlMod.Replace("TOKEN", AssetUtils.GetToken());
                 urlMod = urlMod.Replace("TIMESTAMP", AssetUtils.GetTimeStamp());
+            }
+
+            DragonFireAssetBundleDownloadRequest previousRequest;
+            if (requestList.TryGetValue(assetBundleName, out previousRequest))
+            {
+                previousRequest.CancelRequest(true);
             }
 
             DragonFireAssetBundleDownloadRequest assetBundleDownloadRequest = DragonFireAssetBundleDownloadRequest.Create(assetBundleName, urlMod);

@@ -32,6 +32,7 @@ namespace PrivoTro.DragonFire
         private static MetaPlayer additionalMetaPlayer = null;
         private int loadedSoundBankCount = 0;
         private int prewarmCounter = 0;
+        private bool assetLoadedListenerAdded = false;
 
         public static IAssetBundleLoadVisualization visualization;
 
@@ -271,6 +272,7 @@ namespace PrivoTro.DragonFire
             this.soundBankInitList = new HashSet<string>();
             this.processedCardConfigs = new HashSet<string>();
             this.loadedSoundBankCount = 0;
+            this.prewarmCounter = 0;
             this.initialSoundBankInitListSize = 0;
             this.initialPrewarmListCount = 0;
         }
@@ -521,8 +523,12 @@ namespace PrivoTro.DragonFire
                 bundleMan.assetBundleLoadCount = bundleMan.loadProcessCount;
 
                 // Counts every asset load finished anywhere, not only prewarm-list entries; the
-                // listener removes itself once the count equals initialPrewarmListCount.
-                Messenger<AssetLoadedMessage>.AddListener("AssetLoadingFinished", this.OnAssetLoaded);
+                // listener removes itself once the count reaches initialPrewarmListCount.
+                if (!this.assetLoadedListenerAdded)
+                {
+                    Messenger<AssetLoadedMessage>.AddListener("AssetLoadingFinished", this.OnAssetLoaded);
+                    this.assetLoadedListenerAdded = true;
+                }
             }
 
             if (stage == Stage.Done)
@@ -642,10 +648,10 @@ namespace PrivoTro.DragonFire
         private void OnAssetLoaded(AssetLoadedMessage msg)
         {
             prewarmCounter++;
-            // Uses == rather than >=; if initialPrewarmListCount is 0 the listener is never
-            // removed by this path.
-            if (prewarmCounter == initialPrewarmListCount) {
+            // Uses >= so an empty prewarm list also removes the listener on the first event.
+            if (this.assetLoadedListenerAdded && prewarmCounter >= initialPrewarmListCount) {
                 Messenger<AssetLoadedMessage>.RemoveListener("AssetLoadingFinished", this.OnAssetLoaded);
+                this.assetLoadedListenerAdded = false;
             }
 
         }
@@ -739,6 +745,15 @@ namespace PrivoTro.DragonFire
         #endregion
 
         #region MONO
+        void OnDestroy()
+        {
+            if (this.assetLoadedListenerAdded)
+            {
+                Messenger<AssetLoadedMessage>.RemoveListener("AssetLoadingFinished", this.OnAssetLoaded);
+                this.assetLoadedListenerAdded = false;
+            }
+        }
+
         void Update()
         {
             this.UpdateCurrentStage();

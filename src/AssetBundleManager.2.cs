@@ -166,7 +166,7 @@ namespace PrivoTro.DragonFire
 		/// </summary>
 		public override void CancelRequest(bool done = false)
 		{
-			if (!this.disposed)
+			if (!this.disposed && this.request != null)
 			{
 				if (done)
 				{

@@ -408,9 +408,10 @@ public class AssetBundleManager : MonoBehaviour
 				Debug.Log("Unloading " + assetBundleName);
 			}
 			// Retrieve dependencies from AssetBundleManifest object
+			AssetBundleData bundle = bundleData[assetBundleName];
+			UnloadAssetBundleInternal(assetBundleName);
 			if (unloadDependencies)
 			{
-				AssetBundleData bundle = bundleData[assetBundleName];
 				foreach (var dependency in bundle.dependencies) {
 					// A shared dependency stays loaded while another loaded bundle still needs it.
 					if (CanUnload(dependency))
@@ -420,7 +421,6 @@ public class AssetBundleManager : MonoBehaviour
 				}
 			}
 
-			UnloadAssetBundleInternal(assetBundleName);
 			return true;
 		}
 		else
@@ -430,14 +430,12 @@ public class AssetBundleManager : MonoBehaviour
 	}
 
 	protected bool UnloadAssetBundleInternal(string assetBundleName) {
-        string error;
-        AssetBundle bundle = GetLoadedAssetBundle(assetBundleName, out error);
-		// A bundle that is not fully loaded, including when a dependency is missing, is dropped
-		// from bundleData entirely. It must be known to the manifest again before it can be
-		// loaded.
+        AssetBundleData data = GetAssetBundleData(assetBundleName);
+        AssetBundle bundle = data != null ? data.bundle : null;
+		// A bundle that is not loaded has nothing to unload; its entry stays so it can be loaded
+		// again.
 		if (bundle == null)
 		{
-			bundleData.Remove (assetBundleName);
 			return false;
 		}
 
@@ -622,6 +620,7 @@ public class AssetBundleManager : MonoBehaviour
 				}
 			} else {
 				Debug.LogError("Could not find the bundle download lists. Loading all bundles.");
+				assetBundlesToLoad = assetBundleManifest.GetAllAssetBundles();
 			}
 		}
 

@@ -90,7 +90,7 @@ namespace PrivoTro.DragonFire {
             // A locked piece opens its tooltip instead of being selected.
             if (config != null && config.locked) {
                 // Pieces can be locked
-                var localPos = ((RectTransform)transform).InverseTransformPoint(AvatarMakerMenuState.instance.itemGridRoot);
+                var localPos = AvatarMakerMenuState.instance.itemGridRoot.InverseTransformPoint(transform.position);
                 if (localPos.y >= AvatarMakerMenuState.instance.itemGridRoot.rect.yMin &&
                     localPos.y <= AvatarMakerMenuState.instance.itemGridRoot.rect.yMax) {
                     // tooltip is a sibling of the grid so we have to manually check if it's being clicked

@@ -115,6 +115,8 @@ namespace PrivoTro.DragonFire
 
 		public void OnPointerDown(PointerEventData eventData)
 		{
+			forwardToParent = false;
+
 			// Presses are ignored while another object is being dragged.
 			if (objBeingDragged != null)
 				return;

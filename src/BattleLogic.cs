@@ -46,11 +46,7 @@ namespace PrivoTro.DragonFire
 
         Dictionary<int, GameState> States;
 
-        /// <summary>
-        /// Despite the name this is a FIFO queue, so with more than one push PopState returns the
-        /// earliest pushed state, not the latest.
-        /// </summary>
-        Queue<GameState.State> stateStack;
+        Stack<GameState.State> stateStack;
 
         bool? _pathfindingIsEnabled;
 
@@ -254,7 +250,7 @@ namespace PrivoTro.DragonFire
         {
             Rand = new System.Random((int) CurrentMillis.Millis);
             States = PopulateStates();
-            stateStack = new Queue<GameState.State>();
+            stateStack = new Stack<GameState.State>();
             lastDiedUnits = new List<RecentlyDied>();
             
             // Reseeds Rand a second time with the same kind of millisecond seed.
@@ -316,7 +312,7 @@ namespace PrivoTro.DragonFire
         }
 
         /// <summary>
-        /// Replaces the state at the front of the queue, which is the one the next PopState
+        /// Replaces the state at the top of the stack, which is the one the next PopState
         /// returns.
         /// </summary>
         public void SwitchPushedState(GameState.State newPushedState)
@@ -327,13 +323,13 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            stateStack.Dequeue();
-            stateStack.Enqueue(newPushedState);
+            stateStack.Pop();
+            stateStack.Push(newPushedState);
         }
 
         public void PushState(GameState.State newState)
         {
-            stateStack.Enqueue(CurrentState);
+            stateStack.Push(CurrentState);
             SwitchState(newState);
         }
 
@@ -345,7 +341,7 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            GameState.State returnState = stateStack.Dequeue();
+            GameState.State returnState = stateStack.Pop();
             SwitchState(returnState);
         }
 

@@ -175,9 +175,9 @@ namespace PrivoTro.DragonFire
 
             RectTransform rect = GetComponent<RectTransform>();
             Vector3 pos = effect.transform.position;
-            pos.x = rect.TransformPoint(rect.position).x;
+            pos.x = rect.TransformPoint(Vector3.zero).x;
             // Places the effect at the bottom edge of this rect.
-            pos.y = rect.TransformPoint((Vector2)rect.position - Vector2.Scale(rect.pivot, rect.sizeDelta)).y;
+            pos.y = rect.TransformPoint(-Vector2.Scale(rect.pivot, rect.sizeDelta)).y;
 
             effect.transform.position = pos;
         }

@@ -33,7 +33,7 @@ public class BoardGameStorePVPRanksUI : MonoBehaviour {
             // rank reward
             PVPPlayer.PVPRank previousRank = PVP.Instance.player.data.previousRank;
             PVPPlayer.PVPRank currentRank = PVP.Instance.player.data.currentRank;
-            // A lower rank number than the previous one counts as a promotion. The reward is keyed
+            // A higher rank number than the previous one counts as a promotion. The reward is keyed
             // by the rank that was left. The menu-stack check keeps the popup from being pushed
             // twice.
             if (previousRank != null && previousRank.rank < currentRank.rank && !MenuManager.instance.IsStateInMenuStack("PvPRewardPopup")) {

@@ -429,7 +429,7 @@ public class BossEntranceAndDeath : MonoBehaviour
 			uvBottomRight.x, 
 			uvTopLeft.y, 
 			Mathf.Abs(uvBottomRight.x - uvTopLeft.x), 
-			Mathf.Abs(topLeft.y - uvBottomRight.y) 
+			Mathf.Abs(uvTopLeft.y - uvBottomRight.y) 
 		);
 	}
 }

@@ -150,6 +150,10 @@ public class CSManager : MonoBehaviour
 		DialogPrefabCharToCharToPlayer.SetActive(false);
 		this.CutSceneOverlay.gameObject.SetActive(false);
 		this.activeCamera.enabled = false;
+		if (_currentDialog != null)
+		{
+			_currentDialog.State = CSDialog.EState.Hide;
+		}
 		this.StopAllCoroutines();
 		this._isRunning = false;
 		Messenger.Broadcast("TutorialCutSceneExit");
@@ -345,6 +349,8 @@ public class CSManager : MonoBehaviour
 		else
 		{
 			Debug.LogError("Cut Scene Definitions Asset Not Found");
+			FinishCutScene();
+			yield break;
 		}
 	}
 
@@ -463,9 +469,9 @@ public class CSManager : MonoBehaviour
 					_mInstance.DialogOneButtonCharToChar.onClick.AddListener(() => { _mInstance.OnNext(); });
 					_mInstance.DialogTwoButtonCharToChar.onClick.AddListener(() => { _mInstance.OnNext(); });
 					_mInstance.DialogButtonCharToPlayer.onClick.AddListener(() => { _mInstance.OnNext(); });
-				}
 
-				_isCutScenePrefabLoaded = true;
+					_isCutScenePrefabLoaded = true;
+				}
 			}
 		}
 	}

@@ -198,9 +198,8 @@ namespace PrivoTro.DragonFire {
 
         public void DoZoomIn( FocusInOptions options, ICameraFocusClient cameraFocusClient ) {
 
-            // Update reads both curves unconditionally, so supplying only one still throws there
-            // once it runs.
-            if ( options.translationCurve == null && options.zoomCurve == null ) return;
+            // Update reads both curves unconditionally, so both must be supplied.
+            if ( options.translationCurve == null || options.zoomCurve == null ) return;
 
             currentCameraFocusClient = cameraFocusClient;
 
@@ -236,7 +235,7 @@ namespace PrivoTro.DragonFire {
         /// </summary>
         public void DoZoomOut( FocusInOptions options, ICameraFocusClient cameraFocusClient ) {
 
-            if ( options.translationCurve == null && options.zoomCurve == null ) return;
+            if ( options.translationCurve == null || options.zoomCurve == null ) return;
 
             focusType = FocusType.ZoomOutCurve;
             focusStartPoint = GetCameraStartPosition();
@@ -296,8 +295,8 @@ namespace PrivoTro.DragonFire {
                 // Each curve is sampled on a time scaled by the ratio of the two lengths. Example:
                 // lengths 2 and 1 give focusTime 2, so at time 1 the zoom curve is read at 0.5 and
                 // the translation curve at 1.
-                forward *= zoomCurve.Evaluate( time / ( focusTime / translationTime ) );
-                float evaluatedPos = translationCurve.Evaluate( time / ( focusTime / zoomTime ) );
+                forward *= zoomCurve.Evaluate( time / ( focusTime / zoomTime ) );
+                float evaluatedPos = translationCurve.Evaluate( time / ( focusTime / translationTime ) );
 
                 right *= evaluatedPos;
                 up *= evaluatedPos;
@@ -309,6 +308,7 @@ namespace PrivoTro.DragonFire {
 
                 // Check callbacks and compare to FocusTime
                 if ( timer >= Mathf.Max( focusTime, focusMinDuration ) && callbacks ) {
+                    callbacks = false;
                     if ( focusType == FocusType.ZoomInCurve ) OnCameraZoomInComplete();
                     else OnUndoFocus();
                 }

@@ -283,7 +283,7 @@ namespace PrivoTro.DragonFire
         {
             get
             {
-                return config.CharacterConfig.Tags.Contains("Flying");
+                return config.CharacterConfig != null && config.CharacterConfig.Tags != null && config.CharacterConfig.Tags.Contains("Flying");
             }
         }
 

@@ -249,7 +249,7 @@ namespace PrivoTro.DragonFire {
                     DeckBuilderUI.instance.playerDeckBrowser.prewarmedAssets.Contains(card.config.ImageLowRes))
                     continue;
 
-                var asset = GameManagers.Instance.AssetConfigs.FindAssetConfig(card.config.ImageLowRes);
+                var asset = GameManagers.Instance.AssetConfigs.FindAssetConfig(card.config.ImageSimplified);
                 if(asset == null)
                     continue;
                 if(AssetManagement.Instance.AssetCache.IsAssetLoaded(asset.Name)) {

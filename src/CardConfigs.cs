@@ -151,7 +151,7 @@ namespace PrivoTro.DragonFire {
 		/// </summary>
 		public int unitCount {
 			get {
-				return mobUnits.Length + 1;
+				return (mobUnits == null ? 0 : mobUnits.Length) + 1;
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace PrivoTro.DragonFire {
 			if(ManaCost != other.ManaCost){
 				return ManaCost.CompareTo(other.ManaCost);
 			} else if(theme != other.theme) {
-				return theme.CompareTo(other.theme);
+				return string.Compare(theme, other.theme);
 			} else {
 				return NameKey.CompareTo(other.NameKey);
 			}
@@ -418,7 +418,7 @@ namespace PrivoTro.DragonFire {
 			get {
 				return powers == null ? false : powers.Count > 0 && Type == CardType.Spell ||
 							powers.Count > 1 && Type == CardType.Character ||
-							(CharacterConfig.Tags.Contains("Enemy") && !string.IsNullOrEmpty(OASISDescOverride));
+							(CharacterConfig != null && CharacterConfig.Tags.Contains("Enemy") && !string.IsNullOrEmpty(OASISDescOverride));
 			}
 		}
 		
@@ -447,8 +447,10 @@ namespace PrivoTro.DragonFire {
 		}
 		
 		public void GetAllRequiredUiAssets(HashSet<string> assetList){
-			foreach(string ass in UIAssets){
-				assetList.Add(ass);
+			if(UIAssets != null) {
+				foreach(string ass in UIAssets){
+					assetList.Add(ass);
+				}
 			}
 			assetList.Add(CardUIId);
 			assetList.Add(ImageLowRes);

@@ -375,6 +375,7 @@ namespace PrivoTro.DragonFire
 				LoadHighResImage();
 
 				DragonFireSound.PostEvent("Play_CPO_CARD_INSPECT", gameObject);
+				OnCompleteCloseUp();
 			}
 			else
 			{

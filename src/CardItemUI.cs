@@ -49,6 +49,8 @@ namespace PrivoTro.DragonFire
 			front.gameObject.SetActive(true);
 			cardPack.gameObject.SetActive(false);
 			this.overrideTier = overrideTier;
+			image.material = null;
+			image.color = Color.white;
 
 			HideAmounts();
 
@@ -172,8 +174,8 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// Passing true reloads the low resolution art but drops overrideTier, so tiered coin and
-		/// cash art falls back to the default tier.
+		/// Passing true reloads the low resolution art with the stored overrideTier, so tiered coin
+		/// and cash art keeps its tier.
 		/// </summary>
 		public void UnloadHighResolutionImage(bool restoreLowResImage = false)
 		{
@@ -182,7 +184,7 @@ namespace PrivoTro.DragonFire
 			if (restoreLowResImage)
 			{
 				// Reusing SetData sets highResLoaded to false, so OnDestroy will not unload again.
-				SetData(item, true);
+				SetData(item, true, overrideTier);
 			}
 		}
 		

@@ -78,7 +78,7 @@ namespace PrivoTro.DragonFire
 
 		void Set2DShader()
 		{
-			img.material.shader = Shader.Find("Unlit/CardShader2d");
+			mat.shader = Shader.Find("Unlit/CardShader2d");
 		}
 
 		void SetFoiledVariant()

@@ -79,7 +79,7 @@ namespace PrivoTro.DragonFire
             // Rows only exist once loading is done, so the update is skipped before that.
             if (HasLoaded())
             {
-                UpdateStoreCardsState();
+                StartCoroutine(UpdateStoreCardsState());
             }
         }
 
@@ -152,7 +152,7 @@ namespace PrivoTro.DragonFire
                     inited = true;
                 }
                 
-                UpdateStoreCardsState();                
+                StartCoroutine(UpdateStoreCardsState());
                 Messenger.Broadcast("CardPackStoreItemsUpdated");
 
                 DoFocus(focusOn);

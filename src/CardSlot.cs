@@ -165,6 +165,7 @@ namespace PrivoTro.DragonFire
 
         public virtual void UpdateSlot()
         {
+            if (card == null) return;
             EnableCorrectPrefab(card);
         }
 
@@ -221,7 +222,7 @@ namespace PrivoTro.DragonFire
         }
 
         public void RefreshText() {
-            if (cardUI.gameObject.activeInHierarchy) {
+            if (cardUI != null && cardUI.gameObject.activeInHierarchy) {
                 cardUI.RefreshTextComponents();
             }
         }

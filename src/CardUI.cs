@@ -356,7 +356,10 @@ namespace PrivoTro.DragonFire
 		public void UnloadHighResolutionImage(bool restoreLowResImage = false)
 		{
 			if (loadHighResCoroutine != null)
-				StopCoroutine(loadHighResCoroutine);
+			{
+				OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.StopCoroutine(loadHighResCoroutine);
+				loadHighResCoroutine = null;
+			}
 
 			// Uses Card.config, so Card must be set before this is called.
 			CardPopupUtility.UnloadGraphics(Card.config.Material, gameObject.scene.name);
@@ -368,7 +371,7 @@ namespace PrivoTro.DragonFire
 		public void LoadHighResolutionImage()
 		{
 			if (loadHighResCoroutine != null)
-				StopCoroutine(loadHighResCoroutine);
+				OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.StopCoroutine(loadHighResCoroutine);
 			// Runs on the AssetManagement singleton rather than this object, so deactivating the
 			// card does not stop it; the coroutine checks itself after resuming.
 			loadHighResCoroutine = OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.StartCoroutine(LoadHighResImage());

@@ -284,7 +284,7 @@ namespace PrivoTro.DragonFire
 				// passed. Example: 1.0s left to the trigger and 0.4s passed gives 1.0/0.6, about
 				// 1.67. The 0.001 floor keeps the divisor positive when the delay has used up the
 				// whole time.
-				animationMultiplier = total/ Mathf.Max(0.001f,(total-passed));
+				animationMultiplier = total > 0f ? total/ Mathf.Max(0.001f,(total-passed)) : 1f;
 				animationSyncTrigger = syncTrigger;
 			}
 

@@ -32,6 +32,7 @@ namespace PrivoTro.DragonFire{
         string focusLayer = null;
         int focusOrder = 0;
         bool focusActive = false;
+        Tween fadeOutTween;
 
         RectTransform canvasRect;
         
@@ -181,7 +182,7 @@ namespace PrivoTro.DragonFire{
             focusActive = false;
 
             //disable focus overlay when fadeout complete
-            DOTween.ToAlpha(() => focusOverlayImage.color, x => focusOverlayImage.color = x, 0f, focusTime)
+            fadeOutTween = DOTween.ToAlpha(() => focusOverlayImage.color, x => focusOverlayImage.color = x, 0f, focusTime)
                 .SetUpdate(true)
                 .OnComplete(() => {
                     // Units keep the focus layer until the fade-out has finished, so they do not
@@ -200,6 +201,7 @@ namespace PrivoTro.DragonFire{
                 return;
             }
             focusActive = true;
+            if (fadeOutTween != null && fadeOutTween.IsActive()) fadeOutTween.Kill();
             focusOverlayImage.enabled = true;
             
             DOTween.ToAlpha(() => focusOverlayImage.color, x => focusOverlayImage.color = x, focusAmount, focusTime)

@@ -281,8 +281,8 @@ namespace PrivoTro.DragonFire
             if (parameters.TryGetValue("value_gte", out valueGTE) && !string.IsNullOrEmpty(valueGTE) &&
                 parameters.TryGetValue("value_lt", out valueLT) && !string.IsNullOrEmpty(valueLT))
             {
-                float randomValueGTE = float.Parse(valueGTE);
-                float randomValueLT = float.Parse(valueLT);
+                float randomValueGTE = float.Parse(valueGTE, System.Globalization.CultureInfo.InvariantCulture);
+                float randomValueLT = float.Parse(valueLT, System.Globalization.CultureInfo.InvariantCulture);
                 if (OnlineConfiguration.vallaraRandomValue >= randomValueGTE && OnlineConfiguration.vallaraRandomValue < randomValueLT)
                 {
                     return true;

@@ -107,7 +107,7 @@ namespace PrivoTro.DragonFire {
 			if(loading) return;
 			loading = true;
 			
-			Messenger.RemoveListener("ASSET_BUNDLES_READY", OnCanStartConfigLoad);
+			Messenger.RemoveListener("StartConfigLoading", OnCanStartConfigLoad);
 			Messenger.RemoveListener("ASSET_BUNDLES_CHANGED", OnAssetBundlesChanged);
 			
 			Messenger.Broadcast("ConfigLoadingDidBegin");

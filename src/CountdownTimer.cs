@@ -41,13 +41,13 @@ namespace PrivoTro.DragonFire
 
         void Update()
         {
-            if (countdownFrom >= countdownTo)
+            if (countdownFrom > countdownTo)
             {
                 // Counts down with the battle logic's delta time rather than frame time.
                 countdownFrom -= SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.deltaTime;
 
                 // Shows the ceiling of the remaining time, e.g. 2.3 seconds shows 3.
-                int value = (int)countdownFrom + 1;
+                int value = Mathf.CeilToInt(countdownFrom);
                 if (value != lastValue && countdownFrom != -1)
                 {
                     lastValue = value;

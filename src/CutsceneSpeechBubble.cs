@@ -310,6 +310,7 @@ namespace PrivoTro.DragonFire {
 
                   if (move != null) {
                      StopCoroutine(move);
+                     move = null;
                   }
 
                   isDisposable = true;

@@ -175,7 +175,7 @@ namespace PrivoTro.DragonFire
       // Online time is whole seconds since the epoch start. For example, 60 gives epochStart plus
       // one minute.
       System.DateTime dateTime = Epoch.Epoch.epochStart + new TimeSpan(onlineTime * TimeSpan.TicksPerSecond);
-      return dateTime.ToString(UTCFormatString);
+      return dateTime.ToString(UTCFormatString, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -132,8 +132,11 @@ namespace PrivoTro.DragonFire
                 if (!refreshing)
                 {
                     vis = DailyShopIcons.SetVisualization(shopItem.product, image);
-                    cardItemUI = vis.GetComponentInChildren<CardItemUI>();
-                    cardItemUI.LoadHighResolutionImage();
+                    if (vis != null)
+                    {
+                        cardItemUI = vis.GetComponentInChildren<CardItemUI>();
+                        cardItemUI.LoadHighResolutionImage();
+                    }
                 }
 
                 dailyShopCardTitle.Init(shopItem.product, shopProductItem);

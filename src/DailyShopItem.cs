@@ -58,7 +58,10 @@ namespace PrivoTro.DragonFire
                     var vis = DailyShopIcons.SetVisualization(product, icon, true );
                     // Placed first among siblings, so it draws behind the tile's other children,
                     // since UI draws later siblings on top.
-                    vis.transform.SetAsFirstSibling();
+                    if (vis != null)
+                    {
+                        vis.transform.SetAsFirstSibling();
+                    }
                 }
             }
             catch (Exception ex)

@@ -19,7 +19,8 @@ namespace PrivoTro.DragonFire
             {
                 if (!_selected.HasValue)
                 {
-                    _selected = PlayerPrefs.GetInt("DebugViewManagerSelected", 0);
+                    int saved = PlayerPrefs.GetInt("DebugViewManagerSelected", 0);
+                    _selected = (saved >= 0 && saved < DebugViews.Count) ? saved : 0;
                 }
                 return _selected.Value;
             }
@@ -46,9 +47,7 @@ namespace PrivoTro.DragonFire
                         // Activator needs a public parameterless constructor; any type without one
                         // throws.
                         var view = Activator.CreateInstance(type) as DebugView;
-                        // Start is called here and again in Init, so views that subscribe to
-                        // events in Start will subscribe twice.
-                        view.Start();
+                        // Start is called in Init, not here.
                         _DebugViews.Add(view);
                     }
                 }
@@ -194,8 +193,8 @@ namespace PrivoTro.DragonFire
                 // Index 0 is never deactivated when switching away from it.
                 if (selected > 0) DebugViews[selected].Deactivate();
                 DebugViews[newSelected].Activate();
-                // The setter persists the choice. The stored index is read back unchecked, so it
-                // has to stay below the view count.
+                // The setter persists the choice. The stored index is checked against the view
+                // count when read back.
                 selected = newSelected;
             }
             DebugViews[selected].OnGUI();

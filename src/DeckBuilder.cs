@@ -264,7 +264,7 @@ namespace PrivoTro.DragonFire
         cardThemes.Remove(ThemeUtil.GetGenericTheme());
 
         // Stops at two themes or when no unused themes remain.
-        while (acceptedThemes.Count < cardThemes.Count && acceptedThemes.Count < 2)
+        while (cardThemes.Count > 0 && acceptedThemes.Count < 2)
         {
           int randomIndex = UnityEngine.Random.Range(0, cardThemes.Count);
           string selectedTheme = cardThemes[randomIndex];

@@ -100,6 +100,7 @@ namespace PrivoTro.DragonFire
         private  IEnumerator SetText(DragonFireText textComponent)
         {                             
             string curString = string.Empty;           
+            _lastWhiteSpaceIndex = 0;
             for (int i = 0; i < Message.Text.Length; i++)
             {
                 if (!Message.IsTextAnimating)
@@ -141,8 +142,11 @@ namespace PrivoTro.DragonFire
                     {
                         // Cut 3 characters short of the limit to leave room for the "..." suffix.
                         int whitespaceIndex = Message.Text.Substring(0, (Type == EType.CharToChar ?  MaxCharacterInDialogType1 : MaxCharacterInDialogType2) - 3).LastIndexOf(" ");
+                        int skip = whitespaceIndex < 0 ? 0 : 1;
+                        if (whitespaceIndex < 0)
+                            whitespaceIndex = (Type == EType.CharToChar ?  MaxCharacterInDialogType1 : MaxCharacterInDialogType2) - 3;
                         textComponent.Text = Message.Text.Substring(0, whitespaceIndex) + "...";
-                        Message.Text = Message.Text.Substring(whitespaceIndex + 1, Message.Text.Length - whitespaceIndex - 1);
+                        Message.Text = Message.Text.Substring(whitespaceIndex + skip, Message.Text.Length - whitespaceIndex - skip);
                     }
 
                     State = EState.Pause;
@@ -156,11 +160,17 @@ namespace PrivoTro.DragonFire
                 {
                     // If the last space lies within the final 3 characters, step back to an
                     // earlier space so the "..." suffix has room.
+                    int skip = 1;
                     if (_lastWhiteSpaceIndex >= i - 3)
-                        _lastWhiteSpaceIndex = curString.Substring(0, _lastWhiteSpaceIndex-3).LastIndexOf(" "); ;
+                        _lastWhiteSpaceIndex = _lastWhiteSpaceIndex > 3 ? curString.Substring(0, _lastWhiteSpaceIndex-3).LastIndexOf(" ") : -1;
+                    if (_lastWhiteSpaceIndex <= 0)
+                    {
+                        _lastWhiteSpaceIndex = Math.Max(i - 3, 1);
+                        skip = 0;
+                    }
 
                     textComponent.Text = curString.Substring(0, _lastWhiteSpaceIndex) + "...";
-                    Message.Text = Message.Text.Substring(_lastWhiteSpaceIndex + 1, Message.Text.Length - _lastWhiteSpaceIndex - 1);
+                    Message.Text = Message.Text.Substring(_lastWhiteSpaceIndex + skip, Message.Text.Length - _lastWhiteSpaceIndex - skip);
 
                     State = EState.Pause;
                     Message.IsTextAnimating = false;

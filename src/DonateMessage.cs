@@ -25,9 +25,9 @@ namespace PrivoTro.DragonFire
             request = itemRequest;
             title.Text = string.Format(LocalizationManager.Instance.GetText("DF_TEAMS_CARD_REQUESTING_CARD", false), request.target.name);
 
-            // The division runs before the cast; if received and quantity are integer types it
-            // truncates, so the bar reads 0 until the request is complete.
-            progressFillImage.fillAmount = (float)(request.received / request.quantity);
+            // The cast runs before the division, so integer counts still give a fractional
+            // fill while the request is partly complete.
+            progressFillImage.fillAmount = (float)request.received / request.quantity;
             progressText.Text = request.received + "/" + request.quantity;
 
             // A null card means the local player doesn't own it; the image, "you have" text and

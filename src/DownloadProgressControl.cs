@@ -57,14 +57,12 @@ namespace PrivoTro.DragonFire {
             if (downloadProgressRoot.activeInHierarchy) {
                 AssetBundleDownloadProgressTracker.DownloadProgressDescription currentProgress = SingletonMonoBehaviour<AssetBundleDownloadProgressTracker>.Instance.GetCurrentDownloadProgress(AssetBundleManager.BundleDownload.SecondDownload);
 
-                // A zero total also skips the division below, since that branch needs
-                // currentlyDownloaded below zero.
-                if (currentProgress.totalDownloadSize == 0.0f) {
+                // A zero total skips the division below and keeps the progress view until the
+                // stage is past; with nothing tracked for it the play button then shows.
+                if (currentProgress.totalDownloadSize == 0.0f && OnDemandSingletonMonoBehaviour<AssetManagement>.Instance.AssetBundleManager.loadingBundle <= BundlesToDownload) {
                     downloadProgressFiller.fillAmount = 0.0f;
                     megabytesDownloadedText.Text = string.Empty;
-                } 
-
-                if (currentProgress.currentlyDownloaded < currentProgress.totalDownloadSize) {
+                } else if (currentProgress.currentlyDownloaded < currentProgress.totalDownloadSize) {
                     // For example, 12.5 of 50 MB gives a fill of 0.25 and the text "12/50MB",
                     // because the int casts truncate.
                     downloadProgressFiller.fillAmount = currentProgress.currentlyDownloaded / currentProgress.totalDownloadSize;

@@ -28,8 +28,8 @@ namespace PrivoTro.DragonFire
                 checkdLevelsAmount = SingletonMonoBehaviour<MapManager>.Instance.episodeHandler.GetLevelIndexInEpisode(nextLevel.node);
             }
             string levelName = nextLevel != null ? nextLevel.levelId : null;
-            // Stops at the first unpassed level or when the count runs past the six steps.
-            while(!string.IsNullOrEmpty(levelName) && PlayerHasPassed(levelName) && checkdLevelsAmount <= steps.Length)
+            // Stops at the first unpassed level or when the count reaches the six steps.
+            while(!string.IsNullOrEmpty(levelName) && PlayerHasPassed(levelName) && checkdLevelsAmount < steps.Length)
             {
                 checkdLevelsAmount++;
                 levelName = Episodes.Instance.GetNextLevel(levelName);

@@ -111,7 +111,7 @@ namespace PrivoTro.DragonFire {
     public float GetPlayerProgressToNextLevel(int level, int experience) {
       // Returns negative infinity rather than a fraction at this level and above, so callers must
       // check for it before showing a bar.
-      if (level >= playerExperienceLevelRequirements.Count) return float.NegativeInfinity;
+      if (level > playerExperienceLevelRequirements.Count) return float.NegativeInfinity;
 
       var currentLevelReq = GetTotalExperienceNeededForPlayerLevelUp(level);
       var nextLevelReq = GetTotalExperienceNeededForPlayerLevelUp(level + 1);
@@ -178,8 +178,8 @@ namespace PrivoTro.DragonFire {
       public CardCharacterUpgradeValue(fsData json) {
         var jsonDict = json.AsDictionary;
         // The JSON value is a whole percent, so 5 becomes 0.05.
-        damagePercentage = JSONUtils.ParseInt("Health", jsonDict, 5)/100.0f;
-        healthPercentage = JSONUtils.ParseInt("Damage", jsonDict, 5)/100.0f;
+        damagePercentage = JSONUtils.ParseInt("Damage", jsonDict, 5)/100.0f;
+        healthPercentage = JSONUtils.ParseInt("Health", jsonDict, 5)/100.0f;
       }
       public MemFloat damagePercentage;
       public MemFloat healthPercentage;

@@ -52,8 +52,8 @@ namespace PrivoTro.DragonFire {
         }
 		
         public void KillshotFocus(IEnumerable<Unit> attackers, Unit target) {
-            // Only acts while CameraFocus reports currentlyFocusing.
-            if (!CameraFocus.currentlyFocusing) 
+            // Only acts while CameraFocus is not currentlyFocusing.
+            if (CameraFocus.currentlyFocusing) 
                 return;
 
             // Qualifies on any kill with onKill, on a hero or "Boss" kill with onHeroKill, or on a
@@ -357,7 +357,7 @@ namespace PrivoTro.DragonFire {
         public void OnCameraZoomOutComplete() {
             // Reset so the next power can send its focus again.
             onFocusSent = false;
-            if (!zoomBeforeFocusPower) {
+            if (!zoomAfterFocusPower) {
                 FocusEvents.OnUndoFocusCallbacks();
             }
 

@@ -131,7 +131,7 @@ public class FpsGraph : MonoBehaviour {
 		}
 
 		// Very short frames are counted as MaxFps, which avoids dividing by near zero.
-		fps[fpsIndex] = Time.unscaledDeltaTime >= 0.01f / MaxFps ? 1 / Time.unscaledDeltaTime : MaxFps;
+		fps[fpsIndex] = Time.unscaledDeltaTime >= 1f / MaxFps ? 1 / Time.unscaledDeltaTime : MaxFps;
 		fpsIndex = (fpsIndex + 1) % fps.Length;
 
 		var average = 0.0f;

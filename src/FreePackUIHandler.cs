@@ -53,7 +53,7 @@ namespace PrivoTro.DragonFire
 			{
 				// Indexes by pack count, so one available pack shows the first sprite; the array
 				// must hold one sprite per possible count.
-				packSlot.sprite = packImages[availableCardPacks - 1];
+				packSlot.sprite = packImages[Mathf.Max(0, availableCardPacks - 1)];
 			}
 
 

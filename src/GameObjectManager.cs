@@ -65,8 +65,7 @@ namespace PrivoTro.DragonFire
 
                 InstantiateGO("Android/GeoFencingCallbackAndroid/GeoFencingCallbackAndroid", null, false);
 
-                // Created at scene root without DontDestroyOnLoad, so it is destroyed on the next
-                // scene load.
+                // Created at scene root; the reporter keeps itself across scene loads.
                 GameObject obj = new GameObject("CrashReporter");
                 obj.AddComponent<CrashReporter>();
 

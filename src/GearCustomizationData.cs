@@ -133,11 +133,13 @@ namespace PrivoTro.DragonFire
             {
                 this.colorAItemId = item;
                 this.colorA = ColorConfigs.GetColorConfig(this.colorAItemId).color;
+                this.initializedA = true;
             }
             else
             {
                 this.colorBItemId = item;
                 this.colorB = ColorConfigs.GetColorConfig(this.colorBItemId).color;
+                this.initializedB = true;
             }
             this.UpdateAlphaMasks();
         }

@@ -47,8 +47,8 @@ public class GeoFencing
             {
                 using (WebClient client = new WebClient())
                 {
-                    // The lookup uses this device's own local address.
-                    _responseString = client.DownloadString("http://freegeoip.net/json/" + GetLocalIpAddress());
+                    // The lookup uses the address the request arrives from.
+                    _responseString = client.DownloadString("http://freegeoip.net/json/");
                 }
                 // The fsData string form keeps its JSON quotes, so they are trimmed off.
                 CountryName = GetFieldFromJsonString(_responseString, "country_name").Trim(new char[] { '"' });

@@ -62,6 +62,7 @@ namespace PrivoTro.DragonFire
         private void GetAuthenticationCode()
         {
             authCodeResponseReceived = false;
+            authCode = null;
 
             PlayGamesPlatform.Instance.GetServerAuthCode(OnServerAuthCodeReceived);
 
@@ -130,7 +131,9 @@ namespace PrivoTro.DragonFire
 
             if (!string.IsNullOrEmpty(authCode))
             {
-                GetAccessToken(authCode);
+                string code = authCode;
+                authCode = null;
+                GetAccessToken(code);
             }
             else
             {

@@ -784,7 +784,7 @@ namespace PrivoTro.DragonFire
         private void SetCardInteractable(GameObject card, bool value)
         {
             CardUI cardUI = card.GetComponent<CardUI>();
-            if (cardUI != null)
+            if (cardUI != null && cardUI.hitBox != null)
             {
                 cardUI.hitBox.GetComponent<CanvasGroup>().blocksRaycasts = value;
             }

@@ -66,9 +66,9 @@ namespace PrivoTro.DragonFire
 
 		bool IsLocalHero(Card card) {
 			var localhero = BattleField.Instance.handler.Logic.LocalPlayer.Hero;
-			// A card counts as the local hero only when it shares the local hero's character
-			// config; any other card is treated as the opponent's.
-			if (localhero.card.characterConfig == card.characterConfig) {
+			// A card counts as the local hero only when it is the local hero's own card;
+			// any other card is treated as the opponent's.
+			if (localhero.card == card) {
 				return true;
 			} else {
 				return false;

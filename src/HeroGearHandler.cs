@@ -135,7 +135,13 @@ namespace PrivoTro.DragonFire
 				materialCache.Clear();
 				heroSkin = new Skin("GearSkin");
 
-				foreach( var gear in GetActiveHeroEquipment().Values )
+				var equipment = GetActiveHeroEquipment();
+				if( equipment == null )
+				{
+					heroSkin = null;
+					return;
+				}
+				foreach( var gear in equipment.Values )
 				{
 					AssetConfig gearAssetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig( gear.ingameId );
 					GearDataAsset gearData = (gearAssetConfig != null) ? AssetManagement.Instance.AssetCache.GetAsset<GearDataAsset>(gearAssetConfig.Bundle, gearAssetConfig.Name) : null;
@@ -295,6 +301,7 @@ namespace PrivoTro.DragonFire
 					Sprite headMask = null;
 					// If several head-wear slots match, the last one with a sprite supplies the
 					// mask.
+					if( headWearData != null )
 					foreach( var slot in headWearData.gearSlots )
 					{
 						if( slot.slot == headGearSlot && slot.sprite != null )

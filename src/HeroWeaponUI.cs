@@ -67,6 +67,7 @@ namespace PrivoTro.DragonFire
 
 		private void OnCardPlayedHandler(int cardId, Player player)
 		{
+			if(player != this.player) return;
 			Card card = player.MetaPlayer.GetHeroWeaponPowerCard();
 			// Playing the weapon's power card empties the charge; other cards leave it.
 			if(cardId == card.config.Id)

@@ -48,7 +48,7 @@ namespace PrivoTro.DragonFire
             dot = Vector3.Dot(camDirection, meshDirection);
             float rad = Mathf.Acos(dot);
 
-            frustumHeight = 2f * distance * Mathf.Tan(cachedCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            frustumHeight = 2f * (Mathf.Cos(rad) * diff.magnitude) * Mathf.Tan(cachedCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
 
             distance = Mathf.Cos(rad) * diff.magnitude + frustumHeight;
 

@@ -175,11 +175,14 @@ namespace PrivoTro.DragonFire
 					// Effects already past their time give no positive remaining time and are
 					// never picked by this branch; the first effect without a positive remaining
 					// time is then treated as infinite.
+					if(timeRemaining > 0)
+					{
+						found = true;
+					}
 					if(timeRemaining > longestTime)
 					{
 						longestTime = timeRemaining;
 						activeEffect = activeEffects[i];
-						found = true;
 					}
 				}
 				if(!found)

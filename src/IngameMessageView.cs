@@ -125,7 +125,7 @@ namespace PrivoTro.DragonFire
 
             if (data.ingameMessage.playNext && upcomingIndicator != null)
             {
-                upcomingIndicator.gameObject.SetActive(false);
+                upcomingIndicator.gameObject.SetActive(true);
             }
 
             shown = true;

@@ -62,12 +62,12 @@ public class InterlacedVerticalLayoutGroup : VerticalLayoutGroup
         {
           if (index % 2 == 1)
           {
-            float staticPosValue = Mathf.Abs(rectChildren[index].localPosition.x);
+            float staticPosValue = rectChildren[index].anchoredPosition.x - rectChildren[index].sizeDelta.x * rectChildren[index].pivot.x;
             float directionValue = direction == Direction.right ? 1 : -1;
             // Starts from the position the base layout has just set and adds twice the offset to
             // the right, or takes it away for left.
             float calculatedPosValue = staticPosValue + directionValue * deltaX * 2;
-            SetChildAlongAxis(rectChildren[index], 0, calculatedPosValue, 0);
+            SetChildAlongAxis(rectChildren[index], 0, calculatedPosValue);
           }
         }
       }

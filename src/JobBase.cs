@@ -67,6 +67,7 @@ namespace PrivoTro.DragonFire
         /// </summary>
         protected IEnumerator ShowAsyncMessagePopup(string message)
         {
+            lastOpenedState = null;
             yield return WaitWhilePopup();
 
             UserConfirmationPopup.Confirmation config = new UserConfirmationPopup.Confirmation();
@@ -94,7 +95,7 @@ namespace PrivoTro.DragonFire
 
         /// <summary>
         /// Spins until the popup recorded in lastOpenedState is a confirmation or error popup, then
-        /// pops whatever is topmost at that moment.
+        /// pops that popup.
         /// </summary>
         protected IEnumerator CloseAsyncMessagePopup()
         {
@@ -102,7 +103,7 @@ namespace PrivoTro.DragonFire
             {
                 yield return null;
             }
-            MenuManager.instance.GetTopmostState().Pop();
+            lastOpenedState.Pop();
         }
     }
 }

@@ -7,8 +7,8 @@ namespace PrivoTro.DragonFire {
 	public abstract class LevelTrigger : LevelBehaviour, ILevelTrigger {
 
 		/// <summary>
-		/// The constructor adds every instance, including ones Unity creates outside a scene. Awake
-		/// removes those again.
+		/// Awake adds every instance whose object belongs to a scene. OnDestroy
+		/// removes it again.
 		/// </summary>
 		public static List<LevelTrigger> triggers = new List<LevelTrigger>();
 
@@ -26,7 +26,6 @@ namespace PrivoTro.DragonFire {
 		public List<Entry> levelActions = new List<Entry>();
 
 		public LevelTrigger() {
-			triggers.Add(this);
 		}
 
 		bool ILevelTrigger.Triggered {
@@ -36,8 +35,8 @@ namespace PrivoTro.DragonFire {
 		protected virtual void Awake() {
 
 			// Triggers whose object does not belong to a scene are not tracked
-			if (string.IsNullOrEmpty(gameObject.scene.name)) {
-				triggers.Remove(this);
+			if (!string.IsNullOrEmpty(gameObject.scene.name) && !triggers.Contains(this)) {
+				triggers.Add(this);
 			}
 
 		}

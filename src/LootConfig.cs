@@ -20,8 +20,8 @@ namespace PrivoTro.DragonFire
 		public ItemList packItems;
 
 		/// <summary>
-		/// -1 means no special slot. IsEqual treats two configs with the same specialIndex as
-		/// equal, so two plain configs that both keep -1 always compare equal.
+		/// -1 means no special slot. IsEqual treats two configs with the same specialIndex other
+		/// than -1 as equal; plain configs that keep -1 are compared by their fields.
 		/// </summary>
 		public int specialIndex = -1;
 
@@ -106,7 +106,7 @@ namespace PrivoTro.DragonFire
 				starLevel == loot.starLevel &&
 				themeIndex == loot.themeIndex &&
 				amount == loot.amount) ||
-				specialIndex == loot.specialIndex;
+				(specialIndex != -1 && specialIndex == loot.specialIndex);
 		}
 
 		/// <summary>

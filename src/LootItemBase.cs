@@ -116,7 +116,7 @@ namespace PrivoTro.DragonFire
 
                     if (coroutine != null)
                     {
-                        StopCoroutine(coroutine);
+                        MenuManager.instance.StopCoroutine(coroutine);
                     }
                     // Runs on MenuManager.instance, so the coroutine belongs to that object rather
                     // than this one.
@@ -186,6 +186,8 @@ namespace PrivoTro.DragonFire
                     }
                     break;
             }
+
+            icon.enabled = icon.sprite != null;
         }
 
         /// <summary>
@@ -196,7 +198,7 @@ namespace PrivoTro.DragonFire
         {
             if (coroutine != null)
             {
-                StopCoroutine(coroutine);
+                MenuManager.instance.StopCoroutine(coroutine);
             }
 
             coroutine = MenuManager.instance.StartCoroutine(LoadCardItem(item, rewardData, icon.GetComponent<RectTransform>(), false));
@@ -279,7 +281,7 @@ namespace PrivoTro.DragonFire
         {
             if (coroutine != null)
             {
-                StopCoroutine(coroutine);
+                MenuManager.instance.StopCoroutine(coroutine);
             }
         }
     }

@@ -106,7 +106,7 @@ public class Mana
 
     private float SetMana(float value)
     {
-        this.currentMana = Math.Min(maxMana, Math.Max(0, value));
+        this.currentMana = Math.Min(currentMaxMana, Math.Max(0, value));
         return this.currentMana;
     }
 

@@ -303,7 +303,7 @@ namespace PrivoTro.DragonFire
 
             // When mana is below max, the filling particles sit on the bar that is partly full.
             // Bar index (int)mana is that bar.
-            if(selectedBarFillingPaticles != null && mana < maxMana) {
+            if(selectedBarFillingPaticles != null && mana < maxMana && (int)mana < nBars) {
                 Transform barTransform = barsContainer.GetChild((int)mana);
                 if(selectedBarFillingPaticles != null && selectedBarFillingPaticles.transform.parent != barTransform){
                     selectedBarFillingPaticles.transform.SetParent(barTransform, false);

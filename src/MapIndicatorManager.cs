@@ -131,7 +131,7 @@ namespace PrivoTro.DragonFire
                 ownFilter = new DirectionFilter();
 
                 // Get next unused priority and re-use the filter
-                ownFilter.priority = filters.Max(x => x.priority) + 1;
+                ownFilter.priority = filters.Select(x => x.priority).DefaultIfEmpty(0).Max() + 1;
                 filters.Add(ownFilter);
             }
 
@@ -507,10 +507,9 @@ namespace PrivoTro.DragonFire
 
         public void AddDirectionFilter(DirectionFilter directionFilter)
         {
-            directionFilters.Add(directionFilter);
-            // The rebuild clears the list first, so the filter added just before it is dropped at
-            // once.
+            // The rebuild clears the list first, so the filter is added after it.
             UpdateDirectionFilters();
+            directionFilters.Add(directionFilter);
         }
 
         public static Vector3 ProjectOntoCameraPlane(Camera cam, Vector3 position, float planeDistanceFromCamera)

@@ -585,7 +585,9 @@ namespace PrivoTro.DragonFire
 				state = state,
 				stateAssetName = null,
 				parent = parent,
-				param = param
+				isSwitch = isSwitch,
+				param = param,
+				context = context
 			};
 		}
 

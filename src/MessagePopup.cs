@@ -26,6 +26,7 @@ namespace PrivoTro.DragonFire
         public override void OnActivate(object data)
         {
             closable = true;
+            customData = null;
 
             if (data is Message)
             {

@@ -248,7 +248,7 @@ namespace PrivoTro.DragonFire
 			var gearCustomizationList = fsData.CreateList();
 			// Only customization entries whose key is the itemId of a currently active gear are
 			// written, so data for inactive gear is not kept across a save and load.
-			gearCustomizationList.AsList.AddRange(gearCustomizationData
+			gearCustomizationList.AsList.AddRange((gearCustomizationData ?? new Dictionary<ItemId, GearCustomizationData>())
 				.Filter(customEntry => ActiveGear.Select(gear => gear.itemId).Contains(customEntry.Key))
 				.Select(customEntry =>
 				{
@@ -267,7 +267,7 @@ namespace PrivoTro.DragonFire
 
 
 			var avatarPieceColorCustomizationList = fsData.CreateList();
-			avatarPieceColorCustomizationList.AsList.AddRange(avatarPieceColorCustomization
+			avatarPieceColorCustomizationList.AsList.AddRange((avatarPieceColorCustomization ?? new Dictionary<GearType, ItemId>())
 				.Select(customEntry =>
 				{
 					var customDict = fsData.CreateDictionary();

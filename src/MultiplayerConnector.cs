@@ -462,6 +462,7 @@ namespace PrivoTro.DragonFire {
 		private void CancelMatchmaking()
 		{
 			SetState(MatchMakingState.Canceled);
+			roomSearchState = RoomSearchState.Stop;
 			if (PhotonNetwork.connected)
 			{
 				PhotonNetwork.Disconnect();

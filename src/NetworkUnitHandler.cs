@@ -115,7 +115,7 @@ namespace PrivoTro.DragonFire {
                 
                 return new Quaternion(-quat.x, quat.y, quat.z, quat.w);
             }
-            return new Quaternion();
+            return quat;
         }
 
         public static Direction CheckAndFlip(Direction dir) {
@@ -193,8 +193,8 @@ namespace PrivoTro.DragonFire {
                 dataToSend.mindControlled = unit.HasTag(StringHash.MindControlled);
                 dataToSend.state = unit.CurrentState;
                 dataToSend.targetPosition = CheckAndFlip(unit.transform.position);
-                dataToSend.positionAtFrameEnd = unit.unitBody.internals.frame.positionAtFrameEnd;
-                dataToSend.positionAtFrameStart = unit.unitBody.internals.frame.positionAtFrameStart;
+                dataToSend.positionAtFrameEnd = CheckAndFlip(unit.unitBody.internals.frame.positionAtFrameEnd);
+                dataToSend.positionAtFrameStart = CheckAndFlip(unit.unitBody.internals.frame.positionAtFrameStart);
                 dataToSend.lastFrameTimeDelta = unit.unitBody.internals.frame.lastFrameTimeDelta;
                 dataToSend.speedMultiplier = unit.speedMultiplier.multiplier;
                 dataToSend.chargedPowerCharge = unit.chargedPowerCharge;

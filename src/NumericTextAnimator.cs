@@ -53,8 +53,8 @@ namespace PrivoTro.DragonFire
             int change = newVal - oldVal;
             int direction = Math.Sign(change);
             change = Math.Abs(change);
-            // With equal values change is 0, so step is infinite and punchTime becomes 0.
-            float step = duration / change;
+            // With equal values change is 0, so a single step of the whole duration is used.
+            float step = duration / Math.Max(change, 1);
             int val = oldVal;
 
             int i = 0;

@@ -23,16 +23,16 @@ namespace PrivoTro.DragonFire
         }
 
         /// <summary>
-        /// Fires for every store category, so the refresh timer is reset even for non-offer loads.
-        /// Each Offers load appends offers without clearing the list first.
+        /// Fires for every store category; only Offers loads reset the refresh timer.
+        /// Each Offers load replaces the previously loaded offers.
         /// </summary>
         private void OnOffersLoaded(StoreConstants.Category category)
         {
-            // Lets also set up timers after offers are loaded
-            offersLoadedTime = Time.time;
-
             if (category == StoreConstants.Category.Offers)
             {
+                // Lets also set up timers after offers are loaded
+                offersLoadedTime = Time.time;
+                offers.Clear();
                 List<StoreProduct> products = Store.Instance.products.GetProductsByCategory(category);
                 foreach (StoreProduct product in products)
                 {

@@ -149,6 +149,12 @@ namespace DragonFire.Tests
 			Press("TapToContinue");
 			RunUntil(() => MapManager.Instance != null && SceneManager.GetActiveScene().name == "MapScene" && !MenuManager.IsDoingTransition(false));
 			RunFrames(30);
+			if (MenuManager.instance.GetTopmostState() is OfferPopup)
+			{
+				Touch.Press("CloseButton");
+				RunUntil(() => !MenuManager.IsDoingTransition(false));
+				RunFrames(30);
+			}
 			if (Touch.FindButton("NewsCloseButton") != null)
 			{
 				Touch.Press("NewsCloseButton");

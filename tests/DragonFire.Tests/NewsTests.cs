@@ -34,6 +34,8 @@ namespace DragonFire.Tests
 		{
 			LogIn("dragonfire");
 			Press("TapToContinue");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is OfferPopup && !MenuManager.IsDoingTransition(false));
+			Press("CloseButton");
 			RunUntil(() => NewsShown() && !MenuManager.IsDoingTransition(false));
 			Assert.Equal(new[] { Message }, Object.FindObjectsOfType<InGameNewsPanel>().Select(p => p.GetComponentInChildren<DragonFireText>().Text));
 			Press("DontShowToggle");

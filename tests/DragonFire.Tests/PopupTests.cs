@@ -30,18 +30,16 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
-		/// The offers are loaded when the map comes back ten minutes after the store's last
+		/// The offers are loaded when the map first opens, and come in order from the
 		/// catalog: the offer for players who reached episode 2 stays hidden though it comes
 		/// first; the starter offer pops up once, then waits behind the map's offer button;
 		/// short of cash it is refused, with cash its coins and card pack are the player's.
 		/// </summary>
 		[Fact]
-		public void TheStarterOfferPopsUpOnTheMapAfterTenMinutesAndIsBoughtFromTheOfferButton()
+		public void TheStarterOfferPopsUpWhenTheMapOpensAndIsBoughtFromTheOfferButton()
 		{
-			LogInToTheMap();
-			RunFrames(18100);
-			DeckBuilderTests.ToTheDeckBuilder();
-			Press("BackButton");
+			LogIn("dragonfire");
+			Press("TapToContinue");
 			OfferPopup popup = Shown<OfferPopup>();
 			Assert.Equal("Starter offer", popup.title.Text);
 			StoreProduct hidden = Store.Instance.products.GetProducts()[702];
@@ -50,6 +48,7 @@ namespace DragonFire.Tests
 			Assert.Equal("Coins and a card pack", popup.offerContent.contentLayouts[1].descriptionText.Text);
 			Assert.Equal("50", Touch.FindButton("CashPriceButton").GetComponentInChildren<DragonFireText>().Text);
 			Press("CloseButton");
+			Press("NewsCloseButton");
 			Shown<MapState>();
 			Press("OfferButton");
 			Shown<OfferPopup>();

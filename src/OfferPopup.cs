@@ -32,6 +32,7 @@ namespace PrivoTro.DragonFire
             DragonFireSound.PlaySoundEvent(this, "Play_VILLAGE_POPUP");
 
             debugText.SetActive(AutoBuilderVersion.EnableCheats);
+            if (offer != null)
             debugText.Text = offer.product.offerId + " - "
                 + offer.product.purchasedCount + " - "
                 + offer.product.GetPlayerData().purchaseCounter + " - "

@@ -32,12 +32,12 @@ namespace PrivoTro.DragonFire
 
     public void SaveDeck(OnDeckSaved callback, List<Card> deck)
     {
-      // The callback is never invoked; the reply goes to a handler with an empty body.
-      OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestWriteDeck(OnPvPWriteDeckDelegate, deck);
+      // The callback is invoked when the reply arrives.
+      OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestWriteDeck(error => { if (callback != null) callback(); }, deck);
     }
     public void SaveOutfit(OnOutfitSaved callback, List<GearConfig> gearConfig)
     {
-      OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestWriteGear(OnPvPWriteDeckDelegate, gearConfig);
+      OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestWriteGear(error => { if (callback != null) callback(); }, gearConfig);
     }
     public void StartMatch(OnMatchStarted callback)
     {
@@ -152,6 +152,8 @@ namespace PrivoTro.DragonFire
           if (Singleton<AsyncPVPManager>.Instance.status != AsyncPVPManager.Status.OUT_OF_LEAGUE)
           {
             OnlineError lerror = OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestLeagueStatus(OnPvPLeagueStatusDelegate, Singleton<AsyncPVPManager>.Instance.playerLeague.leagueId, Singleton<AsyncPVPManager>.Instance.playerLeague);
+            if (lerror != OnlineError.ErrorNone)
+              FinishTask(lerror);
           }
           else
           {
@@ -210,6 +212,8 @@ namespace PrivoTro.DragonFire
           if (Singleton<AsyncPVPManager>.Instance.playerLeague.leagueId != -1)
           {
             OnlineError lerror = OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestLeagueStatus(OnPvPLeagueStatusDelegate, Singleton<AsyncPVPManager>.Instance.playerLeague.leagueId, Singleton<AsyncPVPManager>.Instance.playerLeague);
+            if (lerror != OnlineError.ErrorNone)
+              FinishTask(lerror);
           }
           else
           {
@@ -232,6 +236,8 @@ namespace PrivoTro.DragonFire
             Singleton<AsyncPVPManager>.Instance.opponentLeague.theme == -1)
           {
             OnlineError lerror = OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPAsyncClient.RequestLeagueStatus(OnPvPLeagueStatusDelegate, Singleton<AsyncPVPManager>.Instance.opponentLeague.leagueId, Singleton<AsyncPVPManager>.Instance.opponentLeague);
+            if (lerror != OnlineError.ErrorNone)
+              FinishTask(lerror);
           }
           else
           {

@@ -144,10 +144,11 @@ namespace PrivoTro.DragonFire
     {
       entry.state = RequestObject.RequstState.StateQueue;
 
-      // Adding the same entry twice does nothing; only its state goes back to StateQueue.
+      // Adding the same entry twice does not queue it again; its state goes back to StateQueue
+      // and its request is still copied when asked.
+      if (copyRequest) entry.request = CopyVallaraRequest(entry.request);
       if (!resendQueue.Contains(entry))
       {
-        if (copyRequest) entry.request = CopyVallaraRequest(entry.request);
         resendQueue.Add(entry);
         Debug.Log("there are " + resendQueue.Count + " entries in queue");
         return true;
@@ -230,12 +231,12 @@ namespace PrivoTro.DragonFire
     public static UnityWebRequest CreateVallaraPUTRequest(string url, bool authentication, string json)
     {
       // The "{}" body is replaced at once by the upload handler below; the json is encoded as
-      // ASCII, so non-ASCII characters do not survive.
+      // UTF-8.
       UnityWebRequest request = UnityWebRequest.Put(url, "{}");
       SetVallaRaHeaders(request, authentication);
       request.SetRequestHeader("Content-Type", "application/json");
 
-      byte[] bodyRaw = System.Text.Encoding.ASCII.GetBytes(json);
+      byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
       UploadHandlerRaw uh = new UploadHandlerRaw(bodyRaw);
       uh.contentType = "application/json";
       request.uploadHandler = uh;
@@ -256,7 +257,7 @@ namespace PrivoTro.DragonFire
       request.SetRequestHeader("Content-Type", "application/json");
       SetVallaRaHeaders(request, authentication);
 
-      byte[] bodyRaw = System.Text.Encoding.ASCII.GetBytes(json);
+      byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
       UploadHandlerRaw uh = new UploadHandlerRaw(bodyRaw);
       uh.contentType = "application/json";
       request.uploadHandler = uh;

@@ -107,6 +107,19 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
+		/// A message with accented letters, as a French player writes it, is listed as written.
+		/// </summary>
+		[Fact]
+		public void AMessageWithAccentedLettersIsListedAsWritten()
+		{
+			JoinTheDragonRiders();
+			Press("WriteMessageButton");
+			TouchScreenKeyboard.current.Type("Salut à tous, l'équipe !");
+			RunUntil(() => Listed().Length == 1);
+			Assert.Equal(new[] { "Salut à tous, l'équipe !" }, Listed());
+		}
+
+		/// <summary>
 		/// The new kid asks for Cowboys; the leader gives one of its two and, with that request
 		/// still open, asks for Cowboys too; the new kid, now with three, gives one back and says
 		/// thanks in the chat, below the requests.

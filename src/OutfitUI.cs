@@ -165,7 +165,8 @@ namespace PrivoTro.DragonFire
             }
 
             var paletteGO = palette.gameObject;
-            if (!paletteGO.activeSelf)
+            bool showPalette = !paletteGO.activeSelf;
+            if (showPalette)
             {
                 paletteGO.SetActive(true);
                 // Resets to the resting position before sliding in from 1500 units below, in case
@@ -196,8 +197,8 @@ namespace PrivoTro.DragonFire
             }
 
             // On hide, the palette is still active at this point because SetActive(false) waits
-            // for OnComplete. Listeners therefore receive true in both branches.
-            Messenger<bool>.Broadcast("ToggleColorPalette", paletteGO.activeSelf);
+            // for OnComplete. Listeners therefore receive the target state, not activeSelf.
+            Messenger<bool>.Broadcast("ToggleColorPalette", showPalette);
         }
 
         public void OnColorPalettePressed()
@@ -302,6 +303,19 @@ namespace PrivoTro.DragonFire
                 if (dragData.dragSource == itemContainer.gameObject)
                 {
                     PutDraggedItemBack();
+                }
+                else if (dragData.dragSource == hero.gameObject)
+                {
+                    var outfitItemSlot = itemContainer.GetOutfitItemSlot(dragData.dragItem.config.nameKey);
+                    if (outfitItemSlot != null)
+                    {
+                        outfitItemSlot.SetItemVisible(true);
+                    }
+
+                    UpdatePaletteAvailability();
+                    OutfitPopupUI.instance.OnActiveOutfitChanged();
+
+                    Messenger.Broadcast("OnCancelDrag");
                 }
 
                 DestroyDragItem();

@@ -46,8 +46,8 @@ namespace PrivoTro.DragonFire
 
         /// <summary>
         /// The request goes out only from Uninited, so repeated calls never resend it. Returns true
-        /// only after a successful reply. A failed reply leaves the state at Initing, so no new
-        /// request is ever sent.
+        /// only after a successful reply. A failed reply returns the state to Uninited, so a later
+        /// call sends a new request.
         /// </summary>
         public bool Init()
         {
@@ -81,6 +81,10 @@ namespace PrivoTro.DragonFire
                 // Ties the leaderboard to the current season by using the season id as its context
                 // string.
                 leaderboards.legendsLeaderBoard.context           = string.Empty + season.data.seasondId.ToString();
+            }
+            else
+            {
+                state = PVPState.Uninited;
             }
         }
 

@@ -238,7 +238,7 @@ namespace PrivoTro.DragonFire
         private Team? DeclareWinnerByDeath(Player A, Player B)
         {
             Team? newWinner = null;
-            if (A.Hero != null && A.Hero.HitPoints <= 0 || A == null || A.Hero == null)
+            if (A == null || A.Hero == null || A.Hero.HitPoints <= 0)
             {
                 newWinner = Team.PlayerB;
             }

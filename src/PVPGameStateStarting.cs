@@ -39,6 +39,7 @@ namespace PrivoTro.DragonFire
 
         private MenuState preBattleScreen = null;
         private double preBattleTime = -1;
+        private bool connectionErrorShown = false;
 
         public PvPGameStateStarting(BattleLogic logic)
             : base(logic)
@@ -158,6 +159,11 @@ namespace PrivoTro.DragonFire
         private void HandlePlayerHasLeftRoom()
         {
             innerState = InnerState.ConnectionError;
+            if (connectionErrorShown)
+            {
+                return;
+            }
+            connectionErrorShown = true;
 
             // We cannot connect to photon anymore, or connection.
             if (!PhotonNetwork.connected)

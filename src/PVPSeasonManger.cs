@@ -29,7 +29,7 @@ namespace PrivoTro.DragonFire
         /// </summary>
         void OnSeasonFinished(RDVService.Error error)
         {
-            Messenger<RDVService.Error>.Broadcast("PVPSeasonUpdated", error);
+            Messenger.Broadcast("PVPSeasonUpdated");
 
 
             Dictionary<string, object>  parameters  = new Dictionary<string, object>();

@@ -599,7 +599,7 @@ namespace PrivoTro.DragonFire
         /// <summary>
         /// Swaps in a sprite for a slot. A mesh attachment copies the geometry of the PackSkin
         /// original and is skipped if that original is missing. Any other type becomes a region
-        /// attachment. A missing slot logs a warning and adds nothing.
+        /// attachment. A missing slot or sprite logs a warning and adds nothing.
         /// </summary>
         private void AddToSkin<T>(Skin skin, string slotName, string attachmentName, string spriteName)
         {
@@ -612,6 +612,11 @@ namespace PrivoTro.DragonFire
 
             AssetConfig assetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig(spriteName);
             Sprite sprite = assetConfig == null ? null : AssetManagement.Instance.AssetCache.GetAsset<Sprite>(assetConfig.Bundle, assetConfig.Name);
+            if (sprite == null)
+            {
+                Debug.LogWarning("Sprite not found for name = " + spriteName);
+                return;
+            }
 
             if (typeof(T) == typeof(MeshAttachment))
             {
@@ -646,6 +651,11 @@ namespace PrivoTro.DragonFire
 
             AssetConfig assetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig(spriteName);
             Sprite sprite = assetConfig == null ? null : AssetManagement.Instance.AssetCache.GetAsset<Sprite>(assetConfig.Bundle, assetConfig.Name);
+            if (sprite == null)
+            {
+                Debug.LogWarning("Sprite not found for name = " + spriteName);
+                return;
+            }
 
             var attachment = sprite.ToRegionAttachment(sprite.name);
             var newAttachment = attachment;

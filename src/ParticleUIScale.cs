@@ -21,6 +21,7 @@ namespace PrivoTro.DragonFire
         [SerializeField]
         private ParticleSystem[] particles;
         private Vector3 newScale = new Vector3();
+        private Vector3[] originalScales;
 
         private void OnEnable()
         {
@@ -32,9 +33,18 @@ namespace PrivoTro.DragonFire
                 GetAllParticles();
             }
 
+            if (originalScales == null || originalScales.Length != particles.Length)
+            {
+                originalScales = new Vector3[particles.Length];
+                for (int i = 0; i < particles.Length; i++)
+                {
+                    originalScales[i] = particles[i].transform.localScale;
+                }
+            }
+
             for (int i = 0; i < particles.Length; i++)
             {
-                particles[i].transform.localScale = GetScale(particles[i].transform.localScale);
+                particles[i].transform.localScale = GetScale(originalScales[i]);
             }
 
         }

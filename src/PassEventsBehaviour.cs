@@ -40,9 +40,9 @@ namespace PrivoTro.DragonFire
         {
             bool flag = false;
             Vector2 vector = eventData.position;
-            // Either axis moving under 10 units counts as a tap, so a straight horizontal or
-            // vertical drag still clicks.
-            if ((Mathf.Abs((float) (vector.x - this.startPos.x)) < 10f) || (Mathf.Abs((float) (eventData.position.y - this.startPos.y)) < 10f))
+            // Both axes moving under 10 units counts as a tap, so a straight horizontal or
+            // vertical drag does not click.
+            if ((Mathf.Abs((float) (vector.x - this.startPos.x)) < 10f) && (Mathf.Abs((float) (eventData.position.y - this.startPos.y)) < 10f))
             {
                 flag = true;
             }

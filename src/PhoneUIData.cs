@@ -48,6 +48,7 @@ namespace PrivoTro.DragonFire
                 OnDemandSingletonMonoBehaviour<Online>.Instance.rdvAchievementClient.RequestAhievementStatus((error) => 
                 {
                     inited = (error == RDVService.Error.NoError);
+                    requested = inited;
                 });
             }
             return inited;

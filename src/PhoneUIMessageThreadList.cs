@@ -45,7 +45,7 @@ namespace PrivoTro.DragonFire
             var threads = ClientMetaGame.MetaPlayer.ingameMessages.messageThreads;
             // Null threads are skipped. A thread with no received message sorts on the default
             // DateTime, so it comes last, and its entry then hides itself.
-            var enumerable = threads.Where(entry => entry.Value != null).OrderByDescending(entry => entry.Value.messages.Where(message => message.received ).OrderByDescending( message => message.time ).Select( s => s.time ).LastOrDefault( ) );
+            var enumerable = threads.Where(entry => entry.Value != null).OrderByDescending(entry => entry.Value.messages.Where(message => message.received ).OrderByDescending( message => message.time ).Select( s => s.time ).FirstOrDefault( ) );
             var inGameMessageCount = enumerable.Count();
             // The pool only grows, and surplus entries are hidden rather than destroyed.
             for( int i = phoneUIMessageGroup.Count ; i < inGameMessageCount ; i++ )

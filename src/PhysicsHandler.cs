@@ -558,11 +558,10 @@ namespace PrivoTro.DragonFire
                 if (characterPhysics.enableUnitCollisions) {
                     PhysicsHandler.CollisionInfo collisionInfo = default(PhysicsHandler.CollisionInfo);
                     collisionInfo.a = characterPhysics;
-                    // With no selected character, each pair is visited once (i < m). With a
-                    // selected character, all pairs are scanned so the selected one is checked
+                    // Each pair is visited once (i < m), which still checks the selected character
                     // against everyone. Corrections accumulate and are applied only after the
                     // loop, so the result does not depend on order within a round.
-                    for (int i = 0; i < ((selectedCharacter != null) ? this.characters.Count : m); i++) {
+                    for (int i = 0; i < m; i++) {
                         CharacterPhysics characterPhysics2 = this.characters[i];
                         collisionInfo.b = characterPhysics2;
                         if (characterPhysics2.enableUnitCollisions && (!characterPhysics.kinematic || !characterPhysics2.kinematic) && characterPhysics.flying == characterPhysics2.flying && PhysicsHandler.CheckCollision(ref collisionInfo)) {

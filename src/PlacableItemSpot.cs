@@ -49,8 +49,8 @@ public class PlacableItemSpot : PassEventsBehaviour {
 
     public void PlaceItem()
     {
-        selectedItem.Place(transform.position);
         placedItem = selectedItem;
+        placedItem.Place(transform.position);
         occupied = true;
     }
 

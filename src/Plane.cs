@@ -49,8 +49,9 @@ namespace PrivoTro.DragonFire
         {
             // Chosen so distance(position) is zero, e.g. normal (1,0,0), position (3,0,0) gives
             // constant -3.
-            var constant = -Vector3.Dot(normal, position);
-            return new Plane(normal, constant);
+            var plane = new Plane(normal, 0);
+            plane.constant = -Vector3.Dot(plane.normal, position);
+            return plane;
         }
 
         public Plane MovedAlong(Vector3 vec)

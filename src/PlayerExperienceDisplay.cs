@@ -49,7 +49,7 @@ namespace PrivoTro.DragonFire
                 targetFill.fillAmount = fillAmount;
             }
 
-            if (targetDisplayText != null)
+            if (experienceText != null)
             {
                 int xpNeeded = PlayerConfig.experienceConfig.GetExperienceNeededToAdvance(level);
                 xpAmount = PlayerConfig.experienceConfig.GetPlayerProgressToNextLevelAmount(level, xp);
@@ -90,9 +90,9 @@ namespace PrivoTro.DragonFire
             float initialTime = Time.time;
             float prog = 0f;
 
-            // The loop runs one more frame after prog reaches 1 so the exact target value is
-            // written; Clamp01 stops prog from going past 1, which ends the loop.
-            while (prog <= 1)
+            // The loop writes the exact target value on the frame prog reaches 1 and then ends;
+            // Clamp01 stops prog from going past 1.
+            while (prog < 1)
             {
                 prog = Mathf.Clamp01((Time.time - initialTime)  / animationDuration );
                 // Storing into fillAmount as well keeps the start point of the next animation
@@ -107,7 +107,7 @@ namespace PrivoTro.DragonFire
             float initialTime = Time.time;
             float prog = 0f;
 
-            while (prog <= 1)
+            while (prog < 1)
             {
                 prog = Mathf.Clamp01((Time.time - initialTime) / animationDuration);
                 // Truncating toward zero means the text reaches the exact target only on the final

@@ -36,7 +36,6 @@ namespace PrivoTro.DragonFire
 					description = LocalizationManager.Instance.GetText("DF_BASE_ERROR_RECONNECTED", false),
 					OKButtonName = LocalizationManager.Instance.GetText("DF_BASE_ERROR_CONTINUE", false)
 				};
-				UIUtils.ShowErrorPopup(errorConfig);
 			}
 			// When an error popup is already on top, its contents are swapped instead of stacking
 			// a second one.

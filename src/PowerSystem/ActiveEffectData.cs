@@ -33,10 +33,10 @@ namespace PrivoTro.DragonFire.PowerSystem
         public System.Random rnd;
 
         /// <summary>
-        /// Per-instance field starting at zero, so every new instance adds zero here and same-frame
-        /// instances share a seed.
+        /// Counter shared by all instances, so instances created in the same frame get distinct
+        /// seeds.
         /// </summary>
-        private int instanceCounter;
+        private static int instanceCounter;
 
         public ActiveEffectData()
         {

@@ -779,7 +779,7 @@ namespace PrivoTro.DragonFire.PowerSystem
                 Effect effect = activeEffect.effect;
                 bool toBeRemoved = false;
 
-                for (int i = 0; i < effect.endTriggers.Count; ++i)
+                for (int i = 0; effect.endTriggers != null && i < effect.endTriggers.Count; ++i)
                 {
                     EndTrigger trigger = effect.endTriggers[i];
                     if (trigger.type == EndTriggerType.CasterDied)
@@ -1027,7 +1027,7 @@ namespace PrivoTro.DragonFire.PowerSystem
                         activeEffectsToRemove.Add(activeEffect);
                 }
 
-                this.ProcessActivePowerRemoveList();
+                this.ProcessActiveEffectsRemoveList();
             }
         }
 

@@ -106,6 +106,7 @@ namespace PrivoTro.DragonFire.PowerSystem
             
             // Filtering also calls ReviveDeadUnit for every accepted unit, before anything is
             // spawned.
+            UpdateConstants(reviveAmount);
             FilterSelection(logic.lastDiedUnits);
 
             UpdateConstants(reviveLevel);
@@ -175,7 +176,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 		private bool ShouldFilterOutSide(Team castTeam, Team team)
 		{
 			Side targetSide = team == castTeam ? Side.Friendly : Side.Enemy;
-			return (targetSide != side);
+			return (side != Side.Both && targetSide != side);
 		}
 
         /// <summary>

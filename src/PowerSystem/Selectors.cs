@@ -747,6 +747,7 @@ namespace PrivoTro.DragonFire.PowerSystem {
                         return selections[i].selection;
                     }
                 }
+                return new Selection();
             }
             for (int i = 0; i < selections.Count; ++i) {
                 // Effects are matched by their owner's indexInsidePower, not by reference.

@@ -98,6 +98,7 @@ namespace PrivoTro.DragonFire.PowerSystem
             // Half a unit is added to the collider radius as a margin from the side bounds. For
             // example, radius 0.7 clamps x into [min+1.2, max-1.2].
             float unitRadius = card.config.GetActualColliderRadius() + 0.5f;
+            int configuredBitmask = this.unitSetupBitmask;
             // let's iterate directly over the amount
             for (int i = 0; i < amount; ++i)
             {
@@ -114,7 +115,7 @@ namespace PrivoTro.DragonFire.PowerSystem
                     if (parent != null)
                     {
                         // This ORs into the field, so the mind-control bit stays set for later
-                        // units and later activations of this instance.
+                        // units of this activation.
                         this.PassPropertiesToChildren(parent);
                         if(!onSpot)
                         {
@@ -150,6 +151,7 @@ namespace PrivoTro.DragonFire.PowerSystem
 
                 logic.AddUnit(card, position, castTeam, false, level, casterId, this.unitSetupBitmask);
             }
+            this.unitSetupBitmask = configuredBitmask;
         }
 
         /// <summary>

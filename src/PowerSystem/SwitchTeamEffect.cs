@@ -7,10 +7,10 @@ namespace PrivoTro.DragonFire.PowerSystem
 	public class SwitchTeamEffect : Effect
 	{
 		/// <summary>
-		/// This is static, so every instance shares it. Only the effect that activated last passes
-		/// the check in Deactivate. Earlier ones return early and leave their units switched.
+		/// Each instance keeps its own value, set in Activate. Deactivate only reverts units
+		/// when this instance has activated.
 		/// </summary>
-		private static int activeInstanceId;
+		private int activeInstanceId;
 		private readonly string icon = "MindcontrolIconEffect";
 
 		public SwitchTeamEffect(Dictionary<string, fsData> config, ActiveEffectData data, EffectNode owner) : base(config, data, owner)

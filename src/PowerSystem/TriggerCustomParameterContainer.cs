@@ -77,6 +77,10 @@ namespace PrivoTro.DragonFire.PowerSystem
                     {
                         return (T) (System.Object) ((Expression) parameters[name]).formula;
                     }
+                    if (parameters[name] is string)
+                    {
+                        return (T) parameters[name];
+                    }
                 }
                 else
                 {

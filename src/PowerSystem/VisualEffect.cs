@@ -67,8 +67,13 @@ namespace PrivoTro.DragonFire.PowerSystem
                 return;
             }
 
-            // The effect is spawned even when the position already has an entry, and in that case
-            // the new object is not stored or updated.
+            // A position that already has an entry is skipped, so repeated activation never
+            // stacks effects at one position.
+            if (instancesForPositions.ContainsKey(position))
+            {
+                return;
+            }
+
             GameObject effectObj = CreateEffect(assetId, position + positionOffset);
 
             // Only the first effect at a position is tracked and customised; a repeat activation

@@ -45,9 +45,8 @@ namespace PrivoTro.DragonFire.PowerSystem
                 return;
             }
 
-            // Find returns null when no gear is in the weapon slot, so reading .weapon from it
-            // would throw.
-            weapon = gears.Find(g => g.slot == GearType.Weapon).weapon;
+            // Find returns null when no gear is in the weapon slot; no weapon is then modified.
+            weapon = gears.Find(g => g.slot == GearType.Weapon)?.weapon;
 
             if(weapon != null && weapon.specialPower != null)
             {

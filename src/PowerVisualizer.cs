@@ -39,7 +39,7 @@ namespace PrivoTro.DragonFire
 			// The reticle is spawned off-screen at x = -100 and is only moved into place by
 			// Update.
 			GameObject prefab = GetPrefab();
-			reticle = SingletonMonoBehaviour<BattleField>.Instance.prefabPool.Spawn(prefab.name, new Vector3(-100, 0, 0), Quaternion.identity);
+			reticle = prefab != null ? SingletonMonoBehaviour<BattleField>.Instance.prefabPool.Spawn(prefab.name, new Vector3(-100, 0, 0), Quaternion.identity) : null;
 
 			if (reticle != null)
 			{
@@ -359,9 +359,11 @@ namespace PrivoTro.DragonFire
 			ActivePowerData powerData = null;
 			if (powerHandler.activePowers.TryGetValue(powerId, out powerData))
 			{
-				// This method has no null check on the visualization, unlike
-				// UpdateValidMoveActiveVisualization.
-				powerData.visualization.Update(simulatedSelections, newPos);
+				// Like UpdateValidMoveActiveVisualization, this skips a missing visualization.
+				if (powerData.visualization != null)
+				{
+					powerData.visualization.Update(simulatedSelections, newPos);
+				}
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace PrivoTro.TelnoRio
                 if (PlayerAchievementsPendingProgressDict.ContainsKey(achievementData.Id))
                 {
                     steps += PlayerAchievementsPendingProgressDict[achievementData.Id];
-                    PlayerAchievementsPendingProgressDict[achievementData.Id] += steps;
+                    PlayerAchievementsPendingProgressDict[achievementData.Id] = steps;
                 }
                 else
                 {

@@ -39,8 +39,8 @@ namespace PrivoTro.TelnoRio {
 		public float SpritePixelsPerUnit { 
 			get {
 				float spritePixels = 100;
-				if (sprite)
-					spritePixels = sprite.pixelsPerUnit;
+				if (overrideSprite)
+					spritePixels = overrideSprite.pixelsPerUnit;
 				
 				if (setSpritePixelsPerUnit)
 					spritePixels = spritePixelsPerUnit;
@@ -80,11 +80,11 @@ namespace PrivoTro.TelnoRio {
 			} else {
 				// generate quad for the main sprite
 				if (mainSpriteType == SpriteType.Tiled)
-					QuadMeshGeneration.GenerateTiledSprite (quadMeshSource, sprite, spriteRoundTiles, this, color, SpritePixelsPerUnit);
+					QuadMeshGeneration.GenerateTiledSprite (quadMeshSource, overrideSprite, spriteRoundTiles, this, color, SpritePixelsPerUnit);
 				else if (mainSpriteType == SpriteType.Sliced)
-					QuadMeshGeneration.GenerateSlicedSprite (quadMeshSource, sprite, slicedMainBorder, this, color, SpritePixelsPerUnit);
+					QuadMeshGeneration.GenerateSlicedSprite (quadMeshSource, overrideSprite, slicedMainBorder, this, color, SpritePixelsPerUnit);
 				else
-					QuadMeshGeneration.GenerateSimpleSprite (quadMeshSource, sprite, this, color);
+					QuadMeshGeneration.GenerateSimpleSprite (quadMeshSource, overrideSprite, this, color);
 				
 				if (mask == null) {
 					// if the mask is not defined, render only the main sprite...

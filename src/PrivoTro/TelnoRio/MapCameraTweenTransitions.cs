@@ -110,11 +110,12 @@ namespace PrivoTro.TelnoRio
 		void OnTweenTranisitonEnd()
 		{
 			currentTween = null;
-			// The callback is cleared after invoking, so a nested TweenTransition from inside it
-			// would have its own callback wiped.
+			// The callback is cleared before invoking, so a nested TweenTransition from inside it
+			// keeps its own callback.
 			if (onTweenEndCallback != null) {
-				onTweenEndCallback.Invoke ();
+				var callback = onTweenEndCallback;
 				onTweenEndCallback = null;
+				callback.Invoke ();
 			}
 		}
 		void SetPath(Camera camera, CameraTweenSettings settings)
@@ -181,7 +182,7 @@ namespace PrivoTro.TelnoRio
 				// to 0 by the end. For example, with zoom distance 100 and total 400, a point at
 				// 250 gets (400-250)/100, clamped to 1.
 				Vector3 zoomOutV = index >= indexOfZoomWP ? Mathf.Clamp01 ((totalDist - item.first) / zoomOutWPdist) * zoomOutVector :
-					Mathf.Clamp01 (item.first / zoomOutWPdist) * zoomOutVector;
+					(item.first > 0 ? Mathf.Clamp01 (item.first / zoomOutWPdist) : 0f) * zoomOutVector;
 				Vector3 wayP = item.second;
 				// The destination itself is never offset, so the camera ends exactly on the
 				// target.

@@ -104,7 +104,7 @@ namespace PrivoTro.DragonFire
             else
             {
                 InitFromPrice(product.GetActivePrice(), productName);
-                itemPriceUnicode = product.price.currency.value + " " + Utilities.GetItemUnicode(product.price.GetCurrencyItemId());
+                itemPriceUnicode = product.GetActivePrice().currency.value + " " + Utilities.GetItemUnicode(product.GetActivePrice().GetCurrencyItemId());
             }
         }
 
@@ -144,16 +144,19 @@ namespace PrivoTro.DragonFire
             else if (product.id == ItemId.PVPCurrency)
             {
                 SetupButton(pvpButton, PriceOrFree(product.amount));
+                itemPriceUnicode = product.amount + " " + Utilities.GetItemUnicode(product.id);
                 itemCurrency = ConfirmSettings.PVPCurrency;
             }
             else if (product.id == ItemId.SoftCurrency)
             {
                 SetupButton(coinButton, PriceOrFree(product.amount));
+                itemPriceUnicode = product.amount + " " + Utilities.GetItemUnicode(product.id);
                 itemCurrency = ConfirmSettings.SoftCurrency;
             }
             else if (product.id == ItemId.HardCurrency)
             {
                 SetupButton(hardCurrencyButton, PriceOrFree(product.amount));
+                itemPriceUnicode = product.amount + " " + Utilities.GetItemUnicode(product.id);
                 itemCurrency = ConfirmSettings.HardCurrency;
             }
             else

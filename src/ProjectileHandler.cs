@@ -266,6 +266,11 @@ namespace PrivoTro.DragonFire
     {
       PowerHandler powerHandler = BattleField.Instance.handler.Logic.powerHandler;
 
+      if (projectile.owner == null)
+      {
+        return;
+      }
+
       List<Power> powerList = projectile.owner.card.powers.FindAll((Power power) =>
       {
         return power.triggerType == TriggerType.ProjectileHit;

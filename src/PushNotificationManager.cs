@@ -55,9 +55,9 @@ namespace PrivoTro.DragonFire
 		private string GetNotificationDeepLink()
 		{
 			string deepLink = string.Empty;
-			if (!string.IsNullOrEmpty (deepLinkUri)) {
-				// new Uri throws on a string that is not an absolute uri.
-				Uri parsedUri = new Uri (deepLinkUri);
+			Uri parsedUri;
+			if (!string.IsNullOrEmpty (deepLinkUri) && Uri.TryCreate (deepLinkUri, UriKind.Absolute, out parsedUri)) {
+				// A string that is not an absolute uri gives no scene name.
 				NameValueCollection uriQueryParams = Utilities.ParseQueryString(parsedUri.Query);
 				if (uriQueryParams.Get ("SceneName") != null) {
 					deepLink = uriQueryParams.Get ("SceneName");

@@ -296,11 +296,11 @@ namespace PrivoTro.DragonFire {
             Vector2 uvMaxTile = uvMax;
             // An empty interior would make the loops never advance, so a single tile spans the
             // whole region instead.
-            if (tileWidth == 0) {
+            if (tileWidth <= 0) {
                 tileWidth = xMax - xMin;
             }
 
-            if (tileHeight == 0) {
+            if (tileHeight <= 0) {
                 tileHeight = yMax - yMin;
             }
 

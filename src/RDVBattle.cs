@@ -144,10 +144,13 @@ namespace PrivoTro.DragonFire
                 else
                 {
                     LevelConfig levelForId = LevelConfigs.GetLevelForId(rDVFinishBattleRequest.levelId);
-                    int episodeIndex = levelForId.episodeIndex;
-                    if (ClientMetaGame.MetaPlayer.EpisodeNodeMetaData.ContainsKey(episodeIndex))
+                    if (levelForId != null)
                     {
-                        ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevelUpdated = false;
+                        int episodeIndex = levelForId.episodeIndex;
+                        if (ClientMetaGame.MetaPlayer.EpisodeNodeMetaData.ContainsKey(episodeIndex))
+                        {
+                            ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevelUpdated = false;
+                        }
                     }
                 }
                 if (JSONUtils.ContainsNotNull("instant_rewards", dictionary))

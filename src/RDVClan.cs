@@ -212,6 +212,14 @@ namespace PrivoTro.DragonFire
 			{
 				Dictionary<string, fsData> responseData = ParseAsDictionary(request.downloadHandler.text);
 				ParseClanSearchResult(responseData);
+
+				if(JSONUtils.ContainsNotNull("clans", responseData))
+				{
+					foreach(fsData data in responseData["clans"].AsList)
+					{
+						teams.Add(JSONUtils.ParseInt("id", data.AsDictionary, 0));
+					}
+				}
 			}
 
 			if(requestData != null)

@@ -20,8 +20,7 @@ namespace PrivoTro.DragonFire
 		}
 
 		/// <summary>
-		/// On any error the callback is never invoked, so callers get no failure notice from this
-		/// path.
+		/// On any error the response goes to the default handler, which reports it to the callback.
 		/// </summary>
 		void OnGameStateReceived(UnityEngine.Networking.UnityWebRequest request, object requestData)
 		{
@@ -31,6 +30,10 @@ namespace PrivoTro.DragonFire
 			{
 				ParseResponse (request, requestData, ParseStateInternal, (RDVService.CallBackDelegate)requestData);
 			} 
+			else
+			{
+				DefaultResponseHandler (request, requestData);
+			}
 		}
 			
 		public delegate void OnGameStateWriteDelegate (RDVService.Error error, Dictionary<GameValueId, int> writeValues);
@@ -47,8 +50,7 @@ namespace PrivoTro.DragonFire
 
 			fsData root = fsData.CreateDictionary ();
 
-			// A null writeValues skips the "state" key, but the copy below then passes null to the
-			// Dictionary constructor.
+			// A null writeValues skips the "state" key, and the callback then receives null.
 			if(writeValues != null)
 			{
 				fsData state = fsData.CreateList ();
@@ -69,7 +71,7 @@ namespace PrivoTro.DragonFire
 			RDVGameStateWriteRequest req = new RDVGameStateWriteRequest ();
 			// The callback receives a copy, so later changes to the caller's dictionary do not
 			// change what is reported.
-			req.writeValues = new Dictionary<GameValueId, int> (writeValues);
+			req.writeValues = writeValues != null ? new Dictionary<GameValueId, int> (writeValues) : null;
 			req.callback = callback;
 
 			return OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunWebRequestRDV (

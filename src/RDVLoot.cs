@@ -128,10 +128,10 @@ namespace PrivoTro.DragonFire
 					// every entry in rewardIndices.
 					int count = ParseRewardList(rewardList, levelId);
 					//nice shuffle of loot
-					for (int i = 0; i < 10; ++i)
+					for (int i = 0; i < 10 && levelData.rewardIndices.Count > 0; ++i)
 					{
 						// Ten random swaps, where index and index2 may be equal. An empty list
-						// would make Random.Range(0, 0) return 0 and the indexer throw.
+						// is skipped, since Random.Range(0, 0) would return 0 and the indexer throw.
 						int index = Random.Range(0, levelData.rewardIndices.Count);
 						int index2 = Random.Range(0, levelData.rewardIndices.Count);
 						var tempReward = levelData.rewardIndices[index];

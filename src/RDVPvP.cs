@@ -76,7 +76,7 @@ namespace PrivoTro.DragonFire
 
 		private void OnSeasonFinish( UnityWebRequest request, object requestData )
 		{
-			ParseResponse( request, requestData, ParseSeasonData, (CallBackDelegate)requestData );
+			ParseResponse( request, requestData, ParseSeasonFinishData, (CallBackDelegate)requestData );
 		}
 		#endregion
 

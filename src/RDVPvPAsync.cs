@@ -278,9 +278,10 @@ namespace PrivoTro.DragonFire
 				leagueRef.ending = (DateTime)timeEnd;
 			}
 
-			// "players" is required, and a missing key throws. Players are appended without
-			// clearing, so repeated calls on the same league add duplicates.
+			// "players" is required, and a missing key throws. The league's player list is
+			// replaced by the players in the response.
 			List<fsData> dPlayers = dict["players"].AsList;
+			leagueRef.players.Clear();
 			foreach ( fsData dPlayer in dPlayers )
 			{
 				AsyncPVPPlayer player = AsyncPVPPlayer.CreateMockUser();

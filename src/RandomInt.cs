@@ -256,7 +256,7 @@ namespace PrivoTro.DragonFire
 			    // After the loop this holds the total change from the base across all modifiers,
 			    // not just the last step.
 			    tempFloat       = b - (int)baseValue.min;
-			    e.formula       = b.ToString();
+			    e.formula       = b.ToString(CultureInfo.InvariantCulture);
 		    }
 		    lastModifierValue.min   = (int)tempFloat;
             val.min                 = e.EvaluateInt();
@@ -272,7 +272,7 @@ namespace PrivoTro.DragonFire
 			        e.formula       = e.formula + modifiers[i].expression;
 			        float b         = e.EvaluateFloat();
 			        tempFloat       = b - (int)baseValue.max;
-                    e.formula       = b.ToString();
+                    e.formula       = b.ToString(CultureInfo.InvariantCulture);
 		        }
                 val.max             = e.EvaluateInt();
                 lastModifierValue.max   = (int)tempFloat;
@@ -310,7 +310,7 @@ namespace PrivoTro.DragonFire
 			    e.formula               = e.formula + modifiers[i].expression;
 			    float b                 = e.EvaluateFloat();
 			    lastModifierValue.min   = b - (float)baseValue.min;
-			    e.formula               = b.ToString();
+			    e.formula               = b.ToString(CultureInfo.InvariantCulture);
 		    }
 		    val.min                     = e.EvaluateFloat();
 
@@ -322,7 +322,7 @@ namespace PrivoTro.DragonFire
 			        e.formula           = e.formula + modifiers[i].expression;
 			        float b             = e.EvaluateFloat();
                     lastModifierValue.max   = b - (float)baseValue.max;
-                    e.formula           = b.ToString();
+                    e.formula           = b.ToString(CultureInfo.InvariantCulture);
 		        }
                 val.max                 = e.EvaluateFloat();
             }
@@ -360,7 +360,7 @@ namespace PrivoTro.DragonFire
 			    e.formula       = e.formula + modifiers[i].expression;
 			    float b         = e.EvaluateFloat();
 			    tempFloat       = b - baseValue;
-			    e.formula       = b.ToString();
+			    e.formula       = b.ToString(CultureInfo.InvariantCulture);
 		    }
 		    // Truncates the float change toward zero.
 		    lastModifierValue   = (int)tempFloat;
@@ -391,7 +391,7 @@ namespace PrivoTro.DragonFire
 			    e.formula       = e.formula + modifiers[i].expression;
 			    float b         = e.EvaluateFloat();
 			    lastModifierValue   = b - baseValue;
-			    e.formula       = b.ToString();
+			    e.formula       = b.ToString(CultureInfo.InvariantCulture);
 		    }
 		    val                 = e.EvaluateFloat();
 		    modifiersValue      = value - baseValue;

@@ -71,12 +71,12 @@ namespace PrivoTro.DragonFire
 					rewardText.Text = LocalizationManager.Instance.GetText("DF_CASH");
 					break;
 				case ItemType.HeroExperience:
-					// Experience types write to amountText, which must not be null for these
-					// rewards; RewardItem passes null.
-					amountText.Text = string.Empty + rewardData.loot.amount;
+					// Experience types write to amountText, or to rewardText when RewardItem
+					// passes null.
+					(amountText != null ? amountText : rewardText).Text = string.Empty + rewardData.loot.amount;
 					break;
 				case ItemType.ExperiencePotion:
-					amountText.Text = string.Empty + rewardData.loot.amount;
+					(amountText != null ? amountText : rewardText).Text = string.Empty + rewardData.loot.amount;
 					break;
 				case ItemType.Sticker:
 					rewardText.Text = LocalizationManager.Instance.GetText("DF_STICKER");

@@ -333,7 +333,7 @@ namespace PrivoTro.DragonFire
 			// This applies only when reaching the slot would cross the hero's x from either side.
 			if ((character.position.x > hero.position.x && formationPosition.x < hero.position.x) || (character.position.x < hero.position.x && formationPosition.x > hero.position.x))
 			{
-				if (formationPosition.z > hero.position.z - hero.minXZRadiusSameTeam || formationPosition.z < hero.position.z + hero.minXZRadiusSameTeam)
+				if (formationPosition.z > hero.position.z - hero.minXZRadiusSameTeam && formationPosition.z < hero.position.z + hero.minXZRadiusSameTeam)
 				{
 					// The slot z becomes plus or minus minXZRadiusSameTeam. It is positive when
 					// the slot z is zero or more.

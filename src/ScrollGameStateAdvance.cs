@@ -97,6 +97,7 @@ namespace PrivoTro.DragonFire
 			{
 				this.Logic.SetResults(new BattleResults(Team.PlayerB, this.Logic.LocalTeam, this.Logic.Level, this.Logic.GetPlayerForTeam(Team.PlayerB).Name, false));
 				this.Logic.SwitchState(GameState.State.Defeated);
+				return;
 			}
 			else if(!Logic.Level.Finished)
 			{
@@ -107,10 +108,11 @@ namespace PrivoTro.DragonFire
 			{
 				this.Logic.SetResults(new BattleResults(Team.PlayerA, this.Logic.LocalTeam, this.Logic.Level, this.Logic.GetPlayerForTeam(Team.PlayerA).Name, false));
 				this.Logic.SwitchState(GameState.State.Finished);
+				return;
 			}
 
 			// This stays false only when no fleeing unit is still inside the right bound plus a
-			// margin of 2. The state switches above do not return, so this loop still runs on the
+			// margin of 2. The state switches above return, so this loop does not run on the
 			// same tick.
 			bool destroy = false;
 			for (int i = 0; i < runAwayUnits.Count; i++)

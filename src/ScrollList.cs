@@ -125,13 +125,15 @@ namespace PrivoTro.DragonFire
 
 		public void RemoveAt(int index)
 		{
-			if (index >= 0 && index < membersObject.transform.childCount)
+			int remaining = membersObject.transform.childCount;
+			if (index >= 0 && index < remaining)
 			{
 				Destroy(membersObject.transform.GetChild(index).gameObject);
+				remaining--;
 			}
 			// Destroy is deferred to the end of the frame, so childCount still includes the
-			// removed entry here.
-			if (membersObject.transform.childCount == 0)
+			// removed entry here; the remaining count is tracked separately.
+			if (remaining == 0)
 			{
 				ScrollEnabled(false);
 				// Removing the last entry leaves the list in the Error state, not None.
@@ -146,10 +148,10 @@ namespace PrivoTro.DragonFire
 		
 		public GameObject GetObjectAt(int index)
 		{
-			// Looks up children of this object, not of membersObject.
-			if (index < transform.childCount)
+			// Looks up children of membersObject.
+			if (index < membersObject.transform.childCount)
 			{
-				return transform.GetChild(index).gameObject;
+				return membersObject.transform.GetChild(index).gameObject;
 			}
 			else
 			{

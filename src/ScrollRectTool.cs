@@ -115,8 +115,8 @@ namespace PrivoTro.DragonFire
     }
 
     /// <summary>
-    /// A pending edge scroll takes priority, and a smooth edge request stays pending, because only
-    /// the immediate path clears it.
+    /// A pending edge scroll takes priority; a smooth edge request stays pending until it reaches
+    /// the edge.
     /// </summary>
     void LateUpdate()
     {
@@ -131,9 +131,8 @@ namespace PrivoTro.DragonFire
           RectTransform myRT = GetComponent<RectTransform>();
           if( ( requestedScrollDirection & Direction.Top ) == Direction.Top )
           {
-            // The vertical offset uses the viewport width, not its height, so it only lines up
-            // when the viewport is square.
-            content.anchoredPosition = new Vector2( content.anchoredPosition.x, -content.rect.height / 2 + ( myRT.rect.width / 2 ) );
+            // The vertical offset uses the viewport height.
+            content.anchoredPosition = new Vector2( content.anchoredPosition.x, -content.rect.height / 2 + ( myRT.rect.height / 2 ) );
           }
           if( ( requestedScrollDirection & Direction.Right ) == Direction.Right )
           {
@@ -141,7 +140,7 @@ namespace PrivoTro.DragonFire
           }
           if( ( requestedScrollDirection & Direction.Bottom ) == Direction.Bottom )
           {
-            content.anchoredPosition = new Vector2( content.anchoredPosition.x, content.rect.height / 2  - ( myRT.rect.width / 2 ) );
+            content.anchoredPosition = new Vector2( content.anchoredPosition.x, content.rect.height / 2  - ( myRT.rect.height / 2 ) );
           }
           if( ( requestedScrollDirection & Direction.Left ) == Direction.Left )
           {
@@ -152,6 +151,16 @@ namespace PrivoTro.DragonFire
           // to.
           scroller.velocity = Vector2.zero;
           Canvas.ForceUpdateCanvases();
+        }
+        else
+        {
+          Vector2 target = scroller.normalizedPosition;
+          if( ( requestedScrollDirection & Direction.Top ) == Direction.Top ) target.y = 1f;
+          if( ( requestedScrollDirection & Direction.Bottom ) == Direction.Bottom ) target.y = 0f;
+          if( ( requestedScrollDirection & Direction.Left ) == Direction.Left ) target.x = 0f;
+          if( ( requestedScrollDirection & Direction.Right ) == Direction.Right ) target.x = 1f;
+          if( ScrollToObjSmooth( target, Mathf.Clamp01( scrollSpeedMultiplier ) ) )
+            requestedScroll = false;
         }
       }
       else if( centerToItem != null )

@@ -94,7 +94,7 @@ namespace PrivoTro.DragonFire
 
                 if (LocalizationManager.Instance.SelectedLanaguage == allLanguages[i])
                 {
-                    languageDropdown.value = i;
+                    languageDropdown.value = availableLanguageOptions.IndexOf(allLanguages[i]);
                     SelectedLanguageLabel.Text = LocalizationManager.Instance.GetLanguageNameText(allLanguages[i]);
                 }
             }

@@ -31,6 +31,8 @@ namespace PrivoTro.DragonFire
             UIVertex vertex = new UIVertex();
             UIVertex leftVertex = new UIVertex();
             UIVertex rightVertex = new UIVertex();
+            if (vh.currentVertCount == 0)
+                return;
             // Takes the first and last vertices as the horizontal extent, so the mesh must be
             // built left to right.
             vh.PopulateUIVertex(ref leftVertex, 0);

@@ -230,8 +230,9 @@ namespace PrivoTro.DragonFire.Simulation
 		public override void CardRemove(CardItemView view)
 		{
 			base.CardRemove(view);
-			// Only this item's model is removed; the adapter deck keeps its card.
+			// Only this item's model is removed, and its card leaves the adapter deck.
 			collection.RemoveAll(model => model == view.model);
+			deck.deck.Remove(view.model.card);
 			UpdateItems();
 		}
 		

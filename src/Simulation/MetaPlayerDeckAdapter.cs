@@ -28,10 +28,13 @@ namespace PrivoTro.DragonFire.Simulation
 
 		public override void Save()
 		{
-			// Replaces the player's deck with this list, even when the list was built from all
+			// Replaces the player's deck with this list, unless the list was built from all
 			// cards.
-			metaPlayer.Deck.Clear();
-			metaPlayer.Deck.AddRange(deck);
+			if (!allCards)
+			{
+				metaPlayer.Deck.Clear();
+				metaPlayer.Deck.AddRange(deck);
+			}
 
 			if (Debug.isDebugBuild || AutoBuilderVersion.EnableCheats)
 			{

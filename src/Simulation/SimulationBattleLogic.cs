@@ -182,9 +182,9 @@ namespace PrivoTro.DragonFire.Simulation
 			iteration++;
 			SwitchState(GameState.State.AdvanceLevel);
 			
-			// iteration counts finished rounds. Another round starts until it exceeds
+			// iteration counts finished rounds. Another round starts until it reaches
 			// numberOfIterations, and then the run is saved without dropping any result.
-			if(iteration <= simulationData.globalData.numberOfIterations)
+			if(iteration < simulationData.globalData.numberOfIterations)
 				StartSimulationIteration();
 			else
 				StopSimulation(false);

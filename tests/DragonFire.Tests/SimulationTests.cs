@@ -59,7 +59,7 @@ namespace DragonFire.Tests
 			OpenScene("SimulationScene");
 			Press("NewSimulationButton");
 			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
-			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "2";
 			foreach (int card in new[] { 1, 2 })
 			{
 				AddCard("DeckA", card);

@@ -15,8 +15,9 @@ namespace PrivoTro.DragonFire.Simulation
 			Messenger<SimulationData>.AddListener("SimulateionBattleRequest", OnSimulationRequest);
 		}
 
-		protected void OnEnable()
+		public override void OnDestroy()
 		{
+			base.OnDestroy();
 			Messenger<SimulationData>.RemoveListener("SimulateionBattleRequest", OnSimulationRequest);
 		}
 

@@ -84,6 +84,37 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void AStoredSimulationRunAgainFromTheListClosesTheListAndStartsAnotherRun()
+		{
+			OpenScene("SimulationScene");
+			Press("SimulationsButton");
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") != null);
+			Touch.Press(InMenu<SimulationsMenu>("CloseButton"));
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
+			Press("NewSimulationButton");
+			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
+			foreach (int card in new[] { 1, 2 })
+			{
+				AddCard("DeckA", card);
+			}
+			foreach (int card in new[] { 1, 3 })
+			{
+				AddCard("DeckB", card);
+			}
+			Press("SimulateButton");
+			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 2, 20000);
+
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			Assert.Equal(GameState.State.AdvanceLevel, logic.CurrentState);
+			Press("SimulationsButton");
+			RunUntil(() => Object.FindObjectsOfType<SimulationItemView>().Any(v => v.model != null && v.model.simulation.timeStamp != 0));
+			PressIn(Object.FindObjectsOfType<SimulationItemView>().First(v => v.model != null && v.model.simulation.timeStamp != 0), "SimulateAgainButton");
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
+			RunUntil(() => logic.CurrentState == GameState.State.Battle);
+		}
+
+		[Fact]
 		public void UnitsChosenFromTheCardListAreSpawnedOnBothSidesAndFight()
 		{
 			OpenScene("TestUnits");

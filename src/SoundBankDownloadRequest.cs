@@ -14,6 +14,7 @@ namespace PrivoTro.DragonFire
 		private bool copied;
 		private bool copying;
 		private bool done;
+		private string bundleError;
 		private Hash128 hash;
 		
 		public SoundBankDownloadRequest(DragonFireAssetBundleDownloadRequest request)
@@ -57,7 +58,7 @@ namespace PrivoTro.DragonFire
 				{
 					return null;
 				}
-				return this.request.error;
+				return this.request.error ?? this.bundleError;
 			}
 		}
 
@@ -92,7 +93,16 @@ namespace PrivoTro.DragonFire
 				{
 					// Runs once: copying is set right after, so later reads take the polling
 					// branch instead of starting a second copy.
+					if (!string.IsNullOrEmpty(this.request.error))
+					{
+						return false;
+					}
 					assetBundle = this.GetAssetBundle();
+					if (assetBundle == null)
+					{
+						this.bundleError = "Missing sound bank bundle " + this.assetBundleName;
+						return false;
+					}
 					OnDemandSingletonMonoBehaviour<DownloadedSoundBanks>.Instance.CopyFiles(assetBundle, this.hash);
 					this.copying = true;
 				}

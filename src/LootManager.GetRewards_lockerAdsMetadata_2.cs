@@ -151,7 +151,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 		}
 		
 		DragonFireSound.PlaySoundEvent(this, "GameVolume_Music_Mute");
-		DragonFireSound.PlaySoundEvent(this, "GameVolume_Music_Mute");
+		DragonFireSound.PlaySoundEvent(this, "GameVolume_SFX_Mute");
 		RewardedAdsManager.Instance.ShowMoPubRewardedAd(OnRewardedAdClosed);
 		return true;
 	}
@@ -180,7 +180,7 @@ public class LootManager : OnDemandSingletonMonoBehaviour<LootManager>
 			Messenger.Broadcast("LockersToOpenChanged");
 		}
 		DragonFireSound.PlaySoundEvent( this, "GameVolume_Music_Reset");
-		DragonFireSound.PlaySoundEvent( this, "GameVolume_Music_Reset");
+		DragonFireSound.PlaySoundEvent( this, "GameVolume_SFX_Reset");
 	}
 
 	private void OnLootAdRewardReceivedDelegate(RDVService.Error error, int levelId, int lockerCount)

@@ -18,8 +18,8 @@ namespace PrivoTro.DragonFire
         public const string SceneState = "Scene";
         public const string GenericMuteMusic = "GameVolume_Music_Mute";
         public const string GenericRestoreMusic = "GameVolume_Music_Reset";
-        public const string GenericMuteSFX = "GameVolume_Music_Mute";
-        public const string GenericRestoreSFX = "GameVolume_Music_Reset";
+        public const string GenericMuteSFX = "GameVolume_SFX_Mute";
+        public const string GenericRestoreSFX = "GameVolume_SFX_Reset";
         public const string Intro = "Play_Intro";
 		public const string MusicBase = "Play_MusicBase"; // State scene Village_Adv
 		/// <summary>

@@ -176,6 +176,7 @@ namespace PrivoTro.DragonFire.Sounds
                         copyAction.files = new HashSet<string>();
                         copyActions[hash.ToString()] = copyAction;
                     }
+                    copyAction.files.Add(fileName);
                     // Each file is written by a queued job. Completion arrives as a
                     // SoundBankCopied message handled by SoundbankCopied.
                     OnDemandSingletonMonoBehaviour<JobManager>.Instance.QueueJob(new SoundBankCopyJob(file.bytes, hash.ToString(), fileName));

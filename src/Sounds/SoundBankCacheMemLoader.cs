@@ -7,6 +7,7 @@ namespace PrivoTro.DragonFire.Sounds
 	{
 		private const int WaitMs = 50;
 		List<uint> bankIds = new List<uint>();
+		Dictionary<string, System.Runtime.InteropServices.GCHandle> pinnedArrays = new Dictionary<string, System.Runtime.InteropServices.GCHandle>();
 		System.IntPtr ms_pInMemoryBankPtr = System.IntPtr.Zero;
 		public SoundBankCacheMemLoader(Dictionary<string, SoundBankInfo> cache) : base(cache)
 		{
@@ -79,10 +80,12 @@ namespace PrivoTro.DragonFire.Sounds
 						missing = false,
 						id = bankId
 					};
+					pinnedArrays[soundbankName] = ms_pinnedArray;
 					Messenger<string>.Broadcast("SoundBankLoaded", soundbankName);
 					return true;
 				default:
 					Debug.LogError("AkMemBankLoader: bank loading failed with result " + eResult.ToString());
+					ms_pinnedArray.Free();
 					return false;
 			}
 		}
@@ -180,6 +183,12 @@ namespace PrivoTro.DragonFire.Sounds
 			{
 				var item = cache[soundbank];
 				AkSoundEngine.UnloadBank(soundbank, item.inMemoryBankPtr);
+				System.Runtime.InteropServices.GCHandle pinned;
+				if (pinnedArrays.TryGetValue(soundbank, out pinned))
+				{
+					pinned.Free();
+					pinnedArrays.Remove(soundbank);
+				}
 
 				cache.Remove(soundbank);
 			}

@@ -11,6 +11,7 @@ namespace PrivoTro.DragonFire
 	public class StartUpDownload : StartUpHelper 
 	{
 		bool hasStartedLoadingAssetBundles = false;
+		bool listenersRegistered = false;
 		public override string GetStepName ()
 		{
 			return "StartUpDownload";
@@ -47,8 +48,12 @@ namespace PrivoTro.DragonFire
                     {
                         // Listeners are added before the call because the callbacks may fire
                         // during it.
-                        Messenger.AddListener("ASSET_BUNDLES_READY", OnAssetBundlesReady);
-                        Messenger.AddListener("AssetLoadingFailed", OnAssetLoadingFailed);
+                        if (!listenersRegistered)
+                        {
+                            Messenger.AddListener("ASSET_BUNDLES_READY", OnAssetBundlesReady);
+                            Messenger.AddListener("AssetLoadingFailed", OnAssetLoadingFailed);
+                            listenersRegistered = true;
+                        }
                         try
                         {
                             abm.DownloadAssetBundles(filesToDownload, bundleDownload);
@@ -76,6 +81,7 @@ namespace PrivoTro.DragonFire
 		{
 			Messenger.RemoveListener("ASSET_BUNDLES_READY", OnAssetBundlesReady);
 			Messenger.RemoveListener("AssetLoadingFailed", OnAssetLoadingFailed);
+			listenersRegistered = false;
 			OnCompleted();
 		}
         

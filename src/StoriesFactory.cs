@@ -50,7 +50,8 @@ namespace PrivoTro.DragonFire {
           var group = new TutorialActionGroupDef();
 
           // Set before the sub-actions are parsed, so nested actions without a "reference" bind to
-          // the most recently started group, which may be an inner group rather than their own.
+          // their own enclosing group; the previous helper is restored once they are parsed.
+          var previousGroupHelper = topMostActionGroupHelper;
           topMostActionGroupHelper = group; // Keeps track of inner actionsGroups with default "reference" == null because of this helper
 
           if(actionFields != null && actionFields.ContainsKey("reference")) {
@@ -59,6 +60,7 @@ namespace PrivoTro.DragonFire {
           }
 
           GetActionGroupSubActions(group, actionDict);
+          topMostActionGroupHelper = previousGroupHelper;
           action = group;
           return action;
         }

@@ -73,9 +73,9 @@ namespace PrivoTro.DragonFire {
     }
 
     private void OnTeamPropertiesUpdated(RDVService.Error error, TeamInfo team) {
-      // Only the returned team is checked here, unlike creation, so a non-null team with an error
-      // still counts as success.
-      if (team != null) {
+      // As with creation, both a non-null team and NoError are required before the local team is
+      // replaced.
+      if ((team != null) && (error == RDVService.Error.NoError)) {
         SetTeamLocal(team);
         Messenger<TeamInfo>.Broadcast("OnTeamPropertiesUpdated", team);
       } else {

@@ -76,10 +76,12 @@ namespace PrivoTro.DragonFire {
 		public void DetailsRefreshed (TeamInfo team) {
 
 			// Replaces memberInfo with the refreshed copy, which is null when the member is no
-			// longer in the team; the view is then left as it was.
-			memberInfo = team.GetMember(memberInfo.profileId);
-			if (memberInfo != null)
+			// longer in the team; memberInfo and the view are then left as they were.
+			TeamMember refreshed = team.GetMember(memberInfo.profileId);
+			if (refreshed != null) {
+				memberInfo = refreshed;
 				SetMemberData ();
+			}
 		}
 
 

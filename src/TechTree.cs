@@ -632,9 +632,9 @@ namespace PrivoTro.DragonFire
 
 		public string StickerEffect(TechSlotConfig slotConfig, CardStats cardStats)
 		{
-			card.config.variables.SimulateSticker(card, cardStats, slotConfig);
 			if (slotConfig != null)
 			{
+				card.config.variables.SimulateSticker(card, cardStats, slotConfig);
 				var cardStat = cardStats.GetEffectStat(card, slotConfig.effect);
                 if (cardStat != null)
 				{
@@ -642,7 +642,7 @@ namespace PrivoTro.DragonFire
 				}
 			}
 			// Used when there is no matching stat to format.
-			return slotConfig.effect.addedValue;
+			return slotConfig != null ? slotConfig.effect.addedValue : string.Empty;
 		}
 
 		public List<string> EvolveEffect(CardStats cardStats)
@@ -677,7 +677,7 @@ namespace PrivoTro.DragonFire
 		{
 			// Order matters. Costs and experience are taken first, then the sticker is set, then
 			// Apply rebuilds stats that include it, then listeners are told.
-			if (!CanSticker(x, y))
+			if (!HasStickerSlotAvailable(x, y) || HasStickerAt(x, y) || !CanSticker(x, y))
 			{
 				return false;
 			}

@@ -280,6 +280,10 @@ namespace PrivoTro.DragonFire
 			if (data.duration > 0)
 			{
 				yield return new TooltipDurationOrNextEnqueued(data.duration, ref tooltipQueue, minimumDisplayTime);
+				if (currentTooltip != data)
+				{
+					yield break;
+				}
 
 				Coroutine r = StartCoroutine(HideTooltipSequence(data.tooltipIdOptional));
 				ongoingRoutines.Add(r);

@@ -77,9 +77,10 @@ namespace PrivoTro.DragonFire
                 OnPointerUpCallback(eventData);
             }
 
-            // touchCount is not reset here.
+            // touchCount is reset along with the maps.
             currentPosition.Clear();
             lastPosition.Clear();
+            touchCount = 0;
         }
 
         /// <summary>

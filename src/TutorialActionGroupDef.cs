@@ -92,9 +92,8 @@ namespace PrivoTro.DragonFire
 			RestoreProgress(actions);
 			foreach (TutorialDef action in actions)
 			{
-				// A pause delays the action by one frame only. The action is still activated after
-				// that frame.
-				if (fsm.paused)
+				// A pause holds the action until the tutorial is no longer paused.
+				while (fsm.paused)
 				{
 					yield return null;
 				}

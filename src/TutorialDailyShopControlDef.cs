@@ -45,7 +45,7 @@ namespace PrivoTro.DragonFire
 
 		private void SetScrollActive(CardPackStoreHandler state)
 		{
-			ScrollRect scroll = state.GetComponentInChildren<ScrollRect>(true);
+			ScrollRect scroll = state != null ? state.GetComponentInChildren<ScrollRect>(true) : null;
 			if (scroll != null) {
 				switch (scrollActive) {
 					case ScrollActive.Active:

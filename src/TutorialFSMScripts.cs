@@ -115,7 +115,9 @@ public class TutorialWaitForAchievementCompletedDef : TutorialDef, IConstructabl
 	}
 
 	public override void Reset() {
+		base.Reset();
 		Messenger<PlayerGameStatsManager.Achievement>.RemoveListener("OnAchievementCompleted", OnAchievementCompletedHandler);
+		messageReceived = false;
 	}
 
 	private bool HasReceivedAchievementMessage()
@@ -184,8 +186,9 @@ public class TutorialWaitForCardUpgradeStateDef : TutorialDef, IConstructableFro
 			if (card.starLevel >= cardStarLevelFilter) {
 				// cardLevelFilter is compared against the number of stickered slots.
 				if (card.techTree.GetNumStickeredSlots() >= cardLevelFilter) {
-					filteredStickerCount += GetNumberOfFilteredStickers(card);
-					if (filteredStickerCount > 0 || (stickerThemeFilter == Themes.Any && stickerLevelFilter == 0)) {
+					int cardStickerCount = GetNumberOfFilteredStickers(card);
+					filteredStickerCount += cardStickerCount;
+					if (cardStickerCount > 0 || (stickerThemeFilter == Themes.Any && stickerLevelFilter == 0)) {
 						filteredCardCount++;
 					}
 				}
@@ -392,6 +395,7 @@ public class TAConditionGroup : TABehaviour<TutorialConditionGroupDef>
 		TutorialConditionGroupDef action = actionDef;
 
 		action.subConditions.Clear();
+		action.subActions.Clear();
 
 		// Only children active in the hierarchy contribute sub-actions, in child order.
 		foreach (Transform child in transform) {
@@ -717,7 +721,7 @@ public abstract class TutorialDef
 			ClientMetaGame.MetaPlayer.tutorialStatus.SetTutorialCompleted(tutorialStepID);
 			
 		}
-		if (checkpointStepId > 0) {
+		if (checkpointStepId >= 0) {
 			ClientMetaGame.MetaPlayer.tutorialStatus.SetCheckpointCompleted(checkpointStepId);
 		}
 	}

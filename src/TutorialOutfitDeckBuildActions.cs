@@ -36,6 +36,7 @@ namespace PrivoTro.DragonFire {
       if (targetElement!= null && targetElement.name.Length > 0) {
         var go = targetElement.GetObject();
         if (go != null) {
+          sr = go.GetComponentInParent<ScrollRect>();
           var RTextentsScreenspace = sr.content.InScreenSpaceRect();
           var worldTopBot = new { Length = 0f, Top = RTextentsScreenspace.max.y, Bot = RTextentsScreenspace.min.y };
           var elePosition = go.GetComponent<RectTransform>().InScreenSpacePosition().y;

@@ -25,7 +25,7 @@ namespace PrivoTro.DragonFire
         var anims = obj.GetComponentsInChildren<Animator>();
         foreach (var anim in anims)
         {
-          anim.enabled = false;    
+          anim.enabled = enabled;    
         }
       }
     }

@@ -19,27 +19,12 @@ namespace PrivoTro.DragonFire
 
 		bool active;
 
-		/// <summary>
-		/// Each instance subscribes in its constructor, so the callback list holds every created
-		/// def until finalizers run.
-		/// </summary>
-		public TutorialOverridePowerForUnitDef()
-		{
-			PowerHandler.OnBeforePowerActivationCallbacks += ModifyPower;
-		}
-
-		public override TutorialDef ShallowCopy()
-		{
-			var def = base.ShallowCopy();
-			// The copy gets its own subscription; ShallowCopy copies fields but not event
-			// registrations.
-			PowerHandler.OnBeforePowerActivationCallbacks += (def as TutorialOverridePowerForUnitDef).ModifyPower;
-			return def;
-		}
-
 		override protected void ActivateInstantly()
 		{
-			// ModifyPower changes powers only while active, set here and cleared by Reset.
+			// ModifyPower is subscribed and changes powers only while active, set here and
+			// cleared by Reset.
+			if (!active)
+				PowerHandler.OnBeforePowerActivationCallbacks += ModifyPower;
 			active = true;
 
 			var unit = SingletonMonoBehaviour<BattleField>.Instance.handler.Logic.FindUnit(unitId, team, false);
@@ -79,12 +64,8 @@ namespace PrivoTro.DragonFire
 		public override void Reset()
 		{
 			base.Reset ();
-			active = false;
-		}
-
-		~TutorialOverridePowerForUnitDef()
-		{
 			PowerHandler.OnBeforePowerActivationCallbacks -= ModifyPower;
+			active = false;
 		}
 
 		void ModifyPower(ActivePowerData powerData)

@@ -22,6 +22,8 @@ namespace PrivoTro.DragonFire
 
     private bool active;
 
+    private bool listening;
+
 
     private bool ended;
 
@@ -33,22 +35,22 @@ namespace PrivoTro.DragonFire
 
 
     /// <summary>
-    /// Each copy hooks its own handler to "EndBattle", so the copy's own active and ended flags
-    /// respond to the battle result.
+    /// Each copy hooks its own handler to "EndBattle" while it is active, so the copy's own active
+    /// and ended flags respond to the battle result.
     /// </summary>
     public override TutorialDef ShallowCopy()
     {
       TutorialDef retVal = base.ShallowCopy();
 
       if (afterLevelWon)
-        Messenger.AddListener("EndBattle", (retVal as TutorialSetBattleExpDef).ResultHandler);
+        (retVal as TutorialSetBattleExpDef).listening = false;
 
       return retVal;
     }
 
     ~TutorialSetBattleExpDef()
     {
-      if (afterLevelWon)
+      if (listening)
         Messenger.RemoveListener("EndBattle", ResultHandler);
     }
 
@@ -62,6 +64,16 @@ namespace PrivoTro.DragonFire
       {
         AddExp();
         ended = true;
+        StopListening();
+      }
+    }
+
+    private void StopListening()
+    {
+      if (listening)
+      {
+        Messenger.RemoveListener("EndBattle", ResultHandler);
+        listening = false;
       }
     }
 
@@ -73,6 +85,11 @@ namespace PrivoTro.DragonFire
       else
       {
         active = true;
+        if (!listening)
+        {
+          Messenger.AddListener("EndBattle", ResultHandler);
+          listening = true;
+        }
         var requirement = new DelegateRequirement(CheckEnd);
         exitRequirements.Add(requirement);
       }
@@ -116,6 +133,7 @@ namespace PrivoTro.DragonFire
       base.Reset();
       ended = false;
       active = false;
+      StopListening();
     }
 
     private bool CheckEnd()

@@ -19,41 +19,26 @@ namespace PrivoTro.DragonFire
     bool ended;
     bool active;
 
-    public TutorialWaitForBattleResultDef()
-    {
-      if (localIsEnough)
-        Messenger.AddListener("EndBattle", ResultHandler);
-      else
-        Messenger<bool>.AddListener("OnOnlineBattleResult", OnlineResultHandler);
-    }
-
     /// <summary>
-    /// The copy subscribes its own handler, so its own flags track the result.
+    /// Each copy subscribes its own handlers while it is active, so its own flags track the result.
     /// </summary>
-    public override TutorialDef ShallowCopy()
-    {
-      TutorialDef retVal = base.ShallowCopy();
-
-      if (localIsEnough)
-        Messenger.AddListener("EndBattle", (retVal as TutorialWaitForBattleResultDef).ResultHandler);
-      else
-        Messenger<bool>.AddListener("OnOnlineBattleResult", (retVal as TutorialWaitForBattleResultDef).OnlineResultHandler);
-
-      return retVal;
-    }
-
     protected override void ActivateInstantly()
     {
       var requirement = new DelegateRequirement(CheckEnd);
       exitRequirements.Add(requirement);
 
+      if (!active)
+      {
+        Messenger.AddListener("EndBattle", ResultHandler);
+        Messenger<bool>.AddListener("OnOnlineBattleResult", OnlineResultHandler);
+      }
       active = true;
     }
 
     void ResultHandler()
     {
       // Results that arrive before activation are ignored.
-      if (!active)
+      if (!active || !localIsEnough)
         return;
       else if (ClientMetaGame.MetaPlayer.activeBattleData.results.victory == victory)
         ended = true;
@@ -61,7 +46,7 @@ namespace PrivoTro.DragonFire
 
     void OnlineResultHandler(bool result)
     {
-      if (!active)
+      if (!active || localIsEnough)
         return;
       else if (result == victory)
         ended = true;
@@ -73,16 +58,13 @@ namespace PrivoTro.DragonFire
     public override void Reset()
     {
       base.Reset();
+      if (active)
+      {
+        Messenger.RemoveListener("EndBattle", ResultHandler);
+        Messenger<bool>.RemoveListener("OnOnlineBattleResult", OnlineResultHandler);
+      }
       ended = false;
       active = false;
-    }
-
-    ~TutorialWaitForBattleResultDef()
-    {
-      if (localIsEnough)
-        Messenger.RemoveListener("EndBattle", ResultHandler);
-      else
-        Messenger<bool>.RemoveListener("OnOnlineBattleResult", OnlineResultHandler);
     }
 
     private bool CheckEnd()

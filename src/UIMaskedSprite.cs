@@ -66,11 +66,11 @@ public class UIMaskedSprite : MonoBehaviour, IMaterialModifier, IMeshModifier
 				new Vector2 (Right, Top)
 			};
 			
-			// The four corners are indexed by vertex number, so this assumes a simple quad; a mesh
-			// with more than four vertices would index past the array.
+			// The four corners are indexed by vertex number within each quad of four vertices, so
+			// meshes built from several quads repeat the same corner order.
 			for (int i = 0; i < verts.currentVertCount; i++) {
 				verts.PopulateUIVertex (ref vertex, i);
-				vertex.uv1 = newV [i];
+				vertex.uv1 = newV [i % newV.Length];
 				verts.SetUIVertex (vertex, i);
 			}
 		}

@@ -21,6 +21,7 @@ namespace PrivoTro.DragonFire
             
                 
 
+            var screenRect = originalRT.InScreenSpaceRect();
             // With instantiate false the source itself is moved into the popup.
             if (instantiate) rectTransform = UnityEngine.Object.Instantiate<RectTransform>(originalRT);
             else rectTransform = originalRT;
@@ -32,7 +33,7 @@ namespace PrivoTro.DragonFire
             Vector3 finalPosition, finalScale;
             // Starts the copy over the source's screen rect, then animates it back to centre over
             // 0.3 seconds.
-            rectTransform.InverseTransformRect(originalRT.InScreenSpaceRect(), out finalPosition, out finalScale);          
+            rectTransform.InverseTransformRect(screenRect, out finalPosition, out finalScale);          
             rectTransform.localPosition = finalPosition;
             rectTransform.localScale = finalScale;
             rectTransform.rotation = originalRT.rotation;

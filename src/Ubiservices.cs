@@ -202,7 +202,7 @@ namespace PrivoTro.DragonFire
 
 		public void OnRenewAuthenticationReceived(UnityWebRequest webrequest, System.Object requestData)
 		{
-			OnlineError error = OnlineError.ErrorNone;
+			OnlineError error = OnlineRequestManager.GetErrorFromResponse(webrequest);
 			if (error == OnlineError.ErrorNone)
 			{
 				fsData data;

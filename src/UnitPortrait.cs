@@ -92,7 +92,7 @@ namespace PrivoTro.DragonFire
           // Another portrait has taken over, so this one drops its press state along with its
           // card, but it leaves the pause in place for the new holder.
           pointerDown = false;
-          pressTimer = 0f;
+          pressTimer = longPressThreshold;
           HideCard();
         }
       }

@@ -116,6 +116,10 @@ namespace PrivoTro.DragonFire {
 						continue;
 					}
 
+					if (u.HasTag("EnemyEmptyBoss")) {
+						continue;
+					}
+
 					if (u != unit) {
 						return;
 					}

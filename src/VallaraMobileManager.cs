@@ -73,11 +73,12 @@ namespace PrivoTro.DragonFire
 
     public void Update()
     {
-      // A timestamp of 0 means no session has started yet. Renewal repeats every Update until a
-      // new timestamp is stored, so requests can overlap.
+      // A timestamp of 0 means no session has started yet. The timestamp is reset when renewal
+      // starts, so at most one renewal is requested per interval.
       if(accessTokenTimeStamp > 0 && (TimeUtil.GetEpochTimeStamp() - accessTokenTimeStamp) > VallaraAccessTokenRenewInterval)
       {
         // timestamp expiring soon, renew!
+        accessTokenTimeStamp = TimeUtil.GetEpochTimeStamp();
         GetAccessToken();
       }
     }

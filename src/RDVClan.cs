@@ -189,9 +189,9 @@ namespace PrivoTro.DragonFire
 
 		public void RequestSearchClansByName(ClanQueryDelegate callback, string name, int startIndex, int limit)
 		{
-			// The name is concatenated without escaping. The offset and limit are passed through
-			// as given; for example, startIndex 20 and limit 10 request the third page of ten.
-			string requestUrl = GetBaseURL() + "?name=" + name + "&offset=" + startIndex + "&limit=" + limit;
+			// The offset and limit are passed through as given; for example, startIndex 20 and
+			// limit 10 request the third page of ten.
+			string requestUrl = GetBaseURL() + "?name=" + UnityWebRequest.EscapeURL(name) + "&offset=" + startIndex + "&limit=" + limit;
 			OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(OnlineRequestManager.CreateVallaraGETRequest(requestUrl, true), OnClanSearchCompleted, callback, false);
 		}
 

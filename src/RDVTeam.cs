@@ -90,9 +90,7 @@ namespace PrivoTro.DragonFire {
 			}
 
 			if (name != null) {
-				// The name is appended without URL escaping, so spaces, '&' or '#' in it change
-				// the query the server sees.
-				param += "&name=" + name;
+				param += "&name=" + UnityWebRequest.EscapeURL(name);
 			}
 
 			if (membersMin > 0) {

@@ -51,7 +51,7 @@ namespace PrivoTro.DragonFire
 
     	public void RequestWriteBucket(CallBackDelegate callback, string bucketName, string data)
 		{
-			string url = GetServiceURL() + CreateQuery("set") + "&bucket=" + bucketName + "&data=" + data;
+			string url = GetServiceURL() + CreateQuery("set") + "&bucket=" + bucketName + "&data=" + UnityWebRequest.EscapeURL(data);
             UnityWebRequest request = OnlineRequestManager.CreatePOSTRequest(url, "{}");
 			Online.Instance.request.RunWebRequest(request, OnBucketWrite, callback);
 		}

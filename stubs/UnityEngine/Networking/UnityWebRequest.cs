@@ -52,6 +52,11 @@ namespace UnityEngine.Networking
 
 		public ulong downloadedBytes { get { return received; } }
 
+		public static string EscapeURL(string s)
+		{
+			return WWW.EscapeURL(s);
+		}
+
 		public static UnityWebRequest Get(string uri)
 		{
 			return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };

@@ -59,7 +59,7 @@ namespace DragonFire.Tests
 			OpenScene("SimulationScene");
 			Press("NewSimulationButton");
 			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
-			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "2";
 			foreach (int card in new[] { 1, 2 })
 			{
 				AddCard("DeckA", card);
@@ -81,6 +81,37 @@ namespace DragonFire.Tests
 			PressIn(Object.FindObjectsOfType<SimulationItemView>().First(v => v.model.simulation.timeStamp == run.timeStamp), "OpenButton");
 			RunUntil(() => Object.FindObjectsOfType<SimulationResultItemView>().Length == 2);
 			Assert.Equal(run.results.Select(r => r.result.ToString()), Object.FindObjectsOfType<SimulationResultItemView>().OrderBy(v => v.iterationText.text).Select(v => v.outcomeText.text));
+		}
+
+		[Fact]
+		public void AStoredSimulationRunAgainFromTheListClosesTheListAndStartsAnotherRun()
+		{
+			OpenScene("SimulationScene");
+			Press("SimulationsButton");
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") != null);
+			Touch.Press(InMenu<SimulationsMenu>("CloseButton"));
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
+			Press("NewSimulationButton");
+			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
+			foreach (int card in new[] { 1, 2 })
+			{
+				AddCard("DeckA", card);
+			}
+			foreach (int card in new[] { 1, 3 })
+			{
+				AddCard("DeckB", card);
+			}
+			Press("SimulateButton");
+			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 2, 20000);
+
+			BattleLogic logic = BattleField.Instance.handler.Logic;
+			Assert.Equal(GameState.State.AdvanceLevel, logic.CurrentState);
+			Press("SimulationsButton");
+			RunUntil(() => Object.FindObjectsOfType<SimulationItemView>().Any(v => v.model != null && v.model.simulation.timeStamp != 0));
+			PressIn(Object.FindObjectsOfType<SimulationItemView>().First(v => v.model != null && v.model.simulation.timeStamp != 0), "SimulateAgainButton");
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
+			RunUntil(() => logic.CurrentState == GameState.State.Battle);
 		}
 
 		[Fact]

@@ -53,13 +53,15 @@ namespace DragonFire.Tests
 			RunUntil(() => InMenu<CardListMenu>("CloseButton") == null);
 		}
 
-		[Fact]
-		public void ASimulationOfTwoDecksPlaysItsRoundsAndStoresAndShowsTheirResults()
+		/// <summary>
+		/// A new simulation of two decks with this many iterations, played until its run is stored
+		/// beside its draft.
+		/// </summary>
+		private static void SimulateTwoDecks(string iterations)
 		{
-			OpenScene("SimulationScene");
 			Press("NewSimulationButton");
 			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
-			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "2";
+			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = iterations;
 			foreach (int card in new[] { 1, 2 })
 			{
 				AddCard("DeckA", card);
@@ -71,6 +73,13 @@ namespace DragonFire.Tests
 			Press("SimulateButton");
 			// The draft is stored when its menu closes, the run once its rounds are played.
 			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 2, 20000);
+		}
+
+		[Fact]
+		public void ASimulationOfTwoDecksPlaysItsRoundsAndStoresAndShowsTheirResults()
+		{
+			OpenScene("SimulationScene");
+			SimulateTwoDecks("2");
 			SimulationData run = SimulationDataIO.LoadSimulations().Single(s => s.timeStamp != 0);
 			Assert.Equal(2, run.results.Count);
 			Assert.All(run.results, r => Assert.True(r.overtime > 0f && r.player1hp + r.player2hp > 0f));
@@ -91,19 +100,7 @@ namespace DragonFire.Tests
 			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") != null);
 			Touch.Press(InMenu<SimulationsMenu>("CloseButton"));
 			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
-			Press("NewSimulationButton");
-			RunUntil(() => InMenu<SimulationMenu>("Globals/Iterations") != null);
-			InMenu<SimulationMenu>("Globals/Iterations").GetComponent<InputField>().text = "1";
-			foreach (int card in new[] { 1, 2 })
-			{
-				AddCard("DeckA", card);
-			}
-			foreach (int card in new[] { 1, 3 })
-			{
-				AddCard("DeckB", card);
-			}
-			Press("SimulateButton");
-			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 2, 20000);
+			SimulateTwoDecks("1");
 
 			BattleLogic logic = BattleField.Instance.handler.Logic;
 			Assert.Equal(GameState.State.AdvanceLevel, logic.CurrentState);

@@ -242,23 +242,23 @@ namespace PrivoTro.DragonFire
             }
 
             // At most one load starts per frame, whatever the limit.
-            if (loadingQueue.Count < MaxSimultaneousAssetBundlesToLoad && loadQueue.Any(b => !loadingQueue.Contains(b)))
+            // The entry stays in loadQueue until its request finishes, and loadingQueue marks it
+            // as started.
+            string nextBundle = loadingQueue.Count < MaxSimultaneousAssetBundlesToLoad ? loadQueue.FirstOrDefault(b => !loadingQueue.Contains(b)) : null;
+            if (nextBundle != null)
             {
-                // The entry stays in loadQueue until its request finishes, and loadingQueue marks
-                // it as started.
-                string bundle = loadQueue.First(b => !loadingQueue.Contains(b));
-                loadingQueue.Add(bundle);
+                loadingQueue.Add(nextBundle);
 
                 //Load anything immediately that is missing from cache, for testing purposes.
                 //Should not happen during a playable release.
-                if (!bundlesInCache.Contains(bundle))
+                if (!bundlesInCache.Contains(nextBundle))
                 {
-                    if (missingBundleFromCache != null) missingBundleFromCache(bundle);
-                    Debug.LogError("Loading asset bundle missing from the cache: " + bundle);
-                    CreateRequest(bundle);
+                    if (missingBundleFromCache != null) missingBundleFromCache(nextBundle);
+                    Debug.LogError("Loading asset bundle missing from the cache: " + nextBundle);
+                    CreateRequest(nextBundle);
                 } else
                 {
-                    CreateRequest(bundle);
+                    CreateRequest(nextBundle);
                 }
             }
 

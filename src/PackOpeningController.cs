@@ -597,6 +597,21 @@ namespace PrivoTro.DragonFire
 
 
         /// <summary>
+        /// The sprite of that asset name from the asset cache; a missing one logs a warning and
+        /// gives null.
+        /// </summary>
+        private Sprite FindSprite(string spriteName)
+        {
+            AssetConfig assetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig(spriteName);
+            Sprite sprite = assetConfig == null ? null : AssetManagement.Instance.AssetCache.GetAsset<Sprite>(assetConfig.Bundle, assetConfig.Name);
+            if (sprite == null)
+            {
+                Debug.LogWarning("Sprite not found for name = " + spriteName);
+            }
+            return sprite;
+        }
+
+        /// <summary>
         /// Swaps in a sprite for a slot. A mesh attachment copies the geometry of the PackSkin
         /// original and is skipped if that original is missing. Any other type becomes a region
         /// attachment. A missing slot or sprite logs a warning and adds nothing.
@@ -610,11 +625,9 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            AssetConfig assetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig(spriteName);
-            Sprite sprite = assetConfig == null ? null : AssetManagement.Instance.AssetCache.GetAsset<Sprite>(assetConfig.Bundle, assetConfig.Name);
+            Sprite sprite = FindSprite(spriteName);
             if (sprite == null)
             {
-                Debug.LogWarning("Sprite not found for name = " + spriteName);
                 return;
             }
 
@@ -649,11 +662,9 @@ namespace PrivoTro.DragonFire
                 return;
             }
 
-            AssetConfig assetConfig = GameManagers.Instance.AssetConfigs.FindAssetConfig(spriteName);
-            Sprite sprite = assetConfig == null ? null : AssetManagement.Instance.AssetCache.GetAsset<Sprite>(assetConfig.Bundle, assetConfig.Name);
+            Sprite sprite = FindSprite(spriteName);
             if (sprite == null)
             {
-                Debug.LogWarning("Sprite not found for name = " + spriteName);
                 return;
             }
 

@@ -103,8 +103,9 @@ namespace PrivoTro.DragonFire
             }
             else
             {
-                InitFromPrice(product.GetActivePrice(), productName);
-                itemPriceUnicode = product.GetActivePrice().currency.value + " " + Utilities.GetItemUnicode(product.GetActivePrice().GetCurrencyItemId());
+                StoreProduct.ProductPrice activePrice = product.GetActivePrice();
+                InitFromPrice(activePrice, productName);
+                itemPriceUnicode = activePrice.currency.value + " " + Utilities.GetItemUnicode(activePrice.GetCurrencyItemId());
             }
         }
 

@@ -26,7 +26,7 @@ public static class VertexHelperExtensions
 		// depend on it.
 		vertexHelper.AddVert( rotation * new Vector3( posMin.x, posMin.y ), color, new Vector2( uvMin.x, uvMin.y ), new Vector2( uvMin.x, uvMin.y ), DefaultNormal, DefaultTangent );
 		vertexHelper.AddVert( rotation * new Vector3( posMin.x, posMax.y ), color, new Vector2( uvMin.x, uvMax.y ), new Vector2( uvMin.x, uvMax.y ), DefaultNormal, DefaultTangent );
-		vertexHelper.AddVert( rotation * new Vector3( posMax.x, posMax.y ), color, new Vector2( uvMax.x, uvMax.y ), new Vector2( uvMin.x, uvMax.y ), DefaultNormal, DefaultTangent );
+		vertexHelper.AddVert( rotation * new Vector3( posMax.x, posMax.y ), color, new Vector2( uvMax.x, uvMax.y ), new Vector2( uvMax.x, uvMax.y ), DefaultNormal, DefaultTangent );
 		vertexHelper.AddVert( rotation * new Vector3( posMax.x, posMin.y ), color, new Vector2( uvMax.x, uvMin.y ), new Vector2( uvMax.x, uvMin.y ), DefaultNormal, DefaultTangent );
 
 		vertexHelper.AddTriangle( startVertexIndex, startVertexIndex + 1, startVertexIndex + 2 );

@@ -38,7 +38,7 @@ namespace DragonFireHost
 			RegisterTeams();
 			RegisterDeck();
 			RegisterAsyncPvp();
-			RegisterPopups2();
+			RegisterShopAndDeckPopups();
 			RegisterOutfit();
 			RegisterSeason();
 			RegisterSession();

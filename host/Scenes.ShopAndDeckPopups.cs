@@ -6,7 +6,7 @@ namespace DragonFireHost
 {
 	public static partial class Scenes
 	{
-		private static void RegisterPopups2()
+		private static void RegisterShopAndDeckPopups()
 		{
 			EngineHost.RegisterScene("OfferPopup", BuildOfferPopup);
 			EngineHost.RegisterScene("ThemeLimitPopup", BuildThemeLimitPopup);

@@ -18,9 +18,4 @@ namespace PrivoTro.DragonFire
 			this.exitRequirements.Add(triggerRequirement);
 		}
 	}
-	
-	
-	public class TAWaitForGameState : TABehaviour<TutorialWaitForGameStateDef>
-	{
-	}
 }

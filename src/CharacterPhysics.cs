@@ -13,7 +13,7 @@ namespace PrivoTro.DragonFire
       {
         // Guards the division below; with a delta under about 1e-5 seconds, or the initial 0, the
         // velocity is reported as zero.
-        if ((double) internals.frame.lastFrameTimeDelta < 9.99999974737875E-06)
+        if (internals.frame.lastFrameTimeDelta < PhysicsHandler.Epsilon)
           return Vector3.zero;
         return (internals.frame.positionAtFrameEnd - internals.frame.positionAtFrameStart) / internals.frame.lastFrameTimeDelta;
       }
@@ -25,8 +25,8 @@ namespace PrivoTro.DragonFire
       {
         // Flying units count as grounded at their flying altitude rather than at y = 0, and only
         // while not moving upward.
-        float num = !flying ? 0.0f : PlayerConfig.FlyingUnitAltitude;
-        return (double) transform.localPosition.y <= (double) num && (double) internals.verticalVelocity <= 0.0;
+        float groundAltitude = !flying ? 0.0f : PlayerConfig.FlyingUnitAltitude;
+        return transform.localPosition.y <= groundAltitude && internals.verticalVelocity <= 0.0f;
       }
     }
 
@@ -125,12 +125,12 @@ namespace PrivoTro.DragonFire
       // The velocity change is impulse divided by mass, scaled down to at most maxKnockback; e.g.
       // an impulse of 500 on mass 50 gives 10, capped to the limit if that is lower. The vertical
       // part replaces the current vertical velocity.
-      Vector3 vector3 = impulse / mass;
-      float magnitude = vector3.magnitude;
-      if ((double) magnitude > (double) physics.maxKnockback)
-        vector3 *= physics.maxKnockback / magnitude;
-      internals.verticalVelocity = vector3.y;
-      knockBack = new Vector3(vector3.x, 0.0f, vector3.z);
+      Vector3 velocityChange = impulse / mass;
+      float magnitude = velocityChange.magnitude;
+      if (magnitude > physics.maxKnockback)
+        velocityChange *= physics.maxKnockback / magnitude;
+      internals.verticalVelocity = velocityChange.y;
+      knockBack = new Vector3(velocityChange.x, 0.0f, velocityChange.z);
     }
 
     internal void ResetInterFrameData()
@@ -152,12 +152,12 @@ namespace PrivoTro.DragonFire
 
     public void MoveTo(Vector3 pos)
     {
-      Vector3 vector3 = internals.frame.positionAtFrameStart - internals.frame.positionAtFrameEnd;
+      Vector3 frameOffset = internals.frame.positionAtFrameStart - internals.frame.positionAtFrameEnd;
       transform.position = pos;
       internals.frame.positionAtFrameStart = transform.localPosition;
       // Keeps the frame's start-to-end offset across the teleport, so effectiveVelocity reports
       // the same velocity afterwards instead of a jump across the whole move.
-      internals.frame.positionAtFrameEnd = internals.frame.positionAtFrameStart - vector3;
+      internals.frame.positionAtFrameEnd = internals.frame.positionAtFrameStart - frameOffset;
     }
 
     public void Goto(Vector3? pos)
@@ -202,7 +202,7 @@ namespace PrivoTro.DragonFire
       direction.y = 0.0f;
       // Directions shorter than about 1e-5 after flattening are treated as zero, which avoids
       // normalising a near-zero vector.
-      if ((double) direction.sqrMagnitude < 9.99999943962493E-11)
+      if (direction.sqrMagnitude <= PhysicsHandler.EpsilonSqr)
         this.internals.aiVector = new Vector3(0.0f, this.transform.localPosition.y, 0.0f);
       else
         this.internals.aiVector = direction.normalized;
@@ -243,7 +243,7 @@ namespace PrivoTro.DragonFire
         if ((UnityEngine.Object) this.step.circumventableUnit == (UnityEngine.Object) null)
           this.step.circumventableUnit = c;
         else
-          this.step.circumventableUnit = (CharacterPhysics) null;
+          this.step.circumventableUnit = null;
       }
 
       internal void OnPlaneCollision(Plane plane)
@@ -267,7 +267,7 @@ namespace PrivoTro.DragonFire
         // While a circumvention is active, steering orders are ignored until the unit has moved at
         // least sqrt(0.1), about 0.32 units, from where it started; after that the start point is
         // cleared and orders apply again.
-        if (this.circumventionStartPos.HasValue && (double) (this.circumventionStartPos.Value - localPos).sqrMagnitude < 0.100000001490116)
+        if (this.circumventionStartPos.HasValue && (this.circumventionStartPos.Value - localPos).sqrMagnitude < CircumventionUpdateThreshold)
           return false;
         this.circumventionStartPos = new Vector3?();
         return true;

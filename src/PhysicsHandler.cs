@@ -156,9 +156,9 @@ namespace PrivoTro.DragonFire
         {
             for (int i = 0; i < this.planes.Count; i++) {
                 Plane plane = this.planes[i];
-                float num = plane.distance(character.transform.localPosition, character.sidelineCollisionRadius);
-                if (num < 0f) {
-                    character.transform.localPosition -= num * plane.normal;
+                float distance = plane.distance(character.transform.localPosition, character.sidelineCollisionRadius);
+                if (distance < 0f) {
+                    character.transform.localPosition -= distance * plane.normal;
                 }
             }
         }
@@ -171,19 +171,19 @@ namespace PrivoTro.DragonFire
         public float DistanceFromClosesPlaneInDirection(CharacterPhysics character, Vector3 direction)
         {
             direction.Normalize();
-            float num = float.PositiveInfinity;
+            float closestDistance = float.PositiveInfinity;
             for (int i = 0; i < this.planes.Count; i++) {
                 Plane plane = this.planes[i];
-                float num2 = plane.distance(character.transform.localPosition, character.sidelineCollisionRadius);
-                if (num2 < 0f) {
+                float distance = plane.distance(character.transform.localPosition, character.sidelineCollisionRadius);
+                if (distance < 0f) {
                     return 0f;
                 }
-                float num3 = -Vector3.Dot(direction, plane.normal);
-                if (num3 > 0f) {
-                    num = Mathf.Min(num, num2 / num3);
+                float inwardComponent = -Vector3.Dot(direction, plane.normal);
+                if (inwardComponent > 0f) {
+                    closestDistance = Mathf.Min(closestDistance, distance / inwardComponent);
                 }
             }
-            return num;
+            return closestDistance;
         }
 
         private void InitializeAndSimulateGravity(float delta, CharacterPhysics selectedCharacter)
@@ -207,18 +207,18 @@ namespace PrivoTro.DragonFire
                         // Velocity is updated first and then used to move, so a fall from rest
                         // moves 9.81 * 0.02 * 0.02 ≈ 0.004 in the first 0.02 s step.
                         characterPhysics.internals.verticalVelocity -= this.Gravity * delta;
-                        float num = characterPhysics.transform.localPosition.y;
-                        num += characterPhysics.internals.verticalVelocity * delta;
+                        float altitude = characterPhysics.transform.localPosition.y;
+                        altitude += characterPhysics.internals.verticalVelocity * delta;
                         // A grounded unit is pinned to its altitude (flying altitude or 0). Its
                         // vertical velocity and knockback are cleared, so the gravity applied just
                         // above has no lasting effect.
                         if (characterPhysics.onGround) {
-                            num = (characterPhysics.flying ? PlayerConfig.FlyingUnitAltitude : 0f);
+                            altitude = (characterPhysics.flying ? PlayerConfig.FlyingUnitAltitude : 0f);
                             characterPhysics.internals.verticalVelocity = 0f;
                             characterPhysics.knockBack = default(Vector3);
                             characterPhysics.internals.inSpawnDrop = false;
                         }
-                        characterPhysics.transform.localPosition = new Vector3(characterPhysics.transform.localPosition.x, num, characterPhysics.transform.localPosition.z);
+                        characterPhysics.transform.localPosition = new Vector3(characterPhysics.transform.localPosition.x, altitude, characterPhysics.transform.localPosition.z);
                     }
                 }
             }
@@ -231,10 +231,10 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public static float EllipsoidRadius(Vector3 radii, Vector3 direction)
         {
-            float num = direction.x / radii.x;
-            float num2 = direction.y / radii.y;
-            float num3 = direction.z / radii.z;
-            return Mathf.Sqrt(direction.sqrMagnitude / (num * num + num2 * num2 + num3 * num3));
+            float scaledX = direction.x / radii.x;
+            float scaledY = direction.y / radii.y;
+            float scaledZ = direction.z / radii.z;
+            return Mathf.Sqrt(direction.sqrMagnitude / (scaledX * scaledX + scaledY * scaledY + scaledZ * scaledZ));
         }
 
         /// <summary>
@@ -243,18 +243,18 @@ namespace PrivoTro.DragonFire
         /// </summary>
         private static float EllipsoidRadiusNormalized(Vector3 radii, Vector3 direction)
         {
-            float num = direction.x / radii.x;
-            float num2 = direction.y / radii.y;
-            float num3 = direction.z / radii.z;
-            return 1f / Mathf.Sqrt(num * num + num2 * num2 + num3 * num3);
+            float scaledX = direction.x / radii.x;
+            float scaledY = direction.y / radii.y;
+            float scaledZ = direction.z / radii.z;
+            return 1f / Mathf.Sqrt(scaledX * scaledX + scaledY * scaledY + scaledZ * scaledZ);
         }
 
         public static float EllipsoidSquareRadius(Vector3 radii, Vector3 direction)
         {
-            float num = direction.x / radii.x;
-            float num2 = direction.y / radii.y;
-            float num3 = direction.z / radii.z;
-            return direction.sqrMagnitude / (num * num + num2 * num2 + num3 * num3);
+            float scaledX = direction.x / radii.x;
+            float scaledY = direction.y / radii.y;
+            float scaledZ = direction.z / radii.z;
+            return direction.sqrMagnitude / (scaledX * scaledX + scaledY * scaledY + scaledZ * scaledZ);
         }
 
         /// <summary>
@@ -262,16 +262,16 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public static float XZEllipsisRadius(Vector3 radii, Vector3 direction)
         {
-            float num = direction.x / radii.x;
-            float num2 = direction.z / radii.z;
-            return Mathf.Sqrt((direction.x * direction.x + direction.z * direction.z) / (num * num + num2 * num2));
+            float scaledX = direction.x / radii.x;
+            float scaledZ = direction.z / radii.z;
+            return Mathf.Sqrt((direction.x * direction.x + direction.z * direction.z) / (scaledX * scaledX + scaledZ * scaledZ));
         }
 
         public static float XZEllipsisSquaredRadius(Vector3 radii, Vector3 direction)
         {
-            float num = direction.x / radii.x;
-            float num2 = direction.z / radii.z;
-            return (direction.x * direction.x + direction.z * direction.z) / (num * num + num2 * num2);
+            float scaledX = direction.x / radii.x;
+            float scaledZ = direction.z / radii.z;
+            return (direction.x * direction.x + direction.z * direction.z) / (scaledX * scaledX + scaledZ * scaledZ);
         }
 
         private static float RadiusSum3d(CharacterPhysics a, CharacterPhysics b)
@@ -297,8 +297,8 @@ namespace PrivoTro.DragonFire
         {
             Vector3 direction = ellipsisCenter - position;
             direction.y = 0f;
-            float num = PhysicsHandler.XZEllipsisRadius(radii, direction);
-            return (direction.magnitude - num) / num;
+            float radius = PhysicsHandler.XZEllipsisRadius(radii, direction);
+            return (direction.magnitude - radius) / radius;
         }
 
         /// <summary>
@@ -323,36 +323,36 @@ namespace PrivoTro.DragonFire
             if (circumventableUnit == null) {
                 return movementDirection;
             }
-            Vector3 vector = circumventableUnit.transform.localPosition - character.transform.localPosition;
+            Vector3 toBlocker = circumventableUnit.transform.localPosition - character.transform.localPosition;
             // With the default threshold of 0.7, circumvention applies only when the heading is
             // within about 45.6 degrees of the direction toward the blocker.
-            if (Vector3.Dot(movementDirection, vector.normalized) <= this.circumventionThreshold) {
+            if (Vector3.Dot(movementDirection, toBlocker.normalized) <= this.circumventionThreshold) {
                 return movementDirection;
             }
             if (character.aiMode == CharacterPhysics.AiMovementMode.SingleFrameTarget || character.aiMode == CharacterPhysics.AiMovementMode.Target) {
-                float num = PhysicsHandler.SquaredDistanceFromXZEllipsisOverRadius(circumventableUnit.transform.localPosition, (character.team != circumventableUnit.team) ? circumventableUnit.radii : circumventableUnit.sameTeamRadii, character.internals.aiVector);
+                float targetGap = PhysicsHandler.SquaredDistanceFromXZEllipsisOverRadius(circumventableUnit.transform.localPosition, (character.team != circumventableUnit.team) ? circumventableUnit.radii : circumventableUnit.sameTeamRadii, character.internals.aiVector);
                 // If the target point lies within 10% of the blocker's radius from its edge, the
                 // unit is trying to reach the blocker itself, so it is not steered away.
-                if (num <= 0.1f) {
+                if (targetGap <= 0.1f) {
                     return movementDirection;
                 }
             }
-            Vector3 vector2 = character.transform.localPosition + movementDirection * character.maxVelocity * currentStepDelta;
-            Vector3 direction = circumventableUnit.transform.localPosition - vector2;
-            float num2 = PhysicsHandler.EllipsoidRadius((character.team != circumventableUnit.team) ? circumventableUnit.radii : circumventableUnit.sameTeamRadii, -direction) + PhysicsHandler.EllipsoidRadius((character.team != circumventableUnit.team) ? character.radii : character.sameTeamRadii, direction);
-            if (direction.sqrMagnitude >= num2 * num2) {
+            Vector3 nextPosition = character.transform.localPosition + movementDirection * character.maxVelocity * currentStepDelta;
+            Vector3 direction = circumventableUnit.transform.localPosition - nextPosition;
+            float radiusSum = PhysicsHandler.EllipsoidRadius((character.team != circumventableUnit.team) ? circumventableUnit.radii : circumventableUnit.sameTeamRadii, -direction) + PhysicsHandler.EllipsoidRadius((character.team != circumventableUnit.team) ? character.radii : character.sameTeamRadii, direction);
+            if (direction.sqrMagnitude >= radiusSum * radiusSum) {
                 return movementDirection;
             }
             didAdjust = true;
             // This is the movement direction rotated 90 degrees in XZ. The sign is chosen so the
             // side step points away from the blocker's side.
-            Vector3 vector3 = new Vector3(movementDirection.z, 0f, -movementDirection.x);
+            Vector3 sideStep = new Vector3(movementDirection.z, 0f, -movementDirection.x);
             character.internals.StartCircumvent(character.transform.localPosition);
             Vector3 result;
-            if (Vector3.Dot(vector3, vector) > 0f) {
-                result = -vector3;
+            if (Vector3.Dot(sideStep, toBlocker) > 0f) {
+                result = -sideStep;
             } else {
-                result = vector3;
+                result = sideStep;
             }
             return result;
         }
@@ -363,7 +363,7 @@ namespace PrivoTro.DragonFire
                 CharacterPhysics characterPhysics = this.characters[i];
                 if (!(selectedCharacter != null) || !(characterPhysics != selectedCharacter)) {
                     characterPhysics.internals.step.correctionDelta = default(Vector3);
-                    bool flag = false;
+                    bool didCircumvent = false;
                     if (!characterPhysics.canMove) {
                         characterPhysics.internals.step.stepDelta = default(Vector3);
                     } else if (!characterPhysics.onGround) {
@@ -372,38 +372,38 @@ namespace PrivoTro.DragonFire
                     } else {
                         switch (characterPhysics.aiMode) {
                             case CharacterPhysics.AiMovementMode.Direction: {
-                                characterPhysics.internals.step.stepDelta = this.AdjustToCircumventIfNecessary(characterPhysics, characterPhysics.internals.aiVector, delta, out flag) * characterPhysics.maxVelocity * delta;
+                                characterPhysics.internals.step.stepDelta = this.AdjustToCircumventIfNecessary(characterPhysics, characterPhysics.internals.aiVector, delta, out didCircumvent) * characterPhysics.maxVelocity * delta;
                                 characterPhysics.transform.localPosition = characterPhysics.transform.localPosition + characterPhysics.internals.step.stepDelta;
                                 break;
                             }
                             case CharacterPhysics.AiMovementMode.Target:
                             case CharacterPhysics.AiMovementMode.SingleFrameTarget: {
-                                Vector3 vector = characterPhysics.internals.aiVector - characterPhysics.transform.localPosition;
-                                vector.y = 0f;
-                                float num = characterPhysics.maxVelocity * delta;
+                                Vector3 toTarget = characterPhysics.internals.aiVector - characterPhysics.transform.localPosition;
+                                toTarget.y = 0f;
+                                float stepLength = characterPhysics.maxVelocity * delta;
                                 // If this sub-step can reach the target, the unit snaps exactly
                                 // onto it and stops, which prevents overshoot and oscillation
                                 // around the target.
-                                if (num * num >= vector.sqrMagnitude) {
+                                if (stepLength * stepLength >= toTarget.sqrMagnitude) {
                                     characterPhysics.internals.step.stepDelta = characterPhysics.internals.aiVector - characterPhysics.transform.localPosition;
                                     characterPhysics.transform.localPosition = characterPhysics.internals.aiVector;
                                     characterPhysics.Stop();
                                     break;
                                 }
-                                Vector3 vector2 = vector.normalized;
+                                Vector3 moveDirection = toTarget.normalized;
                                 if (characterPhysics.internals.step.circumventableUnit != null) {
-                                    Vector3 vector3 = (characterPhysics.internals.step.circumventableUnit.team != characterPhysics.team) ? characterPhysics.radii : characterPhysics.sameTeamRadii;
-                                    Vector3 vector4 = (characterPhysics.internals.step.circumventableUnit.team != characterPhysics.team) ? characterPhysics.internals.step.circumventableUnit.radii : characterPhysics.internals.step.circumventableUnit.sameTeamRadii;
+                                    Vector3 ownRadii = (characterPhysics.internals.step.circumventableUnit.team != characterPhysics.team) ? characterPhysics.radii : characterPhysics.sameTeamRadii;
+                                    Vector3 blockerRadii = (characterPhysics.internals.step.circumventableUnit.team != characterPhysics.team) ? characterPhysics.internals.step.circumventableUnit.radii : characterPhysics.internals.step.circumventableUnit.sameTeamRadii;
                                     // The sum of the largest planar radii acts as a cheap bounding
                                     // distance. Circumvention is tried only while the target is
                                     // farther than this, so a unit whose target lies right by the
                                     // blocker is not turned away.
-                                    float num2 = Mathf.Max(vector3.x, vector3.z) + Mathf.Max(vector4.x, vector4.z);
-                                    if (vector.sqrMagnitude > num2 * num2) {
-                                        vector2 = this.AdjustToCircumventIfNecessary(characterPhysics, vector2, delta, out flag);
+                                    float boundingDistance = Mathf.Max(ownRadii.x, ownRadii.z) + Mathf.Max(blockerRadii.x, blockerRadii.z);
+                                    if (toTarget.sqrMagnitude > boundingDistance * boundingDistance) {
+                                        moveDirection = this.AdjustToCircumventIfNecessary(characterPhysics, moveDirection, delta, out didCircumvent);
                                     }
                                 }
-                                characterPhysics.internals.step.stepDelta = vector2 * num;
+                                characterPhysics.internals.step.stepDelta = moveDirection * stepLength;
                                 characterPhysics.transform.localPosition = characterPhysics.transform.localPosition + characterPhysics.internals.step.stepDelta;
                                 break;
                             }
@@ -416,7 +416,7 @@ namespace PrivoTro.DragonFire
                     }
                     // The blocker is kept only when a side step was taken this sub-step; otherwise
                     // it is cleared and must be set again by a new collision.
-                    if (!flag) {
+                    if (!didCircumvent) {
                         characterPhysics.internals.step.circumventableUnit = null;
                     }
                 }
@@ -430,30 +430,30 @@ namespace PrivoTro.DragonFire
         /// </summary>
         private static bool CheckCollision(ref PhysicsHandler.CollisionInfo info)
         {
-            Vector3 vector = info.a.transform.localPosition - info.b.transform.localPosition;
-            float sqrMagnitude = vector.sqrMagnitude;
+            Vector3 difference = info.a.transform.localPosition - info.b.transform.localPosition;
+            float sqrMagnitude = difference.sqrMagnitude;
             if (sqrMagnitude < 1E-05f) {
                 info.normalizedDifference = new Vector3(1f, 0f, 0f);
                 info.penetration = ((info.a.team != info.b.team) ? info.a.radii : info.a.sameTeamRadii).x + ((info.a.team != info.b.team) ? info.b.radii : info.b.sameTeamRadii).x;
                 info.center = (info.a.transform.position + info.b.transform.position) * 0.5f;
                 return true;
             }
-            bool flag = info.a.team == info.b.team;
-            Vector3 vector2 = (!flag) ? info.a.radii : info.a.sameTeamRadii;
-            Vector3 vector3 = (!flag) ? info.b.radii : info.b.sameTeamRadii;
+            bool isSameTeam = info.a.team == info.b.team;
+            Vector3 radiiA = (!isSameTeam) ? info.a.radii : info.a.sameTeamRadii;
+            Vector3 radiiB = (!isSameTeam) ? info.b.radii : info.b.sameTeamRadii;
             // This is a cheap axis-aligned reject before the square roots in EllipsoidRadius; y is
             // not checked here.
-            if (Mathf.Abs(vector.x) >= vector2.x + vector3.x || Mathf.Abs(vector.z) >= vector2.z + vector3.z) {
+            if (Mathf.Abs(difference.x) >= radiiA.x + radiiB.x || Mathf.Abs(difference.z) >= radiiA.z + radiiB.z) {
                 return false;
             }
-            float num = PhysicsHandler.EllipsoidRadius(vector2, -vector);
-            float num2 = PhysicsHandler.EllipsoidRadius(vector3, vector);
-            float num3 = num + num2;
-            if (sqrMagnitude < num3 * num3) {
-                float num4 = Mathf.Sqrt(sqrMagnitude);
-                info.normalizedDifference = vector / num4;
-                info.penetration = num3 - num4;
-                info.center = info.b.transform.position + info.normalizedDifference * (num2 - info.penetration * 0.5f);
+            float radiusA = PhysicsHandler.EllipsoidRadius(radiiA, -difference);
+            float radiusB = PhysicsHandler.EllipsoidRadius(radiiB, difference);
+            float radiusSum = radiusA + radiusB;
+            if (sqrMagnitude < radiusSum * radiusSum) {
+                float distance = Mathf.Sqrt(sqrMagnitude);
+                info.normalizedDifference = difference / distance;
+                info.penetration = radiusSum - distance;
+                info.center = info.b.transform.position + info.normalizedDifference * (radiusB - info.penetration * 0.5f);
                 return true;
             }
             return false;
@@ -465,51 +465,51 @@ namespace PrivoTro.DragonFire
         /// </summary>
         private static void CollisionAgainstStatic(PhysicsHandler.CollisionInfo coll)
         {
-            Vector3 b = coll.normalizedDifference * coll.penetration;
-            b.y = 0f;
-            coll.a.internals.step.correctionDelta += b;
+            Vector3 pushOut = coll.normalizedDifference * coll.penetration;
+            pushOut.y = 0f;
+            coll.a.internals.step.correctionDelta += pushOut;
         }
 
         private void DynamicCharacterCollision(PhysicsHandler.CollisionInfo coll, float currentStepDelta)
         {
-            float num = coll.a.mass;
+            float massA = coll.a.mass;
             if (coll.a.onGround && coll.a.aiMode == CharacterPhysics.AiMovementMode.Stop) {
-                num *= this.pushBackWeightFactor;
+                massA *= this.pushBackWeightFactor;
             }
-            float num2 = coll.b.mass;
+            float massB = coll.b.mass;
             if (coll.b.onGround && coll.b.aiMode == CharacterPhysics.AiMovementMode.Stop) {
-                num2 *= this.pushBackWeightFactor;
+                massB *= this.pushBackWeightFactor;
             }
             // Push-out is split by inverse mass: a moves by mass_b / (mass_a + mass_b) of the
             // penetration. A grounded unit in Stop mode counts as pushBackWeightFactor times
             // heavier. With masses 1 and 1, Stop on b, and a factor of 1.5, a moves 0.6 and b
             // moves 0.4 of the penetration. Two zero masses give NaN.
-            float num3 = num2 / (num + num2);
-            float num4 = num3 * coll.penetration;
-            float num5 = coll.penetration - num4;
-            Vector3 vector = num4 * coll.normalizedDifference;
-            Vector3 vector2 = -num5 * coll.normalizedDifference;
-            vector.y = (vector2.y = 0f);
+            float shareA = massB / (massA + massB);
+            float pushDistanceA = shareA * coll.penetration;
+            float pushDistanceB = coll.penetration - pushDistanceA;
+            Vector3 pushA = pushDistanceA * coll.normalizedDifference;
+            Vector3 pushB = -pushDistanceB * coll.normalizedDifference;
+            pushA.y = (pushB.y = 0f);
             // If a part of a push would drive a unit into a plane it already touches, that part is
             // cancelled. The same offset is added to both units so the pair still separates.
             if (coll.a.internals.step.hasPlaneCollision) {
-                float num6 = -Vector3.Dot(vector, coll.a.internals.step.planeCollisionNormal);
-                if (num6 > 0f) {
-                    Vector3 vector3 = coll.a.internals.step.planeCollisionNormal * num6;
-                    vector += vector3;
-                    vector2 += vector3;
+                float intoPlane = -Vector3.Dot(pushA, coll.a.internals.step.planeCollisionNormal);
+                if (intoPlane > 0f) {
+                    Vector3 planeOffset = coll.a.internals.step.planeCollisionNormal * intoPlane;
+                    pushA += planeOffset;
+                    pushB += planeOffset;
                 }
             }
             if (coll.b.internals.step.hasPlaneCollision) {
-                float num6 = -Vector3.Dot(vector2, coll.b.internals.step.planeCollisionNormal);
-                if (num6 > 0f) {
-                    Vector3 vector3 = coll.b.internals.step.planeCollisionNormal * num6;
-                    vector += vector3;
-                    vector2 += vector3;
+                float intoPlane = -Vector3.Dot(pushB, coll.b.internals.step.planeCollisionNormal);
+                if (intoPlane > 0f) {
+                    Vector3 planeOffset = coll.b.internals.step.planeCollisionNormal * intoPlane;
+                    pushA += planeOffset;
+                    pushB += planeOffset;
                 }
             }
-            coll.a.internals.step.correctionDelta += vector;
-            coll.b.internals.step.correctionDelta += vector2;
+            coll.a.internals.step.correctionDelta += pushA;
+            coll.b.internals.step.correctionDelta += pushB;
         }
 
         private void UpdateKnockbackOnCollision(CharacterPhysics character, Vector3 planarCollisionNormal)
@@ -546,7 +546,7 @@ namespace PrivoTro.DragonFire
 
         private int CharacterCollisions(float currentStepDelta, CharacterPhysics selectedCharacter)
         {
-            int num3 = 0;
+            int collisionCount = 0;
             for (int m = 0; m < this.characters.Count; m++) {
                 CharacterPhysics characterPhysics = this.characters[m];
                 // In the single-character mode this skips only units whose flying state differs
@@ -562,20 +562,20 @@ namespace PrivoTro.DragonFire
                     // against everyone. Corrections accumulate and are applied only after the
                     // loop, so the result does not depend on order within a round.
                     for (int i = 0; i < m; i++) {
-                        CharacterPhysics characterPhysics2 = this.characters[i];
-                        collisionInfo.b = characterPhysics2;
-                        if (characterPhysics2.enableUnitCollisions && (!characterPhysics.kinematic || !characterPhysics2.kinematic) && characterPhysics.flying == characterPhysics2.flying && PhysicsHandler.CheckCollision(ref collisionInfo)) {
-                            num3++;
-                            characterPhysics.internals.OnCharacterCollision(characterPhysics2);
-                            characterPhysics2.internals.OnCharacterCollision(characterPhysics);
+                        CharacterPhysics otherCharacter = this.characters[i];
+                        collisionInfo.b = otherCharacter;
+                        if (otherCharacter.enableUnitCollisions && (!characterPhysics.kinematic || !otherCharacter.kinematic) && characterPhysics.flying == otherCharacter.flying && PhysicsHandler.CheckCollision(ref collisionInfo)) {
+                            collisionCount++;
+                            characterPhysics.internals.OnCharacterCollision(otherCharacter);
+                            otherCharacter.internals.OnCharacterCollision(characterPhysics);
                             if (!characterPhysics.onGround && characterPhysics.knockBack.sqrMagnitude > 9.9999994E-11f) {
                                 this.UpdateKnockbackOnCollision(characterPhysics, collisionInfo.planarNormalizedDifference);
                             }
-                            if (!characterPhysics2.onGround && characterPhysics2.knockBack.sqrMagnitude > 9.9999994E-11f) {
-                                this.UpdateKnockbackOnCollision(characterPhysics2, -collisionInfo.planarNormalizedDifference);
+                            if (!otherCharacter.onGround && otherCharacter.knockBack.sqrMagnitude > 9.9999994E-11f) {
+                                this.UpdateKnockbackOnCollision(otherCharacter, -collisionInfo.planarNormalizedDifference);
                             }
-                            if (characterPhysics.stationaryPriority != characterPhysics2.stationaryPriority) {
-                                if (characterPhysics.stationaryPriority < characterPhysics2.stationaryPriority) {
+                            if (characterPhysics.stationaryPriority != otherCharacter.stationaryPriority) {
+                                if (characterPhysics.stationaryPriority < otherCharacter.stationaryPriority) {
                                     PhysicsHandler.CollisionAgainstStatic(collisionInfo);
                                 } else {
                                     PhysicsHandler.CollisionAgainstStatic(collisionInfo.Swapped());
@@ -588,19 +588,19 @@ namespace PrivoTro.DragonFire
                 }
             }
             for (int j = 0; j < this.characters.Count; j++) {
-                CharacterPhysics characterPhysics3 = this.characters[j];
-                if (!(selectedCharacter != null) || !(characterPhysics3 != selectedCharacter)) {
-                    characterPhysics3.transform.localPosition += characterPhysics3.internals.step.correctionDelta;
-                    characterPhysics3.internals.step.stepDelta += characterPhysics3.internals.step.correctionDelta;
-                    characterPhysics3.internals.step.correctionDelta = default(Vector3);
+                CharacterPhysics characterPhysics = this.characters[j];
+                if (!(selectedCharacter != null) || !(characterPhysics != selectedCharacter)) {
+                    characterPhysics.transform.localPosition += characterPhysics.internals.step.correctionDelta;
+                    characterPhysics.internals.step.stepDelta += characterPhysics.internals.step.correctionDelta;
+                    characterPhysics.internals.step.correctionDelta = default(Vector3);
                 }
             }
-            return num3;
+            return collisionCount;
         }
 
         private int PlaneCollisions(float delta, CharacterPhysics selectedCharacter)
         {
-            int num = 0;
+            int collisionCount = 0;
             for (int i = 0; i < this.characters.Count; i++) {
                 CharacterPhysics characterPhysics = this.characters[i];
                 if (!(selectedCharacter != null) || !(characterPhysics != selectedCharacter)) {
@@ -609,12 +609,12 @@ namespace PrivoTro.DragonFire
                         Vector3 localPosition = characterPhysics.transform.localPosition;
                         // The plane test uses the smaller planar radius, which is not always the
                         // same as the sidelineCollisionRadius used by MoveIntoBounds.
-                        float num2 = Mathf.Min(characterPhysics.radii.x, characterPhysics.radii.z);
+                        float radius = Mathf.Min(characterPhysics.radii.x, characterPhysics.radii.z);
                         for (int j = 0; j < this.planes.Count; j++) {
                             Plane plane = this.planes[j];
-                            float num3 = plane.distance(localPosition, num2);
-                            if (num3 < 0f) {
-                                num++;
+                            float distance = plane.distance(localPosition, radius);
+                            if (distance < 0f) {
+                                collisionCount++;
                                 characterPhysics.internals.OnPlaneCollision(plane);
                                 if (characterPhysics.collidesWithPlanes) {
                                     if (!characterPhysics.onGround) {
@@ -626,12 +626,12 @@ namespace PrivoTro.DragonFire
                                     // last frame, only the part of this step's motion that goes
                                     // further outward is undone, so it is not snapped all the way
                                     // back at once. Otherwise the full penetration is corrected.
-                                    if (plane.distance(characterPhysics.internals.frame.positionAtFrameEnd, num2) < 0f) {
+                                    if (plane.distance(characterPhysics.internals.frame.positionAtFrameEnd, radius) < 0f) {
                                         if (Vector3.Dot(characterPhysics.internals.step.stepDelta, plane.normal) < 0f) {
                                             characterPhysics.internals.step.correctionDelta += plane.normal * -Vector3.Dot(characterPhysics.internals.step.stepDelta, plane.normal);
                                         }
                                     } else {
-                                        characterPhysics.internals.step.correctionDelta -= num3 * plane.normal;
+                                        characterPhysics.internals.step.correctionDelta -= distance * plane.normal;
                                     }
                                 }
                             }
@@ -643,12 +643,12 @@ namespace PrivoTro.DragonFire
                 }
             }
             for (int k = 0; k < this.characters.Count; k++) {
-                CharacterPhysics characterPhysics2 = this.characters[k];
-                if (!(selectedCharacter != null) || !(characterPhysics2 != selectedCharacter)) {
-                    characterPhysics2.transform.localPosition += characterPhysics2.internals.step.correctionDelta;
+                CharacterPhysics characterPhysics = this.characters[k];
+                if (!(selectedCharacter != null) || !(characterPhysics != selectedCharacter)) {
+                    characterPhysics.transform.localPosition += characterPhysics.internals.step.correctionDelta;
                 }
             }
-            return num;
+            return collisionCount;
         }
 
         private void EndOfFrameUpdate(CharacterPhysics selectedCharacter)
@@ -673,11 +673,11 @@ namespace PrivoTro.DragonFire
         public void UpdatePhysics(CharacterPhysics character = null, bool finalUpdate = false)
         {
             this.RemoveDead();
-            float num = Time.fixedDeltaTime * this.TimeFactor;
-            this.InitializeAndSimulateGravity(num, character);
+            float frameDelta = Time.fixedDeltaTime * this.TimeFactor;
+            this.InitializeAndSimulateGravity(frameDelta, character);
             // If reconciliationRounds is zero, the loop below never runs and the sub-step delta is
             // never used, so only gravity and the end-of-frame update take effect.
-            float delta = num / (float)this.reconciliationRounds;
+            float delta = frameDelta / (float)this.reconciliationRounds;
             for (int i = 0; i < this.reconciliationRounds; i++) {
                 this.ActiveMovement(delta, character);
                 // When a single character is simulated, unit collisions run only if finalUpdate is
@@ -695,33 +695,33 @@ namespace PrivoTro.DragonFire
         {
             // This draws an octagon approximation using diagonal points at radius * cos 45
             // degrees.
-            float num = radius * 0.70710677f;
-            Debug.DrawLine(new Vector3(center.x - num, 0.01f, center.z - num), new Vector3(center.x - radius, 0.01f, center.z), color);
-            Debug.DrawLine(new Vector3(center.x - num, 0.01f, center.z + num), new Vector3(center.x - radius, 0.01f, center.z), color);
-            Debug.DrawLine(new Vector3(center.x + num, 0.01f, center.z - num), new Vector3(center.x + radius, 0.01f, center.z), color);
-            Debug.DrawLine(new Vector3(center.x + num, 0.01f, center.z + num), new Vector3(center.x + radius, 0.01f, center.z), color);
-            Debug.DrawLine(new Vector3(center.x - num, 0.01f, center.z + num), new Vector3(center.x, 0.01f, center.z + radius), color);
-            Debug.DrawLine(new Vector3(center.x + num, 0.01f, center.z + num), new Vector3(center.x, 0.01f, center.z + radius), color);
-            Debug.DrawLine(new Vector3(center.x + num, 0.01f, center.z - num), new Vector3(center.x, 0.01f, center.z - radius), color);
-            Debug.DrawLine(new Vector3(center.x - num, 0.01f, center.z - num), new Vector3(center.x, 0.01f, center.z - radius), color);
+            float diagonal = radius * 0.70710677f;
+            Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z - diagonal), new Vector3(center.x - radius, 0.01f, center.z), color);
+            Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z + diagonal), new Vector3(center.x - radius, 0.01f, center.z), color);
+            Debug.DrawLine(new Vector3(center.x + diagonal, 0.01f, center.z - diagonal), new Vector3(center.x + radius, 0.01f, center.z), color);
+            Debug.DrawLine(new Vector3(center.x + diagonal, 0.01f, center.z + diagonal), new Vector3(center.x + radius, 0.01f, center.z), color);
+            Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z + diagonal), new Vector3(center.x, 0.01f, center.z + radius), color);
+            Debug.DrawLine(new Vector3(center.x + diagonal, 0.01f, center.z + diagonal), new Vector3(center.x, 0.01f, center.z + radius), color);
+            Debug.DrawLine(new Vector3(center.x + diagonal, 0.01f, center.z - diagonal), new Vector3(center.x, 0.01f, center.z - radius), color);
+            Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z - diagonal), new Vector3(center.x, 0.01f, center.z - radius), color);
         }
 
         private static void DebugDrawXYCircle(Matrix4x4 trans, Color color)
         {
             for (int i = 0; i < PhysicsHandler.DebugDrawXYCirclePoints.Length; i++) {
-                Vector4 v = trans * PhysicsHandler.DebugDrawXYCirclePoints[i];
-                Vector4 v2 = trans * PhysicsHandler.DebugDrawXYCirclePoints[(i + 1) % PhysicsHandler.DebugDrawXYCirclePoints.Length];
-                Debug.DrawLine(v, v2, color);
+                Vector4 point = trans * PhysicsHandler.DebugDrawXYCirclePoints[i];
+                Vector4 nextPoint = trans * PhysicsHandler.DebugDrawXYCirclePoints[(i + 1) % PhysicsHandler.DebugDrawXYCirclePoints.Length];
+                Debug.DrawLine(point, nextPoint, color);
             }
         }
 
         private static void DebugDrawArrow(Vector3 start, Vector3 direction, Color color)
         {
-            Vector3 a = new Vector3(-direction.z, 0f, direction.x) * 0.3f;
-            Vector3 vector = start + direction;
-            Debug.DrawLine(vector, start, color);
-            Debug.DrawLine(vector, start + 0.7f * direction + a, color);
-            Debug.DrawLine(vector, start + 0.7f * direction - a, color);
+            Vector3 headOffset = new Vector3(-direction.z, 0f, direction.x) * 0.3f;
+            Vector3 tip = start + direction;
+            Debug.DrawLine(tip, start, color);
+            Debug.DrawLine(tip, start + 0.7f * direction + headOffset, color);
+            Debug.DrawLine(tip, start + 0.7f * direction - headOffset, color);
         }
 
         /// <summary>
@@ -735,38 +735,38 @@ namespace PrivoTro.DragonFire
             this.planeDebugging = new List<KeyValuePair<Vector3, Vector3>>();
             for (int i = 0; i < this.planes.Count; i++) {
                 Plane plane = this.planes[i];
-                Vector3 b = new Vector3(-plane.normal.z, 0f, plane.normal.x);
-                Vector3 a = plane.normal * -plane.constant;
-                float? num = null;
-                float? num2 = null;
+                Vector3 lineDirection = new Vector3(-plane.normal.z, 0f, plane.normal.x);
+                Vector3 linePoint = plane.normal * -plane.constant;
+                float? segmentEnd = null;
+                float? segmentStart = null;
                 for (int j = 0; j < this.planes.Count; j++) {
-                    Plane plane2 = this.planes[j];
+                    Plane otherPlane = this.planes[j];
                     // Plane is compared by reference, so it has to be a class for this self-skip
                     // to work.
-                    if (!object.ReferenceEquals(plane, plane2)) {
-                        float num3 = plane.normal.x * plane2.normal.z - plane.normal.z * plane2.normal.x;
-                        if (Mathf.Abs(num3) >= 1E-05f) {
-                            float num4 = (plane.normal.z * plane2.constant - plane2.normal.z * plane.constant) / num3;
-                            float num5 = (plane2.normal.x * plane.constant - plane.normal.x * plane2.constant) / num3;
-                            float num6 = (num4 - a.x) * b.x + (num5 - a.z) * b.z;
-                            if (Vector3.Dot(b, plane2.normal) > 0f) {
-                                if (num2 == null) {
-                                    num2 = new float?(num6);
+                    if (!object.ReferenceEquals(plane, otherPlane)) {
+                        float determinant = plane.normal.x * otherPlane.normal.z - plane.normal.z * otherPlane.normal.x;
+                        if (Mathf.Abs(determinant) >= 1E-05f) {
+                            float intersectionX = (plane.normal.z * otherPlane.constant - otherPlane.normal.z * plane.constant) / determinant;
+                            float intersectionZ = (otherPlane.normal.x * plane.constant - plane.normal.x * otherPlane.constant) / determinant;
+                            float alongLine = (intersectionX - linePoint.x) * lineDirection.x + (intersectionZ - linePoint.z) * lineDirection.z;
+                            if (Vector3.Dot(lineDirection, otherPlane.normal) > 0f) {
+                                if (segmentStart == null) {
+                                    segmentStart = new float?(alongLine);
                                 } else {
-                                    num2 = new float?(Mathf.Max(num2.Value, num6));
+                                    segmentStart = new float?(Mathf.Max(segmentStart.Value, alongLine));
                                 }
-                            } else if (num == null) {
-                                num = new float?(num6);
+                            } else if (segmentEnd == null) {
+                                segmentEnd = new float?(alongLine);
                             } else {
-                                num = new float?(Mathf.Min(num.Value, num6));
+                                segmentEnd = new float?(Mathf.Min(segmentEnd.Value, alongLine));
                             }
                         }
                     }
                 }
-                num2 = new float?((num2 == null) ? (((num != null) ? num.Value : 100f) - 200f) : num2.Value);
-                num = new float?((num == null) ? (((num2 != null) ? num2.Value : -100f) + 200f) : num.Value);
-                if (num2.Value < num.Value) {
-                    this.planeDebugging.Add(new KeyValuePair<Vector3, Vector3>(a + b * num2.Value, a + b * num.Value));
+                segmentStart = new float?((segmentStart == null) ? (((segmentEnd != null) ? segmentEnd.Value : 100f) - 200f) : segmentStart.Value);
+                segmentEnd = new float?((segmentEnd == null) ? (((segmentStart != null) ? segmentStart.Value : -100f) + 200f) : segmentEnd.Value);
+                if (segmentStart.Value < segmentEnd.Value) {
+                    this.planeDebugging.Add(new KeyValuePair<Vector3, Vector3>(linePoint + lineDirection * segmentStart.Value, linePoint + lineDirection * segmentEnd.Value));
                 }
             }
         }
@@ -778,21 +778,21 @@ namespace PrivoTro.DragonFire
         /// </summary>
         private static void DebugDrawGizmo(Vector3 center, Vector3 scale, Color color, bool threeD)
         {
-            float m = scale.x;
-            float m2 = scale.y;
-            float m3 = scale.z;
+            float scaleX = scale.x;
+            float scaleY = scale.y;
+            float scaleZ = scale.z;
             Matrix4x4 trans = default(Matrix4x4);
-            trans.m00 = m;
+            trans.m00 = scaleX;
             trans.m01 = 0f;
             trans.m02 = 0f;
             trans.m03 = center.x;
             trans.m10 = 0f;
-            trans.m11 = m2;
+            trans.m11 = scaleY;
             trans.m12 = 0f;
             trans.m13 = center.y;
             trans.m20 = 0f;
             trans.m21 = 0f;
-            trans.m22 = m3;
+            trans.m22 = scaleZ;
             trans.m23 = center.z;
             trans.m30 = 0f;
             trans.m31 = 0f;
@@ -802,14 +802,14 @@ namespace PrivoTro.DragonFire
                 PhysicsHandler.DebugDrawXYCircle(trans, color);
             }
             trans.m11 = 0f;
-            trans.m12 = m2;
-            trans.m21 = m3;
+            trans.m12 = scaleY;
+            trans.m21 = scaleZ;
             trans.m22 = 0f;
             PhysicsHandler.DebugDrawXYCircle(trans, color);
             if (threeD) {
                 trans.m00 = 0f;
-                trans.m02 = m;
-                trans.m10 = m2;
+                trans.m02 = scaleX;
+                trans.m10 = scaleY;
                 trans.m22 = 0f;
                 PhysicsHandler.DebugDrawXYCircle(trans, color);
             }

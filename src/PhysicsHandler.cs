@@ -568,10 +568,10 @@ namespace PrivoTro.DragonFire
                             collisionCount++;
                             characterPhysics.internals.OnCharacterCollision(otherCharacter);
                             otherCharacter.internals.OnCharacterCollision(characterPhysics);
-                            if (!characterPhysics.onGround && characterPhysics.knockBack.sqrMagnitude > 9.9999994E-11f) {
+                            if (!characterPhysics.onGround && characterPhysics.knockBack.sqrMagnitude > PhysicsHandler.EpsilonSqr) {
                                 this.UpdateKnockbackOnCollision(characterPhysics, collisionInfo.planarNormalizedDifference);
                             }
-                            if (!otherCharacter.onGround && otherCharacter.knockBack.sqrMagnitude > 9.9999994E-11f) {
+                            if (!otherCharacter.onGround && otherCharacter.knockBack.sqrMagnitude > PhysicsHandler.EpsilonSqr) {
                                 this.UpdateKnockbackOnCollision(otherCharacter, -collisionInfo.planarNormalizedDifference);
                             }
                             if (characterPhysics.stationaryPriority != otherCharacter.stationaryPriority) {
@@ -618,7 +618,7 @@ namespace PrivoTro.DragonFire
                                 characterPhysics.internals.OnPlaneCollision(plane);
                                 if (characterPhysics.collidesWithPlanes) {
                                     if (!characterPhysics.onGround) {
-                                        if (characterPhysics.knockBack.sqrMagnitude > 9.9999994E-11f) {
+                                        if (characterPhysics.knockBack.sqrMagnitude > PhysicsHandler.EpsilonSqr) {
                                             this.UpdateKnockbackOnCollision(characterPhysics, plane.normal);
                                         }
                                     }
@@ -695,7 +695,7 @@ namespace PrivoTro.DragonFire
         {
             // This draws an octagon approximation using diagonal points at radius * cos 45
             // degrees.
-            float diagonal = radius * 0.70710677f;
+            float diagonal = radius * PhysicsHandler.sqrt2half;
             Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z - diagonal), new Vector3(center.x - radius, 0.01f, center.z), color);
             Debug.DrawLine(new Vector3(center.x - diagonal, 0.01f, center.z + diagonal), new Vector3(center.x - radius, 0.01f, center.z), color);
             Debug.DrawLine(new Vector3(center.x + diagonal, 0.01f, center.z - diagonal), new Vector3(center.x + radius, 0.01f, center.z), color);
@@ -745,7 +745,7 @@ namespace PrivoTro.DragonFire
                     // to work.
                     if (!object.ReferenceEquals(plane, otherPlane)) {
                         float determinant = plane.normal.x * otherPlane.normal.z - plane.normal.z * otherPlane.normal.x;
-                        if (Mathf.Abs(determinant) >= 1E-05f) {
+                        if (Mathf.Abs(determinant) >= PhysicsHandler.Epsilon) {
                             float intersectionX = (plane.normal.z * otherPlane.constant - otherPlane.normal.z * plane.constant) / determinant;
                             float intersectionZ = (otherPlane.normal.x * plane.constant - plane.normal.x * otherPlane.constant) / determinant;
                             float alongLine = (intersectionX - linePoint.x) * lineDirection.x + (intersectionZ - linePoint.z) * lineDirection.z;

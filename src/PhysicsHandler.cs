@@ -32,21 +32,21 @@ namespace PrivoTro.DragonFire
         static readonly Vector4[] DebugDrawXYCirclePoints =
         {
             new Vector4(-1f, 0f, 0f, 1f),
-            new Vector4(-0.9238795f, 0.38268343f, 0f, 1f),
-            new Vector4(-0.70710677f, 0.70710677f, 0f, 1f),
-            new Vector4(-0.38268343f, 0.9238795f, 0f, 1f),
+            new Vector4(-cos22p5deg, sin22p5deg, 0f, 1f),
+            new Vector4(-sqrt2half, sqrt2half, 0f, 1f),
+            new Vector4(-sin22p5deg, cos22p5deg, 0f, 1f),
             new Vector4(0f, 1f, 0f, 1f),
-            new Vector4(0.38268343f, 0.9238795f, 0f, 1f),
-            new Vector4(0.70710677f, 0.70710677f, 0f, 1f),
-            new Vector4(0.9238795f, 0.38268343f, 0f, 1f),
+            new Vector4(sin22p5deg, cos22p5deg, 0f, 1f),
+            new Vector4(sqrt2half, sqrt2half, 0f, 1f),
+            new Vector4(cos22p5deg, sin22p5deg, 0f, 1f),
             new Vector4(1f, 0f, 0f, 1f),
-            new Vector4(0.9238795f, -0.38268343f, 0f, 1f),
-            new Vector4(0.70710677f, -0.70710677f, 0f, 1f),
-            new Vector4(0.38268343f, -0.9238795f, 0f, 1f),
+            new Vector4(cos22p5deg, -sin22p5deg, 0f, 1f),
+            new Vector4(sqrt2half, -sqrt2half, 0f, 1f),
+            new Vector4(sin22p5deg, -cos22p5deg, 0f, 1f),
             new Vector4(0f, -1f, 0f, 1f),
-            new Vector4(-0.38268343f, -0.9238795f, 0f, 1f),
-            new Vector4(-0.70710677f, -0.70710677f, 0f, 1f),
-            new Vector4(-0.9238795f, -0.38268343f, 0f, 1f)
+            new Vector4(-sin22p5deg, -cos22p5deg, 0f, 1f),
+            new Vector4(-sqrt2half, -sqrt2half, 0f, 1f),
+            new Vector4(-cos22p5deg, -sin22p5deg, 0f, 1f)
         };
 
         private struct CollisionInfo

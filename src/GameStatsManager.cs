@@ -201,22 +201,22 @@ namespace PrivoTro.DragonFire
 			// The purchase amount is made positive before reporting, so a pile stored with a
 			// negative amount still counts as progress. The pile must be non-null despite the
 			// default value.
-			int num = Mathf.Abs(pile.amount);
+			int amount = Mathf.Abs(pile.amount);
 			if (storeCategory == StoreConstants.Category.PVPShop)
 			{
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer1", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer2", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer3", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer4", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer5", num);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer1", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer2", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer3", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer4", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.butters_customer5", amount);
 			}
 			else if (storeCategory == StoreConstants.Category.DailyShop)
 			{
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer1", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer2", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer3", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer4", num);
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer5", num);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer1", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer2", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer3", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer4", amount);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.cartmans_customer5", amount);
 			}
 		}
 
@@ -227,15 +227,13 @@ namespace PrivoTro.DragonFire
 				string level = LevelLoader.gameSettings.Level;
 				if (LevelLoader.gameSettings.Mode == GameMode.SinglePlayer)
 				{
-					int num = default(int);
-					num = LevelLoader.gameSettings.activeEpisodeNumber;
-					string lastLevelInEpisode = Singleton<Episodes>.Instance.GetLastLevelInEpisode(num);
+					int episode = LevelLoader.gameSettings.activeEpisodeNumber;
+					string lastLevelInEpisode = Singleton<Episodes>.Instance.GetLastLevelInEpisode(episode);
 					// An episode achievement is only reported for a win on the episode's last
 					// level; episodes outside 1 to 4 report nothing here.
 					if (level.Equals(lastLevelInEpisode))
 					{
-						int num2 = num;
-						switch (num2)
+						switch (episode)
 						{
 						case 1:
 							this.GameStats.ReportProgress("com.valdemex.privotro.southpark.episode1", 1.0);
@@ -253,13 +251,13 @@ namespace PrivoTro.DragonFire
 							break;
 						}
 					}
-					int num3 = 15;
-					LevelConfig level2 = LevelConfigs.GetLevel(level);
+					int maxCompletionsForProgress = 15;
+					LevelConfig levelConfig = LevelConfigs.GetLevel(level);
 					// Completion count for this level, taken as 0 when the level has no entry yet.
-					int num4 = ClientMetaGame.MetaPlayer.levelData.ContainsKey(level2.IntId) ? ClientMetaGame.MetaPlayer.levelData[level2.IntId].amountLevelCompleted : 0;
+					int timesCompleted = ClientMetaGame.MetaPlayer.levelData.ContainsKey(levelConfig.IntId) ? ClientMetaGame.MetaPlayer.levelData[levelConfig.IntId].amountLevelCompleted : 0;
 					// Level-master progress is only reported while the level has been completed
 					// fewer than 15 times, so replays beyond that count no longer add progress.
-					if (num4 < num3)
+					if (timesCompleted < maxCompletionsForProgress)
 					{
 						this.GameStats.ReportProgress("com.valdemex.privotro.southpark.level_master1", 1.0);
 						this.GameStats.ReportProgress("com.valdemex.privotro.southpark.level_master2", 1.0);
@@ -325,13 +323,13 @@ namespace PrivoTro.DragonFire
 
 		private void OnCardStickerUpdate(Card card, StickerType type)
 		{
-			int num = 0;
+			int stickeredSlots = 0;
 			foreach (Card current in ClientMetaGame.MetaPlayer.Cards)
 			{
 				TechTree techTree = current.techTree;
 				if (techTree != null)
 				{
-					num += current.techTree.GetNumStickeredSlots();
+					stickeredSlots += current.techTree.GetNumStickeredSlots();
 				}
 			}
 			if (GameStatsManager.TrackedData.AppliedCardStickers == 0)
@@ -339,14 +337,14 @@ namespace PrivoTro.DragonFire
 				// When no count has been saved yet, the baseline is set one below the current
 				// total, so the first sticker event always yields a difference of at least one.
 				// Example: 12 stickered slots now gives a baseline of 11 and a difference of 1.
-				GameStatsManager.TrackedData.AppliedCardStickers = num - 1;
+				GameStatsManager.TrackedData.AppliedCardStickers = stickeredSlots - 1;
 			}
 			// The difference is only added when positive; a total that drops (stickers removed)
 			// leaves the saved count unchanged rather than lowering it.
-			int num2 = num - GameStatsManager.TrackedData.AppliedCardStickers;
-			if (num2 > 0)
+			int newStickers = stickeredSlots - GameStatsManager.TrackedData.AppliedCardStickers;
+			if (newStickers > 0)
 			{
-				GameStatsManager.TrackedData.AppliedCardStickers += num2;
+				GameStatsManager.TrackedData.AppliedCardStickers += newStickers;
 			}
 		}
 
@@ -359,19 +357,19 @@ namespace PrivoTro.DragonFire
 		{
 			// Saved format is three integers joined by ':' and Base64 encoded, in the order
 			// stickers, star level, collected cards; SaveTrackedData writes the same order.
-			string text = PlayerPrefs.GetString("TD", string.Empty);
-			if (!string.IsNullOrEmpty(text))
+			string savedData = PlayerPrefs.GetString("TD", string.Empty);
+			if (!string.IsNullOrEmpty(savedData))
 			{
-				text = this.GameStats.Base64Decode(text);
-				string[] array = text.Split(new char[]
+				savedData = this.GameStats.Base64Decode(savedData);
+				string[] fields = savedData.Split(new char[]
 				{
 					':'
 				});
 				// Indexes 0 to 2 assume the decoded text holds all three fields; fewer fields or a
 				// non-numeric field throws here.
-				GameStatsManager.TrackedData.AppliedCardStickers = this.GetIntegerValues(array[0]);
-				GameStatsManager.TrackedData.CurrentStarLevel = this.GetIntegerValues(array[1]);
-				GameStatsManager.TrackedData.CurrentCollectedCards = this.GetIntegerValues(array[2]);
+				GameStatsManager.TrackedData.AppliedCardStickers = this.GetIntegerValues(fields[0]);
+				GameStatsManager.TrackedData.CurrentStarLevel = this.GetIntegerValues(fields[1]);
+				GameStatsManager.TrackedData.CurrentCollectedCards = this.GetIntegerValues(fields[2]);
 			}
 		}
 

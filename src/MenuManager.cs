@@ -64,10 +64,9 @@ namespace PrivoTro.DragonFire
 				}
 				break;
 			}
-			MenuFader.State state = newState;
-			if (state != MenuFader.State.Idle)
+			if (newState != MenuFader.State.Idle)
 			{
-				if (state == MenuFader.State.FadingIn)
+				if (newState == MenuFader.State.FadingIn)
 				{
 					this.EnableTransitionCanvas();
 				}
@@ -120,10 +119,10 @@ namespace PrivoTro.DragonFire
 			{
 				if (MenuManager._instance == null)
 				{
-					GameObject gameObject = GameObject.Find("MenuManager");
-					if (gameObject != null)
+					GameObject managerObject = GameObject.Find("MenuManager");
+					if (managerObject != null)
 					{
-						MenuManager._instance = gameObject.GetComponent<MenuManager>();
+						MenuManager._instance = managerObject.GetComponent<MenuManager>();
 						MenuManager._instance.InitInstance();
 					}
 				}
@@ -239,8 +238,8 @@ namespace PrivoTro.DragonFire
 				MenuState topmostState = this.GetTopmostState();
 				for (int i = 0; i < this.pushData.Count; i++)
 				{
-					bool flag = this.parentHasBeenRemoved(this.pushData[i].parent);
-					if (!flag && this.pushData[i].parent == topmostState)
+					bool parentRemoved = this.parentHasBeenRemoved(this.pushData[i].parent);
+					if (!parentRemoved && this.pushData[i].parent == topmostState)
 					{
 						this.PushNow(this.pushData[i]);
 						this.pushData.RemoveAt(i);
@@ -249,7 +248,7 @@ namespace PrivoTro.DragonFire
 					// Entries are dropped when the parent is gone or no longer stacked, or when
 					// the topmost state already shows the requested scene. The index steps back so
 					// the next entry is not skipped.
-					if (flag || !this.menuStack.Contains(this.pushData[i].parent) || topmostState.sceneName.Equals(this.pushData[i].stateAssetName))
+					if (parentRemoved || !this.menuStack.Contains(this.pushData[i].parent) || topmostState.sceneName.Equals(this.pushData[i].stateAssetName))
 					{
 						this.pushData.RemoveAt(i);
 						i--;
@@ -261,12 +260,12 @@ namespace PrivoTro.DragonFire
 			// waiting.
 			if (this.lateFadeOut && (this.menuStack.Count > 0 || this.activeScene == "LoadAssetsScene"))
 			{
-				bool flag2 = true;
+				bool readyToFadeOut = true;
 				if (this.menuStack.Count > 0 && !this.GetTopmostState().ReadyToFadeIn())
 				{
-					flag2 = false;
+					readyToFadeOut = false;
 				}
-				if (flag2)
+				if (readyToFadeOut)
 				{
 					this.lateFadeOut = false;
 					this.fader.StartFadeOut();
@@ -334,8 +333,8 @@ namespace PrivoTro.DragonFire
 			{
 				this.menuStack = new List<MenuState>();
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.menuTransitionPrefab);
-			gameObject.transform.SetParent(this.transitionCanvas.transform, false);
+			GameObject transitionObject = UnityEngine.Object.Instantiate<GameObject>(this.menuTransitionPrefab);
+			transitionObject.transform.SetParent(this.transitionCanvas.transform, false);
 			this.fader = this.transitionCanvas.GetComponentInChildren<MenuFader>();
 			this.transition = this.transitionCanvas.GetComponentInChildren<MenuTransition>();
 			this.fader.Init(this.transition.canvasGroup, this);
@@ -535,8 +534,7 @@ namespace PrivoTro.DragonFire
 		{
 			this.transitionState = newState;
 			this.transitionOptions = options;
-			MenuManager.TransitionState transitionState = newState;
-			if (transitionState == MenuManager.TransitionState.EnterLoading || transitionState == MenuManager.TransitionState.LeaveLoading || transitionState == MenuManager.TransitionState.NoLoading)
+			if (newState == MenuManager.TransitionState.EnterLoading || newState == MenuManager.TransitionState.LeaveLoading || newState == MenuManager.TransitionState.NoLoading)
 			{
 				this.SetActiveTransitionImage();
 				this.fader.StartFadeIn();
@@ -665,9 +663,9 @@ namespace PrivoTro.DragonFire
 				state.gameObject.SetActive(true);
 				state.OnActivate(param);
 			}
-			catch (Exception arg)
+			catch (Exception exception)
 			{
-				Debug.LogError("Exception during menu activation: " + arg);
+				Debug.LogError("Exception during menu activation: " + exception);
 			}
 		}
 
@@ -678,8 +676,8 @@ namespace PrivoTro.DragonFire
 				// For a switch, the parent must be on the stack. The new state takes the parent's
 				// index, and the parent is popped.
 				int index = this.menuStack.FindIndex((MenuState s) => s == parent);
-				MenuState state2 = this.menuStack[index];
-				this.RemoveStateFromStack(state2);
+				MenuState replacedState = this.menuStack[index];
+				this.RemoveStateFromStack(replacedState);
 				this.menuStack.Insert(index, state);
 			}
 			else
@@ -734,7 +732,7 @@ namespace PrivoTro.DragonFire
 			}
 			else
 			{
-				int num = this.GetDeepestStateWithParentsHiddenIndex();
+				int deepestHiddenIndex = this.GetDeepestStateWithParentsHiddenIndex();
 				// The pool only grows. Spare cameras stay disabled by the loop below.
 				while (this.cameras.Count < this.menuStack.Count)
 				{
@@ -753,12 +751,12 @@ namespace PrivoTro.DragonFire
 				}
 				for (int j = 0; j < this.cameras.Count; j++)
 				{
-					Camera camera2 = this.cameras[j];
+					Camera pooledCamera = this.cameras[j];
 					// Higher depth renders later, so camera 0, the topmost state, draws over the
 					// rest. Example: with 3 states, depths are 3, 2 and 1.
-					camera2.depth = (float)(this.menuStack.Count - j);
-					camera2.enabled = false;
-					BlurToTexture component = camera2.gameObject.GetComponent<BlurToTexture>();
+					pooledCamera.depth = this.menuStack.Count - j;
+					pooledCamera.enabled = false;
+					BlurToTexture component = pooledCamera.gameObject.GetComponent<BlurToTexture>();
 					if (component != null)
 					{
 						component.enabled = false;
@@ -769,39 +767,40 @@ namespace PrivoTro.DragonFire
 					MenuState menuState = this.menuStack[k];
 					Canvas canvas = menuState.canvas;
 					int cameraIndexForMenuStateIndex = this.GetCameraIndexForMenuStateIndex(k);
-					Camera camera3 = this.cameras[cameraIndexForMenuStateIndex];
+					Camera stateCamera = this.cameras[cameraIndexForMenuStateIndex];
 					// Each state draws on its own layer, 26 to 31, counted from the deepest state
-					// that hides its parents and clamped at 31. Example: num = 1, k = 3 gives
-					// layer 28. States below num have their cameras disabled further down.
-					int num2 = 26 + Mathf.Min(5, k - num);
-					canvas.gameObject.layer = num2;
+					// that hides its parents and clamped at 31. Example: deepestHiddenIndex = 1,
+					// k = 3 gives layer 28. States below deepestHiddenIndex have their cameras
+					// disabled further down.
+					int layer = 26 + Mathf.Min(5, k - deepestHiddenIndex);
+					canvas.gameObject.layer = layer;
 					if (menuState.setLayerOfAllChildObjects)
 					{
-						MenuManager.MoveToLayer(menuState.transform, num2);
+						MenuManager.MoveToLayer(menuState.transform, layer);
 					}
 					canvas.renderMode = RenderMode.ScreenSpaceCamera;
-					canvas.worldCamera = camera3;
-					camera3.enabled = (k >= num);
-					camera3.cullingMask = 1 << num2;
-					camera3.orthographic = menuState.orthographic;
+					canvas.worldCamera = stateCamera;
+					stateCamera.enabled = (k >= deepestHiddenIndex);
+					stateCamera.cullingMask = 1 << layer;
+					stateCamera.orthographic = menuState.orthographic;
 					if (menuState.orthographic)
 					{
 						// A cameraFov of 1 or less means unset and falls back to 90.
-						camera3.orthographicSize = ((menuState.cameraFov <= 1f) ? 90f : menuState.cameraFov);
+						stateCamera.orthographicSize = ((menuState.cameraFov <= 1f) ? 90f : menuState.cameraFov);
 					}
 					else
 					{
-						camera3.fieldOfView = ((menuState.cameraFov <= 1f) ? 90f : menuState.cameraFov);
+						stateCamera.fieldOfView = ((menuState.cameraFov <= 1f) ? 90f : menuState.cameraFov);
 					}
 					// A state that hides its parents clears to a solid colour. An overlaid state
 					// keeps the image below and clears depth only when clearDepthBuffer is set.
-					camera3.clearFlags = ((!menuState.parentStatesVisible) ? CameraClearFlags.SolidColor : ((!menuState.clearDepthBuffer) ? CameraClearFlags.Nothing : CameraClearFlags.Depth));
+					stateCamera.clearFlags = ((!menuState.parentStatesVisible) ? CameraClearFlags.SolidColor : ((!menuState.clearDepthBuffer) ? CameraClearFlags.Nothing : CameraClearFlags.Depth));
 					menuState.OnFocus(k == this.menuStack.Count - 1);
 				}
 				MenuState topmostState = this.GetTopmostState();
 				if (this.menuStack.Count > 1 && topmostState.parentStatesVisible)
 				{
-					this.EnableBlur(num);
+					this.EnableBlur(deepestHiddenIndex);
 				}
 				else
 				{
@@ -816,16 +815,16 @@ namespace PrivoTro.DragonFire
 		{
 			// Uses the same layer formula as SetupCameras for the topmost state, so the blur
 			// canvas renders with the top camera.
-			int num = 26 + Mathf.Min(5, this.menuStack.Count - 1 - deepestVisible);
-			this.bluredBackgroundController.SetupCanvas(this.topCamera, num);
+			int layer = 26 + Mathf.Min(5, this.menuStack.Count - 1 - deepestVisible);
+			this.bluredBackgroundController.SetupCanvas(this.topCamera, layer);
 			// The blur goes on the camera of the state just below the top, which is always camera
 			// index 1. This is why DisableBlur starts its loop at 1.
 			int cameraIndexForMenuStateIndex = this.GetCameraIndexForMenuStateIndex(this.menuStack.Count - 2);
 			if (this.cameras.Count > cameraIndexForMenuStateIndex)
 			{
-				BlurToTexture orAddComponent = this.cameras[cameraIndexForMenuStateIndex].GetOrAddComponent<BlurToTexture>();
-				orAddComponent.blurController = this.bluredBackgroundController;
-				orAddComponent.enabled = true;
+				BlurToTexture blur = this.cameras[cameraIndexForMenuStateIndex].GetOrAddComponent<BlurToTexture>();
+				blur.blurController = this.bluredBackgroundController;
+				blur.enabled = true;
 			}
 		}
 
@@ -877,14 +876,14 @@ namespace PrivoTro.DragonFire
 				Debug.LogError("Faild to create " + effectName + " - check if asset bundle is loaded");
 				return null;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(asset);
-			gameObject.transform.SetParent(parent, true);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject effect = UnityEngine.Object.Instantiate<GameObject>(asset);
+			effect.transform.SetParent(parent, true);
+			effect.transform.localPosition = Vector3.zero;
+			effect.transform.localScale = Vector3.one;
 			// The effect takes the canvas layer of the state, so only that state's camera draws
 			// it. Returns null when VFX are off or the asset is not cached.
-			MenuManager.MoveToLayer(gameObject.transform, state.canvas.gameObject.layer);
-			return gameObject;
+			MenuManager.MoveToLayer(effect.transform, state.canvas.gameObject.layer);
+			return effect;
 		}
 
 		/// <summary>
@@ -1135,23 +1134,22 @@ namespace PrivoTro.DragonFire
 		public void SetActiveTransitionImage()
 		{
 			ThemeUtil.Themes themeFromEpisodeIndex = ThemeUtil.GetThemeFromEpisodeIndex(ClientMetaGame.MetaPlayer.ActiveEpisode);
-			string text = themeFromEpisodeIndex.ToString();
-			string text2 = "Loading/Backgrounds/HD/LoadScreen" + text;
-			bool flag = AssetBundleManager.ActiveVariants.Contains("sd");
-			if (flag)
+			string themeName = themeFromEpisodeIndex.ToString();
+			string imagePath = "Loading/Backgrounds/HD/LoadScreen" + themeName;
+			if (AssetBundleManager.ActiveVariants.Contains("sd"))
 			{
-				text2 = "Loading/Backgrounds/SD/LoadScreen" + text;
+				imagePath = "Loading/Backgrounds/SD/LoadScreen" + themeName;
 			}
 			// The sprite is reloaded only when the theme or the SD/HD choice changes, and the
 			// previous one is unloaded first.
-			if (this.activeTransitionImageName != text2)
+			if (this.activeTransitionImageName != imagePath)
 			{
 				if (this.activeTransitionImage != null)
 				{
 					Resources.UnloadAsset(this.activeTransitionImage);
 				}
-				this.activeTransitionImage = Resources.Load<Sprite>(text2);
-				this.activeTransitionImageName = text2;
+				this.activeTransitionImage = Resources.Load<Sprite>(imagePath);
+				this.activeTransitionImageName = imagePath;
 				this.activeTheme = themeFromEpisodeIndex;
 			}
 			this.transition.UpdateSprite(this.transitionState);
@@ -1179,7 +1177,7 @@ namespace PrivoTro.DragonFire
 
 		static MenuManager()
 		{
-			MenuManager.defaultScreenSize = new Vector2(1920f, 1080f);
+			MenuManager.defaultScreenSize = new Vector2(MenuManager.Width, MenuManager.Height);
 			MenuManager.levelStack = new List<string>();
 		}
 

@@ -40,43 +40,43 @@ namespace PrivoTro.DragonFire
         public void RequestStartBattle(RDVService.CallBackDelegate callback, int mode, int levelId, string opponent)
         {
             string serviceURL = this.GetServiceURL() + "/start";
-            RDVBattle.RDVStartBattleRequest rDVStartBattleRequest = new RDVBattle.RDVStartBattleRequest();
-            rDVStartBattleRequest.callback = callback;
-            fsData fsData = fsData.CreateDictionary();
-            fsData.AsDictionary.Add("mode", new fsData((long)mode));
-            fsData.AsDictionary.Add("level_id", new fsData((long)levelId));
+            RDVBattle.RDVStartBattleRequest startRequest = new RDVBattle.RDVStartBattleRequest();
+            startRequest.callback = callback;
+            fsData body = fsData.CreateDictionary();
+            body.AsDictionary.Add("mode", new fsData((long)mode));
+            body.AsDictionary.Add("level_id", new fsData((long)levelId));
             // "opponent" is left out entirely when null, not sent as a JSON null.
             if (opponent != null)
             {
-                fsData.AsDictionary.Add("opponent", new fsData(opponent));
+                body.AsDictionary.Add("opponent", new fsData(opponent));
             }
-            string postData = fsJsonPrinter.CompressedJson(fsData);
+            string postData = fsJsonPrinter.CompressedJson(body);
             UnityWebRequest request = OnlineRequestManager.CreateVallaraPOSTRequest(serviceURL, true, postData);
             Online.OnWebRequestResponse onResponse = new Online.OnWebRequestResponse(this.OnBattleStarted);
-            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onResponse, rDVStartBattleRequest, false);
+            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onResponse, startRequest, false);
         }
         
         private void OnBattleStarted(UnityWebRequest request, object requestData)
         {
-            RDVBattle.RDVStartBattleRequest rDVStartBattleRequest = (RDVBattle.RDVStartBattleRequest)requestData;
-            base.ParseResponse(request, requestData, new RDVService.JsonDictionaryDelegate(this.ParseBattleInitData), rDVStartBattleRequest.callback);
+            RDVBattle.RDVStartBattleRequest startRequest = (RDVBattle.RDVStartBattleRequest)requestData;
+            base.ParseResponse(request, requestData, new RDVService.JsonDictionaryDelegate(this.ParseBattleInitData), startRequest.callback);
         }
 
         public void RequestFinishBattle(RDVService.CallBackDelegate callback, OnlineBattleData data, string checksum)
         {
             string serviceURL = this.GetServiceURL() + "/finish";
-            RDVBattle.RDVFinishBattleRequest rDVFinishBattleRequest = new RDVBattle.RDVFinishBattleRequest();
-            rDVFinishBattleRequest.callback = callback;
-            rDVFinishBattleRequest.levelId = data.levelId;
-            rDVFinishBattleRequest.eventId = data.eventId;
-            fsData fsData = fsData.CreateDictionary();
+            RDVBattle.RDVFinishBattleRequest finishRequest = new RDVBattle.RDVFinishBattleRequest();
+            finishRequest.callback = callback;
+            finishRequest.levelId = data.levelId;
+            finishRequest.eventId = data.eventId;
+            fsData body = fsData.CreateDictionary();
             // This always stays 0, so "deck" is always sent as 0.
-            int value = 0;
+            int deck = 0;
             if (data.mode == GameMode.MultiPlayer)
             {
                 if (data.perfectWin)
                 {
-                    fsData.AsDictionary.Add("perfect", new fsData(true));
+                    body.AsDictionary.Add("perfect", new fsData(true));
                 }
                 // The local win streak flag is cleared when the finish request is sent, before any
                 // response comes back.
@@ -84,18 +84,18 @@ namespace PrivoTro.DragonFire
             }
             else if (data.mode == GameMode.Event)
             {
-                fsData.AsDictionary.Add("hp", new fsData((long)data.eventHp));
-                fsData.AsDictionary.Add("event_id", new fsData((long)data.eventId));
+                body.AsDictionary.Add("hp", new fsData((long)data.eventHp));
+                body.AsDictionary.Add("event_id", new fsData((long)data.eventId));
             }
-            fsData.AsDictionary.Add("platform", new fsData((long)(int)OnlineConstants.GetPlatform()));
-            fsData.AsDictionary.Add("mode", new fsData((long)((int)data.mode)));
-            fsData.AsDictionary.Add("result", new fsData((long)((int)data.result)));
-            fsData.AsDictionary.Add("deck", new fsData((long)value));
-            fsData.AsDictionary.Add("level_id", new fsData((long)data.levelId));
-            fsData.AsDictionary.Add("checksum", new fsData(checksum));
-            fsData.AsDictionary.Add("opponent", new fsData(data.opponenProfileId));
-            fsData fsData2 = fsData.CreateList();
-            fsData.AsDictionary.Add("cards", fsData2);
+            body.AsDictionary.Add("platform", new fsData((long)(int)OnlineConstants.GetPlatform()));
+            body.AsDictionary.Add("mode", new fsData((long)((int)data.mode)));
+            body.AsDictionary.Add("result", new fsData((long)((int)data.result)));
+            body.AsDictionary.Add("deck", new fsData((long)deck));
+            body.AsDictionary.Add("level_id", new fsData((long)data.levelId));
+            body.AsDictionary.Add("checksum", new fsData(checksum));
+            body.AsDictionary.Add("opponent", new fsData(data.opponenProfileId));
+            fsData cards = fsData.CreateList();
+            body.AsDictionary.Add("cards", cards);
             // Each card becomes {"id":..,"kills":[],"data":[insertTime,killTime]}; "kills" is
             // always sent as an empty list.
             using (List<OnlineBattleData.CardData>.Enumerator enumerator = data.battleCards.GetEnumerator())
@@ -103,47 +103,47 @@ namespace PrivoTro.DragonFire
                 while (enumerator.MoveNext())
                 {
                     OnlineBattleData.CardData current = enumerator.Current;
-                    fsData fsData3 = fsData.CreateDictionary();
-                    fsData3.AsDictionary.Add("id", new fsData((long)current.id));
-                    fsData fsData4 = fsData.CreateList();
-                    fsData3.AsDictionary.Add("kills", fsData4);
-                    fsData fsData5 = fsData.CreateList();
-                    fsData5.AsList.Add(new fsData((long)current.insertTime));
-                    fsData5.AsList.Add(new fsData((long)current.killTime));
-                    fsData3.AsDictionary.Add("data", fsData5);
-                    fsData2.AsList.Add(fsData3);
+                    fsData card = fsData.CreateDictionary();
+                    card.AsDictionary.Add("id", new fsData((long)current.id));
+                    fsData kills = fsData.CreateList();
+                    card.AsDictionary.Add("kills", kills);
+                    fsData times = fsData.CreateList();
+                    times.AsList.Add(new fsData((long)current.insertTime));
+                    times.AsList.Add(new fsData((long)current.killTime));
+                    card.AsDictionary.Add("data", times);
+                    cards.AsList.Add(card);
                 }
             }
-            fsData fsData6 = fsData.CreateDictionary();
-            fsData6.AsDictionary.Add("hero_attacks", new fsData((long)data.heroAttackCount));
-            fsData.AsDictionary.Add("stats", fsData6);
-            string postData = fsJsonPrinter.CompressedJson(fsData);
+            fsData stats = fsData.CreateDictionary();
+            stats.AsDictionary.Add("hero_attacks", new fsData((long)data.heroAttackCount));
+            body.AsDictionary.Add("stats", stats);
+            string postData = fsJsonPrinter.CompressedJson(body);
             UnityWebRequest request = OnlineRequestManager.CreateVallaraPOSTRequest(serviceURL, true, postData);
             Online.OnWebRequestResponse onResponse = new Online.OnWebRequestResponse(this.OnBattleFinished);
-            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onResponse, rDVFinishBattleRequest, false);
+            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onResponse, finishRequest, false);
         }
 
         private void OnBattleFinished(UnityWebRequest request, object requestData)
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
-            RDVBattle.RDVFinishBattleRequest rDVFinishBattleRequest = (RDVBattle.RDVFinishBattleRequest)requestData;
+            RDVBattle.RDVFinishBattleRequest finishRequest = (RDVBattle.RDVFinishBattleRequest)requestData;
             if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
-                Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
+                Dictionary<string, fsData> response = base.ParseAsDictionary(request.downloadHandler.text);
                 // Loot is parsed before the pvp and pve sections, on every success.
-                OnDemandSingletonMonoBehaviour<Online>.Instance.rdvLootClient.ParseLootReward(dictionary, rDVFinishBattleRequest.levelId, true);
-                if (JSONUtils.ContainsNotNull("pvp", dictionary))
+                OnDemandSingletonMonoBehaviour<Online>.Instance.rdvLootClient.ParseLootReward(response, finishRequest.levelId, true);
+                if (JSONUtils.ContainsNotNull("pvp", response))
                 {
-                    Dictionary<string, fsData> pvpJSON = dictionary["pvp"].AsDictionary;
+                    Dictionary<string, fsData> pvpJSON = response["pvp"].AsDictionary;
                     OnDemandSingletonMonoBehaviour<Online>.Instance.rdvPvPClient.ParsePlayerData(pvpJSON, false);
                 }
-                if (JSONUtils.ContainsNotNull("pve", dictionary))
+                if (JSONUtils.ContainsNotNull("pve", response))
                 {
-                    this.ParseSinglePlayerData(dictionary["pve"].AsDictionary, rDVFinishBattleRequest.levelId);
+                    this.ParseSinglePlayerData(response["pve"].AsDictionary, finishRequest.levelId);
                 }
                 else
                 {
-                    LevelConfig levelForId = LevelConfigs.GetLevelForId(rDVFinishBattleRequest.levelId);
+                    LevelConfig levelForId = LevelConfigs.GetLevelForId(finishRequest.levelId);
                     if (levelForId != null)
                     {
                         int episodeIndex = levelForId.episodeIndex;
@@ -153,29 +153,29 @@ namespace PrivoTro.DragonFire
                         }
                     }
                 }
-                if (JSONUtils.ContainsNotNull("instant_rewards", dictionary))
+                if (JSONUtils.ContainsNotNull("instant_rewards", response))
                 {
                     // Instant rewards are stored on the event only when the event is known
                     // locally; otherwise they are dropped.
-                    EventData @event = Singleton<Event>.Instance.events.GetEvent(rDVFinishBattleRequest.eventId);
+                    EventData @event = Singleton<Event>.Instance.events.GetEvent(finishRequest.eventId);
                     if (@event != null)
                     {
-                        Dictionary<string, fsData> dictionary2 = dictionary["instant_rewards"].AsDictionary;
-                        if (JSONUtils.ContainsNotNull("contents", dictionary2))
+                        Dictionary<string, fsData> instantRewards = response["instant_rewards"].AsDictionary;
+                        if (JSONUtils.ContainsNotNull("contents", instantRewards))
                         {
-                            Dictionary<string, fsData> dictionary3 = dictionary2["contents"].AsDictionary;
+                            Dictionary<string, fsData> contents = instantRewards["contents"].AsDictionary;
                             // The pending reward is reset only when new contents arrive, so it is
                             // replaced, not added to.
                             @event.pendingInstantReward.Reset();
-                            OnDemandSingletonMonoBehaviour<Online>.Instance.rdvStoreClient.ParseItemListData(dictionary3, @event.pendingInstantReward);
+                            OnDemandSingletonMonoBehaviour<Online>.Instance.rdvStoreClient.ParseItemListData(contents, @event.pendingInstantReward);
                         }
                     }
                 }
             }
             // Unlike the other handlers, a null callback is allowed here.
-            if (rDVFinishBattleRequest.callback != null)
+            if (finishRequest.callback != null)
             {
-                rDVFinishBattleRequest.callback(serviceErrorFromResponse);
+                finishRequest.callback(serviceErrorFromResponse);
             }
         }
 
@@ -187,13 +187,13 @@ namespace PrivoTro.DragonFire
                 int episodeIndex = levelForId.episodeIndex;
                 if (ClientMetaGame.MetaPlayer.EpisodeNodeMetaData.ContainsKey(episodeIndex))
                 {
-                    int num = ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevel;
+                    int localStarLevel = ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevel;
                     // The current star level is the default, so a missing "star_level" gives equal
                     // values and starLevelUpdated ends up false.
-                    int num2 = JSONUtils.ParseInt("star_level", singlePlayerData, num);
+                    int serverStarLevel = JSONUtils.ParseInt("star_level", singlePlayerData, localStarLevel);
                     // The flag is true only when the server value differs, e.g. 2 stars locally
                     // and 3 from the server.
-                    ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevelUpdated = (num != num2);
+                    ClientMetaGame.MetaPlayer.EpisodeNodeMetaData[episodeIndex].starLevelUpdated = (localStarLevel != serverStarLevel);
                 }
             }
         }
@@ -208,12 +208,12 @@ namespace PrivoTro.DragonFire
                 // Reset comes first so checksum values from an earlier battle are not mixed into
                 // this one.
                 OnDemandSingletonMonoBehaviour<Online>.Instance.battleManager.Reset();
-                Dictionary<string, fsData> dictionary = dict["battle"].AsDictionary;
+                Dictionary<string, fsData> battle = dict["battle"].AsDictionary;
                 // The time is read as a long and cut to 32 bits; a missing "time" gives 0.
-                OnDemandSingletonMonoBehaviour<Online>.Instance.battleManager.battleData.startTime = (uint)JSONUtils.ParseLong("time", dictionary, 0L);
+                OnDemandSingletonMonoBehaviour<Online>.Instance.battleManager.battleData.startTime = (uint)JSONUtils.ParseLong("time", battle, 0L);
                 // "data" is read without a check, so a "battle" object lacking it throws here.
-                List<fsData> asList = dictionary["data"].AsList;
-                using (List<fsData>.Enumerator enumerator = asList.GetEnumerator())
+                List<fsData> checksumData = battle["data"].AsList;
+                using (List<fsData>.Enumerator enumerator = checksumData.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {

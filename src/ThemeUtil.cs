@@ -19,34 +19,34 @@ namespace PrivoTro.DragonFire
         /// </summary>
         static ThemeUtil()
         {
-            Dictionary<string, Color> dictionary3 = new Dictionary<string, Color>();
-            dictionary3.Add("Gen", ColorTool.ColorFromHex(0xaaaaaaU, true));
-            dictionary3.Add("Fan", ColorTool.ColorFromHex(0xd92143U, true));
-            dictionary3.Add("Adv", ColorTool.ColorFromHex(0x4f62a4U, true));
-            dictionary3.Add("Mys", ColorTool.ColorFromHex(0x51c11dU, true));
-            dictionary3.Add("Sci", ColorTool.ColorFromHex(0xfe6215U, true));
-            themeColorMapping = dictionary3;
-            dictionary3 = new Dictionary<string, Color>();
-            dictionary3.Add("Gen", ColorTool.ColorFromHex(0xada298U, true));
-            dictionary3.Add("Fan", ColorTool.ColorFromHex(0xf37083U, true));
-            dictionary3.Add("Adv", ColorTool.ColorFromHex(0x599be4U, true));
-            dictionary3.Add("Mys", ColorTool.ColorFromHex(0x65af59U, true));
-            dictionary3.Add("Sci", ColorTool.ColorFromHex(0xf87e49U, true));
-            themeTextColorMapping = dictionary3;
-            dictionary3 = new Dictionary<string, Color>();
-            dictionary3.Add("Gen", ColorTool.ColorFromHex(0x70675fU, true));
-            dictionary3.Add("Fan", ColorTool.ColorFromHex(0x9e2e30U, true));
-            dictionary3.Add("Adv", ColorTool.ColorFromHex(0x3b597fU, true));
-            dictionary3.Add("Mys", ColorTool.ColorFromHex(0x2e6029U, true));
-            dictionary3.Add("Sci", ColorTool.ColorFromHex(0xb3561dU, true));
-            themeBackgroundColorMapping = dictionary3;
-            dictionary3 = new Dictionary<string, Color>();
-            dictionary3.Add("Gen", ColorTool.ColorFromHex(0xada094U, true));
-            dictionary3.Add("Fan", ColorTool.ColorFromHex(0xda3f5cU, true));
-            dictionary3.Add("Adv", ColorTool.ColorFromHex(0x5582c2U, true));
-            dictionary3.Add("Mys", ColorTool.ColorFromHex(0x5ca450U, true));
-            dictionary3.Add("Sci", ColorTool.ColorFromHex(0xdd6d28U, true));
-            themeRibbonColorMapping = dictionary3;
+            Dictionary<string, Color> colors = new Dictionary<string, Color>();
+            colors.Add("Gen", ColorTool.ColorFromHex(0xaaaaaaU, true));
+            colors.Add("Fan", ColorTool.ColorFromHex(0xd92143U, true));
+            colors.Add("Adv", ColorTool.ColorFromHex(0x4f62a4U, true));
+            colors.Add("Mys", ColorTool.ColorFromHex(0x51c11dU, true));
+            colors.Add("Sci", ColorTool.ColorFromHex(0xfe6215U, true));
+            themeColorMapping = colors;
+            colors = new Dictionary<string, Color>();
+            colors.Add("Gen", ColorTool.ColorFromHex(0xada298U, true));
+            colors.Add("Fan", ColorTool.ColorFromHex(0xf37083U, true));
+            colors.Add("Adv", ColorTool.ColorFromHex(0x599be4U, true));
+            colors.Add("Mys", ColorTool.ColorFromHex(0x65af59U, true));
+            colors.Add("Sci", ColorTool.ColorFromHex(0xf87e49U, true));
+            themeTextColorMapping = colors;
+            colors = new Dictionary<string, Color>();
+            colors.Add("Gen", ColorTool.ColorFromHex(0x70675fU, true));
+            colors.Add("Fan", ColorTool.ColorFromHex(0x9e2e30U, true));
+            colors.Add("Adv", ColorTool.ColorFromHex(0x3b597fU, true));
+            colors.Add("Mys", ColorTool.ColorFromHex(0x2e6029U, true));
+            colors.Add("Sci", ColorTool.ColorFromHex(0xb3561dU, true));
+            themeBackgroundColorMapping = colors;
+            colors = new Dictionary<string, Color>();
+            colors.Add("Gen", ColorTool.ColorFromHex(0xada094U, true));
+            colors.Add("Fan", ColorTool.ColorFromHex(0xda3f5cU, true));
+            colors.Add("Adv", ColorTool.ColorFromHex(0x5582c2U, true));
+            colors.Add("Mys", ColorTool.ColorFromHex(0x5ca450U, true));
+            colors.Add("Sci", ColorTool.ColorFromHex(0xdd6d28U, true));
+            themeRibbonColorMapping = colors;
             // Order must match the Themes enum (Gen, Adv, Mys, Sci, Fan), because GetThemeName
             // casts an enum value to an index into this array.
             themes = new string[] { "Gen", "Adv", "Mys", "Sci", "Fan" };
@@ -76,18 +76,18 @@ namespace PrivoTro.DragonFire
 
         public static List<string> GetUsedThemes(List<Card> activeDeck)
         {
-            HashSet<string> source = new HashSet<string>();
+            HashSet<string> usedThemes = new HashSet<string>();
             foreach (Card card in activeDeck)
             {
                 // The generic tag is matched as a substring of the card's theme, and null cards
                 // are skipped; the HashSet removes duplicate themes.
                 if ((card != null) && !card.config.theme.Contains(GetGenericTheme()))
                 {
-                    source.Add(card.config.theme);
+                    usedThemes.Add(card.config.theme);
                 }
             }
             // Order of the returned list follows HashSet enumeration, not deck order.
-            return source.ToList<string>();
+            return usedThemes.ToList<string>();
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public static IEnumerable<int> GetEpisodesForTheme(Themes theme)
         {
-            List<int> source = new List<int>();
+            List<int> episodes = new List<int>();
             int index = 1;
             Themes themesFromEpisodeIndex = GetThemeFromEpisodeIndex(index);
             // Gen marks the end of the episode table, so the loop stops at episode 13 and asking
@@ -104,11 +104,11 @@ namespace PrivoTro.DragonFire
             {
                 if (themesFromEpisodeIndex == theme)
                 {
-                    source.Add(index);
+                    episodes.Add(index);
                 }
                 themesFromEpisodeIndex = GetThemeFromEpisodeIndex(++index);
             }
-            return source.AsEnumerable<int>();
+            return episodes.AsEnumerable<int>();
         }
 
         public static string GetGenericTheme()

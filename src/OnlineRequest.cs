@@ -17,14 +17,14 @@ namespace PrivoTro.DragonFire
 		{
 			UTF8Encoding encoding = new UTF8Encoding();
 			byte[] bytes = encoding.GetBytes(data);
-			MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-			byte[] hash = mD5CryptoServiceProvider.ComputeHash(bytes);
-			string text = string.Empty;
+			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+			byte[] hash = md5.ComputeHash(bytes);
+			string hex = string.Empty;
 			foreach (byte b in hash)
 			{
-				text += string.Format("{0:x2}", b);
+				hex += string.Format("{0:x2}", b);
 			}
-			return text.PadLeft(32, '0');
+			return hex.PadLeft(32, '0');
 		}
 
 		public static string Sha256(string data)
@@ -32,12 +32,12 @@ namespace PrivoTro.DragonFire
 			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(data);
 			SHA256Managed sha = new SHA256Managed();
 			byte[] hash = sha.ComputeHash(bytes);
-			string text = string.Empty;
+			string hex = string.Empty;
 			foreach (byte b in hash)
 			{
-				text += string.Format("{0:x2}", b);
+				hex += string.Format("{0:x2}", b);
 			}
-			return text;
+			return hex;
 		}
 
 		public static string HMACSha256(string data, string secret)
@@ -45,24 +45,24 @@ namespace PrivoTro.DragonFire
 			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(data);
 			HMACSHA256 hmac = new HMACSHA256(System.Text.Encoding.ASCII.GetBytes(secret));
 			byte[] hash = hmac.ComputeHash(bytes);
-			string text = string.Empty;
+			string hex = string.Empty;
 			foreach (byte b in hash)
 			{
-				text += string.Format("{0:x2}", b);
+				hex += string.Format("{0:x2}", b);
 			}
-			return text;
+			return hex;
 		}
 		
 		private static string DecodeSecrect(int[] bytes)
 		{
-			string text = string.Empty;
+			string secret = string.Empty;
 			for (int i = 0; i < bytes.Length; i++)
 			{
-				int num = bytes[i];
-				char c = (char)((num ^ 70 * (i + 1)));
-				text += c;
+				int encoded = bytes[i];
+				char c = (char)((encoded ^ 70 * (i + 1)));
+				secret += c;
 			}
-			return text;
+			return secret;
 		}
 
 		public static string GetBattleSecret()

@@ -38,17 +38,17 @@ namespace PrivoTro.DragonFire
 
         public override void OnPointerUp(PointerEventData eventData)
         {
-            bool flag = false;
-            Vector2 vector = eventData.position;
+            bool isSmallMovement = false;
+            Vector2 releasePos = eventData.position;
             // Both axes moving under 10 units counts as a tap, so a straight horizontal or
             // vertical drag does not click.
-            if ((Mathf.Abs((float) (vector.x - this.startPos.x)) < 10f) && (Mathf.Abs((float) (eventData.position.y - this.startPos.y)) < 10f))
+            if ((Mathf.Abs(releasePos.x - this.startPos.x) < 10f) && (Mathf.Abs(eventData.position.y - this.startPos.y) < 10f))
             {
-                flag = true;
+                isSmallMovement = true;
             }
             // A click is either a release within the click time with no drag forwarded, or a small
             // movement.
-            if ((!this.eventPassedToParent && (Time.time <= (base.touchBeganTime + base.maxDurationForClickConsideration))) || flag)
+            if ((!this.eventPassedToParent && (Time.time <= (base.touchBeganTime + base.maxDurationForClickConsideration))) || isSmallMovement)
             {
                 OnClicked();
                 this.clicked = true;
@@ -63,16 +63,16 @@ namespace PrivoTro.DragonFire
 
         private bool PassEventToCameraController<T>(Action<T> action) where T: IEventSystemHandler
         {
-            bool flag = false;
+            bool passed = false;
             TouchEventsRegister cameraEvents = SingletonMonoBehaviour<MapCameraController>.Instance.cameraEvents;
             if (cameraEvents is T)
             {
                 // The cast through object is needed because the compiler cannot convert the
                 // register type to the generic T directly.
                 action((T)(object) cameraEvents);
-                flag = true;
+                passed = true;
             }
-            return flag;
+            return passed;
         }
     }
 }

@@ -199,14 +199,14 @@ namespace PrivoTro.DragonFire
 
 		private static bool BoolOf(fsData data, bool defaultValue)
 		{
-			bool flag;
+			bool parsed;
 			if (data != null && data.Type == fsDataType.Boolean)
 			{
 				return data.AsBool;
 			}
-			if (data != null && data.IsString && bool.TryParse(data.AsString.Trim(), out flag))
+			if (data != null && data.IsString && bool.TryParse(data.AsString.Trim(), out parsed))
 			{
-				return flag;
+				return parsed;
 			}
 			double value;
 			return ToNumber(data, out value) ? value != 0 : defaultValue;

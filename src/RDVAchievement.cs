@@ -55,16 +55,16 @@ namespace PrivoTro.DragonFire
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
             if (serviceErrorFromResponse == RDVService.Error.NoError)
             {
-                Dictionary<string, fsData> dictionary = base.ParseAsDictionary(request.downloadHandler.text);
+                Dictionary<string, fsData> response = base.ParseAsDictionary(request.downloadHandler.text);
                 // Without a non-null "claimed" list the local achievement state is left as it was;
                 // it is not cleared.
-                if (JSONUtils.ContainsNotNull("claimed", dictionary))
+                if (JSONUtils.ContainsNotNull("claimed", response))
                 {
-                    List<fsData> asList = dictionary["claimed"].AsList;
+                    List<fsData> claimed = response["claimed"].AsList;
                     // Reset runs before re-adding, so the local set ends up matching the server
                     // list exactly, including when the list is empty.
                     Singleton<PhoneUIData>.Instance.achievements.Reset();
-                    using (List<fsData>.Enumerator enumerator = asList.GetEnumerator())
+                    using (List<fsData>.Enumerator enumerator = claimed.GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
@@ -95,9 +95,9 @@ namespace PrivoTro.DragonFire
             // which would be invalid JSON.
             string postData = "{\"value\":" + value.ToString(CultureInfo.InvariantCulture) + "}";
             UnityWebRequest request = OnlineRequestManager.CreateVallaraPOSTRequest(serviceURL, true, postData);
-            Online.OnWebRequestResponse onWebRequestResponse = new Online.OnWebRequestResponse(this.DefaultResponseHandler);
+            Online.OnWebRequestResponse onResponse = new Online.OnWebRequestResponse(this.DefaultResponseHandler);
             // No callback is passed, so a failed stat write is never reported to the caller.
-            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onWebRequestResponse, null, false);
+            OnDemandSingletonMonoBehaviour<Online>.Instance.request.RunServiceRequestRDV(request, onResponse, null, false);
         }
         public void ParseStats(Dictionary<string, fsData> stats)
         {

@@ -181,14 +181,14 @@ namespace PrivoTro.DragonFire
         /// </summary>
         public static bool IsInsideBounds(Vector3 pos, float left, float right, float front, float back)
         {
-            var posx = System.Math.Round((double)pos.x, 4);
-            var posz = System.Math.Round((double)pos.z, 4);
+            var posx = System.Math.Round(pos.x, 4);
+            var posz = System.Math.Round(pos.z, 4);
 
-            var leftR = System.Math.Round((double)left, 4);
-            var rightR = System.Math.Round((double)right, 4);
+            var leftR = System.Math.Round(left, 4);
+            var rightR = System.Math.Round(right, 4);
 
-            var frontR = System.Math.Round((double)front, 4);
-            var backR = System.Math.Round((double)back, 4);
+            var frontR = System.Math.Round(front, 4);
+            var backR = System.Math.Round(back, 4);
 
             var x = posx >= leftR && posx <= rightR;
             var y = posz >= frontR && posz <= backR;

@@ -36,7 +36,7 @@ namespace PrivoTro.DragonFire
             league.ending = DateTime.Now.AddDays(2);
             league.players = new List<AsyncPVPPlayer>();
 
-            for (int i3 = 0; i3 < 10; i3++)
+            for (int i = 0; i < 10; i++)
             {
                 league.players.Add(AsyncPVPPlayer.CreateMockUser());
             }

@@ -585,11 +585,11 @@ namespace PrivoTro.DragonFire
                 attachmentName = slotName + "_Skin";
                 spriteName = "CardPackImage" + packColor + "Tear";
 
-                int i1 = skeletonAnimation.skeleton.FindSlotIndex(slotName);
+                int slotIndex = skeletonAnimation.skeleton.FindSlotIndex(slotName);
                 // The inside of the pack reuses the attachment from the PackSkin skin as it is,
                 // with no new sprite.
                 Attachment a = skeletonAnimation.skeleton.GetAttachment(skeletonAnimation.skeleton.data.FindSkin("PackSkin"), slotName, attachmentName);
-                skin.AddAttachment(i1, attachmentName, a);
+                skin.AddAttachment(slotIndex, attachmentName, a);
             }
 
             skeletonAnimation.skeleton.SetSkin(skin);

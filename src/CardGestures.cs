@@ -211,8 +211,8 @@ namespace PrivoTro.DragonFire
 				float maxDistanceDelta = this.pointerSpeed * Time.unscaledDeltaTime;
 				Vector2 pointerPos = this.GetPointerPos();
 				this.pointerFollowerPos = Vector2.MoveTowards(this.pointerFollowerPos, pointerPos, maxDistanceDelta);
-				float num = Vector2.Distance(this.pointerFollowerPos, pointerPos);
-				if (num > this.pointerMaxDist)
+				float followerDistance = Vector2.Distance(this.pointerFollowerPos, pointerPos);
+				if (followerDistance > this.pointerMaxDist)
 				{
 					// Clamps the follower to pointerMaxDist behind the pointer; exceeding that
 					// distance marks a swipe as started.
@@ -222,13 +222,13 @@ namespace PrivoTro.DragonFire
 						this.swipeHasStarted = true;
 					}
 				}
-				num = Vector2.Distance(this.pointerFollowerPos, pointerPos);
+				followerDistance = Vector2.Distance(this.pointerFollowerPos, pointerPos);
 				// A swipe ends once the follower has fully caught up with the pointer.
-				if (num == 0f)
+				if (followerDistance == 0f)
 				{
 					this.swipeHasStarted = false;
 				}
-				this.pointerFollowerDist = num;
+				this.pointerFollowerDist = followerDistance;
 			}
 			else
 			{

@@ -64,12 +64,12 @@ namespace PrivoTro.DragonFire
                 // themselves come through cardPacks below.
                 if (item.id != ItemId.RandomCardPack)
                 {
-                    int num = item.amount * count;
+                    int totalAmount = item.amount * count;
 
                     // The inventory is updated before tracking so the coin event logs the balance
                     // after the grant.
-                    ClientMetaGame.MetaPlayer.inventory.Add(item.id, num);
-                    TrackItemsAdded(item.id, num, source.ToString());
+                    ClientMetaGame.MetaPlayer.inventory.Add(item.id, totalAmount);
+                    TrackItemsAdded(item.id, totalAmount, source.ToString());
                 }
             }
 

@@ -58,8 +58,8 @@ namespace PrivoTro.DragonFire
             }
             else
             {
-                float num = this.settings.EvaluateScaleAt(this.indicator.distance);
-                this.root.localScale = new Vector3(num, num, 1f);
+                float scale = this.settings.EvaluateScaleAt(this.indicator.distance);
+                this.root.localScale = new Vector3(scale, scale, 1f);
             }
             // Rotation is taken from the +X axis, so the arrow graphic has to point right at zero
             // rotation.

@@ -34,14 +34,14 @@ namespace PrivoTro.DragonFire
 
 		}
 
-		public void Init(int num)
+		public void Init(int amount)
 		{
 			BaseInit();
-			bool positive = num >= 0;
+			bool positive = amount >= 0;
 			text.color = positive ? positiveCol : negativecol;
 			text.outlineColor = positive ? positiveOutlineCol : negativeOutlineCol;
 			// Zero is shown as "+0"; negative numbers already carry their minus sign.
-			text.text = positive ? "+" + num : num.ToString();
+			text.text = positive ? "+" + amount : amount.ToString();
 			text.gameObject.SetActive(true);
 
 			RectTransform textRectTransform = text.GetComponent<RectTransform>();

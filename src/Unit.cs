@@ -2677,13 +2677,13 @@ namespace PrivoTro.DragonFire
             }
         }
 
-		public FloatingText ShowFloatingText(int num)
+		public FloatingText ShowFloatingText(int amount)
 		{
             var fPoolObject = BattleField.Instance.prefabPool.Spawn("FloatingText");
             if (fPoolObject != null)
             {
 					var ft = fPoolObject.GetComponent<FloatingText>();
-					ft.Init(num);
+					ft.Init(amount);
                
 					fPoolObject.transform.SetParent(visualRoot.transform, false);
 					fPoolObject.transform.localPosition = new Vector3(0, 0, -0.05f);

@@ -109,9 +109,9 @@ namespace PrivoTro.DragonFire
         /// Returns the fractional part. For example, 3.75 gives 0.75. Casting to int truncates
         /// toward zero, so a negative value gives a negative result.
         /// </summary>
-        float GetFraction(float num)
+        float GetFraction(float value)
         {
-            return num - (int)num;
+            return value - (int)value;
         }
     }
 }

@@ -18,19 +18,19 @@ namespace PrivoTro.DragonFire.PowerSystem
 			}
 			for (int i = 0; i < usedConstants.Length; i++)
 			{
-				string text = usedConstants[i];
+				string constantName = usedConstants[i];
 				object value;
 				// The raw value is kept only so the error message can show what failed to convert.
-				if (namedValues.TryGetValue(text, out value))
+				if (namedValues.TryGetValue(constantName, out value))
 				{
-					float value2 = NamedValues.GetNamedValueValue<float>(namedValues, text, 0f);
+					float floatValue = NamedValues.GetNamedValueValue<float>(namedValues, constantName, 0f);
 					try
 					{
-						Expression.SetGlobalConstant(text, value2);
+						Expression.SetGlobalConstant(constantName, floatValue);
 					}
 					catch (System.FormatException)
 					{
-						throw new System.FormatException("Can not parse named value " + text + "=" + value + " into float.");
+						throw new System.FormatException("Can not parse named value " + constantName + "=" + value + " into float.");
 					}
 				}
 			}
@@ -50,24 +50,24 @@ namespace PrivoTro.DragonFire.PowerSystem
 			}
 			for (int i = 0; i < usedConstants.Length; i++)
 			{
-				string text = usedConstants[i];
+				string constantName = usedConstants[i];
 				object value;
-				if (namedValues.TryGetValue(text, out value))
+				if (namedValues.TryGetValue(constantName, out value))
 				{
-					float value2 = NamedValues.GetNamedValueValue<float>(namedValues, text, 0f);
+					float floatValue = NamedValues.GetNamedValueValue<float>(namedValues, constantName, 0f);
 					try
 					{
-						Expression.SetGlobalConstant(text, value2);
+						Expression.SetGlobalConstant(constantName, floatValue);
 					}
 					catch (System.FormatException)
 					{
-						throw new System.FormatException("Can not parse named value " + text + "=" + value + " into float.");
+						throw new System.FormatException("Can not parse named value " + constantName + "=" + value + " into float.");
 					}
 					continue;
 				}
 
 				// Missing constant: force 0 rather than keep the previous global.
-				Expression.SetGlobalConstant(text, 0f);
+				Expression.SetGlobalConstant(constantName, 0f);
 			}
 		}
 	}

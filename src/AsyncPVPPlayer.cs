@@ -87,7 +87,7 @@ namespace PrivoTro.DragonFire
             List<GearConfig> slot;
             foreach (GearConfig gearConfig in HeroEquippableItemConfigs.Gear)
             {
-                GearConfig config = gearConfig as GearConfig;
+                GearConfig config = gearConfig;
                 if (!gearSlots.TryGetValue(config.slot, out slot))
                 {
                     slot = new List<GearConfig>();

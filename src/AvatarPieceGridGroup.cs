@@ -125,7 +125,7 @@ namespace PrivoTro.DragonFire {
                     // Null means trash can
                     AvatarPieceConfig pieceConfig = null;
                     if(p != null) {
-                        pieceConfig = (AvatarPieceConfig)p;
+                        pieceConfig = p;
                     }
 
                     GameObject pieceGameObject = Instantiate(AvatarMakerMenuState.instance.itemPiecePrefab);

@@ -19,10 +19,10 @@ namespace PrivoTro.DragonFire
             int data = 0x0;
 
             data = data | (active ? 1 << 0 : 0);
-            data = data | (int)((byte)direction << 1);
-            data = data | (int)((byte)team << 3);
-            data = data | (int)((mindControlled ? 1 : 0) << 5);
-            data = data | (int)((byte)state << 6);
+            data = data | ((byte)direction << 1);
+            data = data | ((byte)team << 3);
+            data = data | ((mindControlled ? 1 : 0) << 5);
+            data = data | ((byte)state << 6);
 
             return ((short)data);
         }

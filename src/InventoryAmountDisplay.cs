@@ -82,7 +82,7 @@ namespace PrivoTro.DragonFire
             {
                 // Shows the amount as it was before pile arrived, so a later animation can count
                 // up. For example, 150 owned with a pile of 50 shows 100.
-                currentValue = (int)ClientMetaGame.MetaPlayer.inventory.GetItemAmount(inventoryItemToDisplay) - pile.amount;
+                currentValue = ClientMetaGame.MetaPlayer.inventory.GetItemAmount(inventoryItemToDisplay) - pile.amount;
                 targetDisplayText.Text = currentValue.ToString();
                 initialized = true;
             }

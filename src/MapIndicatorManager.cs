@@ -158,7 +158,7 @@ namespace PrivoTro.DragonFire
             screenBorderPosition = ProjectVectorFromCenterOntoRect(targetPositionInNormalizedSpace, innerRect);
 
             // Apply custom filters to projection vector
-            var filteredFilters = DirectionFilter.CombineOverlappingDirectionFilters(filters, (int) ownFilter.priority);
+            var filteredFilters = DirectionFilter.CombineOverlappingDirectionFilters(filters, ownFilter.priority);
             screenBorderPosition = ApplyDirectionFilters(filteredFilters, ownFilter.priority,
                                                          screenBorderPosition - innerRect.center, innerRect);
 

@@ -95,7 +95,7 @@ namespace PrivoTro.TelnoRio
 			// Uses real time rather than tween time, so the rotation follows wall clock regardless
 			// of the ease or time scale.
 			float currentTweenTime = Time.realtimeSinceStartup - tweenStartTime;
-			float value = currentTweenTime / (float)currentSettings.duration;
+			float value = currentTweenTime / currentSettings.duration;
 			value = Mathf.Clamp01 (value);
 			Transform camera = MapCameraController.Instance.cam.transform;
 			Vector3 forward = target.position + target.forward * currentSettings.targetDistanceCalibration - camera.position;

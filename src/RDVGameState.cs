@@ -100,7 +100,7 @@ namespace PrivoTro.DragonFire
 			foreach(Card card in deck)
 			{
 				fsData cardNode = fsData.CreateDictionary ();
-				cardNode.AsDictionary.Add ("id", new fsData ((int)card.config.Id));
+				cardNode.AsDictionary.Add ("id", new fsData (card.config.Id));
 
 				state.AsList.Add (cardNode);
 			}
@@ -159,8 +159,8 @@ namespace PrivoTro.DragonFire
 			// When nothing is pending, no request is sent and the callback is never invoked.
 			if(sync)
 			{
-				root.AsDictionary.Add ("node", new fsData ((int)latestNodeId));
-				root.AsDictionary.Add ("state", new fsData ((int)latestState));
+				root.AsDictionary.Add ("node", new fsData (latestNodeId));
+				root.AsDictionary.Add ("state", new fsData (latestState));
 
 				string bodyStr = fsJsonPrinter.CompressedJson (root);
 
@@ -234,7 +234,7 @@ namespace PrivoTro.DragonFire
 			color |= ((int)(ClientMetaGame.MetaPlayer.skinColor.g*255) << 8) & 0xFF00;
 			color |= ((int)(ClientMetaGame.MetaPlayer.skinColor.b*255)) & 0xFF;
 
-			avatarNode.AsDictionary.Add ("skin_color", new fsData ((int)color));
+			avatarNode.AsDictionary.Add ("skin_color", new fsData (color));
 
 			root.AsDictionary.Add ("avatar", avatarNode);
 

@@ -249,7 +249,7 @@ namespace PrivoTro.DragonFire
             OnlineConfiguration.rdvDeviceID = (uint)JSONUtils.ParseLong("device", dict, OnlineConfiguration.rdvDeviceID);
             OnlineConfiguration.countryCode = JSONUtils.ParseString("country", dict, OnlineConfiguration.countryCode);
             OnlineConfiguration.playerId = (uint)JSONUtils.ParseLong("player_id", dict, OnlineConfiguration.playerId);
-            OnlineConfiguration.vallaraRandomValue = (float)JSONUtils.ParseFloat("random", dict, OnlineConfiguration.vallaraRandomValue);
+            OnlineConfiguration.vallaraRandomValue = JSONUtils.ParseFloat("random", dict, OnlineConfiguration.vallaraRandomValue);
             // A player id of 0 is reported to tracking as the string "null".
             if (OnlineConfiguration.playerId != 0)
             {

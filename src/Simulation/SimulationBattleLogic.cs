@@ -177,7 +177,7 @@ namespace PrivoTro.DragonFire.Simulation
 			}
 			
 			// Stores the match time for this round.
-			daData.overtime = (float)gameTime;
+			daData.overtime = gameTime;
 
 			iteration++;
 			SwitchState(GameState.State.AdvanceLevel);

@@ -8,7 +8,7 @@ namespace PrivoTro.DragonFire.SinglePlayerEpisodes
         {
             // The position is read before the base call, from the node the handler reports as the
             // active revealed one.
-            Vector3 pos = ((EpisodeNode)MapManager.Instance.episodeHandler.GetActiveEpisodeRevealedNode()).transform.position;
+            Vector3 pos = MapManager.Instance.episodeHandler.GetActiveEpisodeRevealedNode().transform.position;
             base.Activate(episodeLaunchMode);
 
             // If not in episode view, instantly place hero to it's location

@@ -151,7 +151,7 @@ namespace PrivoTro.DragonFire {
 
 			// Only valid while the promote button is shown, which guarantees rank plus one is a
 			// defined rank.
-			string toRank = LocalizationManager.Instance.GetText(TeamMember.RankToLockKey(((TeamMember.Rank)memberInfo.rank+1)));
+			string toRank = LocalizationManager.Instance.GetText(TeamMember.RankToLockKey((memberInfo.rank+1)));
 
 			UserConfirmationPopup.Confirmation userConfirmation = new UserConfirmationPopup.Confirmation () {
 				Title = LocalizationManager.Instance.GetText ("DF_COMMON_ATTENTION"),
@@ -174,7 +174,7 @@ namespace PrivoTro.DragonFire {
 
 			string demoteText = LocalizationManager.Instance.GetText ("DF_TEAMS_DEMOTE_MEMBER");
 
-			string toRank = LocalizationManager.Instance.GetText(TeamMember.RankToLockKey(((TeamMember.Rank)memberInfo.rank-1)));
+			string toRank = LocalizationManager.Instance.GetText(TeamMember.RankToLockKey((memberInfo.rank-1)));
 
 			UserConfirmationPopup.Confirmation userConfirmation = new UserConfirmationPopup.Confirmation () {
 				Title = LocalizationManager.Instance.GetText ("DF_COMMON_ATTENTION"),
@@ -218,7 +218,7 @@ namespace PrivoTro.DragonFire {
 			// The result comes back through OnTeamMemberRankUpdated or
 			// OnTeamMemberRankUpdateFailed; meanwhile the confirmation dialog shows a loading
 			// state.
-			OnDemandSingletonMonoBehaviour<Teams>.Instance.members.UpdateMemberRank(memberInfo, (TeamMember.Rank)memberInfo.rank+1);
+			OnDemandSingletonMonoBehaviour<Teams>.Instance.members.UpdateMemberRank(memberInfo, memberInfo.rank+1);
 			
 			SwitchToProsessing ();
 		}
@@ -226,7 +226,7 @@ namespace PrivoTro.DragonFire {
 
 		private void ConfirmDemote () {
 
-			OnDemandSingletonMonoBehaviour<Teams>.Instance.members.UpdateMemberRank(memberInfo, (TeamMember.Rank)memberInfo.rank-1);
+			OnDemandSingletonMonoBehaviour<Teams>.Instance.members.UpdateMemberRank(memberInfo, memberInfo.rank-1);
 			
 			SwitchToProsessing ();
 		}

@@ -35,7 +35,7 @@ namespace PrivoTro.DragonFire
                 var techtree0 = dict.GetValueOrDefault("TechTree");
                 if (techtree0 != null)
                 {
-                    var techTreeDict = (Dictionary<string, fsData>)techtree0.AsDictionary;
+                    var techTreeDict = techtree0.AsDictionary;
                     foreach (fsData slotData in techTreeDict["Slots"].AsList)
                     {
                         TechSlotConfig slot = null;
@@ -65,7 +65,7 @@ namespace PrivoTro.DragonFire
                     // is rejected.
                     var width0 = StickerOffset(cardConfig, TechTrees);
                     slotMap = new TechSlotConfig[width0, TechTreeHeight];
-                    var techTreeDict = (Dictionary<string, fsData>)techtree.AsDictionary;
+                    var techTreeDict = techtree.AsDictionary;
                     foreach (fsData slotData in techTreeDict["Slots"].AsList)
                     {
                         var slot = new TechSlotConfig(slotData, this, cardConfig);
@@ -82,7 +82,7 @@ namespace PrivoTro.DragonFire
                     // position, so x and y are forced to -1.
                     foreach (fsData evolveData in techTreeDict["Evolve"].AsList)
                     {
-                        var evolveDict = (Dictionary<string, fsData>)(evolveData.AsDictionary);
+                        var evolveDict = evolveData.AsDictionary;
                         int starLevel = (int)(evolveDict["StarLevel"].AsInt64);
                         List<TechSlotConfig> slots = new List<TechSlotConfig>();
                         foreach (fsData slotData in evolveDict["Slots"].AsList)

@@ -31,7 +31,7 @@ namespace PrivoTro.DragonFire
         {
             RDVService.Error serviceErrorFromResponse = RDVService.GetServiceErrorFromResponse(request);
             ItemList list = new ItemList();
-            // InvalidError is the value this code treats as success: the body is parsed and items
+            // NoError is the value this code treats as success: the body is parsed and items
             // are granted only in this branch.
             if (serviceErrorFromResponse == RDVService.Error.NoError)
             {

@@ -191,9 +191,9 @@ namespace PrivoTro.DragonFire
             var backR = System.Math.Round(back, 4);
 
             var x = posx >= leftR && posx <= rightR;
-            var y = posz >= frontR && posz <= backR;
+            var z = posz >= frontR && posz <= backR;
 
-            return x && y;
+            return x && z;
         }
 
         /// <summary>

@@ -118,8 +118,8 @@ namespace PrivoTro.DragonFire
         }
 
         /// <summary>
-        /// Starting an episode always replaces its data with a fresh container, so replaying an
-        /// episode resets its star level to 1 and drops its node progress.
+        /// An episode with no data yet gets a fresh container; one already started keeps its star
+        /// level and node progress.
         /// </summary>
         public void BeginEpisode(int index)
         {
@@ -130,9 +130,9 @@ namespace PrivoTro.DragonFire
                 //this event should only log episodes that havent been started before, so that we dont have extra calls
                 OnDemandSingletonMonoBehaviour<EventTrackingManager>.Instance.LogPlayerEpisodeUnlockedEvent(index);
                 
+                var newData = new EpisodeMetaDataContainer();
+                EpisodeNodeMetaData[index] = newData;
             }
-            var newData = new EpisodeMetaDataContainer();
-            EpisodeNodeMetaData[index] = newData;
         }
         
         /// <summary>

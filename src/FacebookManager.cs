@@ -507,11 +507,12 @@ namespace PrivoTro.DragonFire
 		/// </summary>
 		public void			DeleteAllRequests()
 		{
+			List<string> requestIds = new List<string>(_appRequestIds);
 			PendingEvent = () => 
 			{
-				for(int n = 0; n < _appRequestIds.Count; n++)
+				for(int n = 0; n < requestIds.Count; n++)
 				{
-					FB.API(_appRequestIds[n], HttpMethod.DELETE, ConsumeAllGiftsCallback);
+					FB.API(requestIds[n], HttpMethod.DELETE, ConsumeAllGiftsCallback);
 				}
 			};
 			

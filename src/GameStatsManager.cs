@@ -292,7 +292,7 @@ namespace PrivoTro.DragonFire
 			}
 			if (pvpPlayer.rank >= 40)
 			{
-				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.battle_veteran", 1.0);
+				this.GameStats.ReportProgress("com.valdemex.privotro.southpark.seasoned_veteran", 1.0);
 			}
 			// Requires rank 50 and a star total equal to three per level entry. Example: 20 levels
 			// need exactly 60 stars; any other total, including one computed before the star total

@@ -17,6 +17,7 @@ namespace PrivoTro.DragonFire
 
         private bool messageThreadsReady = false;
         private bool currentlyDisplaying = false;
+        private IngameMessageView.IngameMessageData displayedTooltip;
 
         public bool isIngameMessageActive;
 
@@ -226,12 +227,16 @@ namespace PrivoTro.DragonFire
 
             SetMessageDisplayed(thread, current);
 
-            // Stops when a message lacks playNext or the thread has no next message; in the second
-            // case current becomes null.
+            // Stops when a message lacks playNext or the thread has no next message; in both cases
+            // current is the last message shown.
             while (current != null && current.playNext)
             {
                 //  go to next message
                 IngameMessage next = thread.NextMessage(current);
+                if (next == null)
+                {
+                    break;
+                }
 
                 if (next != null)
                 {
@@ -260,7 +265,6 @@ namespace PrivoTro.DragonFire
                 Messenger.Broadcast("HideModalIngamePopup");
             }
 
-            // If the loop ended on a null next message, current is null here and this call fails.
             yield return WaitForReadyToProceed(current);
             HideMessage(current);
 
@@ -315,8 +319,8 @@ namespace PrivoTro.DragonFire
             }
             else
             {
-                Messenger<TooltipManager.TooltipData>.Broadcast("DisplayTooltip",
-                                                                IngameMessageView.IngameMessageData.ForIngameMessage(thread, message));
+                displayedTooltip = IngameMessageView.IngameMessageData.ForIngameMessage(thread, message);
+                Messenger<TooltipManager.TooltipData>.Broadcast("DisplayTooltip", displayedTooltip);
             }
 
         }
@@ -329,10 +333,9 @@ namespace PrivoTro.DragonFire
             }
             else
             {
-                // Passes a fresh data object, which the manager's reference match never finds, so
-                // this hide does nothing for tooltips.
-                Messenger<TooltipManager.TooltipData>.Broadcast("HideTooltip",
-                                                            new IngameMessageView.IngameMessageData());
+                // Passes the data object the tooltip was shown with, which the manager matches by
+                // reference.
+                Messenger<TooltipManager.TooltipData>.Broadcast("HideTooltip", displayedTooltip);
             }
         }
 

@@ -258,8 +258,8 @@ namespace PrivoTro.DragonFire.PowerSystem
         public static float GetGroundHeightAt(Vector3 position)
         {
             Vector3 raycastOrigin = position;
-            // The ray starts at y 100 and ignores triggers; if nothing is hit, the ground height
-            // is 0.
+            // The ray starts at y 100 and ignores triggers and the unit layer (11); if nothing is
+            // hit, the ground height is 0.
             raycastOrigin.y = 100f;
 
             RaycastHit hit;
@@ -268,7 +268,7 @@ namespace PrivoTro.DragonFire.PowerSystem
                 Vector3.down,
                 out hit,
                 Mathf.Infinity,
-                0,
+                Physics.DefaultRaycastLayers & ~(1 << 11),
                 QueryTriggerInteraction.Ignore
                 )
             )

@@ -122,7 +122,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		private const int DefaultRaycastLayers = -5;
+		public const int DefaultRaycastLayers = -5;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{

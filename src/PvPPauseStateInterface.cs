@@ -35,7 +35,8 @@ public class PvPPauseStateInterface : UnityEngine.MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if(connectionState != null) {
+		// Only the owner set the shared state up, so only it clears it.
+		if(connectionState != null && photonView.isMine) {
 			connectionState.Clear();
 		}
 	}

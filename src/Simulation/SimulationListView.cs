@@ -19,7 +19,7 @@ namespace PrivoTro.DragonFire.Simulation
 	    /// </summary>
 	    public void Init()
         {
-	        Init(SimulationDataIO.simulations.Select(simulation =>
+	        Init(SimulationDataIO.LoadSimulations().Select(simulation =>
 	        {
 		        var model = new SimulationModel();
 		        model.simulation = simulation;

@@ -68,10 +68,10 @@ namespace PrivoTro.DragonFire
 			// The list state is reset first so an earlier Error or Loading state does not stay
 			// visible over fresh data.
 			teamMemberList.SetState(ScrollList.ListState.None);
-			UpdateMemberTeamList(teamInfo);
-			// This runs after the member list, so it writes "-" over the donation total that
-			// UpdateMemberTeamList just set.
+			// This runs before the member list, so the "-" it writes stays only until
+			// UpdateMemberTeamList sets the donation total.
 			UpdateTeamInfo();
+			UpdateMemberTeamList(teamInfo);
 			UpdateTeamButtons();
 		}
 

@@ -174,23 +174,19 @@ namespace PrivoTro.DragonFire
                 gameObject.transform.position = position;
                 AkSoundEngine.SetActiveListeners(gameObject, NON_UI_LISTENER_MASK);
 
-                AkCallbackManager.EventCallback eventCallback = null;
-                if (onEvent != null)
+                // Only end of event is requested, so the temporary object is destroyed in this
+                // callback, with or without onEvent.
+                AkCallbackManager.EventCallback eventCallback = (in_cookie, in_type, in_info) =>
                 {
-                    // Only end of event is requested, so the temporary object is destroyed in this
-                    // callback. That happens only when onEvent is given.
-                    eventCallback = (in_cookie, in_type, in_info) =>
+                    if (onEvent != null)
                     {
-                        if (onEvent != null)
-                        {
-                            onEvent(gameObject, in_type, (AkCallbackManager.AkEventCallbackInfo)in_info);
-                        }
-                        if (in_type == AkCallbackType.AK_EndOfEvent)
-                        {
-                            GameObject.Destroy(gameObject);
-                        }
-                    };
-                }
+                        onEvent(gameObject, in_type, (AkCallbackManager.AkEventCallbackInfo)in_info);
+                    }
+                    if (in_type == AkCallbackType.AK_EndOfEvent)
+                    {
+                        GameObject.Destroy(gameObject);
+                    }
+                };
                 var id = AkSoundEngine.PostEvent(eventName, gameObject, (uint)AkCallbackType.AK_EndOfEvent, eventCallback);
                 if (soundPlayed != null)
                 {

@@ -107,14 +107,13 @@ namespace PrivoTro.DragonFire {
         }
 
         /// <summary>
-        /// A selected piece gets a fixed tint. An unselected one gets alpha 0, so its icon is fully
-        /// transparent.
+        /// A selected piece gets a fixed tint. An unselected one shows its icon untinted.
         /// </summary>
         public void SetSelectionState(bool selected) {
             if (selected) {
                 pieceIcon.color = ColorTool.ColorFromHex(0x544b3c);
             } else {
-                pieceIcon.color = new Color(0, 0, 0, 0);
+                pieceIcon.color = Color.white;
             }
         }
 

@@ -166,8 +166,7 @@ namespace PrivoTro.DragonFire
                 StopCoroutine(walkUpdater);
             // Shows the hero instantly at full scale, so it is visible while it enters.
             ShowOrHide(true, true);
-            // This coroutine is not stored in walkUpdater, so a later walk call cannot stop it.
-            StartCoroutine(Walk(target.transform.position, OnTargetReached));
+            walkUpdater = StartCoroutine(Walk(target.transform.position, OnTargetReached));
         }
 
         public void WalkToTargetFromOutsideScreen(LevelSlot current, LevelSlot target)

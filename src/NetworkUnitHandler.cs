@@ -362,7 +362,7 @@ namespace PrivoTro.DragonFire {
                         return true;
                     }
                 } else if (differenceAbs > timeMargin) {
-                    unitHistory.Clear();
+                    history.Clear();
                     break;
                 }
             }

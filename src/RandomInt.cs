@@ -444,9 +444,8 @@ namespace PrivoTro.DragonFire
 
 		public void AddModifier(Modifier ex)
 		{
-			// Contains compares both id and expression. An entry with the same id but a different
-			// expression is kept alongside the new one.
-			if (modifiers.Contains(ex))
+			// An entry with the same id is replaced, whatever its expression.
+			if (modifiers.Exists(m => m.uniqueId == ex.uniqueId))
 			{
 				RemoveModifier(ex.uniqueId);
 			}

@@ -87,12 +87,12 @@ namespace PrivoTro.DragonFire
 
         /// <summary>
         /// Level is the position of the first threshold above the amount, plus one. Example with
-        /// thresholds {100, 500}: 50 gives 1, 300 gives 2. Amounts at or above every threshold also
-        /// give 1.
+        /// thresholds {100, 500}: 50 gives 1, 300 gives 2. Amounts at or above every threshold give
+        /// the top level, the number of thresholds.
         /// </summary>
         public static int HardCurrencyCardLevel(int amount)
         {
-            int level = 1; 
+            int level = PlayerConfig.HardCurrencyLevels.Length; 
             for (int i = 0; i < PlayerConfig.HardCurrencyLevels.Length; ++i)
             {
                 if (amount < PlayerConfig.HardCurrencyLevels[i])
@@ -106,7 +106,7 @@ namespace PrivoTro.DragonFire
 
         public static int CoinCardLevel(int amount)
         {
-            int level = 1;
+            int level = PlayerConfig.CoinLevels.Length;
             for (int i = 0; i < PlayerConfig.CoinLevels.Length; ++i)
             {
                 if (amount < PlayerConfig.CoinLevels[i])

@@ -103,7 +103,7 @@ namespace PrivoTro.DragonFire
                     break;
                 case ItemType.Card:
                 {
-                    // The first entry picks the card, and the list length is the copy count shown
+                    // The first entry picks the card, and the loot amount is the copy count shown
                     // as "Nx".
                     CardConfig cardConfig = CardConfigs.GetCardById(rewardData.loot.itemList[0]);
                     // Uses the player's own copy when owned, otherwise a new Card built from the
@@ -121,11 +121,11 @@ namespace PrivoTro.DragonFire
                     // Runs on MenuManager.instance, so the coroutine belongs to that object rather
                     // than this one.
                     coroutine = MenuManager.instance.StartCoroutine(LoadCard(card, icon.GetComponent<RectTransform>(), false,
-                        rewardData.loot.itemList.Length, simplified));
+                        rewardData.loot.amount, simplified));
 
                     if (text != null)
                     {
-                        text.Text = rewardData.loot.itemList.Length + "x";
+                        text.Text = rewardData.loot.amount + "x";
                     }
                     }
                     break;

@@ -42,8 +42,10 @@ namespace PrivoTro.DragonFire
     public void StartMatch(OnMatchStarted callback)
     {
       var opponentLeague = Singleton<AsyncPVPManager>.Instance.opponentLeague;
-      // Picks a random opponent; Random.Range with ints excludes the upper bound, so an empty
-      // player list makes the index invalid.
+      // Picks a random opponent; Random.Range with ints excludes the upper bound. With no player
+      // in the league there is no opponent, so no match starts.
+      if (opponentLeague.players.Count == 0)
+        return;
       int leagueIndex = UnityEngine.Random.Range(0, opponentLeague.players.Count);
       Singleton<AsyncPVPManager>.Instance.opponent = opponentLeague.players[leagueIndex];
       callback();

@@ -167,6 +167,38 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
+		/// The deck tip, a message without a voicemail, leaves the screen when its 8 seconds are up.
+		/// </summary>
+		[Fact]
+		public void AMessageWithoutAVoicemailLeavesTheScreenAfterItsDelay()
+		{
+			LogInToTheMap();
+			IngameMessages messages = ClientMetaGame.MetaPlayer.ingameMessages;
+			RunUntil(() => messages.messageThreads.ContainsKey(2) && messages.messageThreads[2].messages.Count > 0);
+			messages.DisplayMessage(2, 1);
+			RunUntil(() => Row<IngameMessageView>(v => v.shown) != null);
+
+			RunFrames(8 * 30);
+			Assert.Null(Row<IngameMessageView>(v => v.shown));
+		}
+
+		/// <summary>
+		/// A thread whose last message says another plays next ends on that message and is kept by
+		/// the server.
+		/// </summary>
+		[Fact]
+		public void AThreadEndingOnAMessageThatPlaysNextIsKeptByTheServer()
+		{
+			LogInToTheMap();
+			IngameMessages messages = ClientMetaGame.MetaPlayer.ingameMessages;
+			RunUntil(() => messages.messageThreads.ContainsKey(2) && messages.messageThreads[2].messages.Count > 0);
+			messages.messageThreads[2].messages[0].playNext = true;
+			messages.DisplayMessage(2, 1);
+
+			RunUntil(() => Game.Server.Backend.GetPlayerData(Email)["messages"]?["2"] != null, 600);
+		}
+
+		/// <summary>
 		/// The Facebook app ranks the player among its friends, and each of its requests ends in
 		/// the game's own failure text, Facebook never being available.
 		/// </summary>

@@ -68,5 +68,18 @@ namespace DragonFire.Tests
 			Assert.Equal(0xBF7F3F, (int)avatar["skin_color"]);
 			Assert.Equal(new[] { 1555, 1556 }, avatar["outfit"].Select(p => (int)p["id"]).OrderBy(id => id));
 		}
+
+		[Fact]
+		public void TheAvatarMakerShowsTheIconsOfThePiecesNotWorn()
+		{
+			OpenThePhone();
+			Press("AvatarMakerApp");
+			RunUntil(() => MenuManager.instance.GetTopmostState() is AvatarMakerMenuState && !MenuManager.IsDoingTransition(false), 6000);
+			Press("FaceTab");
+			AvatarPiece eyes = UnityEngine.Object.FindObjectsOfType<AvatarPiece>().Single(p => p.config != null && p.config.nameKey == "RoundEyes");
+
+			Assert.DoesNotContain(eyes.config, ClientMetaGame.MetaPlayer.AvatarCustomization);
+			Assert.True(eyes.pieceIcon.color.a > 0f);
+		}
 	}
 }

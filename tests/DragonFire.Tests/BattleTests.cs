@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DragonFireHost;
+using FullSerializer;
 using Newtonsoft.Json.Linq;
 using PrivoTro.DragonFire;
 using UnityEngine;
@@ -174,6 +175,44 @@ namespace DragonFire.Tests
 			player.ActivateCardEffect(new Card(CardConfigs.GetCardById(10)), hero.position, null);
 			RunUntil(() => hero.HitPoints > heroHitPoints, 100);
 			Assert.All(enemiesNear, pair => Assert.True(pair.Key == null || pair.Key.HitPoints <= pair.Value));
+		}
+
+		[Fact]
+		public void AUnitPlayedOverRaisedGroundStandsOnItAndNotOnAnotherUnitThere()
+		{
+			BattleLogic logic = StartLevel();
+			Player player = logic.LocalPlayer;
+			Card card = player.Hand.cards.Select(id => player.FindCardFromDeck(id)).First(c => new[] { "Cowboy", "Robot", "Mystic" }.Contains(c.characterName) && !c.isFlying);
+			Vector3 drop = BattleField.Instance.ScreenPointToBattleFieldXZPlane(new Vector2(300f, 1100f), false);
+			// A rock whose top is at y 2 across the field's depth there, and over it a unit's box.
+			GameObject rock = new GameObject("Rock");
+			rock.AddComponent<BoxCollider>();
+			rock.transform.position = new Vector3(drop.x, 1f, drop.z);
+			rock.transform.localScale = new Vector3(6f, 2f, 30f);
+			GameObject above = new GameObject("UnitBox") { layer = 11 };
+			above.AddComponent<BoxCollider>();
+			above.transform.position = new Vector3(drop.x, 4f, drop.z);
+			above.transform.localScale = new Vector3(6f, 1f, 30f);
+			RunUntil(() => player.Mana.CurrentMana >= card.config.ManaCost);
+			Touch.Drag(GameObject.Find("Hitbox" + card.characterName), new Vector2(300f, 1100f));
+			RunUntil(() => logic.units.Values.Any(u => u.team == Team.PlayerA && !u.isHero));
+			Assert.Equal(2.2f, logic.units.Values.First(u => u.team == Team.PlayerA && !u.isHero).position.y, 3);
+		}
+
+		/// <summary>
+		/// No catalog card posts a sound at a position, so the spell is made of the power system's own nodes.
+		/// </summary>
+		[Fact]
+		public void ASoundPowerCastAtAPositionLeavesNoEmitterBehindOnceItsEventEnds()
+		{
+			BattleLogic logic = StartLevel();
+			Card thunder = new Card(new CardConfig(fsJsonParser.Parse(@"{ ""Id"": 90, ""NameKey"": ""Thunder"", ""Type"": ""Spell"", ""Pows"": [ { ""UniqueId"": ""ThunderClap"", ""Trigger"": { ""Type"": ""CardPlayed"" },
+				""Nodes"": [ { ""Type"": ""PlayCardPositionSelector"" }, { ""Type"": ""SoundEffect"", ""Params"": { ""SoundEvent"": ""Play_Thunder"", ""SoundBankName"": ""Spells"" } } ] } ] }")));
+			logic.LocalPlayer.ActivateCardEffect(thunder, new Vector3(-5f, 0f, 3f), null);
+			Assert.NotNull(GameObject.Find("SoundPlay_Thunder"));
+			Assert.Contains(AkSoundEngine.posted, e => e.eventName == "Play_Thunder");
+			RunFrames(3);
+			Assert.Null(GameObject.Find("SoundPlay_Thunder"));
 		}
 	}
 }

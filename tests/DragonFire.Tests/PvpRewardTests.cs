@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using DragonFireHost;
 using DragonFireServer;
 using Newtonsoft.Json.Linq;
@@ -111,6 +113,21 @@ namespace DragonFire.Tests
 			Assert.Equal(0, (int)ServerPvp()["cardpack"]["wins"]);
 			Assert.True((long)ServerPvp()["cardpack"]["unlock_time"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 			Assert.Equal(PVPPackUI.State.TimerIsRunning, UnityEngine.Object.FindObjectOfType<BoardGameStorePVPPackUI>().state);
+		}
+
+		/// <summary>
+		/// Rank 40 is reached by the cheat wins, three a rank.
+		/// </summary>
+		[Fact]
+		public void APlayerOfRankFortyFinishingAMatchIsReportedTheSeasonedVeteranAchievement()
+		{
+			PlayMatches(Enumerable.Repeat(true, 117).ToArray());
+			Assert.Equal(40, (int)ServerPvp()["rank"]);
+			List<string> reported = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => reported.Add(text);
+			Press("StartPVPBattleButton");
+			PvpTests.PlayCardsUntilTheEnd(PvpTests.MatchOn());
+			Assert.Contains(reported, line => line.EndsWith(" com.valdemex.privotro.southpark.seasoned_veteran"));
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace DragonFire.Tests
 			Press("StartPVPBattleButton");
 		}
 
-		private static BattleLogic MatchOn()
+		internal static BattleLogic MatchOn()
 		{
 			RunUntil(() => BattleField.Instance != null && BattleField.Instance.handler != null && BattleField.Instance.handler.Logic.CurrentState == GameState.State.Battle, 6000);
 			return BattleField.Instance.handler.Logic;
@@ -175,6 +175,17 @@ namespace DragonFire.Tests
 			{
 				System.Environment.SetEnvironmentVariable("DRAGONFIRE_LOCAL_PVP", null);
 			}
+		}
+
+		[Fact]
+		public void WhenTheOpponentsPlayerObjectGoesMidMatchTheConnectionStateFindsItUnreachableAndTheMatchIsWon()
+		{
+			StartMatch();
+			BattleLogic logic = MatchOn();
+			Object.Destroy(Object.FindObjectsOfType<PvPPauseStateInterface>().Single(view => !view.photonView.isMine).gameObject);
+			RunUntil(() => logic.CurrentState == GameState.State.Finished, 200);
+			Assert.Equal(PvPConnectionState.ConnectionState.RemoteUnreachable, PvPConnectionState.Instance.state);
+			Assert.True(ClientMetaGame.MetaPlayer.activeBattleData.results.victory);
 		}
 	}
 }

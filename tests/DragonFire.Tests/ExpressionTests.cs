@@ -66,6 +66,15 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void AModifierAddedAgainUnderItsIdReplacesTheFormerOne()
+		{
+			var damage = new RevertablePropertyInt(10);
+			damage.AddModifier(new Modifier("boost", "+5"));
+			damage.AddModifier(new Modifier("boost", "+7"));
+			Assert.Equal(17, damage.value);
+		}
+
+		[Fact]
 		public void CardStatFormulasReadOtherStatsAndRandomRanges()
 		{
 			var stats = new CardStats();

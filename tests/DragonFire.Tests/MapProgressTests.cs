@@ -164,6 +164,25 @@ namespace DragonFire.Tests
 			Assert.Equal(DragonFireServer.StoreServices.Balance(Game.Server.Backend.GetPlayerData(Email), "SC"), ClientMetaGame.MetaPlayer.inventory.GetItemAmount(ItemId.SoftCurrency));
 		}
 
+		/// <summary>
+		/// A walk begun while the hero enters the map towards a level stops that walk: the hero
+		/// stays at the later walk's level, and the level entered towards is not started.
+		/// </summary>
+		[Fact]
+		public void AWalkBegunWhileTheHeroEntersTowardsALevelStopsThatWalk()
+		{
+			LogInToTheMap();
+			MapHero hero = MapManager.Instance.hero;
+			EpisodeHandler route = MapManager.Instance.episodeHandler;
+			bool reached = false;
+			hero.WalkToTargetFromOutsideScreen(route.GetLevelSlot(1, 1), route.GetLevelSlot(1, 4), () => reached = true);
+			RunFrames(20);
+			hero.WalkToTarget(route.GetLevelSlot(1, 4), route.GetLevelSlot(1, 2));
+			RunFrames(300);
+			Assert.Equal(route.GetLevelSlot(1, 2).transform.position, hero.transform.position);
+			Assert.False(reached);
+		}
+
 		[Fact]
 		public void TheRatingPromptShowsAtLevelTwelveAndAskMeLaterKeepsItAwayForNow()
 		{

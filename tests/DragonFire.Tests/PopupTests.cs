@@ -78,6 +78,24 @@ namespace DragonFire.Tests
 		}
 
 		/// <summary>
+		/// An offer's reward of three copies of one card shows their number beside it and on it.
+		/// </summary>
+		[Fact]
+		public void AnOffersRewardOfCopiesOfOneCardShowsHowManyCopies()
+		{
+			LogIn("dragonfire");
+			Press("TapToContinue");
+			OfferPopup popup = Shown<OfferPopup>();
+			ItemList contents = new ItemList();
+			contents.cards.Add(new ItemList.CardPile(Knight, 3));
+			popup.offerContent.SetupContent(OfferPopupContent.OfferContentLayout.Items_1, new[] { Knight }, contents, string.Empty);
+			OfferLootItem item = popup.offerContent.contentLayouts[0].mainOfferItem;
+			RunUntil(() => item.GetComponentInChildren<CardUI>() != null);
+			Assert.Equal("3x", item.itemAmountText.Text);
+			Assert.Equal("<size=80%>x</size>3", item.GetComponentInChildren<CardUI>().amountInDescription.Text);
+		}
+
+		/// <summary>
 		/// A deck down to two themes: a card of a third dropped on it asks first which theme goes;
 		/// yes drops every card of the replaced card's theme for the new one.
 		/// </summary>

@@ -201,5 +201,16 @@ namespace DragonFire.Tests
 			Assert.Equal(inventory, ClientInventory());
 			Assert.Equal(serverInventory, ServerInventory().ToString());
 		}
+
+		/// <summary>
+		/// Coins and cash at or above every level of the game's settings get the top level's card.
+		/// </summary>
+		[Fact]
+		public void CurrencyCardsOfTheLargestAmountsShowTheTopLevelsArt()
+		{
+			LogInToTheMap();
+			Assert.Equal("DollarsLvl4CardDetailedFrame", CardItemUtil.GetHardCurrencyCardName(500));
+			Assert.Equal("CoinsLvl4CardDetailedFrameLowRes", CardItemUtil.GetCoinCardName(5000, true));
+		}
 	}
 }

@@ -112,6 +112,24 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void ASimulationSavedAfterTheListWasOpenedIsListedWhenTheListOpensAgain()
+		{
+			OpenScene("SimulationScene");
+			Press("SimulationsButton");
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") != null);
+			Touch.Press(InMenu<SimulationsMenu>("CloseButton"));
+			RunUntil(() => InMenu<SimulationsMenu>("CloseButton") == null);
+			Press("NewSimulationButton");
+			RunUntil(() => InMenu<SimulationMenu>("SimulationName") != null);
+			InMenu<SimulationMenu>("SimulationName").GetComponent<InputField>().text = "Mirror match";
+			Touch.Press(InMenu<SimulationMenu>("CloseButton"));
+			RunUntil(() => System.IO.Directory.GetFiles(SimulationDataIO.SimulationFolderPath, "simulation-*.json").Length == 1);
+
+			Press("SimulationsButton");
+			RunUntil(() => Object.FindObjectsOfType<SimulationItemView>().Any(v => v.model != null && v.model.simulation.name == "Mirror match"));
+		}
+
+		[Fact]
 		public void UnitsChosenFromTheCardListAreSpawnedOnBothSidesAndFight()
 		{
 			OpenScene("TestUnits");

@@ -93,6 +93,17 @@ namespace DragonFire.Tests
 		}
 
 		[Fact]
+		public void TheTeamInfoOfATeamWhoseMembersAreKnownShowsTheSumOfTheirDonations()
+		{
+			CreateATeam();
+			TeamInfo team = Teams.Instance.teams.GetTeamLocal();
+			Assert.NotEmpty(team.GetMembers());
+			Press("TeamInfoButton");
+			RunUntil(() => Object.FindObjectOfType<TeamInfoPopup>() != null && !MenuManager.IsDoingTransition(false));
+			Assert.Equal(team.GetMembersSorted().Sum(m => m.donated).ToString(), Object.FindObjectOfType<TeamInfoPopup>().donationsText.Text);
+		}
+
+		[Fact]
 		public void APlayerFindsAnOpenTeamAndJoinsIt()
 		{
 			ToTheTeamsPage();

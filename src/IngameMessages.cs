@@ -229,7 +229,7 @@ namespace PrivoTro.DragonFire
 
             // Stops when a message lacks playNext or the thread has no next message; in both cases
             // current is the last message shown.
-            while (current != null && current.playNext)
+            while (current.playNext)
             {
                 //  go to next message
                 IngameMessage next = thread.NextMessage(current);
@@ -238,11 +238,8 @@ namespace PrivoTro.DragonFire
                     break;
                 }
 
-                if (next != null)
-                {
-                    //  prepare next for faster display later
-                    OnDemandSingletonMonoBehaviour<GameManagers>.Instance.StartCoroutine(next.PrepareAssets());
-                }
+                //  prepare next for faster display later
+                OnDemandSingletonMonoBehaviour<GameManagers>.Instance.StartCoroutine(next.PrepareAssets());
 
                 //  wait until enough time since message display has passed
                 //  AND that nothing is happening "on top" of us
